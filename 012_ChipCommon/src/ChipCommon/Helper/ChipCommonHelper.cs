@@ -1,0 +1,43 @@
+using System;
+using Nova.DMLayer.Object;
+using System.Windows.Controls;
+using ControllerMode = BRARARIO.ControllerMode.MvvmSingleton;
+
+namespace ChipCommon.Helper
+{
+    class ChipVersionHelper
+    {
+    }
+
+    public class Converters
+    {
+        /// <summary>
+        /// Packs each group into 8 bytes in the order Red, Green, Blue, VRed, each low byte first.
+        /// Two groups give 16 bytes; a Red of 0x1234 in group 1 lands as 0x34 at index 8 and 0x12
+        /// at index 9.
+        /// </summary>
+        public static byte[] RegValueGroupsToBytes(Nova.DMLayer.Object.RegValue.RegValueGroup[] chipRegGroupList)
+        {
+            // A null or empty array returns null, not an empty array, so callers must check for
+            // null.
+            if (chipRegGroupList == null || chipRegGroupList.Length <= 0) { return null; }
+
+            byte[] brightPotList = new byte[chipRegGroupList.Length * 8];
+            for (int i = 0; i < chipRegGroupList.Length; i++)
+            {
+                // Only the low 16 bits of each value are kept; higher bits are dropped.
+                brightPotList[8 * i + 0] = (byte)((chipRegGroupList[i].Red) & 0xFF);
+                brightPotList[8 * i + 1] = (byte)((chipRegGroupList[i].Red >> 8) & 0xFF);
+                brightPotList[8 * i + 2] = (byte)((chipRegGroupList[i].Green) & 0xFF);
+                brightPotList[8 * i + 3] = (byte)((chipRegGroupList[i].Green >> 8) & 0xFF);
+                brightPotList[8 * i + 4] = (byte)((chipRegGroupList[i].Blue) & 0xFF);
+                brightPotList[8 * i + 5] = (byte)((chipRegGroupList[i].Blue >> 8) & 0xFF);
+                brightPotList[8 * i + 6] = (byte)((chipRegGroupList[i].VRed) & 0xFF);
+                brightPotList[8 * i + 7] = (byte)((chipRegGroupList[i].VRed >> 8) & 0xFF);
+            }
+
+            return brightPotList;
+        }
+
+    }
+}

@@ -1,0 +1,75 @@
+using Common.Params;
+using Frame.CustomCommon;
+using System;
+using System.Linq;
+using System.Windows;
+
+namespace ImageQualityWindow
+{
+    /// <summary>
+    /// 执行入口类
+    /// </summary>
+    static class Program
+    {
+        /// <summary>
+        /// 应用程序的主入口点。
+        /// </summary>
+        [STAThread]
+        static void Main(string[] args)
+        {
+            // Created before argument parsing, because the language argument is written into this
+            // config.
+            ConstValue.ProgramConfig = new ToolConfig();
+
+            // Positional arguments: mode, language, device name, demo flag. Each later one is read
+            // only when present, so a shorter list leaves the remaining settings untouched.
+            if (args != null && args.Count() > 0)
+            {
+                string argstr = (string)args[0];
+                // Comparison is case-sensitive; any value other than exactly "LCT" changes
+                // nothing.
+                if (argstr.Equals("LCT"))
+                {
+                    CommonApplication.ConstValue.isLCTStartImage = true;
+                    CommonApplication.ConstValue.IsFindAllControl = false;
+                }
+                if (args.Count() > 1)
+                {
+                    string langs = (string)args[1];
+                    if (!string.IsNullOrEmpty(langs))
+                        ConstValue.ProgramConfig.LastLangExtern = langs.ToString();
+                }
+                if (args.Count() > 2)
+                {
+                    //获取模块名字
+                    Frame.CustomCommon.CommonApplication.ConstValue.DeviceName = args[2].ToString();
+                }
+                // Only the exact text "Demo" turns demo mode on; any other fourth value turns it
+                // off.
+                if (args.Count() > 3)
+                {
+                    // 判断第4个参数是否是Demo
+                    if (args[3].ToString() == "Demo")
+                    {
+                        CommonApplication.ConstValue.IsDemoTest = true;
+                    }
+                    else
+                    {
+                        CommonApplication.ConstValue.IsDemoTest = false;
+                    }
+                }
+            }
+            
+
+            App app = new App();
+            app.InitializeComponent();
+
+            MainWindow mainWindow = new MainWindow();
+            app.MainWindow = mainWindow;
+            // The window runs modally before the message loop starts, so Run only begins after it
+            // closes.
+            mainWindow.ShowDialog();
+            app.Run(); 
+        }
+    }
+}
