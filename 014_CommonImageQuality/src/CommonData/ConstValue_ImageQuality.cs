@@ -1,11 +1,7 @@
-using Commom.Helper.ImageExHelper;
 using Common.ImageQuality.Enum;
-using Nova.SampleFrameWork.Common.WorkFlow.Data;
 using System;
 using System.Collections.Generic;
-using Common.ImageQuality.Parameter;
 using System.ComponentModel;
-using Nova.DMLayer.Common;
 using Nova.SampleFrameWork.Common;
 
 

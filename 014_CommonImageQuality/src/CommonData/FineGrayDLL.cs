@@ -1,7 +1,4 @@
 using System.Runtime.InteropServices;
-using Common.Public.Setting;
-using Common.Helper;
-using Common.Helper.CommandLineHelper;
 namespace Common.ImageQuality.CommonData
 {
     /// <summary>

@@ -14,12 +14,19 @@ namespace Common.ImageQuality.Enum
         Unknown = 0,
         [System.ComponentModel.Description("自动")]
         Auto = 1,
+        Automatic = 1,
+        AutoCalib = 1,
+        AutoUnacceptCneterPoint = 1,
         [System.ComponentModel.Description("手动")]
         Manual = 2,
+        ManualCalib = 2,
         /// <summary>
         /// The member name Advance stands for the custom mode.
         /// </summary>
         [System.ComponentModel.Description("自定义")]
-        Advance = 3
+        Advance = 3,
+        Custom = 3,
+        CombinationAdjust = 3,
+        OnekeyAdjust = 4,
     }
 }

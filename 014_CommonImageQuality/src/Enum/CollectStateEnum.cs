@@ -17,6 +17,10 @@ namespace Common.ImageQuality.Enum
         /// </summary>
         [System.ComponentModel.Description("未开始")]
         NoCollect=1,
+        Idle = 1,
+        IdleState = 1,
+        Normal = 1,
+        NotStart = 1,
         /// <summary>
         /// 采集中
         /// </summary>
@@ -27,10 +31,17 @@ namespace Common.ImageQuality.Enum
         /// </summary>
         [System.ComponentModel.Description("采集完成")]
         Complete=3,
+        CollectSuccess = 3,
+        MeasureComplete = 3,
+        Finished = 3,
+        End = 3,
         /// <summary>
         /// 错误
         /// </summary>
         [System.ComponentModel.Description("采集异常")]
-        Error =4
+        Error =4,
+        MeasureError = 4,
+        CollectFailure = 4,
+        Canceled = 4,
     }
 }

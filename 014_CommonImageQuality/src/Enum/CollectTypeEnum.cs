@@ -18,11 +18,18 @@ namespace Common.ImageQuality.Enum
         /// </summary>
         [Description("色域")]
         ColourGamut = 1,
+        ColorGamut = 1,
+        CollectTypeColorGamut = 1,
+        COLLECTColorGmaut = 1,
+        AsyncCollect = 1,
         /// <summary>
         /// 亮度
         /// </summary>
         [Description("亮度")]
         Brightness =2,
+        CollectTypeBrightness = 2,
+        BrightnessCollect = 2,
+        Other = 2,
         /// <summary>
         /// 校正后亮度
         /// </summary>
@@ -33,21 +40,30 @@ namespace Common.ImageQuality.Enum
         /// </summary>
         [Description("灰度")]
         GrayLevel =4,
+        FineGray = 4,
+        CollectTypeFineGray = 4,
+        Rgb90 = 4,
+        Gray = 4,
         /// <summary>
         /// 色温
         /// </summary>
         [Description("色温")]
         ColorTemperature =5,
+        CollectTypeColorTemperature = 5,
+        GrayColorTempCollect = 5,
         /// <summary>
         /// 色温覆写
         /// </summary>
         [Description("色温覆写")]
         ColorTemperatureOverwrite =6,
+        CollectTypeColorOXOY = 6,
+        WriteInCalibration = 6,
 
         /// <summary>
         /// No explicit value, so it follows the previous member and equals 7.
         /// </summary>
         [Description("低灰（MG）")]
-        LowGrayMG
+        LowGrayMG,
+        CollectTypeLowGrayMG = LowGrayMG,
     }
 }

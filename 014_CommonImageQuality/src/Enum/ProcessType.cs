@@ -9,6 +9,10 @@ namespace Common.ImageQuality.Enum
     {
         [System.ComponentModel.Description("主流程")]
         Master =0,
+        Normal = 0,
+        AUTO = 0,
+        Adjust = 0,
+        Colr = 0,
         [System.ComponentModel.Description("子流程")]
         Slave =1
     }

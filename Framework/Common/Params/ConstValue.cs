@@ -1,0 +1,15 @@
+namespace Common.Params
+{
+    /// <summary>
+    /// Program-wide settings and state.
+    /// </summary>
+    public class ConstValue
+    {
+        public static ConstValue Instance { get; } = new ConstValue();
+
+        /// <summary>
+        /// The most characters a number field takes.
+        /// </summary>
+        public static int MaxLengthControls { get; set; } = 10;
+    }
+}

@@ -1,0 +1,184 @@
+/*
+ * Stand-in for the native colour-management library behind ColorManagerDLL
+ * (014 Common.ImageQuality.CommonData). The real library is not available; this one does the
+ * same jobs with the standard CIE 1931 maths from its inputs:
+ *  - RGB primaries (x, y) plus a white point give an RGB->XYZ matrix;
+ *  - ICCMatrixCoef: the matrix mapping target RGB to LED RGB, as 9 fixed-point shorts
+ *    (1.0 = 4096), scaled so no channel is driven past full; the scale is the white decay;
+ *  - ICCGamutCoverge: the overlap of the two gamut triangles in xy, as shares of each;
+ *  - colour temperature <-> xy: McCamy's formula and the Kim et al. Planckian-locus spline;
+ *  - the RGB luminances that mix to a given temperature's white, and the white of an RGB mix.
+ * Functions that return a double return 0 on success and -1 when the inputs have no answer.
+ * Built by stubs/Native/Native.csproj into ColorManager.dll.so beside the assemblies.
+ */
+#include <math.h>
+
+typedef struct { double Red_x, Red_y, Green_x, Green_y, Blue_x, Blue_y; } ColorGamutPARM;
+typedef struct { double L, x, y; } OnePointLxy;
+
+static void xyY_to_XYZ(double x, double y, double Y, double *v)
+{
+    v[0] = x / y * Y;
+    v[1] = Y;
+    v[2] = (1.0 - x - y) / y * Y;
+}
+
+static int invert3(const double *m, double *r)
+{
+    double det = m[0] * (m[4] * m[8] - m[5] * m[7]) - m[1] * (m[3] * m[8] - m[5] * m[6]) + m[2] * (m[3] * m[7] - m[4] * m[6]);
+    if (fabs(det) < 1e-12) return -1;
+    r[0] = (m[4] * m[8] - m[5] * m[7]) / det;
+    r[1] = (m[2] * m[7] - m[1] * m[8]) / det;
+    r[2] = (m[1] * m[5] - m[2] * m[4]) / det;
+    r[3] = (m[5] * m[6] - m[3] * m[8]) / det;
+    r[4] = (m[0] * m[8] - m[2] * m[6]) / det;
+    r[5] = (m[2] * m[3] - m[0] * m[5]) / det;
+    r[6] = (m[3] * m[7] - m[4] * m[6]) / det;
+    r[7] = (m[1] * m[6] - m[0] * m[7]) / det;
+    r[8] = (m[0] * m[4] - m[1] * m[3]) / det;
+    return 0;
+}
+
+static void mul3(const double *a, const double *b, double *r)
+{
+    for (int i = 0; i < 3; i++)
+        for (int j = 0; j < 3; j++)
+            r[i * 3 + j] = a[i * 3] * b[j] + a[i * 3 + 1] * b[3 + j] + a[i * 3 + 2] * b[6 + j];
+}
+
+/* RGB->XYZ matrix (columns are the primaries) whose (1,1,1) is the white (wx, wy) at luminance wY. */
+static int rgb_to_xyz(const ColorGamutPARM *g, double wx, double wy, double wY, double *m)
+{
+    double p[9], inv[9], w[3], s[3];
+    double xs[3] = { g->Red_x, g->Green_x, g->Blue_x }, ys[3] = { g->Red_y, g->Green_y, g->Blue_y };
+    for (int c = 0; c < 3; c++)
+    {
+        double v[3];
+        if (ys[c] <= 0) return -1;
+        xyY_to_XYZ(xs[c], ys[c], 1.0, v);
+        p[c] = v[0]; p[3 + c] = v[1]; p[6 + c] = v[2];
+    }
+    if (wy <= 0 || invert3(p, inv)) return -1;
+    xyY_to_XYZ(wx, wy, wY, w);
+    for (int i = 0; i < 3; i++) s[i] = inv[i * 3] * w[0] + inv[i * 3 + 1] * w[1] + inv[i * 3 + 2] * w[2];
+    for (int i = 0; i < 3; i++)
+        for (int c = 0; c < 3; c++) m[i * 3 + c] = p[i * 3 + c] * s[c];
+    return 0;
+}
+
+void ICCMatrixCoef(short *coef, double *whiteLum, ColorGamutPARM target, ColorGamutPARM led, OnePointLxy targetWhite, OnePointLxy ledWhite)
+{
+    double mt[9], ml[9], mlInv[9], m[9], maxRow = 0;
+    for (int i = 0; i < 9; i++) coef[i] = 0;
+    *whiteLum = 0;
+    if (rgb_to_xyz(&target, targetWhite.x, targetWhite.y, targetWhite.L > 0 ? targetWhite.L : 1, mt)
+        || rgb_to_xyz(&led, ledWhite.x, ledWhite.y, ledWhite.L > 0 ? ledWhite.L : 1, ml)
+        || invert3(ml, mlInv))
+        return;
+    mul3(mlInv, mt, m);
+    for (int i = 0; i < 3; i++)
+    {
+        double row = m[i * 3] + m[i * 3 + 1] + m[i * 3 + 2];
+        if (row > maxRow) maxRow = row;
+    }
+    *whiteLum = maxRow > 1 ? 1 / maxRow : 1;
+    for (int i = 0; i < 9; i++) coef[i] = (short)lround(m[i] * *whiteLum * 4096);
+}
+
+static double area(const double *px, const double *py, int n)
+{
+    double a = 0;
+    for (int i = 0; i < n; i++) a += px[i] * py[(i + 1) % n] - px[(i + 1) % n] * py[i];
+    return fabs(a) / 2;
+}
+
+/* Sutherland-Hodgman: clip the polygon by each edge of the triangle (either winding). */
+static int clip(const double *tx, const double *ty, double *px, double *py, int n)
+{
+    double orient = (tx[1] - tx[0]) * (ty[2] - ty[0]) - (ty[1] - ty[0]) * (tx[2] - tx[0]) > 0 ? 1 : -1;
+    for (int e = 0; e < 3 && n > 0; e++)
+    {
+        double ax = tx[e], ay = ty[e], bx = tx[(e + 1) % 3], by = ty[(e + 1) % 3];
+        double ox[16], oy[16];
+        int m = 0;
+        for (int i = 0; i < n; i++)
+        {
+            double cx = px[i], cy = py[i], dx = px[(i + 1) % n], dy = py[(i + 1) % n];
+            double sc = orient * ((bx - ax) * (cy - ay) - (by - ay) * (cx - ax));
+            double sd = orient * ((bx - ax) * (dy - ay) - (by - ay) * (dx - ax));
+            if (sc >= 0) { ox[m] = cx; oy[m++] = cy; }
+            if ((sc >= 0) != (sd >= 0))
+            {
+                double t = sc / (sc - sd);
+                ox[m] = cx + t * (dx - cx); oy[m++] = cy + t * (dy - cy);
+            }
+        }
+        for (int i = 0; i < m; i++) { px[i] = ox[i]; py[i] = oy[i]; }
+        n = m;
+    }
+    return n;
+}
+
+void ICCGamutCoverge(double *gamutCoverge, double *gamutConvert, ColorGamutPARM led, ColorGamutPARM target)
+{
+    double lx[3] = { led.Red_x, led.Green_x, led.Blue_x }, ly[3] = { led.Red_y, led.Green_y, led.Blue_y };
+    double tx[3] = { target.Red_x, target.Green_x, target.Blue_x }, ty[3] = { target.Red_y, target.Green_y, target.Blue_y };
+    double px[16] = { lx[0], lx[1], lx[2] }, py[16] = { ly[0], ly[1], ly[2] };
+    double la = area(lx, ly, 3), ta = area(tx, ty, 3);
+    int n = clip(tx, ty, px, py, 3);
+    double overlap = n > 2 ? area(px, py, n) : 0;
+    /* The share of the LED gamut inside the target, and the share of the target the LED covers. */
+    *gamutCoverge = la > 0 ? overlap / la : 0;
+    *gamutConvert = ta > 0 ? overlap / ta : 0;
+}
+
+double GetColorTemperatureFromXY(double x, double y, double *temperature)
+{
+    if (fabs(0.1858 - y) < 1e-9) return -1;
+    double n = (x - 0.3320) / (0.1858 - y);
+    *temperature = 449 * n * n * n + 3525 * n * n + 6823.3 * n + 5520.33;
+    return *temperature > 0 ? 0 : -1;
+}
+
+double GetXYFromTemperature(double t, double *x, double *y)
+{
+    double xc, yc;
+    if (t < 1667 || t > 25000) return -1;
+    if (t <= 4000)
+        xc = -0.2661239e9 / (t * t * t) - 0.2343589e6 / (t * t) + 0.8776956e3 / t + 0.179910;
+    else
+        xc = -3.0258469e9 / (t * t * t) + 2.1070379e6 / (t * t) + 0.2226347e3 / t + 0.240390;
+    if (t <= 2222)
+        yc = -1.1063814 * xc * xc * xc - 1.34811020 * xc * xc + 2.18555832 * xc - 0.20219683;
+    else if (t <= 4000)
+        yc = -0.9549476 * xc * xc * xc - 1.37418593 * xc * xc + 2.09137015 * xc - 0.16748867;
+    else
+        yc = 3.0817580 * xc * xc * xc - 5.87338670 * xc * xc + 3.75112997 * xc - 0.37001483;
+    *x = xc;
+    *y = yc;
+    return 0;
+}
+
+double GetRGBLumFromTemperature(double t, double rx, double ry, double gx, double gy, double bx, double by, double whiteLum, double *redLum, double *greenLum, double *blueLum)
+{
+    double wx, wy, m[9];
+    ColorGamutPARM g = { rx, ry, gx, gy, bx, by };
+    if (GetXYFromTemperature(t, &wx, &wy) || rgb_to_xyz(&g, wx, wy, whiteLum, m)) return -1;
+    /* Row 1 of the matrix is each primary's luminance in the mix. */
+    *redLum = m[3];
+    *greenLum = m[4];
+    *blueLum = m[5];
+    return (m[3] < 0 || m[4] < 0 || m[5] < 0) ? -1 : 0;
+}
+
+void RGBCxCyToWhiteCxCy(double rl, double rx, double ry, double gl, double gx, double gy, double bl, double bx, double by, double *whiteLum, double *whiteX, double *whiteY)
+{
+    double r[3] = { 0 }, g[3] = { 0 }, b[3] = { 0 };
+    if (ry > 0) xyY_to_XYZ(rx, ry, rl, r);
+    if (gy > 0) xyY_to_XYZ(gx, gy, gl, g);
+    if (by > 0) xyY_to_XYZ(bx, by, bl, b);
+    double X = r[0] + g[0] + b[0], Y = r[1] + g[1] + b[1], Z = r[2] + g[2] + b[2], s = X + Y + Z;
+    *whiteLum = Y;
+    *whiteX = s > 0 ? X / s : 0;
+    *whiteY = s > 0 ? Y / s : 0;
+}
