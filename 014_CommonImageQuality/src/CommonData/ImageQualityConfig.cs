@@ -8,5 +8,28 @@ namespace Common.ImageQuality.CommonData
     [Serializable]
     public class ImageQualityConfig
     {
+        /// <summary>
+        /// Whether collection starts at the chosen gray level of each colour.
+        /// </summary>
+        public bool IsCheckStartGrayLevel { get; set; }
+
+        public int SelectGrayLevelR { get; set; }
+
+        public int SelectGrayLevelG { get; set; }
+
+        public int SelectGrayLevelB { get; set; }
+
+        public int SelectBitWide { get; set; }
+
+        public int SelectBitDepth { get; set; }
+
+        /// <summary>
+        /// Switches of the engine's effects: gray coefficients, magic gray and 22-bit.
+        /// </summary>
+        public bool IsOGrayscale { get; set; }
+
+        public bool IsOMagicGray { get; set; }
+
+        public bool IsO22bit { get; set; }
     }
 }

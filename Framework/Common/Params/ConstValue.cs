@@ -11,5 +11,10 @@ namespace Common.Params
         /// The most characters a number field takes.
         /// </summary>
         public static int MaxLengthControls { get; set; } = 10;
+
+        /// <summary>
+        /// True when the program runs as the cabinet tool rather than on a connected screen.
+        /// </summary>
+        public bool IsCabinetTool { get; set; }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using Nova.DMLayer.Object;
 using System.Windows.Controls;
-using ControllerMode = BRARARIO.ControllerMode.MvvmSingleton;
 
 namespace ChipCommon.Helper
 {

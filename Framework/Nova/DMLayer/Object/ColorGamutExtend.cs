@@ -9,8 +9,12 @@ namespace Nova.DMLayer.Object
     public enum LedType
     {
         ColLedType_R = 0,
+        RColor = 0,
         ColLedType_G = 1,
+        GColor = 1,
         ColLedType_B = 2,
+        BColor = 2,
+        WColor = 3,
     }
 
     /// <summary>

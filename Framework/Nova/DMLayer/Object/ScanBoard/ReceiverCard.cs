@@ -9,6 +9,12 @@ namespace Nova.DMLayer.Object.ScanBoard
     [Serializable]
     public class ReceiverCard
     {
+        public ReceiverCardConstData ConstData { get; set; } = new ReceiverCardConstData();
+
+        public Program Program { get; set; } = new Program();
+
+        public MutiModeCalibrationInfo MutiModeCalibrationInfo { get; set; } = new MutiModeCalibrationInfo();
+
         /// <summary>
         /// Image-engine data per mode: keys are the mode (CollectModelParent or its JSON text),
         /// values its ImageEngineCollectInfo (object or JSON text).

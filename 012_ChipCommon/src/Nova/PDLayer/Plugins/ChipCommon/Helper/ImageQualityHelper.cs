@@ -26,7 +26,7 @@ using ProtocalLibComomon;
 
 namespace Nova.PDLayer.Plugins.ChipCommon.Helper
 {
-    public class ImageQualityHelper
+    public static class ImageQualityHelper
     {
         private static readonly string _originalName = "Original";   //原始色域
         private static readonly string _curOriginalName = "";
@@ -69,7 +69,7 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Helper
         /// </summary>
         /// <param name="preciseGrayscale"></param>
         /// <returns></returns>
-        public static bool GetDefaulePreciseGrayCoef(out PreciseGrayscaleCoef preciseGrayscale)
+        public static bool GetDefaulePreciseGrayCoef(ref PreciseGrayscaleCoef preciseGrayscale)
         {
             preciseGrayscale = new PreciseGrayscaleCoef();
             if (File.Exists(ApplicationConstants.RED_GRAYCOEF_FILENAME) && File.Exists(ApplicationConstants.GREEN_GRAYCOEF_FILENAME)
@@ -656,7 +656,7 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Helper
         public static bool UnZipPackageFile(string fileToUnZip, string unZipDestination)
         {
             Stream fileStream = File.OpenRead(fileToUnZip);
-            ZipConstants.DefaultCodePage = Encoding.UTF8.CodePage;
+            ZipStrings.CodePage = Encoding.UTF8.CodePage;
             using (ZipInputStream zipInputStream = new ZipInputStream(fileStream))
             {
                 ZipEntry zipEntry;
@@ -1092,39 +1092,39 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Helper
             {
                 if (c.ColLedType == LedType.RColor)
                 {
-                    Array.Copy(ColorManageConvert.CovertDoubleToBtye(c.LedCx), 0, data, 16, 2);
-                    Array.Copy(ColorManageConvert.CovertDoubleToBtye(c.LedCy), 0, data, 18, 2);
+                    Array.Copy(ColorManagerDataConvert.CovertDoubleToBtye(c.LedCx), 0, data, 16, 2);
+                    Array.Copy(ColorManagerDataConvert.CovertDoubleToBtye(c.LedCy), 0, data, 18, 2);
                     var temp = (int)c.LedLum;
                     data[20] = (byte)temp;
                     data[21] = (byte)(temp >> 8);
-                    Array.Copy(ColorManageConvert.CovertDoubleToBtye(c.LedLum - temp), 0, data, 22, 2);
+                    Array.Copy(ColorManagerDataConvert.CovertDoubleToBtye(c.LedLum - temp), 0, data, 22, 2);
                 }
                 else if (c.ColLedType == LedType.GColor)
                 {
-                    Array.Copy(ColorManageConvert.CovertDoubleToBtye(c.LedCx), 0, data, 24, 2);
-                    Array.Copy(ColorManageConvert.CovertDoubleToBtye(c.LedCy), 0, data, 26, 2);
+                    Array.Copy(ColorManagerDataConvert.CovertDoubleToBtye(c.LedCx), 0, data, 24, 2);
+                    Array.Copy(ColorManagerDataConvert.CovertDoubleToBtye(c.LedCy), 0, data, 26, 2);
                     var temp = (int)c.LedLum;
                     data[28] = (byte)temp;
                     data[29] = (byte)(temp >> 8);
-                    Array.Copy(ColorManageConvert.CovertDoubleToBtye(c.LedLum - temp), 0, data, 30, 2);
+                    Array.Copy(ColorManagerDataConvert.CovertDoubleToBtye(c.LedLum - temp), 0, data, 30, 2);
                 }
                 else if (c.ColLedType == LedType.BColor)
                 {
-                    Array.Copy(ColorManageConvert.CovertDoubleToBtye(c.LedCx), 0, data, 32, 2);
-                    Array.Copy(ColorManageConvert.CovertDoubleToBtye(c.LedCy), 0, data, 34, 2);
+                    Array.Copy(ColorManagerDataConvert.CovertDoubleToBtye(c.LedCx), 0, data, 32, 2);
+                    Array.Copy(ColorManagerDataConvert.CovertDoubleToBtye(c.LedCy), 0, data, 34, 2);
                     var temp = (int)c.LedLum;
                     data[36] = (byte)temp;
                     data[37] = (byte)(temp >> 8);
-                    Array.Copy(ColorManageConvert.CovertDoubleToBtye(c.LedLum - temp), 0, data, 38, 2);
+                    Array.Copy(ColorManagerDataConvert.CovertDoubleToBtye(c.LedLum - temp), 0, data, 38, 2);
                 }
                 else if (c.ColLedType == LedType.WColor)
                 {
-                    Array.Copy(ColorManageConvert.CovertDoubleToBtye(c.LedCx), 0, data, 40, 2);
-                    Array.Copy(ColorManageConvert.CovertDoubleToBtye(c.LedCy), 0, data, 42, 2);
+                    Array.Copy(ColorManagerDataConvert.CovertDoubleToBtye(c.LedCx), 0, data, 40, 2);
+                    Array.Copy(ColorManagerDataConvert.CovertDoubleToBtye(c.LedCy), 0, data, 42, 2);
                     var temp = (int)c.LedLum;
                     data[44] = (byte)temp;
                     data[45] = (byte)(temp >> 8);
-                    Array.Copy(ColorManageConvert.CovertDoubleToBtye(c.LedLum - temp), 0, data, 46, 2);
+                    Array.Copy(ColorManagerDataConvert.CovertDoubleToBtye(c.LedLum - temp), 0, data, 46, 2);
                 }
             });
 
@@ -1143,39 +1143,39 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Helper
                 {
                     if (c.ColLedType == LedType.RColor)
                     {
-                        Array.Copy(ColorManageConvert.CovertDoubleToBtye(c.LedCx), 0, data, 64, 2);
-                        Array.Copy(ColorManageConvert.CovertDoubleToBtye(c.LedCy), 0, data, 66, 2);
+                        Array.Copy(ColorManagerDataConvert.CovertDoubleToBtye(c.LedCx), 0, data, 64, 2);
+                        Array.Copy(ColorManagerDataConvert.CovertDoubleToBtye(c.LedCy), 0, data, 66, 2);
                         var temp = (int)c.LedLum;
                         data[68] = (byte)temp;
                         data[69] = (byte)(temp >> 8);
-                        Array.Copy(ColorManageConvert.CovertDoubleToBtye(c.LedLum - temp), 0, data, 70, 2);
+                        Array.Copy(ColorManagerDataConvert.CovertDoubleToBtye(c.LedLum - temp), 0, data, 70, 2);
                     }
                     else if (c.ColLedType == LedType.GColor)
                     {
-                        Array.Copy(ColorManageConvert.CovertDoubleToBtye(c.LedCx), 0, data, 72, 2);
-                        Array.Copy(ColorManageConvert.CovertDoubleToBtye(c.LedCy), 0, data, 74, 2);
+                        Array.Copy(ColorManagerDataConvert.CovertDoubleToBtye(c.LedCx), 0, data, 72, 2);
+                        Array.Copy(ColorManagerDataConvert.CovertDoubleToBtye(c.LedCy), 0, data, 74, 2);
                         var temp = (int)c.LedLum;
                         data[76] = (byte)temp;
                         data[77] = (byte)(temp >> 8);
-                        Array.Copy(ColorManageConvert.CovertDoubleToBtye(c.LedLum - temp), 0, data, 78, 2);
+                        Array.Copy(ColorManagerDataConvert.CovertDoubleToBtye(c.LedLum - temp), 0, data, 78, 2);
                     }
                     else if (c.ColLedType == LedType.BColor)
                     {
-                        Array.Copy(ColorManageConvert.CovertDoubleToBtye(c.LedCx), 0, data, 80, 2);
-                        Array.Copy(ColorManageConvert.CovertDoubleToBtye(c.LedCy), 0, data, 82, 2);
+                        Array.Copy(ColorManagerDataConvert.CovertDoubleToBtye(c.LedCx), 0, data, 80, 2);
+                        Array.Copy(ColorManagerDataConvert.CovertDoubleToBtye(c.LedCy), 0, data, 82, 2);
                         var temp = (int)c.LedLum;
                         data[84] = (byte)temp;
                         data[85] = (byte)(temp >> 8);
-                        Array.Copy(ColorManageConvert.CovertDoubleToBtye(c.LedLum - temp), 0, data, 86, 2);
+                        Array.Copy(ColorManagerDataConvert.CovertDoubleToBtye(c.LedLum - temp), 0, data, 86, 2);
                     }
                     else if (c.ColLedType == LedType.WColor)
                     {
-                        Array.Copy(ColorManageConvert.CovertDoubleToBtye(c.LedCx), 0, data, 88, 2);
-                        Array.Copy(ColorManageConvert.CovertDoubleToBtye(c.LedCy), 0, data, 90, 2);
+                        Array.Copy(ColorManagerDataConvert.CovertDoubleToBtye(c.LedCx), 0, data, 88, 2);
+                        Array.Copy(ColorManagerDataConvert.CovertDoubleToBtye(c.LedCy), 0, data, 90, 2);
                         var temp = (int)c.LedLum;
                         data[92] = (byte)temp;
                         data[93] = (byte)(temp >> 8);
-                        Array.Copy(ColorManageConvert.CovertDoubleToBtye(c.LedLum - temp), 0, data, 94, 2);
+                        Array.Copy(ColorManagerDataConvert.CovertDoubleToBtye(c.LedLum - temp), 0, data, 94, 2);
                     }
                 });
             }
@@ -1427,46 +1427,46 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Helper
             {
                 //原始色域 
                 //r 
-                originalInfo.RedPoint.X = ColorManageConvert.CovertToDouble(data[17], data[16]);//X坐标
-                originalInfo.RedPoint.Y = ColorManageConvert.CovertToDouble(data[19], data[18]);//Y坐标
+                originalInfo.RedPoint.X = ColorManagerDataConvert.CovertToDouble(data[17], data[16]);//X坐标
+                originalInfo.RedPoint.Y = ColorManagerDataConvert.CovertToDouble(data[19], data[18]);//Y坐标
                 // Reverses the split done by GetColorGamutCoefficient: the integer from bytes
                 // 21:20 (high:low) plus the fraction from 23:22. Field offsets must stay in step
                 // with the writer.
-                originalInfo.RedPoint.Lum = (double)((data[21] << 8) | data[20]) + ColorManageConvert.CovertToDouble(data[23], data[22]); // 提升量
+                originalInfo.RedPoint.Lum = (double)((data[21] << 8) | data[20]) + ColorManagerDataConvert.CovertToDouble(data[23], data[22]); // 提升量
                                                                                                                                                 
                 //g 
-                originalInfo.GreenPoint.X = ColorManageConvert.CovertToDouble(data[25], data[24]);//X坐标
-                originalInfo.GreenPoint.Y = ColorManageConvert.CovertToDouble(data[27], data[26]); //Y坐标
-                originalInfo.GreenPoint.Lum = (double)((data[29] << 8) | data[28]) + ColorManageConvert.CovertToDouble(data[31], data[30]); // 提升量
+                originalInfo.GreenPoint.X = ColorManagerDataConvert.CovertToDouble(data[25], data[24]);//X坐标
+                originalInfo.GreenPoint.Y = ColorManagerDataConvert.CovertToDouble(data[27], data[26]); //Y坐标
+                originalInfo.GreenPoint.Lum = (double)((data[29] << 8) | data[28]) + ColorManagerDataConvert.CovertToDouble(data[31], data[30]); // 提升量
                 //b 
-                originalInfo.BluePoint.X = ColorManageConvert.CovertToDouble(data[33], data[32]);//X坐标
-                originalInfo.BluePoint.Y = ColorManageConvert.CovertToDouble(data[35], data[34]);//Y坐标
-                originalInfo.BluePoint.Lum = (double)((data[37] << 8) | data[36]) + ColorManageConvert.CovertToDouble(data[39], data[38]);// 提升量
+                originalInfo.BluePoint.X = ColorManagerDataConvert.CovertToDouble(data[33], data[32]);//X坐标
+                originalInfo.BluePoint.Y = ColorManagerDataConvert.CovertToDouble(data[35], data[34]);//Y坐标
+                originalInfo.BluePoint.Lum = (double)((data[37] << 8) | data[36]) + ColorManagerDataConvert.CovertToDouble(data[39], data[38]);// 提升量
 
                 //w 
-                originalInfo.WhitePoint.X = ColorManageConvert.CovertToDouble(data[41], data[40]);//X坐标
-                originalInfo.WhitePoint.Y = ColorManageConvert.CovertToDouble(data[43], data[42]);//Y坐标
-                originalInfo.WhitePoint.Lum = (double)((data[45] << 8) | data[44]) + ColorManageConvert.CovertToDouble(data[47], data[46]);
+                originalInfo.WhitePoint.X = ColorManagerDataConvert.CovertToDouble(data[41], data[40]);//X坐标
+                originalInfo.WhitePoint.Y = ColorManagerDataConvert.CovertToDouble(data[43], data[42]);//Y坐标
+                originalInfo.WhitePoint.Lum = (double)((data[45] << 8) | data[44]) + ColorManagerDataConvert.CovertToDouble(data[47], data[46]);
                 //目标色域 
                 //r 
-                targetNameInfo.RedPoint.X = ColorManageConvert.CovertToDouble(data[65], data[64]);  //X坐标
-                targetNameInfo.RedPoint.Y = ColorManageConvert.CovertToDouble(data[67], data[66]);//Y坐标
-                targetNameInfo.RedPoint.Lum = (double)((data[69] << 8) | data[68]) + ColorManageConvert.CovertToDouble(data[71], data[70]); // 提升量
+                targetNameInfo.RedPoint.X = ColorManagerDataConvert.CovertToDouble(data[65], data[64]);  //X坐标
+                targetNameInfo.RedPoint.Y = ColorManagerDataConvert.CovertToDouble(data[67], data[66]);//Y坐标
+                targetNameInfo.RedPoint.Lum = (double)((data[69] << 8) | data[68]) + ColorManagerDataConvert.CovertToDouble(data[71], data[70]); // 提升量
                                                                                                                                              
                 //g 
-                targetNameInfo.GreenPoint.X = ColorManageConvert.CovertToDouble(data[73], data[72]); //X坐标
-                targetNameInfo.GreenPoint.Y = ColorManageConvert.CovertToDouble(data[75], data[74]);//Y坐标
-                targetNameInfo.GreenPoint.Lum = (double)((data[77] << 8) | data[76]) + ColorManageConvert.CovertToDouble(data[79], data[78]);// 提升量
+                targetNameInfo.GreenPoint.X = ColorManagerDataConvert.CovertToDouble(data[73], data[72]); //X坐标
+                targetNameInfo.GreenPoint.Y = ColorManagerDataConvert.CovertToDouble(data[75], data[74]);//Y坐标
+                targetNameInfo.GreenPoint.Lum = (double)((data[77] << 8) | data[76]) + ColorManagerDataConvert.CovertToDouble(data[79], data[78]);// 提升量
 
                 //b 
-                targetNameInfo.BluePoint.X = ColorManageConvert.CovertToDouble(data[81], data[80]);   //X坐标
-                targetNameInfo.BluePoint.Y = ColorManageConvert.CovertToDouble(data[83], data[82]);//Y坐标
-                targetNameInfo.BluePoint.Lum = (double)((data[85] << 8) | data[84]) + ColorManageConvert.CovertToDouble(data[87], data[86]);// 提升量
+                targetNameInfo.BluePoint.X = ColorManagerDataConvert.CovertToDouble(data[81], data[80]);   //X坐标
+                targetNameInfo.BluePoint.Y = ColorManagerDataConvert.CovertToDouble(data[83], data[82]);//Y坐标
+                targetNameInfo.BluePoint.Lum = (double)((data[85] << 8) | data[84]) + ColorManagerDataConvert.CovertToDouble(data[87], data[86]);// 提升量
 
                 //w 
-                targetNameInfo.WhitePoint.X = ColorManageConvert.CovertToDouble(data[89], data[88]);//X坐标
-                targetNameInfo.WhitePoint.Y = ColorManageConvert.CovertToDouble(data[91], data[90]);//Y坐标
-                targetNameInfo.WhitePoint.Lum = (double)((data[93] << 8) | data[92]) + ColorManageConvert.CovertToDouble(data[95], data[94]);
+                targetNameInfo.WhitePoint.X = ColorManagerDataConvert.CovertToDouble(data[89], data[88]);//X坐标
+                targetNameInfo.WhitePoint.Y = ColorManagerDataConvert.CovertToDouble(data[91], data[90]);//Y坐标
+                targetNameInfo.WhitePoint.Lum = (double)((data[93] << 8) | data[92]) + ColorManagerDataConvert.CovertToDouble(data[95], data[94]);
             }
             catch (Exception)
             {
@@ -1489,10 +1489,9 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Helper
                 //判断是否有映射关系
                 if (receiverCard.ChipListImageQuality != null && receiverCard.ChipListImageQuality.Count > 0)
                 {
-                    // Iterates the global receiver card's map, not the argument's. Any key with
-                    // IsComplete set ends the method with no rebuild, so an existing mapping takes
-                    // priority over the multi-mode list.
-                    foreach (var item in CommonConstValue.Instance.ReceiverCardInstance.ChipListImageQuality)
+                    // Any key with IsComplete set ends the method with no rebuild, so an existing
+                    // mapping takes priority over the multi-mode list.
+                    foreach (var item in receiverCard.ChipListImageQuality)
                     {
                         CollectModelParent collectModel = JsonHelper.FromJson<CollectModelParent>(item.Key.ToString());
                         ImageEngineCollectInfo imageEngineCollectInfo = JsonHelper.FromJson<ImageEngineCollectInfo>(item.Value.ToString());
@@ -1620,7 +1619,7 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Helper
         /// <summary>
         /// 根据图像采集链路的枚举值获取链路bit位值
         /// </summary>
-        public static int GetIntImageLinkBit(ImageLink imageLink)
+        public static int GetIntImageLinkBit(this ImageLink imageLink)
         {
             // Normal and any unlisted value return 0 bits.
             int imageLinkE = 0;

@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+using ChipCommon.Attributes;
+using ChipCommon.Model;
+
+namespace ChipCommon.Interfaces
+{
+    /// <summary>
+    /// What every driver-chip plug-in offers the program.
+    /// </summary>
+    public interface IChipCommon
+    {
+        /// <summary>
+        /// The plug-in's [ChipPlugin] description.
+        /// </summary>
+        ChipPluginAttribute ChipPlugin { get; }
+
+        /// <summary>
+        /// The frequencies the chip is set up for.
+        /// </summary>
+        List<AddFrequencyModel> FrequencyDefaults { get; set; }
+
+        /// <summary>
+        /// The index of the selected frequency in FrequencyDefaults.
+        /// </summary>
+        int SelectIndex { get; set; }
+    }
+}
