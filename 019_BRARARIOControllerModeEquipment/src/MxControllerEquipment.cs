@@ -5,13 +5,16 @@ namespace BRARARIO.ControllerMode.Equipment
     /// <summary>
     /// One receiver card (cabinet) behind a controller found on the network.
     /// </summary>
-    public class MxControllerEquipment
+    public class MxControllerEquipment : AbstractEquipment
     {
         public MxControllerEquipment(XxControllerInfo controllerInfo, JsonCabinetInfo cabinetInfo, JsonCabinetBasicProp cabinetBasicProp)
         {
             ControllerInfo = controllerInfo;
             CabinetInfo = cabinetInfo;
             CabinetBasicProp = cabinetBasicProp;
+            IpAddress = controllerInfo?.ControllerInfo?.IpAddress;
+            Id = cabinetInfo?.ID ?? cabinetBasicProp?.Id ?? 0;
+            OutputId = cabinetInfo?.OutputId ?? 0;
         }
 
         public XxControllerInfo ControllerInfo { get; }
@@ -20,11 +23,14 @@ namespace BRARARIO.ControllerMode.Equipment
 
         public JsonCabinetBasicProp CabinetBasicProp { get; }
 
-        public virtual EquipmentConnectionMode ConnectionMode
+        /// <summary>
+        /// How its controller is reached (MX directly, TcpIp through the u-center).
+        /// </summary>
+        public override EquipmentConnectionMode ConnectionMode
         {
             get
             {
-                return EquipmentConnectionMode.MX;
+                return ControllerInfo?.ConnectionMode ?? EquipmentConnectionMode.MX;
             }
         }
     }

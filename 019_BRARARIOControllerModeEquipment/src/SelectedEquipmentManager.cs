@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using BRARARIO.ControllerNetworkLayer;
+
 namespace BRARARIO.ControllerMode.Equipment
 {
     /// <summary>
@@ -12,5 +15,29 @@ namespace BRARARIO.ControllerMode.Equipment
         }
 
         public EquipmentConnectionMode SelectedEquipmentConnectionMode { get; set; }
+
+        public List<AbstractEquipment> SelectedEquipmentList { get; set; } = new List<AbstractEquipment>();
+
+        /// <summary>
+        /// The address of the controller the program works with.
+        /// </summary>
+        public string ConnectionDevice { get; set; }
+
+        /// <summary>
+        /// The controller chosen last time, taken when nothing is chosen yet.
+        /// </summary>
+        public string LastSelectConnectionDevice { get; set; }
+
+        /// <summary>
+        /// True when the controller the program works with is reached through the u-center.
+        /// </summary>
+        public bool IsUServer
+        {
+            get
+            {
+                return !string.IsNullOrEmpty(ConnectionDevice)
+                    && Singleton.NormalSingleton<XxControllerInfoManagerService>.Instance.GetControllerInfo(ConnectionDevice)?.IsUserver == true;
+            }
+        }
     }
 }

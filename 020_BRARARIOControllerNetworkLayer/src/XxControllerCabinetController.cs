@@ -27,6 +27,14 @@ namespace BRARARIO.ControllerNetworkLayer
     public class XxControllerCabinetController : AbstractService<XxControllerCabinetController>
     {
         private static String Tag = "XxControllerCabinetController";
+
+        /// <summary>
+        /// The op values of a cabinet state operation.
+        /// </summary>
+        public static class XxCardsCabinetState
+        {
+            public const int Start = 1;
+        }
         /// <summary>
         /// Returns null when the device is unknown or an exception is thrown. Returns an empty list
         /// when the HTTP status is not 200 or ProcessResponse rejects the body. Callers can
@@ -366,6 +374,8 @@ namespace BRARARIO.ControllerNetworkLayer
                 var ids = String.Join(",", idList);
                 requestPost.AddUrlSegment("id", ids);
                 requestPost.AddUrlSegment("moduleID", moduleID);
+                // A directly connected controller issues no token; the placeholder is sent empty.
+                requestPost.AddUrlSegment("token", string.Empty);
                 // The raw file bytes are sent as the request body under the "multipart/form-data"
                 // content type, not as a named form field.
                 requestPost.AddParameter("multipart/form-data", fileBytes, ParameterType.RequestBody);
@@ -616,8 +626,8 @@ namespace BRARARIO.ControllerNetworkLayer
             }
         }
         /// <summary>
-        /// Runs only the device, controller and lock checks and sends nothing. True means a state
-        /// operation may go ahead on this IP. op is not read.
+        /// Runs the device, controller and lock checks, then posts the state operation op through
+        /// MxPostCabinetStateOpWithLock.
         /// </summary>
         public bool MxPostCabinetStateOp(String ip,
             int op)
@@ -657,7 +667,7 @@ namespace BRARARIO.ControllerNetworkLayer
                         }
                     }
                 }
-                return true;
+                return MxPostCabinetStateOpWithLock(ip, op);
             }
             catch (Exception ex)
             {

@@ -1,10 +1,8 @@
 using Common.Log;
 using Frame.Utilities.Helper;
 using Newtonsoft.Json;
-using BRARARIO.ControllerMode.Device;
 using BRARARIO.ControllerMode.Enum;
 using BRARARIO.ControllerMode.XxController;
-using BRARARIO.MarsProxy.Boards.TalreRex.M.Mode;
 
 namespace BRARARIO.ControllerNetworkLayer
 {

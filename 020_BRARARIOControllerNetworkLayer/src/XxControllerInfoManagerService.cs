@@ -9,7 +9,6 @@ using Frame.Utilities.Helper;
 using System;
 using Newtonsoft.Json;
 using BRARARIO.ControllerMode;
-using BRARARIO.ControllerMode.Device;
 using BRARARIO.ControllerMode.Enum;
 using BRARARIO.ControllerMode.Equipment;
 using BRARARIO.MarsProxy.Mode;

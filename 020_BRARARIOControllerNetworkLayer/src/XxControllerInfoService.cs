@@ -28,6 +28,7 @@ namespace BRARARIO.ControllerNetworkLayer
         private static string Tag = "XxControllerInfoService";
 
         private Thread _deviceInfoThread = null;
+        private CancellationTokenSource _deviceInfoCancel = null;
 
         // 从外部传进来的新设备信息
         private ConcurrentQueue<XxDeviceInfo> _newDeviceInfos = new ConcurrentQueue<XxDeviceInfo>();
@@ -46,7 +47,9 @@ namespace BRARARIO.ControllerNetworkLayer
             // rebuilds the controller lists at a time.
             StopService();
 
-            _deviceInfoThread = new Thread(DoGetInfo);
+            _deviceInfoCancel = new CancellationTokenSource();
+            var cancel = _deviceInfoCancel.Token;
+            _deviceInfoThread = new Thread(() => DoGetInfo(cancel));
             // As a background thread, the worker does not keep the process alive on exit.
             _deviceInfoThread.IsBackground = true;
             _deviceInfoThread.Start();
@@ -56,9 +59,8 @@ namespace BRARARIO.ControllerNetworkLayer
         {
             if (_deviceInfoThread != null && _deviceInfoThread.IsAlive)
             {
-                // Abort can interrupt the worker between Clear and the re-adds, so the controller
-                // and equipment lists may be left partly rebuilt.
-                _deviceInfoThread.Abort();
+                // The worker stops at its next turn, never between Clear and the re-adds.
+                _deviceInfoCancel.Cancel();
                 _deviceInfoThread = null;
             }
         }
@@ -66,9 +68,10 @@ namespace BRARARIO.ControllerNetworkLayer
         /// <summary>
         /// Runs on the worker thread in a fixed order. It first drops unreachable devices, then
         /// rebuilds the controller list, then rebuilds the equipment view, then raises
-        /// GetEquipmentInfoSucceed, and then drains the queue of newly added devices.
+        /// GetEquipmentInfoSucceed, and then takes newly added devices from the queue until it is
+        /// stopped.
         /// </summary>
-        private void DoGetInfo()
+        private void DoGetInfo(CancellationToken cancel)
         {
             List<XxControllerInfo> firstControllerInfoList = null;
             List<XxDeviceInfo> toRemoveFirstDeviceInfoList = null;
@@ -116,23 +119,15 @@ namespace BRARARIO.ControllerNetworkLayer
             customEvent.EventType = CustomEventEnum.GetEquipmentInfoSucceed; // 获取到设备信息
             NormalSingleton<CustomEventCenter>.Instance.TriggerEvent(customEvent);
 
-            while (true)
+            while (!cancel.IsCancellationRequested)
             {
                 // 从队列中取出新添加设备
                 XxDeviceInfo newDeviceInfo;
-                // TryDequeue fails only when the queue is empty, and it then leaves newDeviceInfo
-                // null, so this loop ends as soon as the queue drains. Devices queued through
-                // AddNewDeviceInfo after that are not picked up until StartService runs again.
+                // TryDequeue fails only when the queue is empty; the worker then waits for devices
+                // that AddNewDeviceInfo queues later, until it is stopped.
                 bool isSucceed = _newDeviceInfos.TryDequeue(out newDeviceInfo);
                 if (!isSucceed)
                 {
-                    // After a failed dequeue, newDeviceInfo is null, so this check turns on the
-                    // Count test alone. The sleep below runs only when an item arrives between
-                    // TryDequeue and the Count read.
-                    if (newDeviceInfo == null && _newDeviceInfos.Count == 0)
-                    {
-                        return;
-                    }
 
                     // 没有新增加的设备信息
                     Thread.Sleep(500);

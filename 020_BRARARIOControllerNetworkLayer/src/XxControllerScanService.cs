@@ -12,7 +12,6 @@ using System.Threading;
 using BRARARIO.ControllerMode;
 using BRARARIO.ControllerMode.XxController;
 using GalaSoft.MvvmLight.Messaging;
-using BRARARIO.ControllerNetworkLayer.Message.Msg;
 
 namespace BRARARIO.ControllerNetworkLayer
 {
@@ -71,7 +70,7 @@ namespace BRARARIO.ControllerNetworkLayer
                     // stopped; such a profile is skipped rather than aborting the whole check.
                     try
                     {
-                        var firewallEnabled = currentProfiles[profileType];
+                        var firewallEnabled = currentProfiles.get_FirewallEnabled(profileType);
                         if (!firewallEnabled)
                         {
                             continue; // 跳过未启用的防火墙配置文件
@@ -273,15 +272,13 @@ namespace BRARARIO.ControllerNetworkLayer
         }
 
         /// <summary>
-        /// Thread.Abort interrupts a thread blocked in Receive. Closing the UdpClient afterwards
-        /// also makes any still-running Receive throw ObjectDisposedException, which the loop
-        /// treats as a normal exit.
+        /// Closing the UdpClient makes a thread blocked in Receive throw ObjectDisposedException,
+        /// which the loop treats as a normal exit.
         /// </summary>
         public void StopScan()
         {
             if (_deviceScanThread != null && _deviceScanThread.IsAlive)
             {
-                _deviceScanThread.Abort();
                 _deviceScanThread = null;
             }
 
@@ -293,7 +290,6 @@ namespace BRARARIO.ControllerNetworkLayer
 
             if (_deviceScanThread_new != null && _deviceScanThread_new.IsAlive)
             {
-                _deviceScanThread_new.Abort();
                 _deviceScanThread_new = null;
             }
 
@@ -304,8 +300,8 @@ namespace BRARARIO.ControllerNetworkLayer
             }
 
             NormalSingleton<XxControllerInfoService>.Instance.StopService();
-            // Cleared here as well as by the thread itself, since an aborted thread never reaches
-            // its own reset.
+            // Cleared here as well as by the thread itself, since a closing thread may not yet
+            // have reached its own reset.
             IsServiceStarted = false;
         }
 

@@ -16,5 +16,10 @@ namespace Common.Params
         /// True when the program runs as the cabinet tool rather than on a connected screen.
         /// </summary>
         public bool IsCabinetTool { get; set; }
+
+        /// <summary>
+        /// The frame rate the selected controller reports.
+        /// </summary>
+        public double CurrentFrame { get; set; }
     }
 }

@@ -1,0 +1,13 @@
+namespace Common.Public.Enums
+{
+    /// <summary>
+    /// Tokens of the program's Messenger messages.
+    /// </summary>
+    public enum MessengerToken
+    {
+        /// <summary>
+        /// The controller's frame rate changed; the message is the rate.
+        /// </summary>
+        UpdateLopFrame,
+    }
+}

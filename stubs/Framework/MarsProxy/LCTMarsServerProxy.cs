@@ -1,0 +1,109 @@
+// Stand-in for the Mars server proxy (outside the program), which reaches serial-port
+// controllers. The controllers are given by the setting "MarsEquipments"
+// ("PortName,ModelId,ModuleIdHex,SenderCount;..."); each board behind them (sender, output port,
+// board index) is an in-memory register space that WriteData fills and ReadData answers from.
+// A read of a board that was never written fails, as an absent board does.
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using BRARARIO.MarsProxy.Mode;
+
+namespace BRARARIO.MarsProxy.Mars
+{
+    public class LCTMarsServerProxy
+    {
+        private readonly Dictionary<string, Dictionary<uint, byte>> _boards = new Dictionary<string, Dictionary<uint, byte>>();
+
+        public static LCTMarsServerProxy Instance
+        {
+            get { return Singleton.NormalSingleton<LCTMarsServerProxy>.Instance; }
+        }
+
+        public LCTMarsServerProxy()
+        {
+            ResetProxy();
+        }
+
+        /// <summary>
+        /// True while the program walks the equipment list.
+        /// </summary>
+        public bool IsEquipsForeach { get; set; }
+
+        public List<Equipment> Equipments { get; private set; } = new List<Equipment>();
+
+        /// <summary>
+        /// Reads the equipment list from the setting again.
+        /// </summary>
+        public void ResetProxy()
+        {
+            var equipments = new List<Equipment>();
+            var setting = ConfigurationManager.AppSettings["MarsEquipments"];
+            foreach (var entry in (setting ?? string.Empty).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                var parts = entry.Split(',');
+                equipments.Add(new Equipment
+                {
+                    PortName = parts[0].Trim(),
+                    ModelId = parts.Length > 1 ? Convert.ToInt32(parts[1].Trim(), 16) : 0,
+                    ModuleID = parts.Length > 2 ? parts[2].Trim() : "0",
+                    Count = parts.Length > 3 ? int.Parse(parts[3]) : 1,
+                });
+            }
+            Equipments = equipments;
+        }
+
+        public void CloseServer()
+        {
+            lock (_boards)
+            {
+                _boards.Clear();
+            }
+        }
+
+        private static string Key(Equipment equipment, byte port, ushort index, byte senderIndex)
+        {
+            return $"{equipment?.PortName}/{senderIndex}/{port}/{index}";
+        }
+
+        /// <summary>
+        /// Writes data at the address of one board.
+        /// </summary>
+        public bool WriteData(byte[] data, uint address, Equipment equipment, byte port = 0, ushort index = 0, byte senderIndex = 0)
+        {
+            lock (_boards)
+            {
+                var key = Key(equipment, port, index, senderIndex);
+                if (!_boards.TryGetValue(key, out var memory))
+                {
+                    _boards[key] = memory = new Dictionary<uint, byte>();
+                }
+                for (var i = 0; i < data.Length; i++)
+                {
+                    memory[address + (uint)i] = data[i];
+                }
+                return true;
+            }
+        }
+
+        /// <summary>
+        /// Reads length bytes at the address of one board; bytes never written read as 0.
+        /// </summary>
+        public bool ReadData(out byte[] data, uint address, int length, Equipment equipment, byte port = 0, ushort index = 0, int timeoutMs = 3000, string tag = "", byte senderIndex = 0, byte readType = 0)
+        {
+            data = null;
+            lock (_boards)
+            {
+                if (!_boards.TryGetValue(Key(equipment, port, index, senderIndex), out var memory))
+                {
+                    return false;
+                }
+                data = new byte[length];
+                for (var i = 0; i < length; i++)
+                {
+                    memory.TryGetValue(address + (uint)i, out data[i]);
+                }
+                return true;
+            }
+        }
+    }
+}
