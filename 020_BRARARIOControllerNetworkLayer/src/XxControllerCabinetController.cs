@@ -367,15 +367,15 @@ namespace BRARARIO.ControllerNetworkLayer
                 clientPost.Timeout = 600000;
                 var requestPost =
                     new RestRequest(
-                        "/api/v1/device/cabinet/rvupdate?id={id}&moduleID={moduleID}&token={token}",
+                        "/api/v1/device/cabinet/rvupdate",
                         Method.PUT);
                 // Cabinet ids go into the query string comma-joined. For example, ids 3 and 7
-                // become "id=3,7".
+                // become "id=3,7". RestSharp fills no {placeholders} in a query, so the values
+                // are query parameters; a directly connected controller issues no token.
                 var ids = String.Join(",", idList);
-                requestPost.AddUrlSegment("id", ids);
-                requestPost.AddUrlSegment("moduleID", moduleID);
-                // A directly connected controller issues no token; the placeholder is sent empty.
-                requestPost.AddUrlSegment("token", string.Empty);
+                requestPost.AddQueryParameter("id", ids);
+                requestPost.AddQueryParameter("moduleID", moduleID.ToString());
+                requestPost.AddQueryParameter("token", string.Empty);
                 // The raw file bytes are sent as the request body under the "multipart/form-data"
                 // content type, not as a named form field.
                 requestPost.AddParameter("multipart/form-data", fileBytes, ParameterType.RequestBody);
@@ -595,11 +595,11 @@ namespace BRARARIO.ControllerNetworkLayer
                 }
                 var baseUrl = RestHelper.GetBaseUrl(deviceInfo.Ip, deviceInfo.ApiPort, deviceInfo.Https);
                 var client = new RestClient(baseUrl);
-                var requestPost = new RestRequest("/api/v1/device/cabinet/state?op={op}",
+                var requestPost = new RestRequest("/api/v1/device/cabinet/state",
                     Method.POST);
                 // op is substituted into the query string. For example, op 2 becomes
                 // "/api/v1/device/cabinet/state?op=2".
-                requestPost.AddUrlSegment("op", op);
+                requestPost.AddQueryParameter("op", op.ToString());
                 var responsePost = client.Execute(requestPost);
                 if (responsePost.StatusCode != HttpStatusCode.OK)
                 {
