@@ -10,6 +10,8 @@ using BRARARIO.ControllerMode.XxController;
 using BRARARIO.ControllerMode.XxController.UServer;
 using BRARARIO.ControllerNetworkLayer;
 using BRARARIO.ControllerNetworkLayer.UServer;
+using BRARARIO.MarsProxy.Mars;
+using BRARARIO.MarsProxy.Mode;
 using Common.Params;
 using Common.Public.Enums;
 using GalaSoft.MvvmLight.Messaging;
@@ -317,6 +319,39 @@ namespace Tests
             ControllersFixture.Wait(() => Device("127.0.0.6") == null);
             Assert.Null(NormalSingleton<XxControllerInfoManagerService>.Instance.GetControllerInfo("127.0.0.6"));
             Assert.NotNull(Device("127.0.0.2"));
+        }
+
+        [Fact]
+        public void MarsController_ScansTheBoardsOnItsLinkedPorts()
+        {
+            var mars = LCTMarsServerProxy.Instance;
+            var com = new Equipment { PortName = "COM7", ModelId = 0x1234, ModuleID = "0x10" };
+            var link = new byte[512];
+            link[31] = 0b0101;
+            mars.WriteData(link, 0x02000000, com);
+            mars.WriteData(new byte[] { 4, 1, 0, 9 }, 0x04000004, com);
+            foreach (var port in new byte[] { 0, 2 })
+            {
+                mars.WriteData(new byte[] { 0x56, 0x34 }, 0x000000, com, port, 0, 0, 0x01);
+                var boot = new byte[256];
+                boot[4] = 0x10;
+                System.Text.Encoding.ASCII.GetBytes("RCV5").CopyTo(boot, 8);
+                mars.WriteData(boot, 0x08000000, com, port, 0, 0, 0x01);
+                mars.WriteData(new byte[] { 0x00, 0x01, 0x80, 0x00 }, 0x02000017, com, port, 0, 0, 0x01);
+            }
+
+            NormalSingleton<XxControllerInfoService>.Instance.ComplateConnectAllControllerEventHandler(new List<Equipment> { com, new Equipment { PortName = "COM8" } }, "COM7");
+
+            var boards = NormalSingleton<EquipmentManagerService>.Instance.Equipments.OfType<MarsControllerEquipment>().Where(e => e.IpAddress == "COM7").ToList();
+            Assert.Equal(new[] { "COM7_0_0_0", "COM7_0_2_0" }, boards.Select(b => b.Id2).ToArray());
+            Assert.Equal((ushort)0x3456, boards[0].CabinetBasicProp.ModelId);
+            Assert.Equal("10.0.0.0", boards[0].CabinetBasicProp.UserVer);
+            Assert.Equal("256", boards[1].CabinetInfo.Resolution.Width);
+            Assert.Equal("128", boards[1].CabinetInfo.Resolution.Height);
+            Assert.Equal("unknown", boards[1].CabinetInfo.Manufacture);
+            Assert.EndsWith("V4.1.0.9", NormalSingleton<EquipmentManagerService>.Instance.GetControllerInfo("COM7").ControllerInfo.HwVersion);
+            Assert.Equal(EquipmentConnectionMode.Serial, NormalSingleton<EquipmentManagerService>.Instance.GetControllerInfo("COM8").ConnectionMode);
+            Assert.False(mars.IsEquipsForeach);
         }
     }
 }

@@ -1,7 +1,8 @@
 // Stand-in for the Mars server proxy (outside the program), which reaches serial-port
 // controllers. The controllers are given by the setting "MarsEquipments"
-// ("PortName,ModelId,ModuleIdHex,SenderCount;..."); each board behind them (sender, output port,
-// board index) is an in-memory register space that WriteData fills and ReadData answers from.
+// ("PortName,ModelIdHex,ModuleIdHex,SenderCount;..."); the sender card of each controller
+// (readType 0) and each receiver card behind it (readType 1, by sender, output port and board
+// index) is an in-memory register space that WriteData fills and ReadData answers from.
 // A read of a board that was never written fails, as an absent board does.
 using System;
 using System.Collections.Generic;
@@ -60,19 +61,19 @@ namespace BRARARIO.MarsProxy.Mars
             }
         }
 
-        private static string Key(Equipment equipment, byte port, ushort index, byte senderIndex)
+        private static string Key(Equipment equipment, byte port, ushort index, byte senderIndex, byte readType)
         {
-            return $"{equipment?.PortName}/{senderIndex}/{port}/{index}";
+            return $"{equipment?.PortName}/{readType}/{senderIndex}/{port}/{index}";
         }
 
         /// <summary>
         /// Writes data at the address of one board.
         /// </summary>
-        public bool WriteData(byte[] data, uint address, Equipment equipment, byte port = 0, ushort index = 0, byte senderIndex = 0)
+        public bool WriteData(byte[] data, uint address, Equipment equipment, byte port = 0, ushort index = 0, byte senderIndex = 0, byte readType = 0)
         {
             lock (_boards)
             {
-                var key = Key(equipment, port, index, senderIndex);
+                var key = Key(equipment, port, index, senderIndex, readType);
                 if (!_boards.TryGetValue(key, out var memory))
                 {
                     _boards[key] = memory = new Dictionary<uint, byte>();
@@ -93,7 +94,7 @@ namespace BRARARIO.MarsProxy.Mars
             data = null;
             lock (_boards)
             {
-                if (!_boards.TryGetValue(Key(equipment, port, index, senderIndex), out var memory))
+                if (!_boards.TryGetValue(Key(equipment, port, index, senderIndex, readType), out var memory))
                 {
                     return false;
                 }
