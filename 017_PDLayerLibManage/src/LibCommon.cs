@@ -1,4 +1,3 @@
-using PDLayer.Security;
 
 using System;
 using System.IO;
@@ -7,13 +6,10 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 using Nova.DMLayer.Object.Module;
-using ImageQuality.Model;
 using Nova.DMLayer.Object;
 using Nova.DMLayer.Common;
 using ProgramInfo.Entity;
 using Commom.Helper;
-using XMLConfig;
-using NBData;
 
 namespace PDLayer.LibManage
 {
@@ -72,12 +68,12 @@ namespace PDLayer.LibManage
         /// <summary>
         /// defaultpath
         /// </summary>
-        public static readonly string Defaultpath = SoftPath + "\\NovaLCT 2022\\CabinetToolLibConfig";
+        public static readonly string Defaultpath = SoftPath + "/NovaLCT 2022/CabinetToolLibConfig";
 
         /// <summary>
         /// default Lib path
         /// </summary>
-        public static readonly string DefaultLibpath = SoftPath + "\\NovaLCT 2022\\CabinetToolLibConfig\\Lib\\";
+        public static readonly string DefaultLibpath = SoftPath + "/NovaLCT 2022/CabinetToolLibConfig/Lib/";
         /// <summary>
         /// File name of the top-level library index; it is joined to DefaultLibpath to form the
         /// path LibFileConfig loads and saves.
@@ -87,13 +83,13 @@ namespace PDLayer.LibManage
         /// <summary>
         ///  default cabinet lib path
         /// </summary>
-        public static string DefaultCabinetLibpath = SoftPath + "\\NovaLCT 2022\\CabinetToolLibConfig\\CabinetLib\\";
+        public static string DefaultCabinetLibpath = SoftPath + "/NovaLCT 2022/CabinetToolLibConfig/CabinetLib/";
         /// <summary>
         /// Folder for the cabinet library keyed by id; its index uses the same file name as the
         /// default cabinet library but lives in this separate folder.
         /// </summary>
-        public static string CabinetLibByIdPath = SoftPath + "\\NovaLCT 2022\\CabinetToolLibConfig\\CabinetLibById\\";
-        public static string DefaultCabinetLibHispath = SoftPath + "\\NovaLCT 2022\\CabinetToolLibConfig\\CabinetHisLib\\";
+        public static string CabinetLibByIdPath = SoftPath + "/NovaLCT 2022/CabinetToolLibConfig/CabinetLibById/";
+        public static string DefaultCabinetLibHispath = SoftPath + "/NovaLCT 2022/CabinetToolLibConfig/CabinetHisLib/";
 
         /// <summary>
         /// File name only; callers join it to DefaultCabinetLibHispath.
@@ -106,13 +102,13 @@ namespace PDLayer.LibManage
         /// default module lib path
         /// </summary>
         public static string ModuleXMLName = "ModuleLibConfig";
-        public static string DefaultModuleLibpath = SoftPath + "\\NovaLCT 2022\\CabinetToolLibConfig\\ModuleLib\\";
+        public static string DefaultModuleLibpath = SoftPath + "/NovaLCT 2022/CabinetToolLibConfig/ModuleLib/";
         public static string DefaultModuleLibFile = "ModuleLibConfig.xml";
 
         /// <summary>
         /// License storage path
         /// </summary>
-        public static readonly string DefaultLicenseFilePath = SoftPath + "\\NovaLCT 2022\\CabinetToolLisence\\NovaCabinetLic\\LicenseConfig.lic";
+        public static readonly string DefaultLicenseFilePath = SoftPath + "/NovaLCT 2022/CabinetToolLisence/NovaCabinetLic/LicenseConfig.lic";
 
 
         //for mapping core
@@ -121,28 +117,28 @@ namespace PDLayer.LibManage
         /// <summary>
         /// default correction file lib path
         /// </summary>
-        public static string DefaultCorrFileLibDir = SoftPath + "\\NovaLCT 2022\\CabinetToolLibConfig\\CorrFileLib\\";
+        public static string DefaultCorrFileLibDir = SoftPath + "/NovaLCT 2022/CabinetToolLibConfig/CorrFileLib/";
         public static string DefaultCorrFileLibFile = "CorrFileLibConfig.xml";
 
 
         //package lib
-        public static string DefaultPackageLibDir = SoftPath + "\\NovaLCT 2022\\CabinetToolLibConfig\\PackageLib\\";
+        public static string DefaultPackageLibDir = SoftPath + "/NovaLCT 2022/CabinetToolLibConfig/PackageLib/";
         public static string DefaultPackagebFile = "PackageConfig.xml";
 
         /// <summary>
         /// default temp folder
         /// </summary>
-        public static readonly string TempFolder = SoftPath + "\\NovaLCT 2022\\CabToolTemp\\";
+        public static readonly string TempFolder = SoftPath + "/NovaLCT 2022/CabToolTemp/";
 
         /// <summary>
         /// 暂存NCP相关文件的文件夹
         /// </summary>
-        public static readonly string NcpTempFolder = SoftPath + "\\NovaLCT 2022\\NcpTemp\\";
+        public static readonly string NcpTempFolder = SoftPath + "/NovaLCT 2022/NcpTemp/";
 
         /// <summary>
         /// 暂存NCP机柜库信息的文件夹
         /// </summary>
-        public static readonly string NcpCabInfoTempFolder = SoftPath + "\\NovaLCT 2022\\NcpCabInfoTemp\\";
+        public static readonly string NcpCabInfoTempFolder = SoftPath + "/NovaLCT 2022/NcpCabInfoTemp/";
 
         #region 库存放目录
         /// <summary>
@@ -150,13 +146,13 @@ namespace PDLayer.LibManage
         /// paths below are derived from it when the class is initialised, so reassigning it later
         /// does not move them.
         /// </summary>
-        public static string ProgramFilePath = SoftPath + "\\NovaLCT 2022\\CabinetToolLibConfig\\ProgramFile\\";
-        public static string ScanFilePath = ProgramFilePath + "Scan\\";
-        public static string MCUFilePath = ProgramFilePath + "MCU\\";
+        public static string ProgramFilePath = SoftPath + "/NovaLCT 2022/CabinetToolLibConfig/ProgramFile/";
+        public static string ScanFilePath = ProgramFilePath + "Scan/";
+        public static string MCUFilePath = ProgramFilePath + "MCU/";
 
         public static string ScanFileConfigFile = "ProgramFileConfig.xml";
         public static string ScanFileConfigName = "ProgramFileConfig";
-        public static string ScanFileConfigPathTemp = SoftPath + "\\NovaLCT 2022\\Temp\\";
+        public static string ScanFileConfigPathTemp = SoftPath + "/NovaLCT 2022/Temp/";
         public static string ScanFileFolderConfigFile = "ProgramFileFolderConfig.txt";
         public static string ScanFileFolderConfigName = "ProgramFileFolderConfig";
         /// <summary>
@@ -180,8 +176,8 @@ namespace PDLayer.LibManage
         public static readonly string DemoFiles = AppProgram + @"Resource\CabinetToolLibConfig";
 
         //程序文件临时解密目录
-        public static readonly string EncryTempFolder = SoftPath + "\\NovaLCT 2022\\EncryTemp\\";
-        public static readonly string TemConfigpath = SoftPath + "\\NovaLCT 2022\\TemConfig\\NCPDescription\\description.xml";  //temp
+        public static readonly string EncryTempFolder = SoftPath + "/NovaLCT 2022/EncryTemp/";
+        public static readonly string TemConfigpath = SoftPath + "/NovaLCT 2022/TemConfig/NCPDescription/description.xml";  //temp
         public static readonly bool EnableEncry = true;
 
         /// <summary>
@@ -207,7 +203,7 @@ namespace PDLayer.LibManage
         /// <summary>
         /// NCP名称规则文件保存路径
         /// </summary>
-        public static readonly string NCP_NAMERULE_PATH = SoftPath + "\\NovaLCT 2022\\CabinetToolLibConfig\\NCPNameRule\\";
+        public static readonly string NCP_NAMERULE_PATH = SoftPath + "/NovaLCT 2022/CabinetToolLibConfig/NCPNameRule/";
 
         /// <summary>
         /// NCP名称规则设置文件保存路径
@@ -217,7 +213,7 @@ namespace PDLayer.LibManage
         /// <summary>
         /// 当前采用的名称规则文件
         /// </summary>
-        public static readonly string NcpNameRuleFile = SoftPath + "\\NovaLCT 2022\\TemConfig\\NCPDescription\\NcpNameRule.xml";
+        public static readonly string NcpNameRuleFile = SoftPath + "/NovaLCT 2022/TemConfig/NCPDescription/NcpNameRule.xml";
         #endregion
 
         /// <summary>
@@ -233,7 +229,7 @@ namespace PDLayer.LibManage
             }
             // Searches subfolders too, so files inside per-program subfolders are deleted; the
             // folders themselves are left in place.
-            string[] files = Directory.GetFiles(TempFolder + "\\", ".", SearchOption.AllDirectories);
+            string[] files = Directory.GetFiles(TempFolder + "/", ".", SearchOption.AllDirectories);
             if (files?.Length > 0)
             {
                 foreach (string file in files)
@@ -282,7 +278,7 @@ namespace PDLayer.LibManage
                 FileInformation info = new FileInformation();
                 info.FileSuffix = System.IO.Path.GetExtension(files[i]);
                 // A trailing backslash is added to match FolderStr's rule that it ends in '\'.
-                info.FolderStr = System.IO.Path.GetDirectoryName(files[i]) + "\\";
+                info.FolderStr = System.IO.Path.GetDirectoryName(files[i]) + "/";
                 info.FileName = System.IO.Path.GetFileNameWithoutExtension(files[i]);
                 info.FullPath = files[i];
                 infos.Add(info);
@@ -937,7 +933,7 @@ namespace PDLayer.LibManage
             try
             {
                 //librarypath
-                string lpath = System.IO.Path.GetDirectoryName(xmlpath) + "\\";
+                string lpath = System.IO.Path.GetDirectoryName(xmlpath) + "/";
                 //backuppath
                 string bpath = lpath + "temp";
                 if (!Directory.Exists(bpath))
@@ -949,13 +945,13 @@ namespace PDLayer.LibManage
                 // untouched.
                 for (int i = 0; i < names?.Length; i++)
                 {
-                    if (File.Exists(bpath + "\\" + Path.GetFileName(names[i])))
+                    if (File.Exists(bpath + "/" + Path.GetFileName(names[i])))
                     {
                         LogHelper.WriteLog("初始化库文件：" + xmlpath, "文件已存在于temp文件夹，跳过：" + names[i], ErrLevel.DEBUG);
                         continue;
                     }
                     LogHelper.WriteLog("初始化库文件：" + xmlpath, "文件移动至temp文件夹：" + names[i], ErrLevel.DEBUG);
-                    File.Move(names[i], bpath + "\\" + Path.GetFileName(names[i]));
+                    File.Move(names[i], bpath + "/" + Path.GetFileName(names[i]));
                 }
             }
             catch (Exception e)

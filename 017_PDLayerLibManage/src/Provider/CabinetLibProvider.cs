@@ -3,15 +3,11 @@ using Commom.Helper;
 using Common.ImageQuality.CommonData;
 using Common.Log;
 using Controls.MessageBox;
-using FrameWork.Utilities.Ini;
-using FrameWork.Utilities.Ini.Linux;
 using Newtonsoft.Json;
 using Nova.DMLayer.Object;
 using Nova.DMLayer.Object.CabinetConstruction;
-using Nova.DMLayer.Object.CabinetPropertySet;
 using Nova.DMLayer.Object.Helper;
 using Nova.DMLayer.Object.ScanBoard;
-using Nova.LCT.GigabitSystem.HardwareUpdate.Helper;
 using Nova.SampleFrameWork.Utilities;
 using PDLayer.License;
 using PDLayer.LibManage.Models;
@@ -1082,10 +1078,10 @@ namespace PDLayer.LibManage.Provider
             LibCommon.ClearTempFile();
             foreach (string f in fileNames)
             {
-                if (File.Exists(GetFullFileName(f)))
+                if (File.Exists(GetLibFileName(f)))
                 {
                     // 拷贝到临时目录
-                    File.Copy(GetFullFileName(f), LibCommon.TempFolder + f + _suffix, true);
+                    File.Copy(GetLibFileName(f), LibCommon.TempFolder + f + _suffix, true);
                 }
                 else
                 {
@@ -1111,10 +1107,10 @@ namespace PDLayer.LibManage.Provider
             LibCommon.ClearTempFile();
             foreach (string f in fileNames)
             {
-                if (File.Exists(GetFullFileName(f)))
+                if (File.Exists(GetLibFileName(f)))
                 {
                     // 拷贝到临时目录
-                    File.Copy(GetFullFileName(f), LibCommon.TempFolder + f + _suffix, true);
+                    File.Copy(GetLibFileName(f), LibCommon.TempFolder + f + _suffix, true);
 
                     //复制tlv到temp临时目录
                     if (File.Exists(Path.Combine(Environment.CurrentDirectory, f + "-tlvBin.tlv")))
@@ -1318,7 +1314,7 @@ namespace PDLayer.LibManage.Provider
 
                         cabFile.ConstData.CabinetConstructionInfo.FilePropertySet.CabinetReportName = cabinetLibInfo.FileID + previousExtension;
 
-                        File.Move(Path.Combine(LibCommon.CabinetLibByIdPath, previousImageName), Path.Combine(LibCommon.DefaultCabinetLibpath, cabFile.ConstData.CabinetConstructionInfo.FilePropertySet.CabinetReportName));
+                        File.Move(Path.Combine(LibCommon.DefaultCabinetLibpath, previousImageName), Path.Combine(LibCommon.CabinetLibByIdPath, cabFile.ConstData.CabinetConstructionInfo.FilePropertySet.CabinetReportName));
 
                     }
                 }
@@ -1473,6 +1469,14 @@ namespace PDLayer.LibManage.Provider
         public static string GetFullFileNameByCabinetId(string name)
         {
             return Path.Combine(LibCommon.CabinetLibByIdPath, name + _suffix);
+        }
+
+        /// <summary>
+        /// The library file of a cabinet: the one saved by its id, else the old one by its name.
+        /// </summary>
+        private static string GetLibFileName(string name)
+        {
+            return File.Exists(GetFullFileNameByCabinetId(name)) ? GetFullFileNameByCabinetId(name) : GetFullFileName(name);
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using ChipCommon;
 using ChipCommon.Attributes;
-using ChipCommon.CommonEnum;
 using ChipCommon.Interfaces;
 using Commom.Helper;
 using Common.Log;

@@ -30,9 +30,9 @@ namespace PDLayer.LibManage.ScanProvider
             if (File.Exists(programFile.FileIniPath) && File.Exists(programFile.FilePath))
             {
                 //移动文件到临时目录
-                if (!Directory.Exists(LibCommon.TempFolder + programFile.FileName + "\\"))
+                if (!Directory.Exists(LibCommon.TempFolder + programFile.FileName + "/"))
                 {
-                    Directory.CreateDirectory(LibCommon.TempFolder + programFile.FileName + "\\");
+                    Directory.CreateDirectory(LibCommon.TempFolder + programFile.FileName + "/");
                 }
                 string iniFilePath = LibCommon.TempFolder + programFile.FileName + LibCommon.IniExtension;
                 string zipFilePath = LibCommon.TempFolder + programFile.FileName + LibCommon.ZipExtension;
@@ -67,7 +67,7 @@ namespace PDLayer.LibManage.ScanProvider
             {
                 // The result is discarded; only the call is needed.
                 _ = ScanCardIniHelper.GetChipSupportsFromBasicIniFile(iniInfo);
-                _ = IniOperation.GetNewProgramData(iniInfo, programFile.FilePath, programFile.FileName, out byte[] prw, out byte[] exportNewIniData);
+                IniOperation.GetNewProgramData(iniInfo, programFile.FilePath, programFile.FileName, out byte[] prw, out byte[] exportNewIniData);
                 File.WriteAllBytes(iniFilePath, exportNewIniData);
                 File.WriteAllBytes(zipFilepath, prw);
             }

@@ -301,7 +301,7 @@ namespace PDLayer.LibManage.ScanProvider
             // The search pattern "." is used as given. Only the first .ini found is parsed, and
             // only the first .zip is registered. A package with several of either is therefore
             // reduced to one.
-            var localFiles = Directory.GetFiles(LibCommon.TempFolder + "\\", ".", SearchOption.AllDirectories);
+            var localFiles = Directory.GetFiles(LibCommon.TempFolder + "/", ".", SearchOption.AllDirectories);
             ScanCardIni iniInfo = new ScanCardIni();
             for (int j = 0; j < localFiles.Length; j++)
             {
@@ -342,7 +342,7 @@ namespace PDLayer.LibManage.ScanProvider
                 FileTypeStr = LangStrResource.ModeBase.GetLangStrEx("接收卡程序", "CabinetStr_ReceiveCarePro"),
                 FileType = ProgramFileType.ReceiveCard,
                 FilePath = filePath,
-                FileIniPath = Path.GetDirectoryName(filePath) + "\\" + fileName + LibCommon.IniExtension,
+                FileIniPath = Path.GetDirectoryName(filePath) + "/" + fileName + LibCommon.IniExtension,
                 IniInfo = scanIni,
                 FileModel = scanIni.basicInfo.type,
                 Version = scanIni.data.dataVersion,
@@ -383,13 +383,13 @@ namespace PDLayer.LibManage.ScanProvider
                 Directory.Delete(ApplicationConstants.TEMP_CONFIG_FILE, true);
             if (ZipUtils.UnZip(program.FilePath, ApplicationConstants.TEMP_CONFIG_FILE))
             {
-                string configFilDir = ApplicationConstants.TEMP_CONFIG_FILE + @"\Config.xml";
+                string configFilDir = ApplicationConstants.TEMP_CONFIG_FILE + "/Config.xml";
                 string[] directorys = Directory.GetDirectories(ApplicationConstants.TEMP_CONFIG_FILE);
                 if (directorys != null && Enumerable.Any(directorys))
                 {
                     // Packages that unpack into a subfolder keep Config.xml there. Only the first
                     // subfolder is searched.
-                    configFilDir = directorys[0] + @"\Config.xml";
+                    configFilDir = directorys[0] + "/Config.xml";
                 }
                 DataPackage dataPackage = new DataPackage();
                 Commom.Helper.XmlHelper.DeSerializeData(configFilDir, ref dataPackage);

@@ -1,10 +1,7 @@
 using Common.Log;
-using Common.Param.Object;
 using Common.Params;
 using Common.Public.Models;
 using Common.Public.Operation;
-using Common.PublicItrf;
-using Nova.DMLayer.Object.Hardware;
 using Nova.DMLayer.Object.ScanBoard;
 using Nova.SampleFrameWork.Utilities;
 using ProgramInfo;

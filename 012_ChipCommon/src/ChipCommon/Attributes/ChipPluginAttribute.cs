@@ -10,6 +10,11 @@ namespace ChipCommon.Attributes
     public class ChipPluginAttribute : Attribute
     {
         /// <summary>
+        /// The chip's name as the user knows it.
+        /// </summary>
+        public string ChipName { get; set; }
+
+        /// <summary>
         /// The frequency-adaptation version of the chip: where its register slots lie.
         /// </summary>
         public FreVerionEnum VsFreqVersion { get; set; }

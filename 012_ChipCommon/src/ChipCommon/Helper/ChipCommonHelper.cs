@@ -4,8 +4,16 @@ using System.Windows.Controls;
 
 namespace ChipCommon.Helper
 {
-    class ChipVersionHelper
+    public static class ChipVersionHelper
     {
+        /// <summary>
+        /// The main version of a driver chip: the series variant of its code (the code names the
+        /// chip, the variant its version).
+        /// </summary>
+        public static int GetCurrentChipMainVersionByCodeAndPro(int chipCode, byte typePro)
+        {
+            return typePro;
+        }
     }
 
     public class Converters

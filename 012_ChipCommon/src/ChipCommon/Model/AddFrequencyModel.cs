@@ -6,5 +6,7 @@ namespace ChipCommon.Model
     public class AddFrequencyModel
     {
         public float FixedValue { get; set; }
+
+        public float RangeValueMax { get; set; }
     }
 }

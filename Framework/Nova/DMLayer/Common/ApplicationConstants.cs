@@ -16,6 +16,16 @@ namespace Nova.DMLayer.Common
         /// </summary>
         public static readonly string TEMP_FOLDER = Path.Combine(AppFolder, "Temp") + Path.DirectorySeparatorChar;
 
+        /// <summary>
+        /// Where imported program packages are unpacked, one folder each.
+        /// </summary>
+        public static readonly string PROGRAM_IMPORT_FOLDER = Path.Combine(AppFolder, "Temp", "ProgramImport");
+
+        /// <summary>
+        /// Where a program's zip is unpacked to read its Config.xml.
+        /// </summary>
+        public static readonly string TEMP_CONFIG_FILE = Path.Combine(AppFolder, "Temp", "ProgramConfig");
+
         // Default 14-bit gray coefficients and magnitudes (binary, one byte each).
         public static readonly string RED_GRAYCOEF_FILENAME = Path.Combine(DefaultCoefFolder, "RedGrayCoef.bin");
         public static readonly string GREEN_GRAYCOEF_FILENAME = Path.Combine(DefaultCoefFolder, "GreenGrayCoef.bin");

@@ -10,5 +10,10 @@ namespace Nova.DMLayer.Object
         public static CommonConstValue Instance { get; } = new CommonConstValue();
 
         public ReceiverCard ReceiverCardInstance { get; set; }
+
+        /// <summary>
+        /// The licence the program was started with; null until the licence loader sets it.
+        /// </summary>
+        public global::PDLayer.License.LicenseFile LicenseFile { get; set; }
     }
 }

@@ -3,12 +3,28 @@ using System;
 namespace Nova.DMLayer.Object.CabinetConstruction
 {
     /// <summary>
-    /// How a cabinet is built: the modules in it.
+    /// How a cabinet is built: its size, its modules and their driver chip, and its file
+    /// properties.
     /// </summary>
     [Serializable]
     public class CabinetConstructionInfo
     {
+        public int Width { get; set; }
+
+        public int Height { get; set; }
+
         public ModuleInfo[] ModuleInfos { get; set; }
+
+        /// <summary>
+        /// The driver chip's code and series variant.
+        /// </summary>
+        public int ModuleDriverChipType { get; set; }
+
+        public byte ModuleDriverTypePro { get; set; }
+
+        public CabinetPropertySet PropertySet { get; set; } = new CabinetPropertySet();
+
+        public FilePropertySet FilePropertySet { get; set; } = new FilePropertySet();
     }
 
     /// <summary>
@@ -19,5 +35,50 @@ namespace Nova.DMLayer.Object.CabinetConstruction
     public class ModuleInfo
     {
         public byte[] SerialRGBCode { get; set; }
+
+        public int DriverChipType { get; set; }
+
+        public byte DriverTypePro { get; set; }
+
+        /// <summary>
+        /// How many rows are scanned in turn.
+        /// </summary>
+        public byte? ScanType { get; set; }
+
+        /// <summary>
+        /// The points of the module as text, as cabinet files keep them.
+        /// </summary>
+        public string ModulePointInfoStr { get; set; }
+
+        public ModulePointInfo[] ModulePointInfos { get; set; }
+
+        /// <summary>
+        /// Reads ModulePointInfos from ModulePointInfoStr ("scan,position,x,y;..."), when it has any.
+        /// </summary>
+        public void FromModulePointInfoStr()
+        {
+            if (string.IsNullOrEmpty(ModulePointInfoStr))
+            {
+                return;
+            }
+            var points = ModulePointInfoStr.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+            ModulePointInfos = Array.ConvertAll(points, point =>
+            {
+                var values = Array.ConvertAll(point.Split(','), int.Parse);
+                return new ModulePointInfo { ScanIndex = values[0], PositionIndex = values[1], X = values[2], Y = values[3] };
+            });
+        }
+    }
+
+    [Serializable]
+    public class ModulePointInfo
+    {
+        public int ScanIndex { get; set; }
+
+        public int PositionIndex { get; set; }
+
+        public int X { get; set; }
+
+        public int Y { get; set; }
     }
 }
