@@ -34,7 +34,7 @@ namespace StandIns
                 case "/api/v1/device/cabinet/state":
                     return Expect(method, "POST") ?? CabinetState(request, body);
                 case "/api/v1/device/cabinet/rvcardbin":
-                    return Expect(method, "PUT") ?? RvCardBin(body);
+                    return Expect(method, "PUT") ?? StoreBin(body, "rest", "idList", "bin", (ids, write) => new JObject { ["idList"] = IdArray(ids), ["length"] = write.Bin.Length });
                 case "/api/v1/device/cabinet/rvupdate":
                     return Expect(method, "PUT") ?? RvUpdate(request, body);
                 case "/api/v1/device/cabinet/solid":
@@ -169,11 +169,15 @@ namespace StandIns
             return Reply.Ok(new JObject { ["op"] = record.Op, ["idList"] = IdArray(record.Ids), ["type"] = record.Type });
         }
 
-        /// <summary>{"idList":[...],"bin":"&lt;base64&gt;","notRefreshCard":bool} (XxControllerCabinetController.cs:214-225).</summary>
-        private Reply RvCardBin(byte[] body)
+        /// <summary>
+        /// Keeps a receiver-card bin. REST: {"idList":[...],"bin":"&lt;base64&gt;","notRefreshCard":bool}
+        /// (XxControllerCabinetController.cs:214-225); u-center: {"cabinetIDs":["..."],"binData":"&lt;base64&gt;",
+        /// "notRefreshCard":0} (UServerAPI.cs:293-301).
+        /// </summary>
+        private Reply StoreBin(byte[] body, string source, string idsKey, string binKey, Func<List<ulong>, BinWrite, JObject> reply)
         {
             var json = Json.Parse(body);
-            var ids = Json.ReadIds(Json.Get(json, "idList"));
+            var ids = Json.ReadIds(Json.Get(json, idsKey));
             var bad = CheckIds(ids);
             if (bad != null)
             {
@@ -181,16 +185,16 @@ namespace StandIns
             }
             var write = new BinWrite
             {
-                Source = "rest",
+                Source = source,
                 Ids = ids,
-                Bin = Convert.FromBase64String(Json.Get(json, "bin")?.ToString() ?? ""),
+                Bin = Convert.FromBase64String(Json.Get(json, binKey)?.ToString() ?? ""),
                 NotRefreshCard = Json.GetLong(json, "notRefreshCard", 0) != 0,
             };
             lock (_sync)
             {
                 BinWrites.Add(write);
             }
-            return Reply.Ok(new JObject { ["idList"] = IdArray(ids), ["length"] = write.Bin.Length });
+            return Reply.Ok(reply(ids, write));
         }
 
         /// <summary>

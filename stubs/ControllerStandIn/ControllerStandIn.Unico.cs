@@ -60,7 +60,7 @@ namespace StandIns
                 case "/unico/v1/cabinet/info-v2":
                     return Expect(method, "GET") ?? Reply.Ok(new JArray(Cabinets.Select(c => c.ToUnicoInfo())));
                 case "/unico/v1/cabinet/bin":
-                    return Expect(method, "PUT") ?? UnicoBin(body);
+                    return Expect(method, "PUT") ?? StoreBin(body, "unico", "cabinetIDs", "binData", (ids, write) => new JObject { ["cabinetIDs"] = new JArray(ids.Select(id => id.ToString())) });
                 case "/unico/v1/cabinet/solid":
                     return Expect(method, "PUT") ?? Command(Solids, "unico", Json.Parse(body), "cabinetIDs");
                 case "/unico/v1/cabinet/reboot":
@@ -120,30 +120,6 @@ namespace StandIns
             detail["version"] = HwVersion;
             detail["deviceType"] = DeviceType + 1;
             return detail;
-        }
-
-        /// <summary>{"cabinetIDs":["..."],"binData":"&lt;base64&gt;","notRefreshCard":0} (UServerAPI.cs:293-301).</summary>
-        private Reply UnicoBin(byte[] body)
-        {
-            var json = Json.Parse(body);
-            var ids = Json.ReadIds(Json.Get(json, "cabinetIDs"));
-            var bad = CheckIds(ids);
-            if (bad != null)
-            {
-                return bad;
-            }
-            var write = new BinWrite
-            {
-                Source = "unico",
-                Ids = ids,
-                Bin = Convert.FromBase64String(Json.Get(json, "binData")?.ToString() ?? ""),
-                NotRefreshCard = Json.GetLong(json, "notRefreshCard", 0) != 0,
-            };
-            lock (_sync)
-            {
-                BinWrites.Add(write);
-            }
-            return Reply.Ok(new JObject { ["cabinetIDs"] = new JArray(ids.Select(id => id.ToString())) });
         }
 
         /// <summary>
