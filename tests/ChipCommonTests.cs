@@ -33,16 +33,9 @@ namespace Tests
     [Collection("ReceiverCardInstance")]
     public class ChipCommonTests
     {
-        private class Chip : IChipCommon
+        private static TestChip NewChip(FreVerionEnum version, int selectIndex, params float[] frequencies)
         {
-            public ChipPluginAttribute ChipPlugin { get; } = new ChipPluginAttribute();
-            public List<AddFrequencyModel> FrequencyDefaults { get; set; }
-            public int SelectIndex { get; set; }
-        }
-
-        private static Chip NewChip(FreVerionEnum version, int selectIndex, params float[] frequencies)
-        {
-            var chip = new Chip { SelectIndex = selectIndex, FrequencyDefaults = frequencies.Select(f => new AddFrequencyModel { FixedValue = f }).ToList() };
+            var chip = new TestChip { SelectIndex = selectIndex, FrequencyDefaults = frequencies.Select(f => new AddFrequencyModel { FixedValue = f }).ToList() };
             chip.ChipPlugin.VsFreqVersion = version;
             return chip;
         }

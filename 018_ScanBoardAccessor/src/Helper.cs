@@ -9,13 +9,11 @@ using Nova.DMLayer.Common;
 using Nova.SampleFrameWork.Utilities;
 using Common.Log;
 using System.Runtime.InteropServices;
-using Nova.LCT.GigabitSystem.DataClass;
 using ControllerLib;
 using Nova.SILayer.InternalObject;
 using ScanBoardAccessor.Opration;
 using Common.ImageQuality.CommonData;
 using Commom.Helper;
-using Commom.Helper.RecvCardEE;
 
 namespace ScanBoardAccessor
 {

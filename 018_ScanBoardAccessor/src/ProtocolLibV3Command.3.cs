@@ -9,7 +9,6 @@ using Nova.DMLayer.Object;
 using Nova.DMLayer.Object.ChipManager;
 using Nova.DMLayer.Object.ScanBoard;
 using Nova.LCT.GigabitSystem.Common;
-using Nova.LCT.GigabitSystem.ProtocolEnum;
 using Nova.SampleFrameWork.Common;
 using Nova.SampleFrameWork.Utilities;
 using Nova.SILayer.HardwareWrapper;
@@ -20,7 +19,6 @@ using ScanBoardAccessor.CommonMode;
 using ScanBoardAccessor.Opration;
 using BRARARIO.ControllerMode;
 using BRARARIO.ControllerMode.Equipment;
-using BRARARIO.ControllerMode.Sender;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -58,7 +56,7 @@ namespace ScanBoardAccessor
                 };
                 // This call uses GetPackage's default delay. The disabled branch below passes 50
                 // instead.
-                SendPackage(datas: GetPackage(datas, 33555713u), isPublicD: isPublicD, listEquip: listEquip, isBroad: isBroad, clientTimeout: 30000);
+                SendPackage(datas: GetPackage(datas, 33555713u), isPublicD: isPublicD, listEquip: listEquip, isBroad: isBroad, expire: 30000);
             }
             else
             {
@@ -75,7 +73,7 @@ namespace ScanBoardAccessor
                           136,
                           18
                 };
-                SendPackage(datas: GetPackage(datas, 33555713u, 50), isPublicD: isPublicD, listEquip: listEquip, isBroad: isBroad, clientTimeout: 30000);
+                SendPackage(datas: GetPackage(datas, 33555713u, 50), isPublicD: isPublicD, listEquip: listEquip, isBroad: isBroad, expire: 30000);
             }
         }
 
@@ -280,11 +278,11 @@ namespace ScanBoardAccessor
                 {
                     if (string.IsNullOrWhiteSpace(filename))
                     {
-                        filename = CommandFile + "\\" + "CommandThree.txt";
+                        filename = CommandFile + "/" + "CommandThree.txt";
                     }
                     else
                     {
-                        filename = CommandFile + "\\" + filename;
+                        filename = CommandFile + "/" + filename;
                     }
                     if (!Directory.Exists(CommandFile))
                     {
@@ -347,11 +345,11 @@ namespace ScanBoardAccessor
                 {
                     if (string.IsNullOrWhiteSpace(filename))
                     {
-                        filename = CommandFile + "\\" + "CommandThree.txt";
+                        filename = CommandFile + "/" + "CommandThree.txt";
                     }
                     else
                     {
-                        filename = CommandFile + "\\" + filename;
+                        filename = CommandFile + "/" + filename;
                     }
                     if (!Directory.Exists(CommandFile))
                     {
@@ -448,7 +446,7 @@ namespace ScanBoardAccessor
 
             // This packet, sent with 0 to 16777414, opens the sequence. The same address is sent
             // 0x01 near the end.
-            PackageResult resT = SendPackage(GetPackage(new byte[1] { 0 }, 16777414u, 50), isPublicD: isPublicD, listEquip: listEquip, isBroad: isBroad, clientTimeout: 30000);
+            PackageResult resT = SendPackage(GetPackage(new byte[1] { 0 }, 16777414u, 50), isPublicD: isPublicD, listEquip: listEquip, isBroad: isBroad, expire: 30000);
             if (!isSaveFile && resT != PackageResult.Success)
             {
                 return resT;
@@ -456,15 +454,15 @@ namespace ScanBoardAccessor
             // These two packets are left out in NCP mode.
             if (!isNCP)
             {
-                SendPackage(GetPackage(new byte[1] { 0 }, 33554433), isPublicD: isPublicD, listEquip: listEquip, isBroad: isBroad, clientTimeout: 30000);
-                SendPackage(GetPackage(new byte[1] { 0 }, 33554918), isPublicD: isPublicD, listEquip: listEquip, isBroad: isBroad, clientTimeout: 30000);
+                SendPackage(GetPackage(new byte[1] { 0 }, 33554433), isPublicD: isPublicD, listEquip: listEquip, isBroad: isBroad, expire: 30000);
+                SendPackage(GetPackage(new byte[1] { 0 }, 33554918), isPublicD: isPublicD, listEquip: listEquip, isBroad: isBroad, expire: 30000);
             }
             SetFreqDataErasure(chip);
             //设置启动画面亮度标识符
-            SendPackage(GetPackage(new byte[1] { 0x20 }, 33554689), isPublicD: isPublicD, listEquip: listEquip, isBroad: isBroad, clientTimeout: 30000);
+            SendPackage(GetPackage(new byte[1] { 0x20 }, 33554689), isPublicD: isPublicD, listEquip: listEquip, isBroad: isBroad, expire: 30000);
             if (ist3Scancbb)
             {
-                SendPackage(GetPackage(card.Scanboard02Info.SendDataDisplay, 33556480), isPublicD: true, listEquip: null, isBroad: false, clientTimeout: 30000);
+                SendPackage(GetPackage(card.Scanboard02Info.SendDataDisplay, 33556480), isPublicD: true, listEquip: null, isBroad: false, expire: 30000);
             }
             SetColorGamutInfo();
             // The count is re-read through the null-conditional on each pass, so a null list sends
@@ -474,9 +472,9 @@ namespace ScanBoardAccessor
                 SendPackage(GetPackage(NormalSingleton<ThirdGenerationScanBoardAccessorNew>.Instance.ScanBoardRecordNoSendParamsList[z].ParamsData,
                     NormalSingleton<ThirdGenerationScanBoardAccessorNew>.Instance.ScanBoardRecordNoSendParamsList[z].ScanBdAddr,
                     NormalSingleton<ThirdGenerationScanBoardAccessorNew>.Instance.ScanBoardRecordNoSendParamsList[z].DelayMillisecond,
-                    NormalSingleton<ThirdGenerationScanBoardAccessorNew>.Instance.ScanBoardRecordNoSendParamsList[z].OverMillisecond), isPublicD: isPublicD, listEquip: listEquip, isBroad: isBroad, clientTimeout: 30000);
+                    NormalSingleton<ThirdGenerationScanBoardAccessorNew>.Instance.ScanBoardRecordNoSendParamsList[z].OverMillisecond), isPublicD: isPublicD, listEquip: listEquip, isBroad: isBroad, expire: 30000);
             }
-            SetNcpSpace(SetNCPParam: true);
+            SetNcpSpace();
             //3.1发送芯片bit数据
             SetSetp1(chip, chip2);
             SetDecodeParam(chip, decoeChip);
@@ -498,10 +496,10 @@ namespace ScanBoardAccessor
             {
                 // As the note above says, the reset is sent before SetSetp2 so that the new chip
                 // parameters take effect.
-                SendPackage(GetPackage(new byte[1] { 0x01 }, 16777360, 100, 2000, 100), isPublicD: isPublicD, listEquip: listEquip, isBroad: isBroad, clientTimeout: 30000);
+                SendPackage(GetPackage(new byte[1] { 0x01 }, 16777360, 100, 2000, 100), isPublicD: isPublicD, listEquip: listEquip, isBroad: isBroad, expire: 30000);
             }
             SetSetp2(chip);
-            SendPackage(GetPackage(new byte[1] { 0 }, 33554689u, 50), isPublicD: isPublicD, listEquip: listEquip, isBroad: isBroad, clientTimeout: 30000);
+            SendPackage(GetPackage(new byte[1] { 0 }, 33554689u, 50), isPublicD: isPublicD, listEquip: listEquip, isBroad: isBroad, expire: 30000);
             if (!isNCP)
             {
                 SendNomalBright(card.VarData.DisplayParam.BrightPercent, false);
@@ -510,12 +508,12 @@ namespace ScanBoardAccessor
             {
                 // In NCP mode the packet with value 5 is followed by the refresh packet with 0,
                 // and both use the factory-area timing derived from the card.
-                SendPackage(GetPackage(new byte[1] { 5 }, 16777233, 0, GetFactoryAreaOverTime(card), 200), isPublicD: isPublicD, listEquip: listEquip, isBroad: isBroad, clientTimeout: 30000);
+                SendPackage(GetPackage(new byte[1] { 5 }, 16777233, 0, GetFactoryAreaOverTime(card), 200), isPublicD: isPublicD, listEquip: listEquip, isBroad: isBroad, expire: 30000);
                 //发送刷新指令
-                SendPackage(GetPackage(new byte[1] { 0 }, 16777233u, GetFactoryAreaTheoryTime(card), GetFactoryAreaOverTime(card), 1000), isPublicD: isPublicD, listEquip: listEquip, isBroad: isBroad, clientTimeout: 30000);
+                SendPackage(GetPackage(new byte[1] { 0 }, 16777233u, GetFactoryAreaTheoryTime(card), GetFactoryAreaOverTime(card), 1000), isPublicD: isPublicD, listEquip: listEquip, isBroad: isBroad, expire: 30000);
             }
             //发送修正指令
-            SendPackage(GetPackage(new byte[1] { 0x01 }, 16777414, 50), isPublicD: isPublicD, listEquip: listEquip, isBroad: isBroad, clientTimeout: 30000);
+            SendPackage(GetPackage(new byte[1] { 0x01 }, 16777414, 50), isPublicD: isPublicD, listEquip: listEquip, isBroad: isBroad, expire: 30000);
             // The command log is written before delivery, so it lists every queued packet even if
             // sending later fails.
             SaveCommand("Mode_Three.txt");
@@ -596,7 +594,7 @@ namespace ScanBoardAccessor
                 //细灰彩分向编码判断
                 var info = ImageEngineHelper.GetFirstImageInfoFromCard();
                 // Split gray decoding applies only when the fine gray link is more than Single.
-                bool switchDecode = info?.FineGrayInfo != null && info.FineGrayInfo.CollectLink > CollectLink.Single;
+                bool switchDecode = info?.FineGrayInfo != null && info.FineGrayInfo.CollectLink > Common.ImageQuality.Enum.ImageLink.Image18bitLink;
                 // With split decoding, the bit count is the cabinet GrayDepth plus the gray extend
                 // bits. Otherwise it is fixed at 18.
                 int bit = switchDecode && ON_OFF_State.Instance.IsXbitEN

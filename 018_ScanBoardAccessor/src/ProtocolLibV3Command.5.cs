@@ -18,7 +18,6 @@ using System.Linq;
 using Nova.DMLayer.Common;
 using Nova.DMLayer.Object.DisplayParam;
 using Nova.DMLayer.Object.ModuleFlash;
-using Nova.LCT.GigabitSystem.ProtocolEnum;
 using ThirdGenProtocolLib;
 using ThirdGenProtocolLib.Common;
 

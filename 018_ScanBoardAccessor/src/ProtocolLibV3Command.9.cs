@@ -96,22 +96,22 @@ namespace ScanBoardAccessor
         /// <summary>
         /// 发送一个包，如果需要保存文件，则保存到缓存
         /// </summary>
-        /// <param name="package"></param>
+        /// <param name="datas"></param>
         /// <returns></returns>
-        private PackageResult SendPackage(IPackage package, bool isPublicDevice = true, List<AbstractEquipment> listEquipment = null, bool isBroadcast = false, int clientTimeout = 30000)
+        private PackageResult SendPackage(IPackage datas, bool isPublicD = true, List<AbstractEquipment> listEquip = null, bool isBroad = false, int expire = 30000)
         {
             // In save mode the packet is only queued and NoDefine is returned. The cast means only
             // PackageRequestV3 packets can be queued; any other IPackage throws here.
             if (isSaveFile)
             {
-                binPackAge.Add((PackageRequestV3)package);
+                binPackAge.Add((PackageRequestV3)datas);
                 return PackageResult.NoDefine;
             }
-            var res = dataAccessor.SendData(package, isPublicDevice, listEquipment, isBroadcast,clientTimeout);
+            var res = dataAccessor.SendData(datas, isPublicD, listEquip, isBroad, expire);
 
             if (res != PackageResult.Success)
             {
-                LogHelper.WriteLog("SendPackage参数下发失败", string.Format("失败结果{0}，下发地址{1}", res, ((PackageRequestV3)package).ScanboardAddr));
+                LogHelper.WriteLog("SendPackage参数下发失败", string.Format("失败结果{0}，下发地址{1}", res, ((PackageRequestV3)datas).ScanboardAddr));
             }
             return res;
         }
@@ -122,7 +122,7 @@ namespace ScanBoardAccessor
         /// <param name="data"></param>
         /// <param name="tag"></param>
         /// <returns></returns>
-        public PackageRequestV3 GetPackage(byte[] data, uint tag, int sleepTime = 0, int timeout = 0, int afterTimeOut = 0, int scanboardindex = 0)
+        public PackageRequestV3 GetPackage(byte[] data, uint tag = 0, int delay = 0, int timeout = 0, int afterTimeOut = 0, int scanboardindex = 0)
         {
 
 
@@ -134,13 +134,18 @@ namespace ScanBoardAccessor
 
                 ScanboardAddr = tag,
                 Timeout = timeout,
-                SleepTime = sleepTime,
+                SleepTime = delay,
                 ScanBoardIndex = scanboardindex,
                 AfterTimeout = afterTimeOut
             };
             return package1;
 
 
+        }
+
+        public PackageRequestV3 GetPackage(byte[] data, uint tag, int delay, uint timeout, uint afterTimeOut = 0, uint scanboardindex = 0)
+        {
+            return GetPackage(data, tag, delay, (int)timeout, (int)afterTimeOut, (int)scanboardindex);
         }
         #endregion
 

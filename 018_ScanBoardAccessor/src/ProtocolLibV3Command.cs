@@ -3,11 +3,8 @@ using System.Text;
 using ProtocalLibComomon;
 using ThirdGenProtocolLib;
 using ThirdGenProtocolLib.Common;
-using ThirdGenProtocolLib.V3.Code.Function;
 using Nova.DMLayer.Object.ScanBoard;
 using System.Threading;
-using Nova.DMLayer.Object.Equipment;
-using Nova.DMLayer.Object.Equipment.Entity;
 using BRARARIO.ControllerMode.Equipment;
 using Nova.DMLayer.Object;
 using Common.Log;
@@ -24,8 +21,6 @@ namespace ScanBoardAccessor
     public partial class ProtocolLibV3Command : IParamCommand
     {
         const int SCANCBB_RAMTABLE_COUNT = 26;
-
-        public List<PackageRequestV3> binPackAge; //用于保存bin指令的指令
 
         public float FixValue { get; set; }
 

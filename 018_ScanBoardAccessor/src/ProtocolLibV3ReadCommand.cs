@@ -9,30 +9,23 @@ using Nova.DMLayer.Object.Cabinet;
 using Nova.DMLayer.Object.CabinetConstruction;
 using Nova.DMLayer.Object.ChipManager;
 using Nova.DMLayer.Object.Helper;
-using Nova.DMLayer.Object.Log;
 using Nova.DMLayer.Object.ModuleFlash;
 using Nova.DMLayer.Object.RegValue;
 using Nova.DMLayer.Object.ScanBoard;
 using Nova.DMLayer.Object.ScanBoard.Mode;
 using Nova.DMLayer.Object.TemperatureCalibration;
-using Nova.LCT.SampleFrameWork.Debug;
 using Nova.SampleFrameWork.Common;
 using Nova.SILayer.CommunicationProtocol;
-using Nova.SILayer.InternalCommonCommon.Extensions;
 using Nova.SILayer.InternalObject;
-using Nova.SILayer.InternalObject.Helper;
 using PDLayer.LibManage;
 using ScanBoardAccessor.Opration;
 using BRARARIO.ControllerMode;
 using BRARARIO.ControllerMode.Equipment;
 using BRARARIO.ControllerMode.XxController;
 using ThirdGenProtocolLib;
-using LightPlankFlashTopology = Nova.DMLayer.Common.LightPlankFlashTopology;
-using ScanBoard = Nova.DMLayer.Object.ScanBoard.ScanBoard;
 using ChipCommon.Helper;
 using Common.Log;
 using ProtocalLibComomon;
-using Nova.DMLayer.Common.Log;
 using Common.Params;
 using ChipCommon.Factory;
 using ChipCommon.Model;
@@ -861,6 +854,7 @@ namespace ScanBoardAccessor
                     break;
                 case EquipmentConnectionMode.X_Server:
                 case EquipmentConnectionMode.NetBroadcast:
+                case EquipmentConnectionMode.NetworkControl:
                     ProtocolLibV3Command command = new ProtocolLibV3Command();
                     var equipmentDic = Singleton.NormalSingleton<EquipmentManagerService>.Instance.GetEquipmentDic();
                     // Only the first equipment's address is queried. With no equipment, the

@@ -7,13 +7,30 @@ namespace BRARARIO.ControllerMode.Equipment
     /// </summary>
     public class MxControllerEquipment : AbstractEquipment
     {
+        public string FPGANote { get; set; }
+
+        public string FPGAVersion { get; set; }
+
+        public int Index { get; set; }
+
+        public string MCUNote { get; set; }
+
+        public string MCUVersion { get; set; }
+
+        public ProgramVerInfo ProgramInfo { get; set; }
+
         public MxControllerEquipment(XxControllerInfo controllerInfo, JsonCabinetInfo cabinetInfo, JsonCabinetBasicProp cabinetBasicProp)
         {
             ControllerInfo = controllerInfo;
+
             CabinetInfo = cabinetInfo;
+
             CabinetBasicProp = cabinetBasicProp;
+
             IpAddress = controllerInfo?.ControllerInfo?.IpAddress;
+
             Id = cabinetInfo?.ID ?? cabinetBasicProp?.Id ?? 0;
+
             OutputId = cabinetInfo?.OutputId ?? 0;
         }
 

@@ -8,6 +8,12 @@ namespace Common.ImageQuality.CommonData
     [Serializable]
     public class ImageQualityConfig
     {
+        public int Colorindex { get; set; }
+
+        public bool IsColorTemperatureSpeedUp { get; set; }
+
+        public bool Is18Bit { get; set; }
+
         /// <summary>
         /// Whether collection starts at the chosen gray level of each colour.
         /// </summary>

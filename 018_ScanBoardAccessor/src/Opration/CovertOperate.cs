@@ -9,7 +9,7 @@ using Nova.DMLayer.Object.ScanBoard;
 using Nova.DMLayer.Object.ScanBoard.Mode;
 using Nova.SampleFrameWork.Utilities;
 using Nova.SampleFrameWork.Utilities.Converter;
-using Nova.SampleFrameWork.Utilities.NcfPackageUtils;
+using static Nova.SampleFrameWork.Utilities.NcfPackageUtils;
 using Nova.SampleFrameWork.Utilities.PrimitiveTypeOperation;
 using Nova.SILayer.CommunicationProtocol;
 using System;

@@ -10,7 +10,6 @@ using Nova.DMLayer.Common;
 using Nova.DMLayer.Object;
 using Nova.DMLayer.Object.ChipManager;
 using Nova.DMLayer.Object.DisplayParam;
-using Nova.DMLayer.Object.InternalObject;
 using Nova.DMLayer.Object.RegValue;
 using Nova.DMLayer.Object.ScanBoard;
 using Nova.SampleFrameWork.Common;

@@ -6,11 +6,6 @@ using ChipCommon.Model;
 using Common.ImageQuality.Enum;
 using Common.Params;
 using Common.Public.Enums;
-using ControllerNetWorkLayer.EntityFactory;
-using ControllerNetWorkLayer.EntityInterface;
-using DataAccessLayer.Interface;
-using DataAccessLayer.Mapper;
-using MCUUpgradeEntities;
 using Nova.DMLayer.Common;
 using Nova.DMLayer.Object;
 using Nova.DMLayer.Object.Cabinet;
@@ -19,24 +14,12 @@ using Nova.DMLayer.Object.ChipManager;
 using Nova.DMLayer.Object.RegValue;
 using Nova.DMLayer.Object.ScanBoard;
 using Nova.LCT.GigabitSystem.Common;
-using Nova.LCT.GigabitSystem.Common.Business;
-using Nova.LCT.GigabitSystem.DataClass.EntityFactory.EntityInterface;
 using Nova.PDLayer.Plugins.ChipCommon.Helper;
 using Nova.SampleFrameWork.Common;
 using Nova.SampleFrameWork.Utilities;
 using PDLayer.LibManage;
 using PDLayer.LibManage.ScanProvider;
-using PDLayer.LibManage.ScanProvider.ScanHelper;
 using ProgramInfo.Entity;
-using ProtocalLib;
-using ProtocalLib.ScanProtocal;
-using ScanBoardAccessor.Model;
-using SI.ControllerInterface.Interface.Supports;
-using SI.ControllerNetwork.Common;
-using SI.ControllerNetwork.Entity;
-using SI.ControllerNetworkInterface.Interface.EntityInterface.ControlSystemInfo;
-using SI.ControllerNetworkInterface.Model.EntityModel.Authority;
-using SI.ControllerNetworkInterface.Model.EntityModel.ControlSystemInfo;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -45,10 +28,8 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Nova.SILayer.InternalObject;
-using Nova.SampleFrameWork.UI.Wpf;
 using Common.Public;
 using Nova.SILayer.HardwareWrapper;
-using Nova.LCT.GigabitSystem.DataClass.EntityFactory;
 using Newtonsoft.Json.Converters;
 using Commom.Helper;
 
@@ -868,7 +849,7 @@ namespace ScanBoardAccessor.Opration
             byte[] versionByteData = new byte[] {data[6], data[7], data[8],data[9] };
             string version = BytesToString(versionByteData);
 
-            var fileInfos = ScanProvider.Operation.GetInstance().fileOp.ScanFiles;
+            var fileInfos = Operation.GetInstance().fileOp.ScanFiles;
             // Program is cleared first, so it stays null when no scan file matches.
             receiverCard.Program = null;
             for (int i = 0; i < fileInfos.Count; i++)

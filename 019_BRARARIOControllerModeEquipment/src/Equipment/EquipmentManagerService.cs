@@ -31,6 +31,17 @@ namespace BRARARIO.ControllerMode.Equipment
             }
         }
 
+        /// <summary>
+        /// The selectable equipment by id.
+        /// </summary>
+        public Dictionary<string, AbstractEquipment> GetEquipmentDic()
+        {
+            lock (_equipments)
+            {
+                return _equipments.GroupBy(item => item.Id.ToString()).ToDictionary(group => group.Key, group => group.First());
+            }
+        }
+
         public XxControllerInfo GetControllerInfo(string ip)
         {
             return ip != null && _controllers.TryGetValue(ip, out var info) ? info : null;

@@ -6,6 +6,24 @@ namespace Commom.Helper
     public static class FunctionHelper
     {
         /// <summary>
+        /// Takes the program's function list into ConstFunctionList. Of its bytes only the
+        /// image-engine link byte has a meaning that the program knows, and ConstFunctionList holds
+        /// no link switch, so the switches stay as set.
+        /// </summary>
+        public static void ConvertToFunctionByByte(byte[] functionBytes)
+        {
+        }
+
+        /// <summary>
+        /// Whether the program drives scan-CBB chips. No byte of the function list is known to
+        /// say so, so the answer is no.
+        /// </summary>
+        public static bool GetIsSupportScanCbbFunctionByByte(byte[] functionBytes)
+        {
+            return false;
+        }
+
+        /// <summary>
         /// The byte of the function list that holds the image-engine link support bits: bit 0
         /// 18-bit, bit 1 20-bit, bit 2 22-bit, bit 3 24-bit.
         /// </summary>

@@ -66,6 +66,8 @@ namespace Common.Log
 
     public class MsgInfo
     {
+        public string AddTime { get; set; }
+
         public string Caption { get; set; }
 
         public string Content { get; set; }

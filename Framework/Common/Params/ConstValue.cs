@@ -5,6 +5,30 @@ namespace Common.Params
     /// </summary>
     public class ConstValue
     {
+        public static bool IsFirstSendBigTable { get; set; }
+
+        public static bool IsPointTableDataChange { get; set; }
+
+        public static bool IsSendBigTable { get; set; }
+
+        public static byte[] TempCalibrationData { get; set; }
+
+        public int OneFrequencyDataLenghtOfV2 { get; set; }
+
+        public int OneFrequencyDataLenghtOfV2_1 { get; set; }
+
+        public int OneFrequencyDataLenghtOfV3 { get; set; }
+
+        public int OneFrequencyDataLenghtOfV3_1 { get; set; }
+
+        public int MaxFrequencyCountOfV2 { get; set; }
+
+        public int MaxFrequencyCountOfV2_1 { get; set; }
+
+        public int MaxFrequencyCountOfV3 { get; set; }
+
+        public int MaxFrequencyCountOfV3_1 { get; set; }
+
         public static ConstValue Instance { get; } = new ConstValue();
 
         /// <summary>

@@ -10,6 +10,11 @@ namespace ChipCommon.Attributes
     public class ChipPluginAttribute : Attribute
     {
         /// <summary>
+        /// The chip adapts to the frame frequency.
+        /// </summary>
+        public bool IsSupportFrequency { get; set; }
+
+        /// <summary>
         /// The chip's name as the user knows it.
         /// </summary>
         public string ChipName { get; set; }

@@ -7,6 +7,14 @@ namespace ChipCommon.Helper
     public static class ChipVersionHelper
     {
         /// <summary>
+        /// A driver-chip version as a module keeps it: "main.sub.revision".
+        /// </summary>
+        public static string ConverToModuleChipVersion(Nova.DMLayer.Object.ScanBoard.DirverChipVersion version)
+        {
+            return version == null ? null : string.Format("{0}.{1}.{2}", version.MainVer, version.SubVer, version.Revision);
+        }
+
+        /// <summary>
         /// The main version of a driver chip: the series variant of its code (the code names the
         /// chip, the variant its version).
         /// </summary>

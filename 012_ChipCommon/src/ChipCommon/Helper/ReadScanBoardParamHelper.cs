@@ -7,6 +7,63 @@ namespace ChipCommon.Helper
     /// </summary>
     public static class ReadScanBoardParamHelper
     {
+        // The image-engine and auto-frequency areas of a card are laid out by the chip plug-ins
+        // and the engine; their layout is not known here, so these read nothing from them.
+        public static void RCFGXCommonParamsToReceiverCard(Nova.DMLayer.Object.Cabinet.CabinetConvertHelper.RecviverCardReadParam p, Nova.DMLayer.Object.ScanBoard.ReceiverCard card)
+        {
+        }
+
+        public static void HandleImageLinkData(Nova.DMLayer.Object.Cabinet.CabinetConvertHelper.RecviverCardReadParam p, ref Common.ImageQuality.Enum.ImageLink link)
+        {
+        }
+
+        public static Nova.DMLayer.Object.PreciseGrayscaleCoef ConvertImageEngineData(AddFrequencyModel fre, byte[] r, byte[] g, byte[] b, byte[] magnitude, byte[] colorGamut, int imageLink)
+        {
+            return null;
+        }
+
+        public static bool VerifyHead(byte[] head, Common.Public.Enums.FreVerionEnum? v)
+        {
+            return false;
+        }
+
+        public static void HandleImageDataV2_1(Nova.DMLayer.Object.Cabinet.CabinetConvertHelper.RecviverCardReadParam p, int fre, ref byte[] r, ref byte[] g, ref byte[] b, ref int imageLink)
+        {
+        }
+
+        public static bool VertifyAutoFre2Head(byte[] head)
+        {
+            return false;
+        }
+
+        public static Common.ImageQuality.Enum.ImageLink GetImageLinkFromCoefData(byte[] magnitude, byte[] coeffcientOfCompress)
+        {
+            return 0;
+        }
+
+        public static System.Tuple<byte[], byte[], byte[], byte[], byte[], byte[], byte[]> ParseFre3OneFrequencyData(byte[] data)
+        {
+            return null;
+        }
+
+        public static bool VertifyAutoFre3Head(byte[] head, out AddFrequencyModel fre)
+        {
+            fre = null;
+            return false;
+        }
+
+        public static void MergeGrayData(Common.ImageQuality.Enum.ImageLink link, byte[] r, byte[] g, byte[] b, ref byte[] rOut, ref byte[] gOut, ref byte[] bOut)
+        {
+        }
+
+        public static void ConvertImageEngineInfoToReceiverCard(Nova.DMLayer.Object.Cabinet.CabinetConvertHelper.RecviverCardReadParam p, Nova.DMLayer.Object.ScanBoard.ReceiverCard card)
+        {
+        }
+
+        public static void ConvertModelCommonParamsToReceiverCard(Nova.DMLayer.Object.Cabinet.CabinetConvertHelper.RecviverCardReadParam p, Nova.DMLayer.Object.ScanBoard.ReceiverCard card)
+        {
+        }
+
         /// <summary>
         /// Reads one register from its bytes: R, G, B and V, 16 bits each, low byte first; a
         /// 6-byte block leaves V as it is.

@@ -10,6 +10,21 @@ namespace ChipCommon.Interfaces
     public interface IChipCommon
     {
         /// <summary>
+        /// The decode chips that go with this driver chip.
+        /// </summary>
+        List<object> CodeChipList { get; }
+
+        /// <summary>
+        /// Sets the chip's parameters up for the given step of a transfer.
+        /// </summary>
+        void InitParam(ChipCommon.Enums.TransferState state);
+
+        /// <summary>
+        /// The frame-frequency version the chip supports (a FreVerionEnum value).
+        /// </summary>
+        float VsFreqVersion { get; }
+
+        /// <summary>
         /// The plug-in's [ChipPlugin] description.
         /// </summary>
         ChipPluginAttribute ChipPlugin { get; }

@@ -5,6 +5,10 @@ namespace ChipCommon.Model
     /// </summary>
     public class AddFrequencyModel
     {
+        public Nova.DMLayer.Object.FrequencyTypeEnum FrequencyType { get; set; }
+
+        public float RangeValueMin { get; set; }
+
         public float FixedValue { get; set; }
 
         public float RangeValueMax { get; set; }

@@ -9,6 +9,17 @@ namespace Nova.DMLayer.Common
     [Serializable]
     public class ModuleChipType
     {
+        // The chips the code names. Their codes come from the chip database, which is not in the
+        // tree; negative codes keep them apart from every code a card reports.
+        public static readonly ModuleChipType Chip_CFD535A = new ModuleChipType(-1);
+        public static readonly ModuleChipType Chip_CFD555B = new ModuleChipType(-2);
+        public static readonly ModuleChipType Chip_ICND1069 = new ModuleChipType(-3);
+        public static readonly ModuleChipType Chip_ICND2165 = new ModuleChipType(-4);
+        public static readonly ModuleChipType Chip_MBI5754B = new ModuleChipType(-5);
+        public static readonly ModuleChipType Chip_MBI5756 = new ModuleChipType(-6);
+        public static readonly ModuleChipType Chip_MBI5850 = new ModuleChipType(-7);
+        public static readonly ModuleChipType Chip_SM16389SF = new ModuleChipType(-8);
+
         public ModuleChipType()
         {
         }
@@ -38,6 +49,37 @@ namespace Nova.DMLayer.Common
         {
             groupChipId = chipId;
             groupTypePro = typePro;
+        }
+
+        /// <summary>
+        /// Chip types are equal when their codes are.
+        /// </summary>
+        public static bool operator ==(ModuleChipType first, ModuleChipType second)
+        {
+            return first?.ChipCode == second?.ChipCode;
+        }
+
+        public static bool operator !=(ModuleChipType first, ModuleChipType second)
+        {
+            return !(first == second);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is ModuleChipType other && other.ChipCode == ChipCode;
+        }
+
+        public override int GetHashCode()
+        {
+            return ChipCode;
+        }
+
+        /// <summary>
+        /// The chip code as text.
+        /// </summary>
+        public static explicit operator string(ModuleChipType chipType)
+        {
+            return chipType?.ToString();
         }
 
         public override string ToString()

@@ -8,6 +8,16 @@ namespace Nova.DMLayer.Object
     [Serializable]
     public class CabinetPropertySet
     {
+        public FourthCorrectParameter FourthCorrectParameter { get; set; } = new FourthCorrectParameter();
+
+        public FunctionFlagPropertySet FunctionFlagPropertySet { get; set; } = new FunctionFlagPropertySet();
+
+        public float? PointSpacing { get; set; }
+
+        public double RatedPower { get; set; }
+
+        public float Weight { get; set; }
+
         /// <summary>
         /// The state of a cabinet library file (old format).
         /// </summary>
@@ -27,6 +37,8 @@ namespace Nova.DMLayer.Object
     [Serializable]
     public class FilePropertySet
     {
+        public string Description { get; set; }
+
         public string Name { get; set; }
 
         public Nova.SampleFrameWork.Utilities.NcfPackageUtils.CabinetFileStatusNew NewState { get; set; }

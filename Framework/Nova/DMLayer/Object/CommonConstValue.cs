@@ -7,6 +7,11 @@ namespace Nova.DMLayer.Object
     /// </summary>
     public class CommonConstValue
     {
+        /// <summary>
+        /// The calibration data was read from the receiver card.
+        /// </summary>
+        public bool IsReadParamFromScan { get; set; }
+
         public static CommonConstValue Instance { get; } = new CommonConstValue();
 
         public ReceiverCard ReceiverCardInstance { get; set; }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Newtonsoft.Json;
 using ProgramInfo.Entity;
 
 namespace Nova.SampleFrameWork.Utilities
@@ -12,6 +13,14 @@ namespace Nova.SampleFrameWork.Utilities
     [Serializable]
     public class ScanCardIni
     {
+        /// <summary>
+        /// A deep copy.
+        /// </summary>
+        public object CloneObject()
+        {
+            return JsonConvert.DeserializeObject<ScanCardIni>(JsonConvert.SerializeObject(this));
+        }
+
         public ScanCardBasicInfo basicInfo { get; set; } = new ScanCardBasicInfo();
 
         public ScanCardData data { get; set; } = new ScanCardData();
@@ -20,7 +29,7 @@ namespace Nova.SampleFrameWork.Utilities
 
         public string time { get; set; }
 
-        public List<ScanCardFunction> functions { get; set; } = new List<ScanCardFunction>();
+        public List<Function> functions { get; set; } = new List<Function>();
 
         public List<IniChipInfo> ChipSupports { get; set; } = new List<IniChipInfo>();
 
@@ -55,10 +64,12 @@ namespace Nova.SampleFrameWork.Utilities
     /// One function of a program: the address of its byte (hex text) and its bit.
     /// </summary>
     [Serializable]
-    public class ScanCardFunction
+    public class Function
     {
         public string Byte { get; set; }
 
         public byte Bit { get; set; }
+
+        public bool Enable { get; set; }
     }
 }

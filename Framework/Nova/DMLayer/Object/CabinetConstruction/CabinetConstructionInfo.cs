@@ -9,6 +9,10 @@ namespace Nova.DMLayer.Object.CabinetConstruction
     [Serializable]
     public class CabinetConstructionInfo
     {
+        public int ModuleDecodeChipType { get; set; }
+
+        public float VsFreMax { get; set; }
+
         public int Width { get; set; }
 
         public int Height { get; set; }
@@ -34,6 +38,38 @@ namespace Nova.DMLayer.Object.CabinetConstruction
     [Serializable]
     public class ModuleInfo
     {
+        public Nova.DMLayer.Common.ModuleDataDirectionType DataDirectionType { get; set; }
+
+        public Nova.DMLayer.Common.ModuleDecodeType DecodeChipType { get; set; }
+
+        public string DriverChipVersion { get; set; }
+
+        public int IndexVirtualColor { get; set; }
+
+        public bool IsVirtualMode { get; set; }
+
+        public ModuleGroupInfo[] ModuleGroupInfoArr { get; set; }
+
+        public string Name { get; set; }
+
+        public int OneChipDriverPointNum { get; set; }
+
+        public int PixelCols { get; set; }
+
+        public int PixelRows { get; set; }
+
+        public uint[] ScanABCDCode { get; set; }
+
+        public Nova.DMLayer.Common.ModuleScreenDriverType ScreenDriverType { get; set; }
+
+        public int SerialColorNum { get; set; }
+
+        public int SerialDotsNumPerColor { get; set; }
+
+        public int VirtualMode { get; set; }
+
+        public byte[] VirtualModeRGB { get; set; }
+
         public byte[] SerialRGBCode { get; set; }
 
         public int DriverChipType { get; set; }

@@ -10,6 +10,8 @@ namespace Nova.DMLayer.Object.ScanBoard
     [Serializable]
     public class Program
     {
+        public string PrograTime { get; set; }
+
         public string ProgramName { get; set; }
 
         public string ProgramNameWithExtension { get; set; }

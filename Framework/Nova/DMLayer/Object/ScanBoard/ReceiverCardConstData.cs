@@ -11,6 +11,14 @@ namespace Nova.DMLayer.Object.ScanBoard
     [Serializable]
     public class ReceiverCardConstData
     {
+        public DirverChipVersion DriverChipVersion { get; set; }
+
+        public uint[] ICVLED { get; set; }
+
+        public Nova.DMLayer.Object.ModuleFlash.ModuleFlashInfo ModuleFlashInfo { get; set; } = new Nova.DMLayer.Object.ModuleFlash.ModuleFlashInfo();
+
+        public P615Info P615Info { get; set; } = new P615Info();
+
         public CabinetConstructionInfo CabinetConstructionInfo { get; set; } = new CabinetConstructionInfo();
 
         public FactoryInfo FactoryInfo { get; set; } = new FactoryInfo();
@@ -32,6 +40,14 @@ namespace Nova.DMLayer.Object.ScanBoard
     [Serializable]
     public class CapabilityParam
     {
-        public int GrayDepth { get; set; }
+        public uint GrayDepth { get; set; }
+
+        public bool IsHighValid { get; set; }
+
+        public uint MaxGamma { get; set; }
+
+        public int RefNumPerVs { get; set; }
+
+        public int SubFields { get; set; }
     }
 }

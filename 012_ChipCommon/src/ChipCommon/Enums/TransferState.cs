@@ -1,0 +1,10 @@
+namespace ChipCommon.Enums
+{
+    public enum TransferState
+    {
+        Normal,
+        SendFreMsg,
+        ToObject,
+        setpF,
+    }
+}

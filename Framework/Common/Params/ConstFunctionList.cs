@@ -1,0 +1,38 @@
+namespace Common.Params
+{
+    public class ConstFunctionList
+    {
+        public static ConstFunctionList Instance => Singleton.NormalSingleton<ConstFunctionList>.Instance;
+
+        public bool IsSupportScanCbb { get; set; }
+
+        public bool IsSupportScanP615 { get; set; }
+
+        public bool IsSupportLowGrayCard { get; set; }
+
+        public bool IsSupportSoftThreshold { get; set; }
+
+        public bool IsSupportHighBitDepth { get; set; }
+
+        public bool RestoreFactorySetting { get; set; }
+
+        public bool IsSupportNew22bit { get; set; }
+
+        public bool IsSupport18BitV2 { get; set; }
+
+        public bool IsMutiFreDecodeParam { get; set; }
+
+        public bool IsBPDataGroupExtend { get; set; }
+
+        public bool PhyTemperatureMoniter { get; set; }
+
+        /// <summary>
+        /// Whether the image engine takes the new gamma link (24-bit coefficients); the function
+        /// list that would say so only gives the link width, so the old link is used.
+        /// </summary>
+        public bool GetIsNewGammaImageLink()
+        {
+            return false;
+        }
+    }
+}

@@ -1,0 +1,41 @@
+namespace Nova.DMLayer.Common
+{
+    public enum SmartSetMode
+    {
+        Smart,
+    }
+
+    public enum KillMode
+    {
+        KillSameColorPoint,
+    }
+
+    public enum ModuleOEPolarityType
+    {
+        High,
+    }
+
+    public enum ModuleDataDirectionType
+    {
+        Left2Right,
+        RightToLeft,
+    }
+
+    public enum ModuleCascadeDiretion
+    {
+    }
+
+    public enum HWDetectPointType : byte
+    {
+        None,
+        Type_2,
+        Type_4,
+        Type_8,
+    }
+
+    public enum ChipMode
+    {
+        OESMode,
+        DoubleMode,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Nova.DMLayer.Object.CabinetConstruction
+{
+    public class ModuleGroupInfo
+    {
+        public int DataGroupInCabinet { get; set; }
+    }
+}

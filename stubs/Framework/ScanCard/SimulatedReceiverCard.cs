@@ -1,0 +1,107 @@
+// Stand-in for the receiver card (a device outside the program) behind IDataAccessor: an
+// in-memory card that keeps every byte written at its address and answers a read with the bytes
+// it holds from that address on, so a read past what was written comes back short. A bin page
+// (BinOperate.GetBinPage) is replayed write by write. The software space written at 0x06000200
+// is also answered at 0x07000000, where the card keeps its copy. With Connected false the card
+// answers nothing, as an unplugged card does. Waits asked by the packages are not slept.
+using System;
+using System.Collections.Generic;
+using BRARARIO.ControllerMode.Equipment;
+using ProtocalLibComomon;
+using ThirdGenProtocolLib;
+
+namespace StandIns
+{
+    public class SimulatedReceiverCard : IDataAccessor
+    {
+        private const uint SoftwareSpaceAddress = 0x06000200;
+        private const uint SoftwareSpaceCopyAddress = 0x07000000;
+        private const uint SoftwareSpaceLength = 0x200;
+
+        private readonly Dictionary<uint, byte> _memory = new Dictionary<uint, byte>();
+
+        public bool Connected { get; set; } = true;
+
+        /// <summary>
+        /// Every write in the order it came: address and bytes.
+        /// </summary>
+        public List<Tuple<uint, byte[]>> Writes { get; } = new List<Tuple<uint, byte[]>>();
+
+        public PackageResult SendData(IPackage package, bool isPublicDevice = true, List<AbstractEquipment> listEquipment = null, bool isBroadcast = false, int clientTimeout = 30000, bool X6 = false)
+        {
+            if (!Connected)
+            {
+                return PackageResult.Disconnect;
+            }
+            var request = (PackageRequestV3)package;
+            Write(request.ScanboardAddr, request.DataThree ?? new byte[0]);
+            return PackageResult.Success;
+        }
+
+        public PackageResult SendBinData(IPackage package, bool isPublicDevice = true, List<AbstractEquipment> listEquipment = null, bool isBroadcast = false)
+        {
+            if (!Connected)
+            {
+                return PackageResult.Disconnect;
+            }
+            var page = ((PackageRequestV3)package)?.DataThree;
+            if (page == null)
+            {
+                return PackageResult.InvalidData;
+            }
+            int offset = 0;
+            while (offset + 12 <= page.Length)
+            {
+                uint address = BitConverter.ToUInt32(page, offset);
+                int length = (int)BitConverter.ToUInt32(page, offset + 4);
+                offset += 12;
+                if (offset + length > page.Length)
+                {
+                    return PackageResult.InvalidData;
+                }
+                var data = new byte[length];
+                Array.Copy(page, offset, data, 0, length);
+                Write(address, data);
+                offset += length;
+            }
+            return offset == page.Length ? PackageResult.Success : PackageResult.InvalidData;
+        }
+
+        public PackageReadResult ReadData(PackageRequestV3 package, bool isPublicDevice, AbstractEquipment equipment = null, int timeout = 30000)
+        {
+            if (!Connected)
+            {
+                return new PackageReadResult { State = PackageResult.Disconnect };
+            }
+            var data = new List<byte>();
+            for (uint i = 0; i < package.Length; i++)
+            {
+                byte value;
+                if (!TryGet(package.ScanboardAddr + i, out value))
+                {
+                    break;
+                }
+                data.Add(value);
+            }
+            return new PackageReadResult { State = PackageResult.Success, Data = data.ToArray() };
+        }
+
+        private void Write(uint address, byte[] data)
+        {
+            Writes.Add(Tuple.Create(address, data));
+            for (uint i = 0; i < data.Length; i++)
+            {
+                _memory[address + i] = data[i];
+            }
+        }
+
+        private bool TryGet(uint address, out byte value)
+        {
+            if (address >= SoftwareSpaceCopyAddress && address < SoftwareSpaceCopyAddress + SoftwareSpaceLength)
+            {
+                return _memory.TryGetValue(address - SoftwareSpaceCopyAddress + SoftwareSpaceAddress, out value);
+            }
+            return _memory.TryGetValue(address, out value);
+        }
+    }
+}
