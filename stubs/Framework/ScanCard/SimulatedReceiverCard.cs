@@ -1,9 +1,8 @@
 // Stand-in for the receiver card (a device outside the program) behind IDataAccessor: an
 // in-memory card that keeps every byte written at its address and answers a read with the bytes
 // it holds from that address on, so a read past what was written comes back short. A bin page
-// (BinOperate.GetBinPage) is replayed write by write. The software space written at 0x06000200
-// is also answered at 0x07000000, where the card keeps its copy. With Connected false the card
-// answers nothing, as an unplugged card does. Waits asked by the packages are not slept.
+// (BinOperate.GetBinPage) is replayed write by write. With Connected false the card answers
+// nothing, as an unplugged card does. Waits asked by the packages are not slept.
 using System;
 using System.Collections.Generic;
 using BRARARIO.ControllerMode.Equipment;
@@ -14,18 +13,9 @@ namespace StandIns
 {
     public class SimulatedReceiverCard : IDataAccessor
     {
-        private const uint SoftwareSpaceAddress = 0x06000200;
-        private const uint SoftwareSpaceCopyAddress = 0x07000000;
-        private const uint SoftwareSpaceLength = 0x200;
-
         private readonly Dictionary<uint, byte> _memory = new Dictionary<uint, byte>();
 
         public bool Connected { get; set; } = true;
-
-        /// <summary>
-        /// Every write in the order it came: address and bytes.
-        /// </summary>
-        public List<Tuple<uint, byte[]>> Writes { get; } = new List<Tuple<uint, byte[]>>();
 
         public PackageResult SendData(IPackage package, bool isPublicDevice = true, List<AbstractEquipment> listEquipment = null, bool isBroadcast = false, int clientTimeout = 30000, bool X6 = false)
         {
@@ -77,7 +67,7 @@ namespace StandIns
             for (uint i = 0; i < package.Length; i++)
             {
                 byte value;
-                if (!TryGet(package.ScanboardAddr + i, out value))
+                if (!_memory.TryGetValue(package.ScanboardAddr + i, out value))
                 {
                     break;
                 }
@@ -88,20 +78,10 @@ namespace StandIns
 
         private void Write(uint address, byte[] data)
         {
-            Writes.Add(Tuple.Create(address, data));
             for (uint i = 0; i < data.Length; i++)
             {
                 _memory[address + i] = data[i];
             }
-        }
-
-        private bool TryGet(uint address, out byte value)
-        {
-            if (address >= SoftwareSpaceCopyAddress && address < SoftwareSpaceCopyAddress + SoftwareSpaceLength)
-            {
-                return _memory.TryGetValue(address - SoftwareSpaceCopyAddress + SoftwareSpaceAddress, out value);
-            }
-            return _memory.TryGetValue(address, out value);
         }
     }
 }
