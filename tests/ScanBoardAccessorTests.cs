@@ -149,6 +149,18 @@ namespace Tests
         }
 
         [Fact]
+        public void FullParameterSendWithoutAChipSendsNothingAndLeavesLaterSendsOn()
+        {
+            CommonConstValue.Instance.ReceiverCardInstance.ChipList.Clear();
+            var command = new ProtocolLibV3Command();
+
+            Assert.Equal(PackageResult.ERROR_PARAM, command.SendScanBord());
+            Assert.Empty(Read(0x06000200, 1));
+            Assert.Equal(PackageResult.Success, command.SendTestFrame(9));
+            Assert.Equal(new byte[] { 9 }, Read(0x02000101, 1));
+        }
+
+        [Fact]
         public void MultiModeSendWritesTheSoftwareSpace()
         {
             var command = new ProtocolLibV3Command();
@@ -179,6 +191,7 @@ namespace Tests
             Assert.Equal(new byte[] { 0 }, Read(0x02000104, 1));
             Assert.Equal(new byte[] { 1 }, Read(0x0200000E, 1));
             Assert.Equal(PackageResult.ParamError, command.SendScanBordSmartParam(true));
+            Assert.Equal(PackageResult.Success, command.SendTestFrame(9));
         }
 
         [Fact]

@@ -50,6 +50,7 @@ namespace ScanBoardAccessor
             catch (Exception ex)
             {
                 Common.Log.LogHelper.WriteLog("大发送", "获取芯片对象失败" + ex.Message, Common.Log.ErrLevel.cNone);
+                isSaveFile = false;
                 return PackageResult.ERROR_PARAM;
             }
 
@@ -128,7 +129,7 @@ namespace ScanBoardAccessor
                 // the send before any parameter is queued.
                 rsP = rsP | dataAccessor.SendData(GetPackage(new byte[1], 0x02000001), isPublicD, listEquip, isBroad);
                 rsP = rsP | dataAccessor.SendData(GetPackage(new byte[1], 0x020001E6), isPublicD, listEquip, isBroad);
-                if (rsP != 0) { return rsP; }
+                if (rsP != 0) { isSaveFile = false; return rsP; }
             }
 
             //总开关

@@ -181,14 +181,14 @@ namespace ScanBoardAccessor
                 cbbInterface.SetRegisterBadPoint(true); //配置坏点相关参数
             }
             var chipCbbData = ScanBoardOperate.Instance.GetAllScanDBSendData(card, false, isSmart, false, true);
-            // Nothing is sent when the scan data yields no RAM tables. isSaveFile has already been
-            // switched on at this point, though.
-            if (chipCbbData.RamTable.Count == 0) return PackageResult.ParamError;
+            // Nothing is sent when the scan data yields no RAM tables; later sends go out again.
+            if (chipCbbData.RamTable.Count == 0) { isSaveFile = false; return PackageResult.ParamError; }
             var decodeChip = ArrayChipMarker.Instance.GetDecodeChipInfo().FirstOrDefault(marker => marker.ChipCode == card.ConstData.CabinetConstructionInfo.ModuleDecodeChipType);
             // A decode chip type of 0 never conflicts. Otherwise the drive chip and the decode
             // chip must agree on CBB support, or the whole upload is refused.
             if (chipBaseProp != null && decodeChip != null && chipBaseProp.SupportCbb != decodeChip.IsDecodeTypeCbb && decodeChip.ChipCode != 0)
             {
+                isSaveFile = false;
                 return PackageResult.DecodeParamConflict;
             }
             if (codeInterface != null)
