@@ -232,6 +232,10 @@ namespace Tests
         public void CardIsReadBackWithItsChip()
         {
             PutParameters();
+            foreach (var address in new uint[] { 0x37000800, 0x37001000, 0x37001800 })
+            {
+                _card.SendData(new PackageRequestV3 { ScanboardAddr = address, DataThree = Enumerable.Repeat((byte)0x40, 2048).ToArray() });
+            }
 
             var result = new ProtocolLibV3ReadCommand().ReadReceiverCardParam((AbstractEquipment)null);
             Assert.Equal(ReadFailType.None, result.ReadFailParamType);
@@ -241,6 +245,9 @@ namespace Tests
             Assert.Equal(128, card.ConstData.CabinetConstructionInfo.Width);
             Assert.Equal(2, card.ConstData.CabinetConstructionInfo.ModuleInfos.Length);
             Assert.StartsWith("Cab", card.NcpSpace.CabinetName);
+            var coef = card.MutiModeCalibrationInfo.PreciseGrayscaleCoefsList.Single().PreciseGrayscaleCoefsList.Single();
+            Assert.Equal(2048, coef.GGrayCoefData.Length);
+            Assert.Equal(60, coef.FixedValue);
         }
 
         [Fact]

@@ -7,8 +7,9 @@ namespace ChipCommon.Helper
     /// </summary>
     public static class ReadScanBoardParamHelper
     {
-        // The image-engine and auto-frequency areas of a card are laid out by the chip plug-ins
-        // and the engine; their layout is not known here, so these read nothing from them.
+        // Beyond the gray-coefficient tables, the image-engine and auto-frequency areas of a card
+        // are laid out by the chip plug-ins and the engine; their layout is not known here, so the
+        // helpers below read nothing more from them.
         public static void RCFGXCommonParamsToReceiverCard(Nova.DMLayer.Object.Cabinet.CabinetConvertHelper.RecviverCardReadParam p, Nova.DMLayer.Object.ScanBoard.ReceiverCard card)
         {
         }
@@ -17,10 +18,37 @@ namespace ChipCommon.Helper
         {
         }
 
+        /// <summary>
+        /// The coefficient set of one frequency as the card holds it: its gray coefficient tables,
+        /// magnitudes and colour-management block; null when the card holds no gray coefficients.
+        /// </summary>
         public static Nova.DMLayer.Object.PreciseGrayscaleCoef ConvertImageEngineData(AddFrequencyModel fre, byte[] r, byte[] g, byte[] b, byte[] magnitude, byte[] colorGamut, int imageLink)
         {
-            return null;
+            if (r == null || g == null || b == null)
+            {
+                return null;
+            }
+            return new Nova.DMLayer.Object.PreciseGrayscaleCoef
+            {
+                FrequencyType = fre.FrequencyType,
+                FixedValue = fre.FixedValue,
+                RangeValueMin = fre.RangeValueMin,
+                RangeValueMax = fre.RangeValueMax,
+                RGrayCoefData = r,
+                GGrayCoefData = g,
+                BGrayCoefData = b,
+                Magnitude = magnitude,
+                ColorManageData = colorGamut,
+                ImageLink = imageLink,
+                IsHavePreciseGray = true,
+                IsHaveColorGamut = colorGamut?.Length > 0 && colorGamut[0] == ColorManageValidTag,
+            };
         }
+
+        /// <summary>
+        /// The first byte of a valid colour-management block.
+        /// </summary>
+        private const byte ColorManageValidTag = 0x05;
 
         public static bool VerifyHead(byte[] head, Common.Public.Enums.FreVerionEnum? v)
         {
