@@ -20,39 +20,24 @@ namespace ScanBoardAccessor.Opration
         /// </summary>
         private static readonly (int Offset, int Length)[] Block02Parts = { (0, 257), (259, 54), (330, 3), (335, 91), (458, 54) };
 
-        /// <summary>
-        /// Addresses of the RAM tables by their index in the RAM table list.
-        /// </summary>
-        private static readonly Dictionary<int, uint[]> RamTableAddresses = new Dictionary<int, uint[]>
-        {
-            [2] = new[] { 0x10000000u },
-            [3] = new[] { 0x37200280u, 0x10000800u },
-            [4] = new[] { 0x0E000000u },
-            [5] = new[] { 0x0F000000u },
-        };
-
         public static ScanBoardOperate Instance => Singleton.NormalSingleton<ScanBoardOperate>.Instance;
 
         /// <summary>
-        /// The data of a full send: the 0x02000000 block as group 0 and the card's RAM tables,
-        /// one list slot per table index (null where the card has no table). The flags select
-        /// nothing the card model holds.
+        /// The data of a full send: the 0x02000000 block as group 0, and the card's RAM tables,
+        /// of which the card model holds none. The flags select nothing the card model holds.
         /// </summary>
         public AllScanBoardObjectSendParam GetAllScanDBSendData(ReceiverCard card, bool isNCP, bool isSmart = false, bool b4 = false, bool b5 = false)
         {
-            var tables = GetRamTable(card);
-            int count = tables.Count == 0 ? 0 : tables.Keys.Max() + 1;
             return new AllScanBoardObjectSendParam
             {
                 GroupDataList = GetGroupDataList(card, false, false, false),
-                RamTable = Enumerable.Range(0, count).Select(i => tables.TryGetValue(i, out var table) ? table : null).ToList(),
+                RamTable = new List<byte[]>(),
             };
         }
 
         /// <summary>
         /// Records the send data as packages in ThirdGenerationScanBoardAccessorNew: the group-0
-        /// block in its written parts, then each RAM table at its address(es). The lists are
-        /// replaced on every call.
+        /// block in its written parts. The lists are replaced on every call.
         /// </summary>
         public void ScanDBSendPackageList(AllScanBoardObjectSendParam data, ReceiverCard card, bool isSmart = false, bool b4 = false, bool b5 = false, bool isNCP = false)
         {
@@ -66,14 +51,6 @@ namespace ScanBoardAccessor.Opration
                     Array.Copy(block, offset, part, 0, length);
                     records.Add(new ScanBoardRecordNoSendParams { ParamsData = part, ScanBdAddr = 0x02000000u + (uint)offset, DelayMillisecond = 50 });
                 }
-            }
-            for (int i = 0; i < (data?.RamTable?.Count ?? 0); i++)
-            {
-                if (data.RamTable[i] == null || !RamTableAddresses.TryGetValue(i, out var addresses))
-                {
-                    continue;
-                }
-                records.AddRange(addresses.Select(a => new ScanBoardRecordNoSendParams { ParamsData = data.RamTable[i], ScanBdAddr = a }));
             }
             var accessor = Singleton.NormalSingleton<ThirdGenerationScanBoardAccessorNew>.Instance;
             accessor.ScanBoardRecordNoSendParamsList = records;

@@ -42,7 +42,7 @@ namespace Nova.DMLayer.Object.Cabinet
                         DecType = (DecodeType)p.DecodeType, DecodeTypePro = p.DecodeTypePro,
                         DataGroups = Enumerable.Range(row * groups, groups).ToList(),
                     };
-                    cabinet.ModuleListInCabinet.Add(new ModuleInCabinet { X = col * width, Y = row * height, ModuleProperty = module });
+                    cabinet.ModuleListInCabinet.Add(new ModuleInCabinet { ModuleProperty = module });
                 }
             }
             return cabinet;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Nova.LCT.GigabitSystem.Common
 {
     /// <summary>
-    /// A cabinet as modules placed at pixel positions (a regular cabinet is a grid of them).
+    /// A cabinet as its modules, row by row (a regular cabinet is a grid of them).
     /// </summary>
     public class IrRegularCabinetProperty
     {
@@ -13,12 +13,10 @@ namespace Nova.LCT.GigabitSystem.Common
     }
 
     /// <summary>
-    /// One module of the cabinet and its top-left pixel.
+    /// One module of the cabinet.
     /// </summary>
     public class ModuleInCabinet
     {
-        public int X { get; set; }
-        public int Y { get; set; }
         public LEDModuleProperty ModuleProperty { get; set; }
     }
 
