@@ -241,7 +241,7 @@ namespace PDLayer.LibManage
         {
             try
             {
-                return string.IsNullOrWhiteSpace(json) ? default(T) : JsonConvert.DeserializeObject<T>(json);
+                return Commom.Helper.JsonHelper.FromJson<T>(json);
             }
             catch (JsonException)
             {

@@ -1,7 +1,10 @@
-using Newtonsoft.Json;
+using Commom.Helper;
 
 namespace Frame.Utilities.Helper
 {
+    /// <summary>
+    /// The JSON helpers under the name 020 uses; they are JsonHelper's.
+    /// </summary>
     public static class JsonUtils
     {
         /// <summary>
@@ -9,12 +12,12 @@ namespace Frame.Utilities.Helper
         /// </summary>
         public static T ToObject<T>(string json)
         {
-            return string.IsNullOrWhiteSpace(json) ? default(T) : JsonConvert.DeserializeObject<T>(json);
+            return JsonHelper.FromJson<T>(json);
         }
 
         public static string ToJson(object obj)
         {
-            return JsonConvert.SerializeObject(obj);
+            return JsonHelper.ToJson(obj);
         }
     }
 }

@@ -137,12 +137,12 @@ namespace Nova.SampleFrameWork.Utilities
         /// </summary>
         public static T ToObject<T>(string json)
         {
-            return Frame.Utilities.Helper.JsonUtils.ToObject<T>(json);
+            return Commom.Helper.JsonHelper.FromJson<T>(json);
         }
 
         public static string ToJsonAndFormat(object obj)
         {
-            return Newtonsoft.Json.JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.Indented);
+            return Commom.Helper.JsonHelper.ToJson(obj, true);
         }
     }
 }
