@@ -1,18 +1,9 @@
-using Common.ApplicationParam;
-using Common.Base;
-using Common.Portal.Common.Base;
-using Nova.PDLayer.Plugins.ChipCommon.Manager;
-using Nova.PDLayer.Plugins.ChipCommon.Model;
-using Protocol;
-using Protocol.Public.Model;
 using BRARARIO.ControllerMode;
-using BRARARIO.ControllerMode.model;
 using System;
 using System.Drawing;
 using System.Windows;
 using Common.ImageQuality;
 using Common.ImageQuality.Enum;
-using Config;
 using Newtonsoft.Json;
 using BRARARIO.ControllerNetworkLayer;
 
@@ -96,6 +87,19 @@ namespace ImageQualityEngine
         private static PointF[] m_gfencePnts;
         private static PointF[] m_bfencePnts;
 
+
+        /// <summary>
+        /// Whether a chromaticity point lies in one of the primaries' regions, and in which one
+        /// (red, green, then blue are tried; NONE when in none).
+        /// </summary>
+        public void JudgePointValid(PointF point, out bool isInBound, out LEDColorType colorType)
+        {
+            colorType = pointInFences(point, m_rfencePnts, m_rfencePnts.Length) ? LEDColorType.Red
+                : pointInFences(point, m_gfencePnts, m_gfencePnts.Length) ? LEDColorType.Green
+                : pointInFences(point, m_bfencePnts, m_bfencePnts.Length) ? LEDColorType.Blue
+                : LEDColorType.NONE;
+            isInBound = colorType != LEDColorType.NONE;
+        }
 
         /// <summary>
         /// 判断输入点是否多边形内或多边形上(射线法思想)

@@ -17,6 +17,14 @@ namespace Common.ImageQuality.CommonData
         public OneColorPoint BluePoint { get; set; }
 
         public OneColorPoint WhitePoint { get; set; }
+
+        /// <summary>
+        /// A copy whose points are copies too.
+        /// </summary>
+        public ColorGamut Clone()
+        {
+            return new ColorGamut { Name = Name, RedPoint = RedPoint?.Clone(), GreenPoint = GreenPoint?.Clone(), BluePoint = BluePoint?.Clone(), WhitePoint = WhitePoint?.Clone() };
+        }
     }
 
     /// <summary>
@@ -30,5 +38,10 @@ namespace Common.ImageQuality.CommonData
         public double Y { get; set; }
 
         public double Lum { get; set; }
+
+        public OneColorPoint Clone()
+        {
+            return new OneColorPoint { X = X, Y = Y, Lum = Lum };
+        }
     }
 }

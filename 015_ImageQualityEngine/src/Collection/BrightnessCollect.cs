@@ -4,7 +4,6 @@ using Common.ImageQuality.CommonData;
 using Nova.SampleFrameWork.Utilities;
 using Common.ImageQuality.Enum;
 using Common.ImageQuality.Interface;
-using ImageQualityEngine.Helper;
 using System.Diagnostics;
 using Common.ImageQuality;
 using Common.Log;
@@ -16,7 +15,6 @@ using Common.Params;
 
 namespace ImageQualityEngine.Collection
 {
-    using Helper = Singleton.picAdjust.Helper;
 
     /// <summary>
     ///  峰值亮度采集

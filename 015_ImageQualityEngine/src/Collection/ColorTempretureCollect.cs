@@ -17,7 +17,6 @@ using CA410;
 using Nova.DMLayer.Common;
 using ImageQuality;
 using Common.Params;
-using ImageQualityEngine.Helper;
 using LangStrResource;
 
 namespace ImageQualityEngine.Collection
@@ -349,7 +348,7 @@ namespace ImageQualityEngine.Collection
                 Nova.DMLayer.Object.ChipManager.NewGammaParam.is24bitGamma = true;
                 // The first argument is true when bit 7 of byte 473 is clear. The second argument
                 // is a 16-bit value with byte 94 as the high byte and byte 93 as the low byte.
-                uint[] newGamma = Helper.Helper.Instance.Get22BitGammaTable((this.BackUpData[473] & 0x80) == 0x80 ? false : true,((((uint)BackUpData[94]) << 8 | BackUpData[93])), grayDepth, gamma, maxGamma);
+                uint[] newGamma = Helper.Instance.Get22BitGammaTable((this.BackUpData[473] & 0x80) == 0x80 ? false : true,((((uint)BackUpData[94]) << 8 | BackUpData[93])), grayDepth, gamma, maxGamma);
                 if (newGamma != null)
                 {
                     byte[] lowGammaBytes = new byte[newGamma.Length * 2];
@@ -391,7 +390,7 @@ namespace ImageQualityEngine.Collection
         {
             // Gets the grey levels to show, based on grey depth and on whether the chip is
             // low-effective.
-            int[] hitPictureGammaArray = Helper.Helper.Instance.GetGammaArrayFromFile(_grayDepth, _isLowEffective);    //根据灰度级数和芯片高低有效性获取Gamma表
+            int[] hitPictureGammaArray = Helper.Instance.GetGammaArrayFromFile(_grayDepth, _isLowEffective);    //根据灰度级数和芯片高低有效性获取Gamma表
             uint[] whiteGrayArray;
             if (hitPictureGammaArray != null && hitPictureGammaArray.Length > 0)     //根据灰度级数和芯片高低有效性获取Gamma表
             {
@@ -436,7 +435,7 @@ namespace ImageQualityEngine.Collection
             if (!IsSupportExtendBit)
             {
                 //白色图片灰阶
-                whiteGrayArray = Helper.Helper.Instance.GetWhiteGrayFromFile(Path.Combine(ApplicationConstants.GrayGammaFilePath, "nGray_White.txt"));
+                whiteGrayArray = Helper.Instance.GetWhiteGrayFromFile(Path.Combine(ApplicationConstants.GrayGammaFilePath, "nGray_White.txt"));
             }
             CollectProgress?.Invoke(new ProcessDataModel { ProcessValue = _grayCollectTime + 2, ProcessMsg = ModeBase.GetLangStrEx("正在采集色温...", "img_GetClrTemping") });
 
@@ -955,7 +954,7 @@ namespace ImageQualityEngine.Collection
             
             // Unlike PrepareData, the table here is built from _isLowEffective and _maxGammaValue
             // instead of backup bytes 473, 93 and 94.
-            uint[] newGamma = Helper.Helper.Instance.Get22BitGammaTable(_isLowEffective, _maxGammaValue, grayDepth, gamma , maxGamma);
+            uint[] newGamma = Helper.Instance.Get22BitGammaTable(_isLowEffective, _maxGammaValue, grayDepth, gamma , maxGamma);
             if (newGamma != null)
             {
                 byte[] lowGammaBytes = new byte[newGamma.Length * 2];
@@ -1009,72 +1008,72 @@ namespace ImageQualityEngine.Collection
             if (_isSaveMeasureDataToFile)
             {
                 string whiteMeasureValuePath = Path.Combine(ApplicationConstants.FineGrayOutputFilePath, "WhiteData"+logNum, "WhiteBrightColorData" + caliNum + ".txt");          //白左上光枪采集值存储路径
-                Helper.Helper.Instance.SaveMeasureValuesToFile(whiteMeasureValuePath, _whiteMeasureList);     //保存光枪采集值到文件
+                Helper.Instance.SaveMeasureValuesToFile(whiteMeasureValuePath, _whiteMeasureList);     //保存光枪采集值到文件
 
                 if (_colorTemptureCompsention != null && _colorTemptureCompsention.FineGrayInfo != null)
                 {
                     //计算出来的Lighttarget 红色目标亮度
                     string redlighttarget = Path.Combine(ApplicationConstants.FineGrayOutputFilePath,"Output" + logNum, "Output_" + caliNum, "Red_Lum_Target.txt");
-                    Helper.Helper.Instance.SaveResultValuesToFile(redlighttarget, _colorTemptureCompsention.FineGrayInfo.Red_Lum_Target);
+                    Helper.Instance.SaveResultValuesToFile(redlighttarget, _colorTemptureCompsention.FineGrayInfo.Red_Lum_Target);
                     string greenlighttarget = Path.Combine(ApplicationConstants.FineGrayOutputFilePath, "Output" + logNum, "Output_" + caliNum, "Green_Lum_Target.txt");
-                    Helper.Helper.Instance.SaveResultValuesToFile(greenlighttarget, _colorTemptureCompsention.FineGrayInfo.Green_Lum_Target);
+                    Helper.Instance.SaveResultValuesToFile(greenlighttarget, _colorTemptureCompsention.FineGrayInfo.Green_Lum_Target);
                     string bluelighttarget = Path.Combine(ApplicationConstants.FineGrayOutputFilePath, "Output" + logNum, "Output_" + caliNum, "Blue_Lum_Target.txt");
-                    Helper.Helper.Instance.SaveResultValuesToFile(bluelighttarget, _colorTemptureCompsention.FineGrayInfo.Blue_Lum_Target);
+                    Helper.Instance.SaveResultValuesToFile(bluelighttarget, _colorTemptureCompsention.FineGrayInfo.Blue_Lum_Target);
 
                     string redExlighttarget = Path.Combine(ApplicationConstants.FineGrayOutputFilePath, "Output" + logNum, "Output_" + caliNum, "Red_Lum_ExtendTarget.txt");
-                    Helper.Helper.Instance.SaveResultValuesToFile(redExlighttarget, _colorTemptureCompsention.FineGrayInfo.Red_Lum_ExtendTarget);
+                    Helper.Instance.SaveResultValuesToFile(redExlighttarget, _colorTemptureCompsention.FineGrayInfo.Red_Lum_ExtendTarget);
                     string greenExlighttarget = Path.Combine(ApplicationConstants.FineGrayOutputFilePath, "Output" + logNum, "Output_" + caliNum, "Green_Lum_ExtendTarget.txt");
-                    Helper.Helper.Instance.SaveResultValuesToFile(greenExlighttarget, _colorTemptureCompsention.FineGrayInfo.Green_Lum_ExtendTarget);
+                    Helper.Instance.SaveResultValuesToFile(greenExlighttarget, _colorTemptureCompsention.FineGrayInfo.Green_Lum_ExtendTarget);
                     string blueExlighttarget = Path.Combine(ApplicationConstants.FineGrayOutputFilePath, "Output" + logNum, "Output_" + caliNum, "Blue_Lum_ExtendTarget.txt");
-                    Helper.Helper.Instance.SaveResultValuesToFile(blueExlighttarget, _colorTemptureCompsention.FineGrayInfo.Blue_Lum_ExtendTarget);
+                    Helper.Instance.SaveResultValuesToFile(blueExlighttarget, _colorTemptureCompsention.FineGrayInfo.Blue_Lum_ExtendTarget);
 
                     //计算出来的校正系数，Coefxx系列都是用于8 Bit的，
                     string Coefcalired22bit = Path.Combine(ApplicationConstants.FineGrayOutputFilePath, "Output" + logNum, "Output_" + caliNum, "Coef_Cali_Red22bit.txt");
-                    Helper.Helper.Instance.SaveResultValuesToFile(Coefcalired22bit, _colorTemptureCompsention.FineGrayInfo.Coef_Cali_Red22bit);
+                    Helper.Instance.SaveResultValuesToFile(Coefcalired22bit, _colorTemptureCompsention.FineGrayInfo.Coef_Cali_Red22bit);
                     string Coefcaligreen22bit = Path.Combine(ApplicationConstants.FineGrayOutputFilePath, "Output" + logNum, "Output_" + caliNum, "Coef_Cali_Green22bit.txt");
-                    Helper.Helper.Instance.SaveResultValuesToFile(Coefcaligreen22bit, _colorTemptureCompsention.FineGrayInfo.Coef_Cali_Green22bit);
+                    Helper.Instance.SaveResultValuesToFile(Coefcaligreen22bit, _colorTemptureCompsention.FineGrayInfo.Coef_Cali_Green22bit);
                     string Coefcaliblue22bit = Path.Combine(ApplicationConstants.FineGrayOutputFilePath, "Output" + logNum, "Output_" + caliNum, "Coef_Cali_Blue22bit.txt");
-                    Helper.Helper.Instance.SaveResultValuesToFile(Coefcaliblue22bit, _colorTemptureCompsention.FineGrayInfo.Coef_Cali_Blue22bit);
+                    Helper.Instance.SaveResultValuesToFile(Coefcaliblue22bit, _colorTemptureCompsention.FineGrayInfo.Coef_Cali_Blue22bit);
                     string Coefcalired = Path.Combine(ApplicationConstants.FineGrayOutputFilePath, "Output" + logNum, "Output_" + caliNum, "Coef_Cali_Red.txt");
-                    Helper.Helper.Instance.SaveResultValuesToFile(Coefcalired, _colorTemptureCompsention.FineGrayInfo.RGrayCoeffs);
+                    Helper.Instance.SaveResultValuesToFile(Coefcalired, _colorTemptureCompsention.FineGrayInfo.RGrayCoeffs);
                     string Coefcaligreen = Path.Combine(ApplicationConstants.FineGrayOutputFilePath, "Output" + logNum, "Output_" + caliNum, "Coef_Cali_Green.txt");
-                    Helper.Helper.Instance.SaveResultValuesToFile(Coefcaligreen, _colorTemptureCompsention.FineGrayInfo.GGrayCoeffs);
+                    Helper.Instance.SaveResultValuesToFile(Coefcaligreen, _colorTemptureCompsention.FineGrayInfo.GGrayCoeffs);
                     string Coefcaliblue = Path.Combine(ApplicationConstants.FineGrayOutputFilePath, "Output" + logNum, "Output_" + caliNum, "Coef_Cali_Blue.txt");
-                    Helper.Helper.Instance.SaveResultValuesToFile(Coefcaliblue, _colorTemptureCompsention.FineGrayInfo.BGrayCoeffs);
+                    Helper.Instance.SaveResultValuesToFile(Coefcaliblue, _colorTemptureCompsention.FineGrayInfo.BGrayCoeffs);
 
                     string orgmagbits = Path.Combine(ApplicationConstants.FineGrayOutputFilePath, "Output" + logNum, "Output_" + caliNum, "OrgMagbits.txt");
-                    Helper.Helper.Instance.SaveResultValuesToFile(orgmagbits, _colorTemptureCompsention.FineGrayInfo.OrgMagbits);
+                    Helper.Instance.SaveResultValuesToFile(orgmagbits, _colorTemptureCompsention.FineGrayInfo.OrgMagbits);
 
                     string caliLUTSubSecMagBits = Path.Combine(ApplicationConstants.FineGrayOutputFilePath, "Output" + logNum, "Output_" + caliNum, "CaliLUTSubSecMagBits.txt");
-                    Helper.Helper.Instance.SaveResultValuesToFile(caliLUTSubSecMagBits, _colorTemptureCompsention.FineGrayInfo.Magnitudes);
+                    Helper.Instance.SaveResultValuesToFile(caliLUTSubSecMagBits, _colorTemptureCompsention.FineGrayInfo.Magnitudes);
 
                     string RGray24bitCoeff = Path.Combine(ApplicationConstants.FineGrayOutputFilePath, "Output" + logNum, "Output_" + caliNum, "RGray24bitCoeffs.txt");
-                    Helper.Helper.Instance.SaveResultValuesToFile(RGray24bitCoeff, _colorTemptureCompsention.FineGrayInfo.RGray24bitCoeffs);
+                    Helper.Instance.SaveResultValuesToFile(RGray24bitCoeff, _colorTemptureCompsention.FineGrayInfo.RGray24bitCoeffs);
 
                     string GGray24bitCoeff = Path.Combine(ApplicationConstants.FineGrayOutputFilePath, "Output" + logNum, "Output_" + caliNum, "GGray24bitCoeffs.txt");
-                    Helper.Helper.Instance.SaveResultValuesToFile(GGray24bitCoeff, _colorTemptureCompsention.FineGrayInfo.GGray24bitCoeffs);
+                    Helper.Instance.SaveResultValuesToFile(GGray24bitCoeff, _colorTemptureCompsention.FineGrayInfo.GGray24bitCoeffs);
 
                     string BGray24bitCoeff = Path.Combine(ApplicationConstants.FineGrayOutputFilePath, "Output" + logNum, "Output_" + caliNum, "BGray24bitCoeffs.txt");
-                    Helper.Helper.Instance.SaveResultValuesToFile(BGray24bitCoeff, _colorTemptureCompsention.FineGrayInfo.BGray24bitCoeffs);
+                    Helper.Instance.SaveResultValuesToFile(BGray24bitCoeff, _colorTemptureCompsention.FineGrayInfo.BGray24bitCoeffs);
                     string Magnitudes24bit = Path.Combine(ApplicationConstants.FineGrayOutputFilePath, "Output" + logNum, "Output_" + caliNum, "Magnitudes24bit.txt");
-                    Helper.Helper.Instance.SaveResultValuesToFile(Magnitudes24bit, _colorTemptureCompsention.FineGrayInfo.Magnitudes24bit);
+                    Helper.Instance.SaveResultValuesToFile(Magnitudes24bit, _colorTemptureCompsention.FineGrayInfo.Magnitudes24bit);
 
                     string Pwm_LutR = Path.Combine(ApplicationConstants.FineGrayOutputFilePath, "Output" + logNum, "Output_" + caliNum, "Pwm_LutR.txt");
-                    Helper.Helper.Instance.SaveResultValuesToFile(Pwm_LutR, _colorTemptureCompsention.FineGrayInfo.Pwm_LutR);
+                    Helper.Instance.SaveResultValuesToFile(Pwm_LutR, _colorTemptureCompsention.FineGrayInfo.Pwm_LutR);
                     string Pwm_LutG = Path.Combine(ApplicationConstants.FineGrayOutputFilePath, "Output" + logNum, "Output_" + caliNum, "Pwm_LutG.txt");
-                    Helper.Helper.Instance.SaveResultValuesToFile(Pwm_LutG, _colorTemptureCompsention.FineGrayInfo.Pwm_LutG);
+                    Helper.Instance.SaveResultValuesToFile(Pwm_LutG, _colorTemptureCompsention.FineGrayInfo.Pwm_LutG);
                     string Pwm_LutB = Path.Combine(ApplicationConstants.FineGrayOutputFilePath, "Output" + logNum, "Output_" + caliNum, "Pwm_LutB.txt");
-                    Helper.Helper.Instance.SaveResultValuesToFile(Pwm_LutB, _colorTemptureCompsention.FineGrayInfo.Pwm_LutB);
+                    Helper.Instance.SaveResultValuesToFile(Pwm_LutB, _colorTemptureCompsention.FineGrayInfo.Pwm_LutB);
                     string Quantilize_Model = Path.Combine(ApplicationConstants.FineGrayOutputFilePath, "Output" + logNum, "Output_" + caliNum, "Quantilize_Model.txt");
-                    Helper.Helper.Instance.SaveResultValuesToFile(Quantilize_Model, _colorTemptureCompsention.FineGrayInfo.Quantilize_Model);
+                    Helper.Instance.SaveResultValuesToFile(Quantilize_Model, _colorTemptureCompsention.FineGrayInfo.Quantilize_Model);
                     string Lute_white = Path.Combine(ApplicationConstants.FineGrayOutputFilePath, "Output" + logNum, "Output_" + caliNum, "Lute_white.txt");
-                    Helper.Helper.Instance.SaveResultValuesToFile(Lute_white, _colorTemptureCompsention.FineGrayInfo.Lute_white);
+                    Helper.Instance.SaveResultValuesToFile(Lute_white, _colorTemptureCompsention.FineGrayInfo.Lute_white);
                     string Lute_white_index = Path.Combine(ApplicationConstants.FineGrayOutputFilePath, "Output" + logNum, "Output_" + caliNum, "Lute_white_index.txt");
-                    Helper.Helper.Instance.SaveResultValuesToFile(Lute_white_index, _colorTemptureCompsention.FineGrayInfo.Lute_white_index);
+                    Helper.Instance.SaveResultValuesToFile(Lute_white_index, _colorTemptureCompsention.FineGrayInfo.Lute_white_index);
                     string LutWhiteLength = Path.Combine(ApplicationConstants.FineGrayOutputFilePath, "Output" + logNum, "Output_" + caliNum, "LutWhiteLength.txt");
-                    Helper.Helper.Instance.SaveResultValuesToFile(LutWhiteLength, _colorTemptureCompsention.FineGrayInfo.LutWhiteLength);
+                    Helper.Instance.SaveResultValuesToFile(LutWhiteLength, _colorTemptureCompsention.FineGrayInfo.LutWhiteLength);
                     string GammaBitMax = Path.Combine(ApplicationConstants.FineGrayOutputFilePath, "Output" + logNum, "Output_" + caliNum, "GammaBitMax.txt");
-                    Helper.Helper.Instance.SaveResultValuesToFile(GammaBitMax, _colorTemptureCompsention.FineGrayInfo.GammaBitMax);
+                    Helper.Instance.SaveResultValuesToFile(GammaBitMax, _colorTemptureCompsention.FineGrayInfo.GammaBitMax);
 
                 }
             }
@@ -1106,7 +1105,7 @@ namespace ImageQualityEngine.Collection
                          string.Format("采集的灰阶次数为：{0}", _hitPictureGammaArray.Length),
                          string.Format("红绿蓝灰度采集的Gamma表为：{0}", gammaStr)
                     };
-                    Helper.Helper.Instance.SaveResultValuesToFile(Path.Combine(ApplicationConstants.FineGrayOutputFilePath, "ColorTempture_Collect_Config.txt"), RecordStr);
+                    Helper.Instance.SaveResultValuesToFile(Path.Combine(ApplicationConstants.FineGrayOutputFilePath, "ColorTempture_Collect_Config.txt"), RecordStr);
                 }
             }
             catch (Exception ex)

@@ -8,12 +8,11 @@ using Common.Log;
 using Common.Params;
 using Controls.MessageBox;
 using ImageQuality;
-using ImageQualityEngine.Helper;
-using LangResource;
 using Nova.DMLayer.Common;
 using Nova.DMLayer.Object.Model;
 using Nova.SampleFrameWork.Utilities;
 using ProtocalLibComomon;
+using IQLinkCommond = ProtocalLibComomon.PackageResult;
 using BRARARIO.ControllerMode.Equipment;
 using System;
 using System.Collections.Generic;
@@ -685,22 +684,22 @@ namespace ImageQualityEngine.Collection
                         Lum = lED_Parameters.bluedata[j * 3 + 2]
                     });
                 }
-                Helper.ColorTempretureCompensationCollectHelper.Instance.SaveMeasureValuesToFile(Path.Combine(ApplicationConstants.FineGraySpeedUpOutputFilePath + $"\\W{folderIndex}\\Data{i}\\RedBrightColorData.txt"), RedBrightColorData);
-                Helper.ColorTempretureCompensationCollectHelper.Instance.SaveMeasureValuesToFile(Path.Combine(ApplicationConstants.FineGraySpeedUpOutputFilePath + $"\\W{folderIndex}\\Data{i}\\GreenBrightColorData.txt"), GreenBrightColorData);
-                Helper.ColorTempretureCompensationCollectHelper.Instance.SaveMeasureValuesToFile(Path.Combine(ApplicationConstants.FineGraySpeedUpOutputFilePath + $"\\W{folderIndex}\\Data{i}\\BlueBrightColorData.txt"), BlueBrightColorData);
+                Helper.Instance.SaveMeasureValuesToFile(Path.Combine(ApplicationConstants.FineGraySpeedUpOutputFilePath + $"\\W{folderIndex}\\Data{i}\\RedBrightColorData.txt"), RedBrightColorData);
+                Helper.Instance.SaveMeasureValuesToFile(Path.Combine(ApplicationConstants.FineGraySpeedUpOutputFilePath + $"\\W{folderIndex}\\Data{i}\\GreenBrightColorData.txt"), GreenBrightColorData);
+                Helper.Instance.SaveMeasureValuesToFile(Path.Combine(ApplicationConstants.FineGraySpeedUpOutputFilePath + $"\\W{folderIndex}\\Data{i}\\BlueBrightColorData.txt"), BlueBrightColorData);
 
 
 
-                Helper.ColorTempretureCompensationCollectHelper.Instance.WriteMeasureValueToCSVFile(Path.Combine(ApplicationConstants.FineGraySpeedUpOutputFilePath + $"\\W{folderIndex}\\Data{i}\\RedBrightColorData.csv"), RedBrightColorData);
-                Helper.ColorTempretureCompensationCollectHelper.Instance.WriteMeasureValueToCSVFile(Path.Combine(ApplicationConstants.FineGraySpeedUpOutputFilePath + $"\\W{folderIndex}\\Data{i}\\GreenBrightColorData.csv"), GreenBrightColorData);
-                Helper.ColorTempretureCompensationCollectHelper.Instance.WriteMeasureValueToCSVFile(Path.Combine(ApplicationConstants.FineGraySpeedUpOutputFilePath + $"\\W{folderIndex}\\Data{i}\\BlueBrightColorData.csv"), BlueBrightColorData);
+                Helper.Instance.WriteMeasureValueToCSVFile(Path.Combine(ApplicationConstants.FineGraySpeedUpOutputFilePath + $"\\W{folderIndex}\\Data{i}\\RedBrightColorData.csv"), RedBrightColorData);
+                Helper.Instance.WriteMeasureValueToCSVFile(Path.Combine(ApplicationConstants.FineGraySpeedUpOutputFilePath + $"\\W{folderIndex}\\Data{i}\\GreenBrightColorData.csv"), GreenBrightColorData);
+                Helper.Instance.WriteMeasureValueToCSVFile(Path.Combine(ApplicationConstants.FineGraySpeedUpOutputFilePath + $"\\W{folderIndex}\\Data{i}\\BlueBrightColorData.csv"), BlueBrightColorData);
 
-                ColorTempretureCompensationCollectHelper.Instance.SaveResultValuesToFile(Path.Combine(ApplicationConstants.FineGraySpeedUpOutputFilePath + $"\\W{folderIndex}\\Data{i}\\Red_Lum_Targe.txt"), lED_Parameters.redlumtarget);
-                ColorTempretureCompensationCollectHelper.Instance.SaveResultValuesToFile(Path.Combine(ApplicationConstants.FineGraySpeedUpOutputFilePath + $"\\W{folderIndex}\\Data{i}\\Green_Lum_Targe.txt"), lED_Parameters.greenlumtarget);
-                ColorTempretureCompensationCollectHelper.Instance.SaveResultValuesToFile(Path.Combine(ApplicationConstants.FineGraySpeedUpOutputFilePath + $"\\W{folderIndex}\\Data{i}\\Blue_Lum_Targe.txt"), lED_Parameters.bluelumtarget);
-                ColorTempretureCompensationCollectHelper.Instance.SaveResultValuesToFile(Path.Combine(ApplicationConstants.FineGraySpeedUpOutputFilePath + $"\\W{folderIndex}\\Data{i}\\Coef_Cali_Red22bit.txt"), lED_Parameters.coefcalired22bit);
-                ColorTempretureCompensationCollectHelper.Instance.SaveResultValuesToFile(Path.Combine(ApplicationConstants.FineGraySpeedUpOutputFilePath + $"\\W{folderIndex}\\Data{i}\\Coef_Cali_Green22bit.txt"), lED_Parameters.coefcaligreen22bit);
-                ColorTempretureCompensationCollectHelper.Instance.SaveResultValuesToFile(Path.Combine(ApplicationConstants.FineGraySpeedUpOutputFilePath + $"\\W{folderIndex}\\Data{i}\\Coef_Cali_Blue22bit.txt"), lED_Parameters.coefcaliblue22bit);
+                Helper.Instance.SaveResultValuesToFile(Path.Combine(ApplicationConstants.FineGraySpeedUpOutputFilePath + $"\\W{folderIndex}\\Data{i}\\Red_Lum_Targe.txt"), lED_Parameters.redlumtarget);
+                Helper.Instance.SaveResultValuesToFile(Path.Combine(ApplicationConstants.FineGraySpeedUpOutputFilePath + $"\\W{folderIndex}\\Data{i}\\Green_Lum_Targe.txt"), lED_Parameters.greenlumtarget);
+                Helper.Instance.SaveResultValuesToFile(Path.Combine(ApplicationConstants.FineGraySpeedUpOutputFilePath + $"\\W{folderIndex}\\Data{i}\\Blue_Lum_Targe.txt"), lED_Parameters.bluelumtarget);
+                Helper.Instance.SaveResultValuesToFile(Path.Combine(ApplicationConstants.FineGraySpeedUpOutputFilePath + $"\\W{folderIndex}\\Data{i}\\Coef_Cali_Red22bit.txt"), lED_Parameters.coefcalired22bit);
+                Helper.Instance.SaveResultValuesToFile(Path.Combine(ApplicationConstants.FineGraySpeedUpOutputFilePath + $"\\W{folderIndex}\\Data{i}\\Coef_Cali_Green22bit.txt"), lED_Parameters.coefcaligreen22bit);
+                Helper.Instance.SaveResultValuesToFile(Path.Combine(ApplicationConstants.FineGraySpeedUpOutputFilePath + $"\\W{folderIndex}\\Data{i}\\Coef_Cali_Blue22bit.txt"), lED_Parameters.coefcaliblue22bit);
                 FileHelper.WriteFile(Path.Combine(ApplicationConstants.FineGraySpeedUpOutputFilePath + $"\\W{folderIndex}\\Data{i}\\Coef_Cali_Red.txt"), String.Join(" ", lED_Parameters.coefcalired.Select(x => x.ToString()).ToArray()));
                 FileHelper.WriteFile(Path.Combine(ApplicationConstants.FineGraySpeedUpOutputFilePath + $"\\W{folderIndex}\\Data{i}\\Coef_Cali_Green.txt"), String.Join(" ", lED_Parameters.coefcaligreen.Select(x => x.ToString()).ToArray()));
                 FileHelper.WriteFile(Path.Combine(ApplicationConstants.FineGraySpeedUpOutputFilePath + $"\\W{folderIndex}\\Data{i}\\Coef_Cali_Blue.txt"), String.Join(" ", lED_Parameters.coefcaliblue.Select(x => x.ToString()).ToArray()));

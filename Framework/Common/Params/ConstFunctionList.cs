@@ -20,6 +20,13 @@ namespace Common.Params
 
         public bool IsSupport18BitV2 { get; set; }
 
+        public bool IsSupport24BitLink { get; set; }
+
+        /// <summary>
+        /// The image link chosen for a collection (an ImageLink value).
+        /// </summary>
+        public int SelectBitLink { get; set; }
+
         public bool IsMutiFreDecodeParam { get; set; }
 
         public bool IsBPDataGroupExtend { get; set; }

@@ -42,6 +42,18 @@ namespace Common.Params
         public bool IsCabinetTool { get; set; }
 
         /// <summary>
+        /// Correction is forced on when a collection restores the correction switch.
+        /// </summary>
+        public bool IsForceAdjust { get; set; }
+
+        /// <summary>
+        /// Where the scan-CBB gray coefficients and magnitudes go.
+        /// </summary>
+        public uint GrayCoefficientCBBAddr { get; set; }
+
+        public uint GrayMagnitudeCBBAddr { get; set; }
+
+        /// <summary>
         /// The frame rate the selected controller reports.
         /// </summary>
         public double CurrentFrame { get; set; }

@@ -33,6 +33,11 @@ namespace Controls.MessageBox
             System.Windows.MessageBox.Show(text, string.Empty, MessageBoxButton.OK, ToImage(image));
         }
 
+        public static void ShowError(string text)
+        {
+            Show(text, NovaMessageBoxImage.Error);
+        }
+
         /// <summary>
         /// Asks the user to choose between two answers; 0 for the first, 1 for the second.
         /// </summary>

@@ -2,7 +2,9 @@
 // in-memory card that keeps every byte written at its address and answers a read with the bytes
 // it holds from that address on, so a read past what was written comes back short. A bin page
 // (BinOperate.GetBinPage) is replayed write by write. With Connected false the card answers
-// nothing, as an unplugged card does. Waits asked by the packages are not slept.
+// nothing, as an unplugged card does. Waits asked by the packages are not slept. Shown a colour
+// frame (ImageQualityCommand.ColorFrameAddr), it reports the lit colours in capability bytes
+// 371-373, as the image-quality collections wait for.
 using System;
 using System.Collections.Generic;
 using BRARARIO.ControllerMode.Equipment;
@@ -25,6 +27,10 @@ namespace StandIns
             }
             var request = (PackageRequestV3)package;
             Write(request.ScanboardAddr, request.DataThree ?? new byte[0]);
+            if (request.ScanboardAddr == ImageQuality.ImageQualityCommand.ColorFrameAddr && request.DataThree?.Length > 0)
+            {
+                ShowColorFrame(request.DataThree[0]);
+            }
             return PackageResult.Success;
         }
 
@@ -74,6 +80,20 @@ namespace StandIns
                 data.Add(value);
             }
             return new PackageReadResult { State = PackageResult.Success, Data = data.ToArray() };
+        }
+
+        /// <summary>
+        /// The card shows a colour frame (1 red, 2 green, 3 blue, 4 white) and reports it in
+        /// bytes 371-373 of its capability block: 0xFF for each colour lit.
+        /// </summary>
+        private void ShowColorFrame(byte color)
+        {
+            var flags = new byte[3];
+            for (int i = 0; i < 3; i++)
+            {
+                flags[i] = (byte)(color == i + 1 || color == 4 ? 0xFF : 0);
+            }
+            Write(Nova.SILayer.CommunicationProtocol.ThirdGenerationAddressMappingScanBoard.ScannerCapabilityParamAddr + 371, flags);
         }
 
         private void Write(uint address, byte[] data)

@@ -17,6 +17,18 @@ namespace Nova.DMLayer.Common
         public static readonly string TEMP_FOLDER = Path.Combine(AppFolder, "Temp") + Path.DirectorySeparatorChar;
 
         /// <summary>
+        /// Where the fine-gray and colour-temperature collections write their measurement and
+        /// result files, when the setting IsSaveMeasureDataToFile asks for them.
+        /// </summary>
+        public static readonly string FineGrayOutputFilePath = Path.Combine(AppFolder, "FineGrayOutput");
+        public static readonly string FineGraySpeedUpOutputFilePath = Path.Combine(AppFolder, "FineGraySpeedUpOutput");
+
+        /// <summary>
+        /// The gray tables the collections show (gamma arrays, nGray_White.txt).
+        /// </summary>
+        public static readonly string GrayGammaFilePath = Path.Combine(AppFolder, "Resource", "GrayGamma");
+
+        /// <summary>
         /// Where imported program packages are unpacked, one folder each.
         /// </summary>
         public static readonly string PROGRAM_IMPORT_FOLDER = Path.Combine(AppFolder, "Temp", "ProgramImport");

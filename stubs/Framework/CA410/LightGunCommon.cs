@@ -1,0 +1,139 @@
+// Stand-in for the colour meter (CA-410 "light gun"), a device outside the program: it measures
+// the simulated screen, i.e. the receiver card behind SendScanBoardParameters.Instance.Accessor.
+// It reads back from the card what the engine last wrote (self-test frame colour, the gray shown
+// on R/G/B, global and RGB brightness, correction switch) and computes x, y and luminance from a
+// fixed set of primaries, adding the three channels in XYZ; a gray level lights its LEDs a
+// little below linear in the gray code (level to the power 1.1). A card that does not answer,
+// or Connected false, gives no reading.
+using System;
+using ImageQuality;
+using Nova.SILayer.CommunicationProtocol;
+using ProtocalLibComomon;
+using ScanBoardAccessor;
+using ThirdGenProtocolLib;
+
+namespace CA410
+{
+    public class LightGunCommon
+    {
+        public static LightGunCommon Instance
+        {
+            get { return Singleton.NormalSingleton<LightGunCommon>.Instance; }
+        }
+
+        public ILingtGunable LightGunCommand { get; } = new SimulatedScreenMeter();
+
+        /// <summary>
+        /// The frame rate the meter syncs to; the simulated screen does not flicker.
+        /// </summary>
+        public float Hz { get; private set; }
+
+        public bool SwitchHz(float hz)
+        {
+            if (!LightGunCommand.IsConnected)
+            {
+                return false;
+            }
+            Hz = hz;
+            return true;
+        }
+    }
+
+    public class SimulatedScreenMeter : ILingtGunable
+    {
+        /// <summary>
+        /// x, y and full luminance (cd/m²) of the red, green and blue LEDs.
+        /// </summary>
+        public static readonly double[][] Primaries =
+        {
+            new[] { 0.690, 0.305, 180.0 },
+            new[] { 0.170, 0.720, 560.0 },
+            new[] { 0.135, 0.060, 60.0 },
+        };
+
+        /// <summary>
+        /// The share of light left when correction is on.
+        /// </summary>
+        public const double CorrectionLoss = 0.9;
+
+        /// <summary>
+        /// Light out of a gray level: (level / top) to this power.
+        /// </summary>
+        public const double ScreenGamma = 1.1;
+
+        public bool Connected { get; set; } = true;
+
+        public bool IsConnected
+        {
+            get { return Connected; }
+        }
+
+        public bool Read(out Tuple<double, double, double> xyLum)
+        {
+            xyLum = null;
+            var capability = ReadCard(ThirdGenerationAddressMappingScanBoard.ScannerCapabilityParamAddr, 512);
+            if (!Connected || capability == null)
+            {
+                return false;
+            }
+            var levels = ChannelLevels(capability);
+            double global = Brightness(capability, 1, 486);
+            var correction = ReadCard(ImageQualityCommand.CorrectionSwitchAddr, 1);
+            double loss = correction != null && (correction[0] & 0x03) != 0 ? CorrectionLoss : 1.0;
+            double sumX = 0, sumY = 0, sumZ = 0;
+            for (int c = 0; c < 3; c++)
+            {
+                double lum = Primaries[c][2] * levels[c] * global * Brightness(capability, 2 + c, 483 + c) * loss;
+                double x = Primaries[c][0], y = Primaries[c][1];
+                sumX += lum * x / y;
+                sumY += lum;
+                sumZ += lum * (1 - x - y) / y;
+            }
+            double total = sumX + sumY + sumZ;
+            xyLum = total > 0 ? new Tuple<double, double, double>(sumX / total, sumY / total, sumY) : new Tuple<double, double, double>(0, 0, 0);
+            return true;
+        }
+
+        /// <summary>
+        /// How far each channel is lit (0..1): in self-test mode 11 the colour frame at full
+        /// level, otherwise the gray shown on each channel over the gray depth's range, to the
+        /// power of the LEDs' gamma.
+        /// </summary>
+        private static double[] ChannelLevels(byte[] capability)
+        {
+            var levels = new double[3];
+            if (capability[ImageQualityCommand.SelfTestModeAddr - ThirdGenerationAddressMappingScanBoard.ScannerCapabilityParamAddr] == 11)
+            {
+                int color = capability[ImageQualityCommand.ColorFrameAddr - ThirdGenerationAddressMappingScanBoard.ScannerCapabilityParamAddr];
+                for (int c = 0; c < 3; c++)
+                {
+                    levels[c] = color == c + 1 || color == 4 ? 1 : 0;
+                }
+                return levels;
+            }
+            int offset = (int)(ImageQualityCommand.ScreenGrayAddr - ThirdGenerationAddressMappingScanBoard.ScannerCapabilityParamAddr);
+            int depth = capability[ImageQualityCommand.GrayDepthAddr - ThirdGenerationAddressMappingScanBoard.ScannerCapabilityParamAddr] & 0x7F;
+            double max = (1 << Math.Max(8, Math.Min(depth, 22))) - 1;
+            for (int c = 0; c < 3; c++)
+            {
+                levels[c] = Math.Pow(Math.Min(1, BitConverter.ToUInt16(capability, offset + c * 2) / max), ScreenGamma);
+            }
+            return levels;
+        }
+
+        /// <summary>
+        /// A 12-bit brightness (4095 full) stored as value &lt;&lt; 4, high and low bytes apart.
+        /// </summary>
+        private static double Brightness(byte[] capability, int high, int low)
+        {
+            return (((capability[high] << 8) | capability[low]) >> 4) / 4095.0;
+        }
+
+        private static byte[] ReadCard(uint address, int length)
+        {
+            var accessor = SendScanBoardParameters.Instance.Accessor;
+            var result = accessor?.ReadData(new PackageRequestV3 { ScanboardAddr = address, Length = length }, true);
+            return result != null && result.State == PackageResult.Success && result.Data != null && result.Data.Length == length ? result.Data : null;
+        }
+    }
+}
