@@ -8,10 +8,16 @@
  *  - ICCGamutCoverge: the overlap of the two gamut triangles in xy, as shares of each;
  *  - colour temperature <-> xy: McCamy's formula and the Kim et al. Planckian-locus spline;
  *  - the RGB luminances that mix to a given temperature's white, and the white of an RGB mix.
+ *  - the fast colour-temperature rounds (ColTemCom*, behind the engine's FineGrayDLL_SpeedUp):
+ *    white grays to measure, and per measured white the R, G and B gains that move it to the
+ *    target white at the same luminance (from the primaries fine gray measured), applied to
+ *    the coefficients of the nearest fine-gray level; grays within the allowed error leave
+ *    the list, so an empty list ends the rounds.
  * Functions that return a double return 0 on success and -1 when the inputs have no answer.
  * Built by stubs/Native/Native.csproj into ColorManager.dll.so beside the assemblies.
  */
 #include <math.h>
+#include <stdlib.h>
 
 typedef struct { double Red_x, Red_y, Green_x, Green_y, Blue_x, Blue_y; } ColorGamutPARM;
 typedef struct { double L, x, y; } OnePointLxy;
@@ -181,4 +187,149 @@ void RGBCxCyToWhiteCxCy(double rl, double rx, double ry, double gl, double gx, d
     *whiteLum = Y;
     *whiteX = s > 0 ? X / s : 0;
     *whiteY = s > 0 ? Y / s : 0;
+}
+
+/* The engine's LED_parameters (014 DataStructures.cs), field for field. */
+typedef struct {
+    int ngrayLevel, lowmidhigh, lowngrayuniformity_r, lowngrayuniformity_g, lowngrayuniformity_b;
+    double visualrefreshrate, fieldfrequency;
+    int gammaMax, steplength;
+    int standerlut[1500];
+    int standerlutsize;
+    int standerlutwhite[1021];
+    int standerlutwhitesize;
+    int coef22bit[3][2048];
+    int coef[3][2048];
+    int CaliLUTSubSecMagBits[9];
+    double data[3][4500];
+    double lumtarget[3][1021];
+    int coef24Bit[3][2048];
+    int CaliLUTSubSecMagBits24Bit[21];
+    int Pwm_Lut[3][192];
+    double lumExtendtarget[3][2048];
+} LED_parameters;
+
+#define WHITE_TOP 1020
+#define GRADIENT_STEPS 16
+
+static void gradient(int bottom, int top, int *bind, int *size)
+{
+    int n = 0;
+    if (bottom < 0) bottom = 0;
+    if (top > WHITE_TOP) top = WHITE_TOP;
+    for (int i = 0; i <= GRADIENT_STEPS && bottom <= top; i++)
+    {
+        int index = bottom + (top - bottom) * i / GRADIENT_STEPS;
+        if (n == 0 || bind[n - 1] != index) bind[n++] = index;
+    }
+    *size = n;
+}
+
+void ColTemComGetBindnGray(int startIndex, int *bind, int *size)
+{
+    gradient(startIndex, WHITE_TOP, bind, size);
+}
+
+void ColTemComGenerator(int bottom, int top, int *bind, int *size)
+{
+    gradient(bottom, top, bind, size);
+}
+
+/* Below startIndex the white keeps the fine-gray coefficients; a top coefficient that jumps by
+ * more than a quarter from the one below takes that one's value. */
+void ColTemComRepair(LED_parameters *screen, const LED_parameters *fineGray, int startIndex)
+{
+    int n = screen->standerlutsize;
+    for (int c = 0; c < 3; c++)
+    {
+        for (int i = 0; i < startIndex && i < n && i < 1024; i++)
+        {
+            screen->coef22bit[c][i] = fineGray->coef22bit[c][i];
+            screen->coef[c][2 * i] = fineGray->coef[c][2 * i];
+            screen->coef[c][2 * i + 1] = fineGray->coef[c][2 * i + 1];
+        }
+        if (n >= 2 && n <= 1024 && fabs((double)screen->coef22bit[c][n - 1] - screen->coef22bit[c][n - 2]) > 0.25 * screen->coef22bit[c][n - 2])
+        {
+            screen->coef22bit[c][n - 1] = screen->coef22bit[c][n - 2];
+            screen->coef[c][2 * n - 2] = screen->coef[c][2 * n - 4];
+            screen->coef[c][2 * n - 1] = screen->coef[c][2 * n - 3];
+        }
+    }
+}
+
+/* The fine-gray level whose gray is nearest a white gray. */
+static int nearest_level(const LED_parameters *screen, int gray)
+{
+    int best = 0;
+    for (int i = 1; i < screen->standerlutsize && i < 1024; i++)
+        if (abs(screen->standerlut[i] - gray) < abs(screen->standerlut[best] - gray)) best = i;
+    return best;
+}
+
+/* R, G, B luminances mixing to (x, y, lum) with the primaries fine gray measured at its top. */
+static int channel_lums(const LED_parameters *screen, double x, double y, double lum, double *out)
+{
+    int top = screen->standerlutsize - 1;
+    double m[9], inv[9], v[3];
+    if (top < 0 || y <= 0) return -1;
+    for (int c = 0; c < 3; c++)
+    {
+        double px = screen->data[c][top * 3], py = screen->data[c][top * 3 + 1];
+        if (py <= 0) return -1;
+        m[c] = px / py;
+        m[3 + c] = 1;
+        m[6 + c] = (1 - px - py) / py;
+    }
+    if (invert3(m, inv)) return -1;
+    xyY_to_XYZ(x, y, lum, v);
+    for (int i = 0; i < 3; i++)
+        out[i] = inv[i * 3] * v[0] + inv[i * 3 + 1] * v[1] + inv[i * 3 + 2] * v[2];
+    return 0;
+}
+
+/* One round over the measured whites; keep decides which grays stay in the list. */
+static void round_whites(LED_parameters *screen, const double *whitePoint, int *bind, int *size, const double *measures,
+    double judgeX, double judgeY, double judgeZ, int keepAll, int lowGray, int dropLowGray)
+{
+    int kept = 0;
+    for (int j = 0; j < *size; j++)
+    {
+        const double *m = measures + j * 3;
+        double now[3], want[3], mv[3], tv[3];
+        int white = bind[j];
+        if (m[1] <= 0 || channel_lums(screen, m[0], m[1], m[2], now) || channel_lums(screen, whitePoint[0], whitePoint[1], m[2], want))
+            continue;
+        xyY_to_XYZ(m[0], m[1], m[2], mv);
+        xyY_to_XYZ(whitePoint[0], whitePoint[1], m[2], tv);
+        int level = nearest_level(screen, screen->standerlutwhite[white]);
+        for (int c = 0; c < 3; c++)
+        {
+            double gain = now[c] > 0 && want[c] > 0 ? want[c] / now[c] : 1;
+            int coefficient = (int)lround(screen->coef22bit[c][level] * gain);
+            int cut = coefficient < 0 ? 0 : coefficient > 65535 ? 65535 : coefficient;
+            screen->coef22bit[c][level] = coefficient;
+            screen->coef[c][2 * level] = cut & 0xFF;
+            screen->coef[c][2 * level + 1] = cut >> 8;
+            if (white <= WHITE_TOP) screen->lumtarget[c][white] = want[c];
+        }
+        int inError = fabs(mv[0] - tv[0]) > judgeX * tv[0] || fabs(mv[1] - tv[1]) > judgeY * tv[1] || fabs(mv[2] - tv[2]) > judgeZ * tv[2];
+        if (keepAll || (inError && !(dropLowGray && white < lowGray)))
+            bind[kept++] = white;
+    }
+    *size = kept;
+}
+
+void ColTemComPreColTemCom(LED_parameters *screen, int isOverWriteWhite, const double *whitePoint, const double *whitePeak, int caliNum,
+    int *bind, int *size, const int *firstBind, int firstSize, int reserved, const double *measures, int measuresLength,
+    double judgeX, double judgeY, double judgeZ)
+{
+    if (measuresLength < *size * 3) *size = measuresLength / 3;
+    round_whites(screen, whitePoint, bind, size, measures, judgeX, judgeY, judgeZ, 1, 0, 0);
+}
+
+void ColTemComColTemCom(LED_parameters *screen, int isOverWriteWhite, const double *whitePoint, double judgeX, double judgeY, double judgeZ,
+    int bottom, int top, int lowGrayPassTime, int lowGray, const int *bind2, int bind2Size, const double *whitePeak, int caliNum,
+    int *bind, int *size, const double *measures)
+{
+    round_whites(screen, whitePoint, bind, size, measures, judgeX, judgeY, judgeZ, 0, lowGray, caliNum + 1 >= lowGrayPassTime);
 }
