@@ -845,10 +845,8 @@ namespace ImageQualityEngine.Collection
             }
             //如果暂停则一直阻塞
             CheckCollectStatus();
-            // The null check on TargetColorGamnut happens before it is overwritten from the LED
-            // gamut below. A null target therefore blocks the upload even though it would be
-            // replaced.
-            if (this._colorGamutInfo == null || this._colorGamutInfo.TargetColorGamnut == null || this._colorGamutInfo.LEDColorGamnut == null)
+            // The target is not checked: it is replaced from the LED gamut below.
+            if (this._colorGamutInfo == null || this._colorGamutInfo.LEDColorGamnut == null)
             {
                 return false;
             }
