@@ -54,7 +54,7 @@ namespace ImageQualityEngine.Collection
         /// Moves white towards the target white point (ColorCoordinateSet): for each white
         /// measurement, the R, G and B luminances of the measured white and of a white of the
         /// same luminance at the target give each colour's gain (from the primaries measured by
-        /// fine gray); the coefficients of the matching levels take the gain to the power
+        /// fine gray); each level's coefficients take the mean gain of its whites to the power
         /// CaliStep.
         /// </summary>
         public static bool ColorTemptureCompsentionExtendBit(ref ColorTemptureCompsention compsention, int[] gammaArray, ImageLink link, int grayDepth, bool isLowEffective)
@@ -70,21 +70,32 @@ namespace ImageQualityEngine.Collection
             int levels = info.RMeasure.Length;
             double step = compsention.CaliStep > 0 ? compsention.CaliStep : 1;
             var targets = new[] { new double[white.Count], new double[white.Count], new double[white.Count] };
+            // Each level takes the mean gain of the whites that fall on it.
+            var gains = new double[3, levels];
+            var counts = new int[levels];
             for (int j = 0; j < white.Count; j++)
             {
                 var measured = ChannelLuminances(primaries, white[j].X, white[j].Y, white[j].Lum);
                 var wanted = ChannelLuminances(primaries, compsention.ColorCoordinateSet[0], compsention.ColorCoordinateSet[1], white[j].Lum);
                 if (measured == null || wanted == null)
                 {
-                    return false;
+                    // A white that gives no light (the black level) has no colour to correct.
+                    continue;
                 }
                 int level = Math.Min(levels - 1, j * levels / white.Count);
+                counts[level]++;
                 for (int c = 0; c < 3; c++)
                 {
                     targets[c][j] = wanted[c];
-                    double gain = measured[c] > 0 && wanted[c] > 0 ? Math.Pow(wanted[c] / measured[c], step) : 1;
-                    int coefficient = GetCoefficient(info, c, level);
-                    SetCoefficient(info, c, level, (int)Math.Round(coefficient * gain));
+                    gains[c, level] += measured[c] > 0 && wanted[c] > 0 ? wanted[c] / measured[c] : 1;
+                }
+            }
+            for (int level = 0; level < levels; level++)
+            {
+                for (int c = 0; c < 3 && counts[level] > 0; c++)
+                {
+                    double gain = Math.Pow(gains[c, level] / counts[level], step);
+                    SetCoefficient(info, c, level, (int)Math.Round(GetCoefficient(info, c, level) * gain));
                 }
             }
             compsention.Red_Lum_Target = targets[0];
@@ -96,7 +107,7 @@ namespace ImageQualityEngine.Collection
 
         /// <summary>
         /// The R, G and B luminances that mix to (x, y, lum) with these primaries; null when the
-        /// primaries span no gamut.
+        /// point has no chromaticity or the primaries span no gamut.
         /// </summary>
         private static double[] ChannelLuminances(MeasureInfo[] primaries, double x, double y, double lum)
         {

@@ -95,14 +95,15 @@ namespace CA410
         }
 
         /// <summary>
-        /// How far each channel is lit (0..1): in self-test mode 11 the colour frame at full
-        /// level, otherwise the gray shown on each channel over the gray depth's range, to the
-        /// power of the LEDs' gamma.
+        /// How far each channel is lit (0..1): in self-test mode 11 without the fine-gray hit
+        /// screen the colour frame at full level, otherwise the gray shown on each channel over
+        /// the gray depth's range, to the power of the LEDs' gamma.
         /// </summary>
         private static double[] ChannelLevels(byte[] capability)
         {
             var levels = new double[3];
-            if (capability[ImageQualityCommand.SelfTestModeAddr - ThirdGenerationAddressMappingScanBoard.ScannerCapabilityParamAddr] == 11)
+            bool isHitScreen = (capability[ImageQualityCommand.HitScreenSwitchAddr - ThirdGenerationAddressMappingScanBoard.ScannerCapabilityParamAddr] & 1) != 0;
+            if (!isHitScreen && capability[ImageQualityCommand.SelfTestModeAddr - ThirdGenerationAddressMappingScanBoard.ScannerCapabilityParamAddr] == 11)
             {
                 int color = capability[ImageQualityCommand.ColorFrameAddr - ThirdGenerationAddressMappingScanBoard.ScannerCapabilityParamAddr];
                 for (int c = 0; c < 3; c++)
