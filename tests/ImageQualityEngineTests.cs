@@ -15,7 +15,6 @@ using ImageQualityEngine;
 using ImageQualityEngine.Collection;
 using Nova.DMLayer.Common;
 using Nova.SILayer.CommunicationProtocol;
-using ProtocalLibComomon;
 using ScanBoardAccessor;
 using StandIns;
 using ThirdGenProtocolLib;
@@ -65,6 +64,7 @@ namespace Tests
         public void Dispose()
         {
             _meter.Connected = true;
+            ConstFunctionList.Instance.SelectBitLink = 0;
             SendScanBoardParameters.Instance.Accessor = null;
             SelectedEquipmentManager.Instance.SelectedEquipmentList = new List<AbstractEquipment>();
         }

@@ -24,18 +24,12 @@ namespace CA410
         public ILingtGunable LightGunCommand { get; } = new SimulatedScreenMeter();
 
         /// <summary>
-        /// The frame rate the meter syncs to; the simulated screen does not flicker.
+        /// Syncs the meter to the screen's frame rate; the simulated screen does not flicker, so
+        /// only a meter that answers succeeds.
         /// </summary>
-        public float Hz { get; private set; }
-
         public bool SwitchHz(float hz)
         {
-            if (!LightGunCommand.IsConnected)
-            {
-                return false;
-            }
-            Hz = hz;
-            return true;
+            return LightGunCommand.IsConnected;
         }
     }
 
