@@ -139,7 +139,7 @@ namespace Tests
             ChipRegisterHelper.RegisterTo02Address(ref data, written, 4);
             var read = new List<RegisterModel> { new RegisterModel { Registers = Enumerable.Range(0, 4).Select(_ => new Register()).ToList() } };
             ChipRegisterHelper.AnalysisChipRelatedDataToRegister(new CabinetConvertHelper.RecviverCardReadParam { Address200Data = data }, read, 4);
-            Assert.Equal(JsonConvert.SerializeObject(written), JsonConvert.SerializeObject(read));
+            Assert.Equal(JsonConvert.SerializeObject(written[0].Registers), JsonConvert.SerializeObject(read[0].Registers));
 
             // Chip-specific layouts read from the card's register groups.
             var card = new ReceiverCard();

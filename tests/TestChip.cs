@@ -11,11 +11,13 @@ namespace Tests
     /// </summary>
     public class TestChip : IChipCommon
     {
-        public ChipPluginAttribute ChipPlugin { get; } = new ChipPluginAttribute();
+        public ChipPluginAttribute ChipPlugin { get; } = new ChipPluginAttribute("TestChip", "1", false, "1.0.0.1", "");
 
         public List<AddFrequencyModel> FrequencyDefaults { get; set; } = new List<AddFrequencyModel> { new AddFrequencyModel { FixedValue = 60 } };
 
         public int SelectIndex { get; set; }
+
+        public string ModeName { get; set; }
 
         public List<object> CodeChipList { get; } = new List<object>();
 

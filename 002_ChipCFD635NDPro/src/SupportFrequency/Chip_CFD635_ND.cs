@@ -28,7 +28,6 @@ namespace Chip_CFD635_ND_Pro.SupportFrequency
     public class Chip_CFD635_ND :
         ChipAbstract2<Chip_CFD635_ND_Capability>, ICommunication2, IConvertChipReadDataFromScanBoard, ICommonCbbInterface
     {
-        private ReceiverCard _receiverCard;
 
         /// <summary>
         /// 允许场频2.1  2.2 

@@ -42,7 +42,6 @@ namespace Chip_CFD656A_Pro.SupportFrequency
         MainFrmDllFullName = "Nova.PDLayer.Plugins.ChipCommonUI.dll,Nova.PDLayer.Plugins.ChipCommon.CommonUI.UC_FrequencyContent")]
     public class Chip_CFD656A : ChipAbstract2<Chip_CFD656A_Capability>, ICommunication2, IConvertChipReadDataFromScanBoard, ICommonCbbInterface
     {
-        private ReceiverCard _receiverCard;
 
         public override float VsFreqVersion => 2f;
 

@@ -41,7 +41,6 @@ namespace Chip_DP3364SA_Pro.SupportFrequency
         VsFreqVersion =FreVerionEnum.CPN)]
     public class Chip_DP3364SA : ChipAbstract2<Chip_DP3364SA_Capability>, ICommunication2, IConvertChipReadDataFromScanBoard, ICommonCbbInterface
     {
-        private ReceiverCard _receiverCard;
         private DPChipsSetting _chipSetting;
         private Chip_DP3364SA_Caculator _caculator;
 

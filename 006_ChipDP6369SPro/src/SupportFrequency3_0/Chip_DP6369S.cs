@@ -43,7 +43,6 @@ namespace Chip_DP6369S_Pro.SupportFrequency3_0
         /// Card whose register groups and scan-board buffers every patch and limit calculation here
         /// reads and writes; it must be set before any of them run.
         /// </summary>
-        private ReceiverCard _receiverCard;
 
         private DPChipsSetting _chipSetting;
 

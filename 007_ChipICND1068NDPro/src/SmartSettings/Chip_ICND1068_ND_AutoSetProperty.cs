@@ -112,7 +112,7 @@ namespace Chip_ICND1068_ND_Pro.SmartSettings
             }
             // Every module is forced to S128, whatever scan type it had, so the module list and
             // the cabinet-level ModuleScanType always agree.
-            receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos.ToList().ForEach(module => module.ScanType = ModuleScanType.S128);
+            receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos.ToList().ForEach(module => module.ScanType = (byte)ModuleScanType.S128);
             receiverCard.ConstData.CabinetConstructionInfo.ModuleScanType = (int)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
 
             byte scanCount = (byte)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;

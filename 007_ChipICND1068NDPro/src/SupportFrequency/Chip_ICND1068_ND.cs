@@ -15,27 +15,23 @@ using Nova.SILayer.HardwareWrapper;
 using ScanBoardAccessor;
 using System.Collections.Generic;
 using System.Windows.Controls;
-using ChipCommonData;
 using Common.Params;
 using Common.SmartSetting.CommonData;
-using Nova.PDLayer.Plugins.ChipCommon.MainUI;
 using Chip_ICND1068_ND_Pro.SmartSettings;
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using Nova.PDLayer.Plugins.ChipCommon.Messages;
 
 namespace Chip_ICND1068_ND_Pro.SupportFrequency
 {
-    [ChipPlugin(ChipName: "ICND1068_ND", GroupName: "1", IsEditable: true, Version: "1.0.0.1", SelectableMissionTapMask: "222222", VsFreqVersion = FreVerionEnum.VsFre2_1,
+    [ChipPlugin("ICND1068_ND", "1", true, "1.0.0.1", "222222", VsFreqVersion = FreVerionEnum.VsFre2_1,
         MainFrmDllFullName = "Nova.PDLayer.Plugins.ChipCommonUI.dll,Nova.PDLayer.Plugins.ChipCommon.CommonUI.UC_FrequencyContent",
         AddFrequencyFullName = "Nova.PDLayer.Plugins.ChipCommonUI.dll,Nova.PDLayer.Plugins.ChipCommon.AddFrequencyUIs.AddFrequency_CPNZSY2",
         UpdateCapabilityFullName = "ChipCommon.dll,ChipCommon.Instances.UpdateCapabilityByCharp")]
     public class Chip_ICND1068_ND : ChipAbstract2<Chip_ICND1068_ND_Capability>, ICommunication2, IConvertChipReadDataFromScanBoard, ICommonCbbInterface
     {
-        private ReceiverCard _receiverCard;
         public override float VsFreqVersion => 2;
         protected override void ClearCardParamReferences()
         {

@@ -21,11 +21,9 @@ using ChipCommon.Enums;
 using Nova.DMLayer.Common;
 using Nova.DMLayer.Object;
 using Nova.DMLayer.Object.ScanBoard;
-using Nova.PDLayer.Plugins.ChipCommon.Interface;
 using ChipCommon.Interfaces;
-using Common.Public;
+using Common.Public.Models;
 using Common.Public.Enums;
-using Chip_ICND1068_ND_Pro.SupportFrequency3_0;
 using Nova.SampleFrameWork.UI.Wpf;
 
 namespace Chip_ICND1068_ND_Pro.SupportFrequency
@@ -778,13 +776,13 @@ namespace Chip_ICND1068_ND_Pro.SupportFrequency
             _receiverCard.Scanboard02Info.DriverDclkMode = byte.Parse(DrivedDclkMode.Value.ToString());
             if (Registers != null && Registers.Count > 0)
             {
-                WriteRegisterHelper.WriteRegister(Registers, RGBType.Green, 0x17, 0, 0,
+                WriteRegisterHelper.WriteRegister(Registers, RGBType.V, 0x17, 0, 0,
                     byte.Parse(DrivedDclkMode.Value.ToString()));
             }
 
             if (_receiverCard != null)
             {
-                WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.Green, 0x17, 0, 0,
+                WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.V, 0x17, 0, 0,
                     byte.Parse(DrivedDclkMode.Value.ToString()));
             }
 
@@ -821,8 +819,8 @@ namespace Chip_ICND1068_ND_Pro.SupportFrequency
                 return;
             }
 
-            WriteRegisterHelper.WriteRegister(Registers, RGBType.Green, 5, 7, 0, (uint)PartNumPerRef.Key);
-            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.Green, 5, 7, 0, (uint)PartNumPerRef.Key);
+            WriteRegisterHelper.WriteRegister(Registers, RGBType.V, 5, 7, 0, (uint)PartNumPerRef.Key);
+            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.V, 5, 7, 0, (uint)PartNumPerRef.Key);
 
             // Preset subfield counts are turned into the GCLK count by ChipHelper. The custom key
             // uses the entered CustomRefreshRate as it is.
@@ -843,9 +841,9 @@ namespace Chip_ICND1068_ND_Pro.SupportFrequency
             RaisePropertyChanged("CustomRefreshRate");
             SaveCustomRefreshRate();
 
-            WriteRegisterHelper.WriteRegister(Registers, RGBType.BLUE, 5, 6, 0,
+            WriteRegisterHelper.WriteRegister(Registers, RGBType.Red, 5, 6, 0,
                 tmpRefNumPerVs);
-            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.BLUE, 5, 6, 0,
+            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.Red, 5, 6, 0,
                 tmpRefNumPerVs);
         }
 
@@ -858,14 +856,14 @@ namespace Chip_ICND1068_ND_Pro.SupportFrequency
             {
                 return;
             }
-            WriteRegisterHelper.WriteRegister(Registers, RGBType.Green, 5, 15, 8, (byte)CustomRefreshRate);
-            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.Green, 5, 15, 8, (byte)CustomRefreshRate);
+            WriteRegisterHelper.WriteRegister(Registers, RGBType.V, 5, 15, 8, (byte)CustomRefreshRate);
+            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.V, 5, 15, 8, (byte)CustomRefreshRate);
 
             //保存到BLUE通道
             if (CUSTOM_REFRESH_RATE_KEY == UIntOperation.GetBitsValue(Registers[5].V, 7, 0))
             {
-                WriteRegisterHelper.WriteRegister(Registers, RGBType.BLUE, 5, 6, 0, (byte)CustomRefreshRate);
-                WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.BLUE, 5, 6, 0, (byte)CustomRefreshRate);
+                WriteRegisterHelper.WriteRegister(Registers, RGBType.Red, 5, 6, 0, (byte)CustomRefreshRate);
+                WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.Red, 5, 6, 0, (byte)CustomRefreshRate);
             }
         }
         /// <summary>
@@ -879,8 +877,8 @@ namespace Chip_ICND1068_ND_Pro.SupportFrequency
             }
             // Bit 0 of register 6 marks custom mode. Key 20 is the custom entry appended by
             // InitPMNList.
-            WriteRegisterHelper.WriteRegister(Registers, RGBType.Green, 6, 0, 0, (byte)(PMN.Key != 20 ? 0 : 1));
-            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.Green, 6, 0, 0, (byte)(PMN.Key != 20 ? 0 : 1));
+            WriteRegisterHelper.WriteRegister(Registers, RGBType.V, 6, 0, 0, (byte)(PMN.Key != 20 ? 0 : 1));
+            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.V, 6, 0, 0, (byte)(PMN.Key != 20 ? 0 : 1));
 
             // The custom entry carries Value 255. In custom mode P, M and N are edited directly,
             // so they are not taken from the tables.
@@ -983,12 +981,12 @@ namespace Chip_ICND1068_ND_Pro.SupportFrequency
 
             if (Registers != null)
             {
-                WriteRegisterHelper.WriteRegister(Registers, RGBType.BLUE, 3, 4, 0, (uint)_p);
+                WriteRegisterHelper.WriteRegister(Registers, RGBType.Red, 3, 4, 0, (uint)_p);
             }
 
             if (_receiverCard != null)
             {
-                WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.BLUE, 3, 4, 0, (uint)_p);
+                WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.Red, 3, 4, 0, (uint)_p);
             }
         }
 
@@ -1003,12 +1001,12 @@ namespace Chip_ICND1068_ND_Pro.SupportFrequency
             }
             if (Registers != null && Registers.Count > 0)
             {
-                WriteRegisterHelper.WriteRegister(Registers, RGBType.BLUE, 2, 4, 0, (uint)_m);
+                WriteRegisterHelper.WriteRegister(Registers, RGBType.Red, 2, 4, 0, (uint)_m);
             }
 
             if (_receiverCard != null)
             {
-                WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.BLUE, 2, 4, 0, (uint)_m);
+                WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.Red, 2, 4, 0, (uint)_m);
             }
         }
 
@@ -1028,12 +1026,12 @@ namespace Chip_ICND1068_ND_Pro.SupportFrequency
 
             if (Registers != null)
             {
-                WriteRegisterHelper.WriteRegister(Registers, RGBType.BLUE, 4, 1, 0, PartN);
+                WriteRegisterHelper.WriteRegister(Registers, RGBType.Red, 4, 1, 0, PartN);
             }
 
             if (_receiverCard != null)
             {
-                WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.BLUE, 4, 1, 0, PartN);
+                WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.Red, 4, 1, 0, PartN);
             }
         }
         #region 保存到寄存器
@@ -1042,11 +1040,11 @@ namespace Chip_ICND1068_ND_Pro.SupportFrequency
             ushort DataToWrite = (ushort)(DoubleFreqEnable ? 1 : 0);
             if (Registers != null)
             {
-                WriteRegisterHelper.WriteRegister(Registers, RGBType.BLUE, 0x17, 5, 5, DataToWrite);
+                WriteRegisterHelper.WriteRegister(Registers, RGBType.Red, 0x17, 5, 5, DataToWrite);
             }
             if (_receiverCard != null)
             {
-                WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.BLUE, 0x17, 5, 5, DataToWrite);
+                WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.Red, 0x17, 5, 5, DataToWrite);
             }
         }
         private void SaveLowGrayHighRefMode()
@@ -1054,11 +1052,11 @@ namespace Chip_ICND1068_ND_Pro.SupportFrequency
             ushort DataToWrite = (ushort)(LowGridHighRefEnable ? 1 : 0);
             if (Registers != null)
             {
-                WriteRegisterHelper.WriteRegister(Registers, RGBType.BLUE, 0x19, 1, 1, DataToWrite);
+                WriteRegisterHelper.WriteRegister(Registers, RGBType.Red, 0x19, 1, 1, DataToWrite);
             }
             if (_receiverCard != null)
             {
-                WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.BLUE, 0x19, 1, 1, DataToWrite);
+                WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.Red, 0x19, 1, 1, DataToWrite);
             }
         }
         #endregion
@@ -1135,20 +1133,8 @@ namespace Chip_ICND1068_ND_Pro.SupportFrequency
         /// </summary>
         public override AddFrequencyModel GetFrequencyModel()
         {
-            // The 3.0 chip type is checked before the base type, so each resolves its defaults
-            // from its own list. The position in CardParam selects the matching FrequencyDefaults
-            // entry.
-            if (ChipCommon.ConstValue.NowSelectChipCommon is Chip_ICND1068_ND_Pro.SupportFrequency3_0.Chip_ICND1068_ND chip3_0)
-            {
-                int index = chip3_0.CardParam.IndexOf(this);
-                if (index < 0 || index >= chip3_0.FrequencyDefaults.Count)
-                {
-                    return null;
-                }
-                return chip3_0.FrequencyDefaults[index];
-
-            }
-            else if (ChipCommon.ConstValue.NowSelectChipCommon is Chip_ICND1068_ND chip)
+            // The position in CardParam selects the matching FrequencyDefaults entry.
+            if (ChipCommon.ConstValue.NowSelectChipCommon is Chip_ICND1068_ND chip)
             {
                 int index = chip.CardParam.IndexOf(this);
                 if (index < 0 || index >= chip.FrequencyDefaults.Count)
@@ -1269,9 +1255,9 @@ namespace Chip_ICND1068_ND_Pro.SupportFrequency
             // from it. That is why this call must come first.
             _caculator.UpdateCapability<ModuleChipType>(_receiverCard, GetScanFreq,false,isDirvedDclkSingle);
             
-            WriteRegisterHelper.WriteRegister(Registers, RGBType.BLUE, 1, 6, 0,
+            WriteRegisterHelper.WriteRegister(Registers, RGBType.Red, 1, 6, 0,
                 _caculator.LittleRefNumPerVs);
-            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.BLUE, 1, 6, 0,
+            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.Red, 1, 6, 0,
                 _caculator.LittleRefNumPerVs);
 
 

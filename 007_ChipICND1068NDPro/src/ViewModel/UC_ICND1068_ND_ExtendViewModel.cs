@@ -7,7 +7,7 @@ using ChipCommon;
 using ChipCommon.Helper;
 using ChipCommon.Interfaces;
 using ChipCommon.Model;
-using Chip_ICND1068_ND_Pro.SupportFrequency3_0;
+using Chip_ICND1068_ND_Pro.SupportFrequency;
 using Common.Log;
 using Common.Params;
 using Controls.MessageBox;
@@ -3592,7 +3592,7 @@ namespace Chip_ICND1068_ND_Pro.ViewModel
             var drivingChip = CommonConstValue.Instance.ReceiverCardInstance.ConstData.CabinetConstructionInfo.ModuleInfos[0].DriverChipType;
             // This local hides the _reciverCard field. It is used only as the source of default
             // register groups.
-            var _reciverCard = FourthChipLoader.GetFourthGenerationReceiverCard(ModuleChipTypeHelpher.Parse(drivingChip));
+            var _reciverCard = FourthChipLoader.GetFourthGenerationReceiverCard(ModuleChipTypeHelper.Parse(drivingChip));
   
             if (_reciverCard == null)
             {

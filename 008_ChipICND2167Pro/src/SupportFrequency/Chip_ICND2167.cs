@@ -52,7 +52,6 @@ namespace Chip_ICND2167_Pro.SupportFrequency
         /// <summary>
         /// 接受卡
         /// </summary>
-        private ReceiverCard _receiverCard; //每个芯片插件中保存该接收卡的引用
 
         private int m_blackField;
 

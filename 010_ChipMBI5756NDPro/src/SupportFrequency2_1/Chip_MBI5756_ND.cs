@@ -37,7 +37,6 @@ namespace Chip_MBI5756_ND_Pro.SupportFrequency2_1
     VsFreqVersion = FreVerionEnum.CHIPTWOVSSYNC)]
     public class Chip_MBI5756_ND : ChipAbstract2<Chip_MBI5756_ND_Capability>, ICommunication2, IConvertChipReadDataFromScanBoard, ICommonCbbInterface
     {
-        private ReceiverCard _receiverCard;
 
         public override float VsFreqVersion
         {

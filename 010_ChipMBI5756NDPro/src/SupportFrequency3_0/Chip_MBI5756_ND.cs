@@ -39,7 +39,6 @@ namespace Chip_MBI5756_ND_Pro.SupportFrequency3_0
        UpdateCapabilityFullName = @"ChipCommon.dll,ChipCommon.Instances.UpdateCapabilityByCharp", VsFreqVersion = FreVerionEnum.V3_0)]
     public class Chip_MBI5756_ND : ChipAbstract3<Chip_MBI5756_ND_Capability>, ICommunication2, IConvertChipReadDataFromScanBoard, ICommonCbbInterface
     {
-        private ReceiverCard _receiverCard = null;
         const int VsyncDcyc = 6;//屏幕刷新2帧的Vsync
         const int PreConfgDcyc = 20;
         const int EnOpDcyc = 23;

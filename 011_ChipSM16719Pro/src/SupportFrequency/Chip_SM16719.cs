@@ -36,7 +36,6 @@ namespace Chip_SM16719_Pro.SupportFrequency
         AddFrequencyFullName = "Nova.PDLayer.Plugins.ChipCommonUI.dll,Nova.PDLayer.Plugins.ChipCommon.AddFrequencyUIs.AddFrequency_CPNZSY2", UpdateCapabilityFullName = "ChipCommon.dll,ChipCommon.Instances.UpdateCapabilityByCharp", VsFreqVersion = FreVerionEnum.YS)]
     public class Chip_SM16719 : ChipAbstract2<Chip_SM16719_Capability>, ICommunication2, IConvertChipReadDataFromScanBoard, ICommonCbbInterface
     {
-        private ReceiverCard _receiverCard;
 
         public override float VsFreqVersion => 2.0f;
 

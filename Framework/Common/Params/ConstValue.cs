@@ -42,6 +42,16 @@ namespace Common.Params
         public bool IsCabinetTool { get; set; }
 
         /// <summary>
+        /// A value is being edited (a chip copies no parameter to its other frame rates then).
+        /// </summary>
+        public bool IsEditing { get; set; }
+
+        /// <summary>
+        /// The user switched the language.
+        /// </summary>
+        public static event System.Action SwitchLanguage;
+
+        /// <summary>
         /// The frame rate the selected controller reports.
         /// </summary>
         public double CurrentFrame { get; set; }

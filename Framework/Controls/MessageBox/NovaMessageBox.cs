@@ -28,7 +28,7 @@ namespace Controls.MessageBox
             }
         }
 
-        public static void Show(string text, NovaMessageBoxImage image)
+        public static void Show(string text, NovaMessageBoxImage image = NovaMessageBoxImage.Information)
         {
             System.Windows.MessageBox.Show(text, string.Empty, MessageBoxButton.OK, ToImage(image));
         }

@@ -80,6 +80,7 @@ namespace ChipCommon.Factory
             (plugin as IChipCommon)?.InitParam(state);
             card.ChipList = new List<object> { plugin };
             card.Chip = plugin;
+            ChipCommon.ConstValue.NowSelectChipCommon = plugin;
             isDefault = true;
         }
 

@@ -38,5 +38,10 @@ namespace ChipCommon.Interfaces
         /// The index of the selected frequency in FrequencyDefaults.
         /// </summary>
         int SelectIndex { get; set; }
+
+        /// <summary>
+        /// The chip model's mode (an entry of the card's Modes).
+        /// </summary>
+        string ModeName { get; set; }
     }
 }

@@ -9,5 +9,7 @@ namespace Common.Public.Enums
         /// The controller's frame rate changed; the message is the rate.
         /// </summary>
         UpdateLopFrame,
+        CapParam_ValueChange,
+        ScreenModuleMsg,
     }
 }

@@ -97,6 +97,7 @@ namespace Nova.DMLayer.Common
     {
         ShowDriver = 0,
         Linear_Decode_138_RMX8649 = 1,
+        Serial = 2,
     }
 
     public enum ModuleStatusType

@@ -8,6 +8,14 @@ namespace Nova.DMLayer.Common
         /// <summary>
         /// The chip's name without its "Chip_" prefix, or its code when the chip has no name.
         /// </summary>
+        /// <summary>
+        /// The chip type of a chip code.
+        /// </summary>
+        public static ModuleChipType Parse(int chipCode)
+        {
+            return (ModuleChipType)chipCode;
+        }
+
         public static string GetChipName(ModuleChipType chipType)
         {
             var named = typeof(ModuleChipType).GetFields(BindingFlags.Public | BindingFlags.Static)

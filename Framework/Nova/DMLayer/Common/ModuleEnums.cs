@@ -38,4 +38,12 @@ namespace Nova.DMLayer.Common
         OESMode,
         DoubleMode,
     }
+
+    /// <summary>
+    /// A module's scan type: its value is the scan count (rows per scan line).
+    /// </summary>
+    public enum ModuleScanType : byte
+    {
+        S128 = 128,
+    }
 }

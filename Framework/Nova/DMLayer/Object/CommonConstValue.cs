@@ -17,6 +17,21 @@ namespace Nova.DMLayer.Object
         public ReceiverCard ReceiverCardInstance { get; set; }
 
         /// <summary>
+        /// Parameters are being sent to the cards (the chip pages leave their controls alone).
+        /// </summary>
+        public bool IsSending { get; set; }
+
+        /// <summary>
+        /// The chip parameters are being calculated (a register edit does not recalculate).
+        /// </summary>
+        public bool IsCaculateChipParam { get; set; }
+
+        /// <summary>
+        /// A chip register edit is sent to the cards at once.
+        /// </summary>
+        public bool IsDriverChipParamsSendRealTime { get; set; }
+
+        /// <summary>
         /// The licence the program was started with; null until the licence loader sets it.
         /// </summary>
         public global::PDLayer.License.LicenseFile LicenseFile { get; set; }

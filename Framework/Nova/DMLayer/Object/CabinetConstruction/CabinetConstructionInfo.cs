@@ -19,6 +19,8 @@ namespace Nova.DMLayer.Object.CabinetConstruction
 
         public ModuleInfo[] ModuleInfos { get; set; }
 
+        public int ModuleScanType { get; set; }
+
         /// <summary>
         /// The driver chip's code and series variant.
         /// </summary>

@@ -20,7 +20,7 @@ namespace Nova.DMLayer.Object.ChipManager
     {
         public double Gamma { get; set; }
 
-        public int RefNumPerVs { get; set; }
+        public uint RefNumPerVs { get; set; }
 
         public int SubFields { get; set; }
 

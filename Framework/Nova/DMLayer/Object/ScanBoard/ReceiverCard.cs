@@ -86,6 +86,16 @@ namespace Nova.DMLayer.Object.ScanBoard
     {
         public byte[] SendDataDisplay { get; set; }
 
+        public byte[] SendDataBadPoint { get; set; }
+
+        public byte[] SendDataPowerOn { get; set; }
+
+        public byte[] SendDataPointDtect { get; set; }
+
+        public byte DriverDclkMode { get; set; }
+
+        public bool IsCommonStarSwipPoint { get; set; }
+
         /// <summary>
         /// True for an irregular (per-point) cabinet.
         /// </summary>

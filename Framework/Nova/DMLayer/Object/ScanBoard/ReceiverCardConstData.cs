@@ -26,6 +26,26 @@ namespace Nova.DMLayer.Object.ScanBoard
         public CapabilityParam CapabilityParam { get; set; } = new CapabilityParam();
 
         public RegValueGroup[] ChipRegisterGroups { get; set; }
+
+        /// <summary>
+        /// The register groups of the bad-point, power-on (latched) and point-detect blocks.
+        /// </summary>
+        public RegValueGroup[] ChipRegisterBadPoint { get; set; }
+
+        public RegValueGroup[] ChipRegisterLatPower { get; set; }
+
+        public RegValueGroup[] ChipRegisterPointDetect { get; set; }
+
+        public DecodeParamCBB DecodeParamCBB { get; set; } = new DecodeParamCBB();
+    }
+
+    /// <summary>
+    /// The decode parameters of a CBB scan: the blank time (ns).
+    /// </summary>
+    [Serializable]
+    public class DecodeParamCBB
+    {
+        public uint BlankTime { get; set; }
     }
 
     [Serializable]
@@ -46,8 +66,36 @@ namespace Nova.DMLayer.Object.ScanBoard
 
         public uint MaxGamma { get; set; }
 
-        public int RefNumPerVs { get; set; }
+        public uint RefNumPerVs { get; set; }
 
         public int SubFields { get; set; }
+
+        public uint ShiftUnitCount { get; set; }
+
+        public uint DclkUnitCycle { get; set; }
+
+        public uint GclkUnitCycle { get; set; }
+
+        public uint TotalGclkUintCountPerScan { get; set; }
+
+        public uint GclkCountPerScan { get; set; }
+
+        public uint TotalUnitCount { get; set; }
+
+        public uint BlankOptPreSet { get; set; }
+
+        public float BrightEfficiency { get; set; }
+
+        public float TargetGclk { get; set; }
+
+        public byte AddrExtend { get; set; }
+
+        public byte GclkFreqP { get; set; }
+
+        public byte GclkFreqM { get; set; }
+
+        public ushort OeScanExternTime { get; set; }
+
+        public ushort OeRefExternTime { get; set; }
     }
 }

@@ -11,6 +11,8 @@ namespace Nova.DMLayer.Object.ScanBoard
     {
         public uint Width { get; set; }
 
+        public ushort LogicalDataGroupCount { get; set; }
+
         public uint Height { get; set; }
 
         public DisplayParameters DisplayParam { get; set; } = new DisplayParameters();

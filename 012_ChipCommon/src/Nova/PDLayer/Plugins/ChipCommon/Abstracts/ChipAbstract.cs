@@ -1,0 +1,213 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using ChipCommon.Attributes;
+using ChipCommon.Enums;
+using ChipCommon.Helper;
+using ChipCommon.Interfaces;
+using ChipCommon.Model;
+using Common.Public.Enums;
+using Common.SmartSetting.CommonData;
+using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.Messaging;
+using Nova.DMLayer.Object;
+using Nova.DMLayer.Object.Cabinet;
+using Nova.DMLayer.Object.ScanBoard;
+using PDLayer.Bin;
+using ThirdGenProtocolLib;
+
+namespace Nova.PDLayer.Plugins.ChipCommon.Abstracts
+{
+    /// <summary>
+    /// A driver-chip plug-in: one capability (T) and one register page per frame rate of
+    /// FrequencyDefaults, over the receiver card the host made it for (the card being edited when
+    /// it is created). The plug-ins override what their chip does differently.
+    /// </summary>
+    public abstract class ChipAbstract<T> : ObservableObject, IChipCommon where T : class, ICapabilityBase, new()
+    {
+        /// <summary>
+        /// The receiver card the plug-in works on.
+        /// </summary>
+        protected ReceiverCard _receiverCard = CommonConstValue.Instance.ReceiverCardInstance;
+
+        protected ChipAbstract()
+        {
+            // A capability tells of a parameter change (CapParamChangeComplete); the chip copies it
+            // to its other frame rates.
+            Messenger.Default.Register<NotificationMessage<ReceiverParamEnum>>(this, MessengerToken.CapParam_ValueChange, message =>
+            {
+                if (message.Sender is T capability && CardParam.Contains(capability))
+                {
+                    SynAllFreParam(message.Content);
+                }
+            });
+        }
+
+        public ChipPluginAttribute ChipPlugin => GetType().GetCustomAttribute<ChipPluginAttribute>();
+
+        public List<T> CardParam { get; set; } = new List<T>();
+
+        public List<RegisterModel> Register { get; set; } = new List<RegisterModel>();
+
+        public List<AddFrequencyModel> FrequencyDefaults { get; set; } = new List<AddFrequencyModel>();
+
+        public int SelectIndex { get; set; }
+
+        public string ModeName { get; set; }
+
+        public List<object> CodeChipList { get; } = new List<object>();
+
+        public virtual float VsFreqVersion => (float)(ChipPlugin?.VsFreqVersion ?? FreVerionEnum.F_Invalid);
+
+        /// <summary>
+        /// Makes a capability and a register page (from the card's register groups) for every
+        /// frame rate; a chip without frame rates gets 60 Hz.
+        /// </summary>
+        public virtual void InitParam(TransferState state)
+        {
+            if (FrequencyDefaults.Count == 0)
+            {
+                FrequencyDefaults.Add(new AddFrequencyModel { FixedValue = 60 });
+            }
+            CardParam = new List<T>();
+            Register = new List<RegisterModel>();
+            FrequencyDefaults.ForEach(AddItem);
+            AfterInitParam();
+        }
+
+        /// <summary>
+        /// Adds a frame rate: its register page, a copy of the card's register groups, and its
+        /// capability over them.
+        /// </summary>
+        public void AddItem(AddFrequencyModel frequency)
+        {
+            var model = new RegisterModel();
+            var groups = _receiverCard?.ConstData?.ChipRegisterGroups;
+            for (int i = 0; groups != null && i < groups.Length; i++)
+            {
+                model.AddRegister(CreateRegister(model, i, (ushort)groups[i].Red, (ushort)groups[i].Green, (ushort)groups[i].Blue, (ushort)groups[i].VRed));
+            }
+            Register.Add(model);
+            var capability = new T();
+            CardParam.Add(capability);
+            capability.Init(this, model.Registers, frequency, true);
+        }
+
+        public virtual void AfterInitParam()
+        {
+        }
+
+        /// <summary>
+        /// Register idx of a page (Index counts from 1).
+        /// </summary>
+        public Register CreateRegister(RegisterModel model, int idx, ushort r, ushort g, ushort b, ushort v)
+        {
+            return new Register { Index = idx + 1, R = r, G = g, B = b, V = v };
+        }
+
+        /// <summary>
+        /// The register page of the selected frame rate, made from the card's register groups.
+        /// </summary>
+        public virtual RegisterModel GetDefaultRegister()
+        {
+            var model = new RegisterModel();
+            var source = Register.Count > SelectIndex ? Register[SelectIndex].Registers : new List<Register>();
+            source.ForEach(reg => model.AddRegister(CreateRegister(model, reg.Index - 1, (ushort)reg.R, (ushort)reg.G, (ushort)reg.B, (ushort)reg.V)));
+            return model;
+        }
+
+        protected virtual void ClearCardParamReferences()
+        {
+            CardParam?.Clear();
+        }
+
+        protected virtual void ClearRegisterVMReferences()
+        {
+            Register?.Clear();
+        }
+
+        public virtual void SynAllFreParam(ReceiverParamEnum paramEnum)
+        {
+        }
+
+        /// <summary>
+        /// Puts the first six registers of the first page into the card's 0x02 area (512 bytes).
+        /// </summary>
+        public virtual void IReplace02Address(ref byte[] data, bool isSmartMode = false)
+        {
+            if (data == null || data.Length < 512 || Register.Count == 0)
+            {
+                return;
+            }
+            ChipRegisterHelper.RegisterTo02Address(ref data, Register, System.Math.Min(6, Register[0].Registers.Count));
+        }
+
+        public virtual void IReplacecbbAddress(byte[] data, bool isSmartMode = false)
+        {
+        }
+
+        /// <summary>
+        /// The register pages of all frame rates as packages for the card.
+        /// </summary>
+        public virtual List<TSource> GetPackages<TSource>()
+        {
+            var packages = ChipRegisterHelper.GetSpecialNormalGroupPackages2_1(Register.Select(model => model.Registers).ToArray(), this, new List<ProtocalLibComomon.IPackage>());
+            return packages.OfType<PackageRequestV3>().Select(package => (TSource)(typeof(TSource) == typeof(Block)
+                ? new Block { Data = package.DataThree, RegisterAddr = package.ScanboardAddr, SleepTime = package.SleepTime }
+                : (object)package)).ToList();
+        }
+
+        /// <summary>
+        /// Takes the first page's registers back from a card read (the offsets IReplace02Address
+        /// writes).
+        /// </summary>
+        public virtual void AnalysisChipRelatedData(CabinetConvertHelper.RecviverCardReadParam readParam, ref ReceiverCard card)
+        {
+            if (readParam?.Address200Data == null || readParam.Address200Data.Length < 512 || Register.Count == 0)
+            {
+                return;
+            }
+            ChipRegisterHelper.AnalysisChipRelatedDataToRegister(readParam, Register, System.Math.Min(6, Register[0].Registers.Count));
+        }
+
+        public virtual bool FilledModuleInfoToScanBoardProperty()
+        {
+            return _receiverCard != null;
+        }
+
+        public virtual bool UpdateScanBoardParamAfterScanSetting(AutoSetStepParam param)
+        {
+            return _receiverCard != null;
+        }
+
+        public virtual bool UpdateScanBoardParamAfterDistributionFinish(AutoSetStepParam param)
+        {
+            return _receiverCard != null;
+        }
+
+        public virtual void UpdateScanParamBeforeReturnScanSetting(ReceiverCard card)
+        {
+        }
+
+        /// <summary>
+        /// The height of the RGB strips the smart-setting wizard shows; false when the chip sets none.
+        /// </summary>
+        public virtual bool GetAutoStepRGBShowHeight(out int height)
+        {
+            height = 0;
+            return false;
+        }
+
+        public virtual bool IsSupportScanType(AutoSetStepParam param)
+        {
+            return param != null;
+        }
+    }
+
+    /// <summary>
+    /// A plug-in of the 2.x frame-rate scheme.
+    /// </summary>
+    public abstract class ChipAbstract2<T> : ChipAbstract<T> where T : class, ICapabilityBase, new()
+    {
+    }
+}

@@ -1,0 +1,201 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using ChipCommon.Interfaces;
+using ChipCommon.Model;
+using Common.Public.Enums;
+using Common.Public.Models;
+using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.Messaging;
+using Nova.DMLayer.Object;
+using Nova.DMLayer.Object.ScanBoard;
+
+namespace Nova.PDLayer.Plugins.ChipCommon.Abstracts
+{
+    /// <summary>
+    /// The parameters of one frame rate of a 2.1-scheme chip, over its register page and the
+    /// receiver card; the chip's capability class adds its own.
+    /// </summary>
+    public class Chip_CapabilityBaseV2_1 : ObservableObject, ICapabilityBase
+    {
+        private KeyAndValue _dclkClock;
+
+        private int _refreshRate;
+
+        private decimal _brightEfficiency;
+
+        protected ReceiverCard _receiverCard = CommonConstValue.Instance.ReceiverCardInstance;
+
+        public List<Register> Registers { get; set; }
+
+        public AddFrequencyModel FrequencyModel { get; set; }
+
+        public ObservableCollection<KeyAndValue> DclkClock_ItemSourse { get; set; } = new ObservableCollection<KeyAndValue>();
+
+        public ObservableCollection<KeyAndValue> DclkPhase_ItemSourse { get; set; } = new ObservableCollection<KeyAndValue>();
+
+        /// <summary>
+        /// The DCLK: Key is its unit cycle (the card's DclkUnitCycle).
+        /// </summary>
+        public virtual KeyAndValue DclkClock
+        {
+            get { return _dclkClock; }
+            set
+            {
+                _dclkClock = value;
+                RaisePropertyChanged("DclkClock");
+                SaveDclkFreq();
+            }
+        }
+
+        public int RefreshRate
+        {
+            get { return _refreshRate; }
+            set
+            {
+                _refreshRate = value;
+                RaisePropertyChanged("RefreshRate");
+            }
+        }
+
+        public decimal BrightEfficiency
+        {
+            get { return _brightEfficiency; }
+            set
+            {
+                _brightEfficiency = value;
+                RaisePropertyChanged("BrightEfficiency");
+            }
+        }
+
+        public double BlankTime { get; set; }
+
+        public double BalnkStartTimecbb { get; set; }
+
+        public double RowChangPointEndLabCbb { get; set; }
+
+        public double RowCtrlEndCbb { get; set; }
+
+        public virtual void Init(object chip, List<Register> regs, AddFrequencyModel frequencyModel, bool isFirst = true)
+        {
+            Registers = regs;
+            FrequencyModel = frequencyModel;
+        }
+
+        public virtual void InitDclkItemList()
+        {
+        }
+
+        /// <summary>
+        /// The DCLK phases of the selected DCLK: 0 up to its unit cycle, in unit cycles.
+        /// </summary>
+        public void InitDclkPhaseItemList()
+        {
+            var cycle = DclkClock?.Key ?? 0;
+            DclkPhase_ItemSourse = new ObservableCollection<KeyAndValue>(Enumerable.Range(0, cycle).Select(phase => new KeyAndValue { Key = phase, Value = phase, DispalyName = phase.ToString() }));
+            RaisePropertyChanged("DclkPhase_ItemSourse");
+        }
+
+        /// <summary>
+        /// The selected DCLK to the card.
+        /// </summary>
+        public void SaveDclkFreq()
+        {
+            if (_receiverCard != null && DclkClock != null)
+            {
+                _receiverCard.ConstData.CapabilityParam.DclkUnitCycle = (uint)DclkClock.Key;
+            }
+        }
+
+        public virtual void SaveUIParamToReceiverCard()
+        {
+            SaveDclkFreq();
+        }
+
+        /// <summary>
+        /// Selects the card's DCLK.
+        /// </summary>
+        public virtual void UpdateReceiverCardToUIParam()
+        {
+            var dclk = DclkClock_ItemSourse?.FirstOrDefault(item => item.Key == (_receiverCard?.ConstData.CapabilityParam.DclkUnitCycle ?? 0));
+            if (dclk != null && dclk != DclkClock)
+            {
+                DclkClock = dclk;
+            }
+        }
+
+        public virtual void UpdateCapability(float vsfreq = -1)
+        {
+        }
+
+        public virtual void RegisterUpdateCapability(float vsfreq = -1)
+        {
+        }
+
+        /// <summary>
+        /// The scan count less one (of the first module) into bits startBit..endBit of R, G and B
+        /// of register index.
+        /// </summary>
+        public virtual void SetScanCountToRegister(List<Register> registers, ushort index = 0, byte startBit = 5, byte endBit = 0)
+        {
+            var modules = _receiverCard?.ConstData?.CabinetConstructionInfo?.ModuleInfos;
+            if (registers == null || registers.Count <= index || modules == null || modules.Length == 0)
+            {
+                return;
+            }
+            var value = (uint)modules[0].ScanType.GetValueOrDefault() - 1;
+            registers[index].R = registers[index].R.SetBitsValue(startBit, endBit, value);
+            registers[index].G = registers[index].G.SetBitsValue(startBit, endBit, value);
+            registers[index].B = registers[index].B.SetBitsValue(startBit, endBit, value);
+        }
+
+        public virtual AddFrequencyModel GetFrequencyModel()
+        {
+            return FrequencyModel;
+        }
+
+        public virtual void SetControlStatus()
+        {
+        }
+
+        public virtual void SetControlRed()
+        {
+        }
+
+        public virtual void SetControlEnable()
+        {
+        }
+
+        public virtual void UpdateLanguage()
+        {
+        }
+
+        /// <summary>
+        /// The register page to the card's register groups.
+        /// </summary>
+        public void SyncRegisterData()
+        {
+            var groups = _receiverCard?.ConstData?.ChipRegisterGroups;
+            for (int i = 0; Registers != null && groups != null && i < Registers.Count && i < groups.Length; i++)
+            {
+                groups[i].Red = Registers[i].R;
+                groups[i].Green = Registers[i].G;
+                groups[i].Blue = Registers[i].B;
+                groups[i].VRed = Registers[i].V;
+            }
+        }
+
+        protected bool IsItemSourceNullOrEmpty<TItem>(IEnumerable<TItem> items)
+        {
+            return items == null || !items.Any();
+        }
+
+        /// <summary>
+        /// Tells the chip that a parameter changed, so it copies it to its other frame rates.
+        /// </summary>
+        public void CapParamChangeComplete(ReceiverParamEnum param, MessengerToken token)
+        {
+            Messenger.Default.Send(new NotificationMessage<ReceiverParamEnum>(this, param, token.ToString()), token);
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using System.Windows.Controls;
+using Common.Controls;
+
+namespace Nova.PDLayer.Plugins.ChipCommon.Helper
+{
+    /// <summary>
+    /// Limits and enabling of the controls of the host's frequency page.
+    /// </summary>
+    public static class NovaNumFiledControlOperation
+    {
+        public static void SetControlMaxValue(this NovaNumberField control, int maxValue)
+        {
+            control.MaxValue = maxValue;
+        }
+
+        public static void SetControlEnableValue(this Control control, bool isEnabled)
+        {
+            control.IsEnabled = isEnabled;
+        }
+    }
+}

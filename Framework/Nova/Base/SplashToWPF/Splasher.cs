@@ -1,0 +1,49 @@
+using System;
+using System.Windows;
+
+namespace Nova.Base.SplashToWPF
+{
+    /// <summary>
+    /// A splash window showing a status text while the program works (or after a failure).
+    /// </summary>
+    public static class Splasher
+    {
+        private static Window _splash;
+
+        public static string Status { get; set; }
+
+        public static void Show(Type windowType, bool isModal, object owner)
+        {
+            _splash = (Window)Activator.CreateInstance(windowType);
+            _splash.Content = Status;
+            _splash.Owner = owner as Window;
+            if (isModal)
+            {
+                _splash.ShowDialog();
+            }
+            else
+            {
+                _splash.Show();
+            }
+        }
+
+        public static void Close()
+        {
+            _splash?.Close();
+            _splash = null;
+        }
+    }
+
+    /// <summary>
+    /// The splash window: a small borderless window with the status text.
+    /// </summary>
+    public class WaitWindow : Window
+    {
+        public WaitWindow()
+        {
+            WindowStyle = WindowStyle.None;
+            SizeToContent = SizeToContent.WidthAndHeight;
+            WindowStartupLocation = WindowStartupLocation.CenterScreen;
+        }
+    }
+}
