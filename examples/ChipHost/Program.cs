@@ -1,0 +1,134 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using ChipCommon.Attributes;
+using ChipCommon.Enums;
+using ChipCommon.Factory;
+using ChipCommon.Interfaces;
+using Common.SmartSetting.CommonData;
+using Nova.DMLayer.Common;
+using Nova.DMLayer.Object;
+using Nova.DMLayer.Object.CabinetConstruction;
+using Nova.DMLayer.Object.RegValue;
+using Nova.DMLayer.Object.ScanBoard;
+using Nova.PDLayer.Plugins.ChipCommon.Abstracts;
+using Nova.SILayer.HardwareWrapper;
+using ScanBoardAccessor;
+using StandIns;
+using ThirdGenProtocolLib;
+
+namespace ChipHost
+{
+    /// <summary>
+    /// The host's part for the chip plug-ins: loads each chip assembly built beside it, finds its
+    /// [ChipPlugin] classes and, for each, creates it over a receiver card as the host does, runs
+    /// its smart-settings steps, its calculator for a frame rate, and builds its register streams,
+    /// sending them to the simulated receiver card.
+    /// </summary>
+    internal static class Program
+    {
+        private const float FrameRate = 60;
+
+        private static void Main()
+        {
+            var simulatedCard = new SimulatedReceiverCard();
+            SendScanBoardParameters.Instance.Accessor = simulatedCard;
+            // The host shows no chip page here: the chips leave their page controls alone.
+            CommonConstValue.Instance.IsSending = true;
+            var chipCode = 0;
+            foreach (var file in Directory.GetFiles(AppContext.BaseDirectory, "Chip_*.dll"))
+            {
+                foreach (var type in PluginTypes(Assembly.LoadFrom(file)))
+                {
+                    Run(type, ++chipCode, simulatedCard);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The [ChipPlugin] classes of an assembly; the types that do not load here (WPF views on
+        /// Linux) are left out.
+        /// </summary>
+        private static Type[] PluginTypes(Assembly assembly)
+        {
+            Type[] types;
+            try
+            {
+                types = assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException ex)
+            {
+                types = ex.Types;
+            }
+            return types.Where(type => type != null && !type.IsAbstract && type.GetCustomAttribute<ChipPluginAttribute>() != null).ToArray();
+        }
+
+        private static void Run(Type type, int chipCode, SimulatedReceiverCard simulatedCard)
+        {
+            var card = NewCard(chipCode);
+            CommonConstValue.Instance.ReceiverCardInstance = card;
+            ChipFactoryHelper.RegisterChip(chipCode, 0, type);
+            ChipFactoryHelper.CreateUserControl(chipCode.ToString(), "0", TransferState.Normal, out var made, false);
+            var chip = (IChipCommon)card.Chip;
+            var plugin = chip.ChipPlugin;
+            Console.WriteLine($"{type.FullName}: chip {plugin.ChipName}, group {plugin.GroupName}, version {plugin.AssemblyVersion}, frequency version {chip.VsFreqVersion}, made {made}");
+
+            var scanStep = new AutoSetStepParam { ScanType = ModuleScanType.S128 };
+            Console.WriteLine($"  smart settings: module info {Call(chip, "FilledModuleInfoToScanBoardProperty")}, scan {Call(chip, "UpdateScanBoardParamAfterScanSetting", scanStep)}, distribution {Call(chip, "UpdateScanBoardParamAfterDistributionFinish", scanStep)}, scan type S128 supported {Call(chip, "IsSupportScanType", scanStep)}");
+            Call(chip, "UpdateScanParamBeforeReturnScanSetting", card);
+            var capability = ((IEnumerable)type.GetProperty("CardParam").GetValue(chip)).OfType<Chip_CapabilityBaseV2_1>().First();
+            capability.UpdateCapability(FrameRate);
+            var param = card.ConstData.CapabilityParam;
+            Console.WriteLine($"  {FrameRate} Hz: refresh {capability.RefreshRate} Hz, refreshes per frame {param.RefNumPerVs}, gray depth {param.GrayDepth} bits, GCLKs per scan {param.GclkCountPerScan}, shift units {param.ShiftUnitCount}, bright efficiency {capability.BrightEfficiency} %");
+
+            var area02 = new byte[512];
+            var args = new object[] { area02, false };
+            type.GetMethod("IReplace02Address").Invoke(chip, args);
+            area02 = (byte[])args[0];
+            simulatedCard.SendData(new PackageRequestV3 { ScanboardAddr = 0x02000000, DataThree = area02 });
+            var cbb = ReceiverCardOperate.Instance.ScanboardCbbData(card, false);
+            ((ICommonCbbInterface)chip).IReplacecbbAddress(cbb, false);
+            simulatedCard.SendData(new PackageRequestV3 { ScanboardAddr = 0x02000800, DataThree = cbb });
+            ((ICommonCbbInterface)chip).SetRegisterBadPoint(false);
+            var info = card.Scanboard02Info;
+            Console.WriteLine($"  0x02 area on the card: {Hex(Read(simulatedCard, 0x02000000 + 425, 1))} at 425, {Hex(Read(simulatedCard, 0x02000000 + 493, 1))} at 493");
+            Console.WriteLine($"  CBB area on the card (first 16 bytes): {Hex(Read(simulatedCard, 0x02000800, 16))}");
+            Console.WriteLine($"  streams: display {info.SendDataDisplay?.Length}, bad point {info.SendDataBadPoint?.Length}, power on {info.SendDataPowerOn?.Length}, point detect {info.SendDataPointDtect?.Length} bytes; bad-point registers {card.ConstData.ChipRegisterBadPoint?.Length}, point-detect registers {card.ConstData.ChipRegisterPointDetect?.Length}");
+        }
+
+        /// <summary>
+        /// A cabinet of one serial 32-scan module and 32 chip register groups: PLL 4/2 over one
+        /// part (GCLK = 2 DCLK), 256 GCLKs a scan, DCLK unit cycle 10 (12.5 MHz), blank 100.
+        /// </summary>
+        private static ReceiverCard NewCard(int chipCode)
+        {
+            var card = new ReceiverCard();
+            card.ConstData.CabinetConstructionInfo.ModuleInfos = new[] { new ModuleInfo { DriverChipType = chipCode, ScanType = 32, ScreenDriverType = ModuleScreenDriverType.Serial } };
+            card.ConstData.ChipRegisterGroups = Enumerable.Range(0, 32).Select(i => new RegValueGroup()).ToArray();
+            card.ConstData.ChipRegisterGroups[2].Red = 2;
+            card.ConstData.ChipRegisterGroups[3].Red = 4;
+            card.ConstData.ChipRegisterGroups[4].Red = 1;
+            card.ConstData.ChipRegisterGroups[5].Red = 64;
+            card.ConstData.CapabilityParam.DclkUnitCycle = 10;
+            card.ConstData.DecodeParamCBB.BlankTime = 100;
+            return card;
+        }
+
+        private static object Call(object target, string method, params object[] args)
+        {
+            return target.GetType().GetMethod(method).Invoke(target, args);
+        }
+
+        private static byte[] Read(SimulatedReceiverCard simulatedCard, uint address, int length)
+        {
+            return simulatedCard.ReadData(new PackageRequestV3 { ScanboardAddr = address, Length = length }, true).Data;
+        }
+
+        private static string Hex(byte[] data)
+        {
+            return BitConverter.ToString(data ?? new byte[0]);
+        }
+    }
+}
