@@ -37,12 +37,7 @@ namespace ChipCommon.Helper
                 return;
             }
             var reg = registers[index];
-            uint r = reg.R, g = reg.G, b = reg.B, v = reg.V;
-            SetBits(rgbType, ref r, ref g, ref b, ref v, high, low, (uint)value);
-            reg.R = r;
-            reg.G = g;
-            reg.B = b;
-            reg.V = v;
+            (reg.R, reg.G, reg.B, reg.V) = SetBits(rgbType, (reg.R, reg.G, reg.B, reg.V), high, low, (uint)value);
         }
 
         /// <summary>
@@ -56,12 +51,7 @@ namespace ChipCommon.Helper
                 return;
             }
             var group = groups[index];
-            uint r = group.Red, g = group.Green, b = group.Blue, v = group.VRed;
-            SetBits(rgbType, ref r, ref g, ref b, ref v, high, low, (uint)value);
-            group.Red = r;
-            group.Green = g;
-            group.Blue = b;
-            group.VRed = v;
+            (group.Red, group.Green, group.Blue, group.VRed) = SetBits(rgbType, (group.Red, group.Green, group.Blue, group.VRed), high, low, (uint)value);
         }
 
         /// <summary>
@@ -83,24 +73,17 @@ namespace ChipCommon.Helper
             }
         }
 
-        private static void SetBits(RGBType rgbType, ref uint r, ref uint g, ref uint b, ref uint v, byte high, byte low, uint value)
+        /// <summary>
+        /// Red, green, blue and V with bits high..low set in those rgbType names (All: red, green
+        /// and blue).
+        /// </summary>
+        private static (uint, uint, uint, uint) SetBits(RGBType rgbType, (uint R, uint G, uint B, uint V) values, byte high, byte low, uint value)
         {
-            if (rgbType == RGBType.Red || rgbType == RGBType.All)
-            {
-                r = r.SetBitsValue(high, low, value);
-            }
-            if (rgbType == RGBType.Green || rgbType == RGBType.All)
-            {
-                g = g.SetBitsValue(high, low, value);
-            }
-            if (rgbType == RGBType.Blue || rgbType == RGBType.All)
-            {
-                b = b.SetBitsValue(high, low, value);
-            }
-            if (rgbType == RGBType.V)
-            {
-                v = v.SetBitsValue(high, low, value);
-            }
+            bool all = rgbType == RGBType.All;
+            return (all || rgbType == RGBType.Red ? values.R.SetBitsValue(high, low, value) : values.R,
+                all || rgbType == RGBType.Green ? values.G.SetBitsValue(high, low, value) : values.G,
+                all || rgbType == RGBType.Blue ? values.B.SetBitsValue(high, low, value) : values.B,
+                rgbType == RGBType.V ? values.V.SetBitsValue(high, low, value) : values.V);
         }
     }
 }
