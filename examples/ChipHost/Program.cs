@@ -79,7 +79,10 @@ namespace ChipHost
             Console.WriteLine($"  smart settings: module info {Call(chip, "FilledModuleInfoToScanBoardProperty")}, scan {Call(chip, "UpdateScanBoardParamAfterScanSetting", scanStep)}, distribution {Call(chip, "UpdateScanBoardParamAfterDistributionFinish", scanStep)}, scan type S128 supported {Call(chip, "IsSupportScanType", scanStep)}");
             Call(chip, "UpdateScanParamBeforeReturnScanSetting", card);
             var capability = ((IEnumerable)type.GetProperty("CardParam").GetValue(chip)).OfType<Chip_CapabilityBaseV2_1>().First();
-            capability.UpdateCapability(FrameRate);
+            // The recalculation the plug-in names ("Assembly.dll,Type"), found by its type name.
+            var updaterName = plugin.UpdateCapabilityFullName.Split(',')[1];
+            var updater = (IUpdateCapability)Activator.CreateInstance(AppDomain.CurrentDomain.GetAssemblies().Select(assembly => assembly.GetType(updaterName)).First(found => found != null));
+            updater.UpdateCapability<float>(capability, FrameRate);
             var param = card.ConstData.CapabilityParam;
             Console.WriteLine($"  {FrameRate} Hz: refresh {capability.RefreshRate} Hz, refreshes per frame {param.RefNumPerVs}, gray depth {param.GrayDepth} bits, GCLKs per scan {param.GclkCountPerScan}, shift units {param.ShiftUnitCount}, bright efficiency {capability.BrightEfficiency} %");
 

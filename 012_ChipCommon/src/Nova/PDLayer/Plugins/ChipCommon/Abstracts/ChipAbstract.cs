@@ -30,6 +30,8 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Abstracts
         /// </summary>
         protected ReceiverCard _receiverCard = CommonConstValue.Instance.ReceiverCardInstance;
 
+        private int _blackfield;
+
         protected ChipAbstract()
         {
             // A capability tells of a parameter change (CapParamChangeComplete); the chip copies it
@@ -56,6 +58,23 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Abstracts
         public string ModeName { get; set; }
 
         public List<object> CodeChipList { get; } = new List<object>();
+
+        /// <summary>
+        /// The blank field before a frame's output (the card's BlankOptPreSet).
+        /// </summary>
+        public virtual int Blackfield
+        {
+            get { return _blackfield; }
+            set
+            {
+                _blackfield = value;
+                RaisePropertyChanged("Blackfield");
+                if (_receiverCard != null)
+                {
+                    _receiverCard.ConstData.CapabilityParam.BlankOptPreSet = (uint)value;
+                }
+            }
+        }
 
         public virtual float VsFreqVersion => (float)(ChipPlugin?.VsFreqVersion ?? FreVerionEnum.F_Invalid);
 
@@ -158,10 +177,18 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Abstracts
         }
 
         /// <summary>
+        /// Takes the chip's data back from a card read (the 2.1 layout).
+        /// </summary>
+        public virtual void AnalysisChipRelatedData(CabinetConvertHelper.RecviverCardReadParam readParam, ref ReceiverCard card)
+        {
+            AnalysisChipRelatedDataV2_1(readParam, ref card);
+        }
+
+        /// <summary>
         /// Takes the first page's registers back from a card read (the offsets IReplace02Address
         /// writes).
         /// </summary>
-        public virtual void AnalysisChipRelatedData(CabinetConvertHelper.RecviverCardReadParam readParam, ref ReceiverCard card)
+        public virtual void AnalysisChipRelatedDataV2_1(CabinetConvertHelper.RecviverCardReadParam readParam, ref ReceiverCard card)
         {
             if (readParam?.Address200Data == null || readParam.Address200Data.Length < 512 || Register.Count == 0)
             {

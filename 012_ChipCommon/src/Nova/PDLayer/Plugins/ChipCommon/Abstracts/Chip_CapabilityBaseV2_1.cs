@@ -76,6 +76,11 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Abstracts
 
         public double RowCtrlEndCbb { get; set; }
 
+        /// <summary>
+        /// Empty points of line 1 in 4-point columns.
+        /// </summary>
+        public virtual int Line1Col4Empty { get; set; }
+
         public virtual void Init(object chip, List<Register> regs, AddFrequencyModel frequencyModel, bool isFirst = true)
         {
             Registers = regs;
