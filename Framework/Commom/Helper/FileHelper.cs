@@ -12,5 +12,22 @@ namespace Commom.Helper
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllText(path, text);
         }
+
+        /// <summary>
+        /// Writes the bytes to the file, making its folder first.
+        /// </summary>
+        public static void WriteFileFromBytes(string path, byte[] data)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllBytes(path, data);
+        }
+
+        /// <summary>
+        /// Makes the folder (and its parents) unless it is there.
+        /// </summary>
+        public static void CreateDirectory(string path)
+        {
+            Directory.CreateDirectory(path);
+        }
     }
 }

@@ -17,5 +17,15 @@ namespace Common.Params
         /// Where program descriptions (.ini) are rewritten before export.
         /// </summary>
         public static readonly string PragramIniTempFilePath = Path.Combine(AppContext.BaseDirectory, "Temp", "ProgramIni") + Path.DirectorySeparatorChar;
+
+        /// <summary>
+        /// The stand-alone program's saved image-quality data (encrypted, DataFileKeyCodec).
+        /// </summary>
+        public static readonly string ImageQualityPath = Path.Combine(AppContext.BaseDirectory, "Data", "ImageQuality.dat");
+
+        /// <summary>
+        /// Where an encrypted file is written before it replaces the saved one.
+        /// </summary>
+        public static readonly string EncryTempDic = Path.Combine(AppContext.BaseDirectory, "Temp", "Encry");
     }
 }
