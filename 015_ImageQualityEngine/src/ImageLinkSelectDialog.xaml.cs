@@ -1,7 +1,4 @@
-using Common.ApplicationParam;
-using Common.ImageQualityProtocol;
 using Nova.PDLayer.Plugins.ChipCommon.Helper;
-using Nova.PDLayer.Plugins.ChipCommon.Model;
 using ImageQualityEngine.MVVM;
 using System.Windows;
 using System.Windows.Input;

@@ -93,8 +93,8 @@ namespace ImageQualityEngine
                 NovaMessageBox.Show(ModeBase.GetLangStrEx("缺少触发项，请联系开发者。", "img_MissTrigger"), NovaMessageBoxImage.Warning);
                 return;
             }
-            // The MenuItem Name ("Collect", "Recollect" or "Delete") is the action key passed to
-            // the view model.
+            // The MenuItem Name ("Import", "Export" or "delete") is the action key passed to the
+            // view model.
             vm.CellLinkLabelCallbackCommand?.Execute(new Tuple<string, CollectModel>((sender as MenuItem).Name, collectModel));
         }
         /// <summary>选项的候选框点击事件</summary>

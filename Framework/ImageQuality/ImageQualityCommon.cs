@@ -233,9 +233,12 @@ namespace ImageQuality
             return Send(BitConverter.GetBytes(brightness), ABLMeasureAddr, listEquip, isBroad);
         }
 
-        public PackageResult SendDataToScanSoftWareSpace(byte[] data, List<AbstractEquipment> listEquip = null, bool isBroad = false)
+        /// <summary>
+        /// Writes at the start of the soft space, or at the address given in hex ("060003d2").
+        /// </summary>
+        public PackageResult SendDataToScanSoftWareSpace(byte[] data, List<AbstractEquipment> listEquip = null, bool isBroad = false, string addrHex = null)
         {
-            return Send(data, ThirdGenerationAddressMappingScanBoard.SoftWareSpaceAddr, listEquip, isBroad);
+            return Send(data, addrHex == null ? ThirdGenerationAddressMappingScanBoard.SoftWareSpaceAddr : Convert.ToUInt32(addrHex, 16), listEquip, isBroad);
         }
         #endregion
 
@@ -291,6 +294,14 @@ namespace ImageQuality
         public PackageResult UpLoadGrayMagnitudeCBB(byte[] magnitudes, ImageLink link, List<AbstractEquipment> listEquip = null, bool isBroad = false, uint addr = 0)
         {
             return UpLoadGrayMagnitude(magnitudes, link, listEquip, isBroad, addr);
+        }
+
+        /// <summary>
+        /// The skip-gray setting of a mode (switch, R and G levels, B level) at its address.
+        /// </summary>
+        public PackageResult UploadSkipGray(byte[] skipGray, uint addr)
+        {
+            return Send(skipGray, addr, null, false);
         }
 
         public PackageResult UpLoadGray24BitPwmLut(Tuple<byte[], byte[], byte[]> pwmLut, byte[] quantilizeModel, List<AbstractEquipment> listEquip = null, bool isBroad = false, uint addr = 0)

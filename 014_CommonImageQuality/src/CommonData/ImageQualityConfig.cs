@@ -1,4 +1,7 @@
 using System;
+using System.Collections.ObjectModel;
+using Common.ImageQuality.Enum;
+using Common.Public.Models;
 
 namespace Common.ImageQuality.CommonData
 {
@@ -37,5 +40,59 @@ namespace Common.ImageQuality.CommonData
         public bool IsOMagicGray { get; set; }
 
         public bool IsO22bit { get; set; }
+
+        /// <summary>
+        /// The calibration mode the row was set to (auto, manual, advance).
+        /// </summary>
+        public CollectFunEnum CollectFun { get; set; }
+
+        /// <summary>
+        /// The frame rate the row was collected at (the stand-alone program restores only a match).
+        /// </summary>
+        public float CollectHz { get; set; }
+
+        /// <summary>
+        /// The target gamuts offered (custom ones included).
+        /// </summary>
+        public ObservableCollection<KeyAndValue> ColourGamut_ItemSource { get; set; }
+
+        /// <summary>
+        /// The gamut entered by hand (manual mode).
+        /// </summary>
+        public ColorGamut O_DefaultColorGamut { get; set; }
+
+        /// <summary>
+        /// The colour-temperature overwrite target, x and y.
+        /// </summary>
+        public double X { get; set; }
+
+        public double Y { get; set; }
+
+        public bool IsBrightnessSelect { get; set; }
+
+        public bool IsColorTemperatureSelect { get; set; }
+
+        public bool IsColorTemperatureOverwriteSelect { get; set; }
+
+        public bool IsColourGamutSelect { get; set; }
+
+        public bool IsGrayLevelSelect { get; set; }
+
+        public bool IsOpenDyEngine { get; set; }
+
+        public int StrengLevel { get; set; }
+
+        public bool? IsColorTempreture2 { get; set; }
+
+        /// <summary>
+        /// When the gamut, the fine gray and the brightness were collected (shown as text).
+        /// </summary>
+        public string ColorGamutAddDate { get; set; }
+
+        public string GrayAddDate { get; set; }
+
+        public string IsBrightTime { get; set; }
+
+        public bool IsRGBShakeAll { get; set; }
     }
 }

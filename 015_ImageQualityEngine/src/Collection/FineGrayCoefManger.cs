@@ -21,7 +21,7 @@ namespace ImageQualityEngine.Collection
         public static bool GetFineGrayCoefExtendBit(ref LEDFineGrayInfo fineGrayInfo, int[] gammaArray, ImageLink link, byte grayDepth, bool isLowEffective)
         {
             var measures = new[] { fineGrayInfo?.RMeasure, fineGrayInfo?.GMeasure, fineGrayInfo?.BMeasure };
-            if (gammaArray == null || gammaArray.Length == 0 || measures.Any(x => x == null || x.Length != gammaArray.Length || x.Last().Lum <= 0))
+            if (gammaArray == null || gammaArray.Length == 0 || measures.Any(x => x == null || x.Length < gammaArray.Length || x[gammaArray.Length - 1].Lum <= 0))
             {
                 return false;
             }
@@ -30,7 +30,7 @@ namespace ImageQualityEngine.Collection
             Array.Clear(fineGrayInfo.OrgMagbits, 0, fineGrayInfo.OrgMagbits.Length);
             for (int c = 0; c < 3; c++)
             {
-                double peak = measures[c].Last().Lum;
+                double peak = measures[c][gammaArray.Length - 1].Lum;
                 for (int i = 0; i < gammaArray.Length; i++)
                 {
                     double target = peak * gammaArray[i] / top;
@@ -57,6 +57,17 @@ namespace ImageQualityEngine.Collection
         /// fine gray); each level's coefficients take the mean gain of its whites to the power
         /// CaliStep.
         /// </summary>
+        /// <summary>
+        /// The 22bit effect settings' recomputation: the coefficients again from the measures the
+        /// fine gray kept, over the first levels of its gray list (the gray list given, cut at the
+        /// gamma compensation). Both the 16-bit and the 24-bit tables are written, whichever the
+        /// link takes; the link stays the collected one.
+        /// </summary>
+        public static bool GetFineGrayCoefNew(ref LEDFineGrayInfo fineGrayInfo, int[] gammaArray, bool isNewGammaLink, byte grayDepth, bool isExtendGray)
+        {
+            return fineGrayInfo != null && GetFineGrayCoefExtendBit(ref fineGrayInfo, gammaArray, fineGrayInfo.CollectLink, grayDepth, isExtendGray);
+        }
+
         public static bool ColorTemptureCompsentionExtendBit(ref ColorTemptureCompsention compsention, int[] gammaArray, ImageLink link, int grayDepth, bool isLowEffective)
         {
             var info = compsention?.FineGrayInfo;

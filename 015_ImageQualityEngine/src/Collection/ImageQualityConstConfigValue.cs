@@ -22,6 +22,9 @@ namespace ImageQualityEngine.Collection
 
         public int BrightCollectThreadTime { get; set; } = 1000;
 
+        /// <summary>After switching the frame rate of a row, before its collection starts.</summary>
+        public int SwitchFrameThreadTime { get; set; } = 1000;
+
         /// <summary>The white gray index the fast colour temperature starts its gradient at.</summary>
         public int Tempreture_PreTrainWhiteStartIndex { get; set; } = 0;
 

@@ -11,7 +11,6 @@ using Common.Log;
 using Common.Params;
 using Controls.MessageBox;
 using ImageQuality;
-using ImageQuality.Common.UdpPackage;
 using ImageQualityEngine.Collection;
 using Nova.DMLayer.Common;
 using Nova.DMLayer.Object;
@@ -23,6 +22,7 @@ using LangStrResource;
 using ProtocalLibComomon;
 using Singleton;
 using ThirdGenProtocolLib;
+using ChipManager = Nova.DMLayer.Object.ChipManager;
 
 namespace ImageQualityEngine.MVVM
 {
@@ -307,7 +307,7 @@ namespace ImageQualityEngine.MVVM
                 // example, SelectIndex 2 gives "37020800", which is 0x37020800. The other
                 // addresses below follow this layout, so it holds only while SelectIndex is a
                 // single digit.
-                uint ret = ImageQualityCommon.Instance.ImageQualityCommand.UpLoadGrayCoefficient(grayInfo, CollectLink, null, false, (uint)Convert.ToInt32($"370{SelectIndex}0800", 16));
+                var ret = ImageQualityCommon.Instance.ImageQualityCommand.UpLoadGrayCoefficient(grayInfo, CollectLink, null, false, (uint)Convert.ToInt32($"370{SelectIndex}0800", 16));
                 // Any non-zero result ends the method at once. Later writes, the chip parameters
                 // and ActionResult are all skipped, with no message.
                 if (ret != 0)

@@ -31,7 +31,6 @@ using Nova.Base.SplashToWPF;
 using Nova.SampleFrameWork.Utilities;
 using Common.Params;
 using Singleton;
-using Nova.Codec.KeyCodec.DataFileKeyCodec;
 using CollectModelParent = Common.ImageQuality.CommonData.CollectModelParent;
 using ImageQualityEngine.Collection;
 using SaveFileDialog = System.Windows.Forms.SaveFileDialog;
@@ -267,7 +266,7 @@ namespace ImageQualityEngine.MVVM
             ConstValue.SwitchLanguage += UpdateSwitchLanguage;
 
             //英文适配
-            EventHelper.ChangeLanguage += new Action(this.EventHelper_ChangeLanguage);
+            ConstValue.SwitchLanguage += new Action(this.EventHelper_ChangeLanguage);
             RegisterEvents();
             CheckXbitValueVisibility();
         }
@@ -484,8 +483,8 @@ namespace ImageQualityEngine.MVVM
                         }
                         // Each subscriber is invoked separately because a plain multicast call
                         // returns only the last result. The first result with a true flag is
-                        // imported.
-                        var results = ConstValue_ImageQuality.RetrurnResult?.GetInvocationList();
+                        // imported; with no host subscribed nothing is imported.
+                        var results = ConstValue_ImageQuality.RetrurnResult?.GetInvocationList() ?? Array.Empty<Delegate>();
                         var result1 = new List<Tuple<bool, object>>();
                         foreach (var item1 in results)
                         {
@@ -831,8 +830,10 @@ namespace ImageQualityEngine.MVVM
         private void FrequencyCheckSynchrous(ImageQualityLeft uc, string modeName, bool checkAll)
         {
             this.IsCheckAll = checkAll;
-            var currentSelecte = uc.GetVisualChilds<CheckBox>().Where(w => w.Name == "checks" && string.Intern(w.Content?.ToString()) == modeName).FirstOrDefault();
-            currentSelecte.IsChecked = checkAll;
+            // The stand-alone program's panel (no uc) has no group headers.
+            var currentSelecte = uc?.GetVisualChilds<CheckBox>().Where(w => w.Name == "checks" && string.Intern(w.Content?.ToString()) == modeName).FirstOrDefault();
+            if (currentSelecte != null)
+                currentSelecte.IsChecked = checkAll;
         }
 
         private bool isCheckAll;
@@ -1314,7 +1315,7 @@ namespace ImageQualityEngine.MVVM
                                 collectResults[model] = false;
                             }
                         }
-                        ThreadNewUtils.Delay(50, 20);
+                        ThreadUtils.Delay(50, 20);
                         continue;
                     }
 
@@ -1360,13 +1361,13 @@ namespace ImageQualityEngine.MVVM
                                     collectItems.Add(item);
                                 collectResults[item] = false;
                             }
-                            ThreadNewUtils.Delay(50, 20);
+                            ThreadUtils.Delay(50, 20);
                             continue;
                         }
 
                         // There is a wait after the frame-rate switch before measuring, and the
                         // stop request is checked again once the wait ends.
-                        ThreadNewUtils.Delay(ImageQualityConstConfigValue.Instance.SwitchFrameThreadTime, 20);
+                        ThreadUtils.Delay(ImageQualityConstConfigValue.Instance.SwitchFrameThreadTime, 20);
                         if (CollectStatusPro == CollectStatus.StopCollect)
                         {
                             Msg = LangStrResource.ModeBase.GetLangStrEx("用户停止", "img_userstoped");
@@ -1630,7 +1631,7 @@ namespace ImageQualityEngine.MVVM
                 CollectStatusPro = CollectStatus.StopCollect;
                 PauseVisibility = Visibility.Visible;
                 GoOnVisibility = Visibility.Collapsed;
-                ThreadNewUtils.Delay(1000, 20);
+                ThreadUtils.Delay(1000, 20);
                 Splasher.Close();
                 isStart = false;
                 IsButtonEnabled = true;
@@ -1718,7 +1719,7 @@ namespace ImageQualityEngine.MVVM
         {
             // When the program link is below 1, no compatibility check is made and the program
             // link is used as is.
-            int programLink = ConstFunctionList.Instance.GetIntImageLink();
+            int programLink = FunctionHelper.GetIntImageLink();
             selectedLink = programLink;
             if (programLink < 1)
                 return true;
@@ -1748,8 +1749,8 @@ namespace ImageQualityEngine.MVVM
                         dataBit, ImageQualityHelper.GetIntImageLinkBit((ImageLink)programLink)),
                     LangStrResource.ModeBase.GetLangStrEx("清空并开始", "ImageQuality_ImageLinkClearAndStart"),
                     LangStrResource.ModeBase.GetLangStrEx("取消", "Module_cancel_Str"), "", NovaMessageBoxImage.Warning);
-                // Only choice 3 continues here. Any other choice cancels the start.
-                if (choice != 3)
+                // Only the first answer (clear and start, 0) continues. Any other choice cancels the start.
+                if (choice != 0)
                     return false;
                 ClearAllModeData();
                 // After clearing, the data link is treated as invalid, so the dialog below does
@@ -2186,7 +2187,7 @@ namespace ImageQualityEngine.MVVM
                                return;
                            var grays = graysIm.Item2;
                            var analysis = analysisIm.Item2;
-                           config.SelectBitWide = ByteOperation.GetBitsValue(grays[412], 6, 4);
+                           config.SelectBitWide = (int)ByteOperation.GetBitsValue(grays[412], 6, 4);
                            //启用输入位宽即24B动态时显示项灰度输出位宽需要赋值
                            if (!ConstFunctionList.Instance.GetIsNewGammaImageLink())
                            {
@@ -2197,9 +2198,9 @@ namespace ImageQualityEngine.MVVM
                                config.SelectBitDepthItem = ByteOperation.GetBitsValue(grays[472], 6, 0).ToString() + "bit";
                            }
                            config.IsCheckStartGrayLevel = grays[1224] != default;
-                           config.SelectGrayLevelR = ByteOperation.GetBitsValue(grays[1225], 3, 0);
-                           config.SelectGrayLevelG = ByteOperation.GetBitsValue(grays[1225], 7, 4);
-                           config.SelectGrayLevelB = ByteOperation.GetBitsValue(grays[1226], 3, 0);
+                           config.SelectGrayLevelR = (int)ByteOperation.GetBitsValue(grays[1225], 3, 0);
+                           config.SelectGrayLevelG = (int)ByteOperation.GetBitsValue(grays[1225], 7, 4);
+                           config.SelectGrayLevelB = (int)ByteOperation.GetBitsValue(grays[1226], 3, 0);
                            // The hard parameters are replaced with a single entry for the selected
                            // mode, built from the live read.
                            ModelCommonParams = new List<Tuple<string, ModelCommonParam>>() {

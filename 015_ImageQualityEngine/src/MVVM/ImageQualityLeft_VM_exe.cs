@@ -11,14 +11,12 @@ using Nova.Base.SplashToWPF;
 using Nova.Codec.KeyCodec;
 using Nova.DMLayer.Common;
 using Nova.DMLayer.Object;
-using Nova.PDLayer.Interface;
 using Nova.PDLayer.Plugins.ChipCommon.Helper;
 using Controls.MessageBox;
 using ProtocalLibComomon.Logic;
 using Nova.SampleFrameWork.Common;
 using Nova.SampleFrameWork.Utilities;
 using ProtocalLibComomon;
-using ProtocalLibComomon.Model;
 using BRARARIO.ControllerMode.Equipment;
 using System;
 using System.Collections.Generic;
@@ -447,8 +445,8 @@ namespace ImageQualityEngine.MVVM
                 PauseVisibility = Visibility.Visible;
                 GoOnVisibility = Visibility.Collapsed;
                 // The pause before closing the splash screen is given as 1000 and 20 to
-                // ThreadNewUtils.Delay.
-                ThreadNewUtils.Delay(1000, 20);
+                // ThreadUtils.Delay.
+                ThreadUtils.Delay(1000, 20);
                 Splasher.Close();
                 isStart = false;
                 IsButtonEnabled = true;
@@ -532,7 +530,7 @@ namespace ImageQualityEngine.MVVM
                 }
             }
             ConstValue_ImageQuality.RetrurnResult?.Invoke(new Tuple<int, Object, ImageEngineCollectInfo, List<ImageLink>>(1, null, null, null));
-            return imageQualityRight_VM.Init();
+            return imageQualityRight_VM.Init(SelectCollectModel);
         }
 
         /// <summary>

@@ -7,11 +7,15 @@ namespace Commom.Helper
     {
         /// <summary>
         /// Takes the program's function list into ConstFunctionList. Of its bytes only the
-        /// image-engine link byte has a meaning that the program knows, and ConstFunctionList holds
-        /// no link switch, so the switches stay as set.
+        /// image-engine link byte has a meaning that the program knows: it sets the 20-, 22- and
+        /// 24-bit link switches; the other switches stay as set.
         /// </summary>
         public static void ConvertToFunctionByByte(byte[] functionBytes)
         {
+            int bits = LinkBits(functionBytes);
+            Common.Params.ConstFunctionList.Instance.IsSupport20BitLink = (bits & 0x02) != 0;
+            Common.Params.ConstFunctionList.Instance.IsSupport22BitLink = (bits & 0x04) != 0;
+            Common.Params.ConstFunctionList.Instance.IsSupport24BitLink = (bits & 0x08) != 0;
         }
 
         /// <summary>
@@ -35,11 +39,7 @@ namespace Commom.Helper
         /// </summary>
         public static int GetImageLinkFromFunctionData(byte[] functionBytes)
         {
-            if (functionBytes == null || functionBytes.Length <= ImageLinkFunctionByte)
-            {
-                return 0;
-            }
-            var bits = functionBytes[ImageLinkFunctionByte];
+            var bits = LinkBits(functionBytes);
             for (var link = 4; link >= 1; link--)
             {
                 if ((bits & (1 << (link - 1))) != 0)
@@ -48,6 +48,39 @@ namespace Commom.Helper
                 }
             }
             return 0;
+        }
+
+        /// <summary>
+        /// The link support bits of a function list (none when the list is too short).
+        /// </summary>
+        private static int LinkBits(byte[] functionBytes)
+        {
+            return functionBytes != null && functionBytes.Length > ImageLinkFunctionByte ? functionBytes[ImageLinkFunctionByte] : 0;
+        }
+
+        /// <summary>
+        /// The widest image-engine link of the bound program (the receiver card's program).
+        /// </summary>
+        public static int GetIntImageLink()
+        {
+            return GetImageLinkFromFunctionData(Nova.DMLayer.Object.CommonConstValue.Instance.ReceiverCardInstance?.Program?.IniInfo?.FunctionBytes);
+        }
+
+        /// <summary>
+        /// Every link width the bound program supports, widest first: "22/18".
+        /// </summary>
+        public static string GetALLImageLinkBitStr()
+        {
+            int bits = LinkBits(Nova.DMLayer.Object.CommonConstValue.Instance.ReceiverCardInstance?.Program?.IniInfo?.FunctionBytes);
+            var widths = new System.Collections.Generic.List<string>();
+            for (var link = 4; link >= 1; link--)
+            {
+                if ((bits & (1 << (link - 1))) != 0)
+                {
+                    widths.Add((16 + 2 * link).ToString());
+                }
+            }
+            return string.Join("/", widths);
         }
     }
 }

@@ -22,6 +22,21 @@ namespace Common.Params
 
         public bool IsSupport24BitLink { get; set; }
 
+        public bool IsSupport22BitLink { get; set; }
+
+        public bool IsSupport20BitLink { get; set; }
+
+        /// <summary>
+        /// Colour management (gamut) and fine gray are supported, and the multi-mode high-bit
+        /// gamma (which refuses the colour temperature) is not: no byte of the function list is
+        /// known to say otherwise.
+        /// </summary>
+        public bool ColorControl2 { get; set; } = true;
+
+        public bool FineGrayScale3 { get; set; } = true;
+
+        public bool IsMultiModeHighBitGamma { get; set; }
+
         /// <summary>
         /// The image link chosen for a collection (an ImageLink value).
         /// </summary>

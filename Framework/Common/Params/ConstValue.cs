@@ -64,6 +64,21 @@ namespace Common.Params
         public static event System.Action SwitchLanguage;
 
         /// <summary>
+        /// The host renamed a mode (old name, new name).
+        /// </summary>
+        public static event System.Action<string, string> MutiModeRenameEvent;
+
+        /// <summary>
+        /// An image-quality collection is running.
+        /// </summary>
+        public bool ImageQualityIsStart { get; set; }
+
+        /// <summary>
+        /// The image-quality panel's controls are enabled (no collection running).
+        /// </summary>
+        public bool IsEnableQualityEnable { get; set; } = true;
+
+        /// <summary>
         /// The frame rate the selected controller reports.
         /// </summary>
         public double CurrentFrame { get; set; }

@@ -6,5 +6,6 @@ namespace ChipCommon.Enums
         SendFreMsg,
         ToObject,
         setpF,
+        first_Matching,
     }
 }
