@@ -77,7 +77,7 @@ namespace Commom.Helper
             {
                 if ((bits & (1 << (link - 1))) != 0)
                 {
-                    widths.Add((16 + 2 * link).ToString());
+                    widths.Add(Nova.PDLayer.Plugins.ChipCommon.Helper.ImageQualityHelper.GetIntImageLinkBit((Common.ImageQuality.Enum.ImageLink)link).ToString());
                 }
             }
             return string.Join("/", widths);
