@@ -13,6 +13,14 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Helper
             control.MaxValue = maxValue;
         }
 
+        /// <summary>
+        /// The unit shown beside the field (e.g. "*2" GCLK pulses per count).
+        /// </summary>
+        public static void SetControlUint(this NovaNumberField control, string unit)
+        {
+            control.Unit = unit;
+        }
+
         public static void SetControlEnableValue(this Control control, bool isEnabled)
         {
             control.IsEnabled = isEnabled;

@@ -1,7 +1,7 @@
 // Stand-in for the host's frequency page (Nova.PDLayer.Plugins.ChipCommonUI, outside the tree):
 // the chip capabilities look their controls up on it by property name. The page is not here, so
 // no control is found; every caller skips its control then.
-using Common.Public.Enums;
+using ChipCommon.Enums;
 
 namespace Nova.PDLayer.Plugins.ChipCommon.Helper
 {

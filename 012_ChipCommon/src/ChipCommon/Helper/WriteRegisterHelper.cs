@@ -75,15 +75,15 @@ namespace ChipCommon.Helper
 
         /// <summary>
         /// Red, green, blue and V with bits high..low set in those rgbType names (All: red, green
-        /// and blue).
+        /// and blue; RGB_Dot: those and V; RGB_G: red and green).
         /// </summary>
         private static (uint, uint, uint, uint) SetBits(RGBType rgbType, (uint R, uint G, uint B, uint V) values, byte high, byte low, uint value)
         {
-            bool all = rgbType == RGBType.All;
-            return (all || rgbType == RGBType.Red ? values.R.SetBitsValue(high, low, value) : values.R,
-                all || rgbType == RGBType.Green ? values.G.SetBitsValue(high, low, value) : values.G,
+            bool all = rgbType == RGBType.All || rgbType == RGBType.RGB_Dot;
+            return (all || rgbType == RGBType.Red || rgbType == RGBType.RGB_G ? values.R.SetBitsValue(high, low, value) : values.R,
+                all || rgbType == RGBType.Green || rgbType == RGBType.RGB_G ? values.G.SetBitsValue(high, low, value) : values.G,
                 all || rgbType == RGBType.Blue ? values.B.SetBitsValue(high, low, value) : values.B,
-                rgbType == RGBType.V ? values.V.SetBitsValue(high, low, value) : values.V);
+                rgbType == RGBType.V || rgbType == RGBType.RGB_Dot ? values.V.SetBitsValue(high, low, value) : values.V);
         }
     }
 }

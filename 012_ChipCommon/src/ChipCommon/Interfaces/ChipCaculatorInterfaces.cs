@@ -27,5 +27,15 @@ namespace ChipCommon.Interfaces
         int GetGclkUnitNumPerScan(ReceiverCard card);
 
         float GetBrightEfficiency();
+
+        /// <summary>
+        /// DCLK transfers of the M1 stage of a scan line; only chips with M stages count them.
+        /// </summary>
+        int GetM1TranCntNum() => throw new System.NotSupportedException();
+
+        /// <summary>
+        /// DCLK transfers of the M2 stage of a scan line; only chips with M stages count them.
+        /// </summary>
+        int GetM2TranCntNum() => throw new System.NotSupportedException();
     }
 }

@@ -11,5 +11,10 @@ namespace Common.Public.Enums
         UpdateLopFrame,
         CapParam_ValueChange,
         ScreenModuleMsg,
+        ModuleDataChanged,
+        RECEIVERCOUNT_CHANGE,
+        RebootWindowTitle,
+        ReceiverFreDclkFreseting,
+        UpdateAddFreqModel,
     }
 }

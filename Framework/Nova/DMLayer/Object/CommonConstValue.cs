@@ -17,6 +17,11 @@ namespace Nova.DMLayer.Object
         public ReceiverCard ReceiverCardInstance { get; set; }
 
         /// <summary>
+        /// The timing coefficients of the card's DP chip (the host sets them with the card).
+        /// </summary>
+        public ArrayOfDPChipsSetting.DPChipsSetting DPChipsSetting { get; set; }
+
+        /// <summary>
         /// Parameters are being sent to the cards (the chip pages leave their controls alone).
         /// </summary>
         public bool IsSending { get; set; }

@@ -11,6 +11,7 @@ using Common.SmartSetting.CommonData;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 using Nova.DMLayer.Object;
+using Nova.DMLayer.Object.ArrayOfDPChipsSetting;
 using Nova.DMLayer.Object.Cabinet;
 using Nova.DMLayer.Object.ScanBoard;
 using PDLayer.Bin;
@@ -29,6 +30,11 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Abstracts
         /// The receiver card the plug-in works on.
         /// </summary>
         protected ReceiverCard _receiverCard = CommonConstValue.Instance.ReceiverCardInstance;
+
+        /// <summary>
+        /// The DP coefficients of the card's chip (DP chips only).
+        /// </summary>
+        protected DPChipsSetting _chipSetting = CommonConstValue.Instance.DPChipsSetting ?? new DPChipsSetting();
 
         private int _blackfield;
 
@@ -58,6 +64,11 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Abstracts
         public string ModeName { get; set; }
 
         public List<object> CodeChipList { get; } = new List<object>();
+
+        /// <summary>
+        /// The scan lines of the card's modules.
+        /// </summary>
+        public uint ScanNum { get; set; }
 
         /// <summary>
         /// The blank field before a frame's output (the card's BlankOptPreSet).
@@ -114,6 +125,68 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Abstracts
 
         public virtual void AfterInitParam()
         {
+            ScanNum = (uint)(_receiverCard?.ConstData?.CabinetConstructionInfo?.ModuleInfos?.FirstOrDefault()?.ScanType ?? 0);
+        }
+
+        /// <summary>
+        /// Recomputes every frame rate: its page parameters to the card, then its capability at
+        /// its rate.
+        /// </summary>
+        public virtual void UpdateAllPreinstallsParams()
+        {
+            for (int i = 0; i < CardParam.Count && i < FrequencyDefaults.Count; i++)
+            {
+                var capability = CardParam[i] as Chip_CapabilityBaseV2_1;
+                capability?.SaveUIParamToReceiverCard();
+                capability?.UpdateCapability(FrequencyDefaults[i].FixedValue);
+            }
+        }
+
+        /// <summary>
+        /// The register pages' extend views (gains and the other register settings) read the
+        /// card again.
+        /// </summary>
+        public void UpdateGrainSync()
+        {
+            Register.ForEach(model => (model.UC_Resister?.DataContext as IUCPropertyNotify)?.UpdateDataFromRecvcard());
+        }
+
+        /// <summary>
+        /// The register page of frame rate index (the selected one when not given) to the card's
+        /// register groups.
+        /// </summary>
+        public void SaveRegisterDataToReceiver(ReceiverCard card, int index = -1)
+        {
+            index = index < 0 ? SelectIndex : index;
+            if (index < Register.Count)
+            {
+                Chip_CapabilityBaseV2_1.CopyRegistersToCard(Register[index].Registers, card);
+            }
+        }
+
+        /// <summary>
+        /// The card takes the register page of frame rate index (the selected one when not
+        /// given), as SaveRegisterDataToReceiver.
+        /// </summary>
+        public void SyncRegisterDataToReceiver(ReceiverCard card, int index = -1)
+        {
+            SaveRegisterDataToReceiver(card, index);
+        }
+
+        /// <summary>
+        /// A package of the chip as the host sends it (the plug-ins build theirs whole).
+        /// </summary>
+        public TPackage GetPackage<TPackage>(TPackage package)
+        {
+            return package;
+        }
+
+        /// <summary>
+        /// Whether a card area is there and holds at least minLength bytes.
+        /// </summary>
+        public bool IsCheckArgument(byte[] data, int minLength)
+        {
+            return data != null && data.Length >= minLength;
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using ChipCommon.Enums;
 using ChipCommon.Interfaces;
 using ChipCommon.Model;
 using Common.Public.Enums;
@@ -180,13 +181,22 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Abstracts
         /// </summary>
         public void SyncRegisterData()
         {
-            var groups = _receiverCard?.ConstData?.ChipRegisterGroups;
-            for (int i = 0; Registers != null && groups != null && i < Registers.Count && i < groups.Length; i++)
+            CopyRegistersToCard(Registers, _receiverCard);
+        }
+
+        /// <summary>
+        /// A register page to the card's register groups (R, G, B and V to Red, Green, Blue and
+        /// VRed).
+        /// </summary>
+        internal static void CopyRegistersToCard(List<Register> registers, ReceiverCard card)
+        {
+            var groups = card?.ConstData?.ChipRegisterGroups;
+            for (int i = 0; registers != null && groups != null && i < registers.Count && i < groups.Length; i++)
             {
-                groups[i].Red = Registers[i].R;
-                groups[i].Green = Registers[i].G;
-                groups[i].Blue = Registers[i].B;
-                groups[i].VRed = Registers[i].V;
+                groups[i].Red = registers[i].R;
+                groups[i].Green = registers[i].G;
+                groups[i].Blue = registers[i].B;
+                groups[i].VRed = registers[i].V;
             }
         }
 
