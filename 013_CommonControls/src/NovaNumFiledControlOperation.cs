@@ -26,4 +26,15 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Helper
             control.IsEnabled = isEnabled;
         }
     }
+
+    /// <summary>
+    /// Enabling of the combo boxes of the host's frequency page.
+    /// </summary>
+    public static class ComboxControlOperation
+    {
+        public static void SetControlEnableValue(this Nova.SampleFrameWork.UI.Wpf.Controls.NovaComboBox control, bool isEnabled)
+        {
+            NovaNumFiledControlOperation.SetControlEnableValue(control, isEnabled);
+        }
+    }
 }

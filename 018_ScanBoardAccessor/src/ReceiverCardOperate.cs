@@ -162,6 +162,14 @@ namespace ScanBoardAccessor
         }
 
         /// <summary>
+        /// Takes a scan-CBB register block back into the card (the reverse of ScanboardCbbData):
+        /// the card model holds none of its registers, so the chip plug-in reads them itself.
+        /// </summary>
+        public void AddressCbbDataToScanBoard(byte[] data, ref ReceiverCard card)
+        {
+        }
+
+        /// <summary>
         /// Writes value little-endian into data[offset] and data[offset + 1].
         /// </summary>
         private static void PutUInt16(byte[] data, int offset, int value)

@@ -15,5 +15,12 @@ namespace FourthGenProtocolLib
         public int Offset { get; set; }
 
         public int SleepTime { get; set; }
+
+        /// <summary>
+        /// How long (ms) the write may take, and the wait after it.
+        /// </summary>
+        public int Timeout { get; set; }
+
+        public int AfterTimeout { get; set; }
     }
 }

@@ -5,6 +5,6 @@ namespace ChipCommon
     /// </summary>
     public static class ConstValue
     {
-        public static object NowSelectChipCommon { get; set; }
+        public static Interfaces.IChipCommon NowSelectChipCommon { get; set; }
     }
 }

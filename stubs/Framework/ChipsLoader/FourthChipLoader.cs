@@ -18,4 +18,15 @@ namespace Nova.PDLayer.Plugins.ChipsLoader
             return card;
         }
     }
+
+    public static class ModuleChipTypeHelpher
+    {
+        /// <summary>
+        /// The chip of a chip code (a module's DriverChipType).
+        /// </summary>
+        public static ModuleChipType Parse(int chipCode)
+        {
+            return (ModuleChipType)chipCode;
+        }
+    }
 }

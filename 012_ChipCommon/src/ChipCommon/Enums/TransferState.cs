@@ -6,5 +6,10 @@ namespace ChipCommon.Enums
         SendFreMsg,
         ToObject,
         setpF,
+        ChipChanged,
+        UpdateChipModelDatas,
+        ReadData,
+        ImportProject,
+        WriteData,
     }
 }

@@ -80,7 +80,7 @@ namespace ChipCommon.Factory
             (plugin as IChipCommon)?.InitParam(state);
             card.ChipList = new List<object> { plugin };
             card.Chip = plugin;
-            ChipCommon.ConstValue.NowSelectChipCommon = plugin;
+            ChipCommon.ConstValue.NowSelectChipCommon = plugin as IChipCommon;
             isDefault = true;
         }
 

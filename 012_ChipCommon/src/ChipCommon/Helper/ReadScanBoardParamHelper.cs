@@ -22,7 +22,7 @@ namespace ChipCommon.Helper
         /// The coefficient set of one frequency as the card holds it: its gray coefficient tables,
         /// magnitudes and colour-management block; null when the card holds no gray coefficients.
         /// </summary>
-        public static Nova.DMLayer.Object.PreciseGrayscaleCoef ConvertImageEngineData(AddFrequencyModel fre, byte[] r, byte[] g, byte[] b, byte[] magnitude, byte[] colorGamut, int imageLink)
+        public static Nova.DMLayer.Object.PreciseGrayscaleCoef ConvertImageEngineData(AddFrequencyModel fre, byte[] r, byte[] g, byte[] b, byte[] magnitude, byte[] colorGamut, int imageLink = 0)
         {
             if (r == null || g == null || b == null)
             {
@@ -57,6 +57,21 @@ namespace ChipCommon.Helper
 
         public static void HandleImageDataV2_1(Nova.DMLayer.Object.Cabinet.CabinetConvertHelper.RecviverCardReadParam p, int fre, ref byte[] r, ref byte[] g, ref byte[] b, ref int imageLink)
         {
+        }
+
+        /// <summary>
+        /// The mark of a 2.1 frame-rate block head (byte 3; ours: the tree gives no head layout
+        /// beyond the period in bytes 0-2).
+        /// </summary>
+        public const byte AutoFre2_1Mark = 0x21;
+
+        /// <summary>
+        /// Whether the 8 bytes head a 2.1 frame-rate block (as the capability writes it,
+        /// CbbHeadToArray): a period and the 2.1 mark.
+        /// </summary>
+        public static bool VertifyAutoFre2_1Head(byte[] head)
+        {
+            return head != null && head.Length >= 8 && (head[0] | head[1] | head[2]) != 0 && head[3] == AutoFre2_1Mark;
         }
 
         public static bool VertifyAutoFre2Head(byte[] head)

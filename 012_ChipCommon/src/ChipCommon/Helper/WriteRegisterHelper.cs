@@ -22,7 +22,7 @@ namespace ChipCommon.Helper
             var copy = new RegValueGroup[count < 0 || count > groups.Length ? groups.Length : count];
             for (var i = 0; i < copy.Length; i++)
             {
-                copy[i] = groups[i] == null ? null : new RegValueGroup { Red = groups[i].Red, Green = groups[i].Green, Blue = groups[i].Blue, VRed = groups[i].VRed };
+                copy[i] = groups[i]?.Clone();
             }
             return copy;
         }
@@ -41,17 +41,35 @@ namespace ChipCommon.Helper
         }
 
         /// <summary>
+        /// Bits high..low of the values rgbType names in register index of the page and of the
+        /// card.
+        /// </summary>
+        public static void SaveRegister(ReceiverCard card, List<Register> registers, RGBType rgbType, int index, int high, int low, long value)
+        {
+            registers.WriteRegister(rgbType, index, (byte)high, (byte)low, value);
+            card.WriteReceiverRegister(rgbType, index, (byte)high, (byte)low, value);
+        }
+
+        /// <summary>
         /// Bits high..low of the values rgbType names in register group index of the card.
         /// </summary>
         public static void WriteReceiverRegister(this ReceiverCard card, RGBType rgbType, int index, byte high, byte low, long value)
         {
-            var groups = card?.ConstData?.ChipRegisterGroups;
+            card?.ConstData?.ChipRegisterGroups.SetSync(rgbType, index, high, low, value);
+        }
+
+        /// <summary>
+        /// Bits high..low of the values rgbType names in register group index of a group table
+        /// (the card's bad-point or power-on groups).
+        /// </summary>
+        public static void SetSync(this RegValueGroup[] groups, RGBType rgbType, int index, int high, int low, long value)
+        {
             if (groups == null || index < 0 || index >= groups.Length || groups[index] == null)
             {
                 return;
             }
             var group = groups[index];
-            (group.Red, group.Green, group.Blue, group.VRed) = SetBits(rgbType, (group.Red, group.Green, group.Blue, group.VRed), high, low, (uint)value);
+            (group.Red, group.Green, group.Blue, group.VRed) = SetBits(rgbType, (group.Red, group.Green, group.Blue, group.VRed), (byte)high, (byte)low, (uint)value);
         }
 
         /// <summary>

@@ -51,6 +51,22 @@ namespace ChipCommon.Model
     /// A register change an extend view asks for: bits StartBitIndex (high) to EndBitIndex (low)
     /// of the values RGBType names in register Index take Value.
     /// </summary>
+    /// <summary>
+    /// The register views the host shows of a chip (third-generation register page): each with
+    /// its view model, and the views still loading.
+    /// </summary>
+    public class RegisterViewList : List<RegisterViewItem>
+    {
+        public List<RegisterViewItem> LoadingView { get; } = new List<RegisterViewItem>();
+    }
+
+    public class RegisterViewItem
+    {
+        public object VM { get; set; }
+
+        public UserControl View { get; set; }
+    }
+
     public class UCPropertyNotifyModel
     {
         public int Index { get; set; }

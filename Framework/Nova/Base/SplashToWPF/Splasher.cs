@@ -12,7 +12,7 @@ namespace Nova.Base.SplashToWPF
 
         public static string Status { get; set; }
 
-        public static void Show(Type windowType, bool isModal, object owner)
+        public static void Show(Type windowType, bool isModal = false, object owner = null)
         {
             _splash = (Window)Activator.CreateInstance(windowType);
             _splash.Content = Status;

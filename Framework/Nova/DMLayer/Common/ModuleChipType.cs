@@ -98,6 +98,12 @@ namespace Nova.DMLayer.Common
         ShowDriver = 0,
         Linear_Decode_138_RMX8649 = 1,
         Serial = 2,
+        Chip48Shift = 3,
+        SingleDriver = 4,
+        Serial16Bit = 5,
+        Driver3 = 6,
+        CONSTANT_CURRENT_ND = 7,
+        CFD656A_PRO = 8,
     }
 
     public enum ModuleStatusType

@@ -44,6 +44,8 @@ namespace Nova.DMLayer.Common
     /// </summary>
     public enum ModuleScanType : byte
     {
+        Scan1_64 = 64,
+        SIXTY_FOUR_SCAN = 64,
         S128 = 128,
     }
 }

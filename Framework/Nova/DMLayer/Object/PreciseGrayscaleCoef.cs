@@ -11,6 +11,7 @@ namespace Nova.DMLayer.Object
     public enum FrequencyTypeEnum
     {
         Fixed = 0,
+        FixedValue = 0,
         Range = 1,
     }
 

@@ -15,5 +15,10 @@ namespace Nova.DMLayer.Object.RegValue
         public uint Blue { get; set; }
 
         public uint VRed { get; set; }
+
+        public RegValueGroup Clone()
+        {
+            return (RegValueGroup)MemberwiseClone();
+        }
     }
 }

@@ -97,6 +97,20 @@ namespace Nova.DMLayer.Object.ScanBoard
         public bool IsCommonStarSwipPoint { get; set; }
 
         /// <summary>
+        /// The chip's configuration registers the card writes at start (R, G, B, V; the first,
+        /// second, third, fifth and sixth of them).
+        /// </summary>
+        public short[] FirstConfigRegister { get; set; }
+
+        public short[] SecondConfigRegister { get; set; }
+
+        public short[] ThirdConfigRegister { get; set; }
+
+        public short[] FifthConfigRegister { get; set; }
+
+        public short[] SixthConfigRegister { get; set; }
+
+        /// <summary>
         /// True for an irregular (per-point) cabinet.
         /// </summary>
         public bool IsIrRegularNew { get; set; }

@@ -37,6 +37,15 @@ namespace Nova.DMLayer.Object.ScanBoard
         public RegValueGroup[] ChipRegisterPointDetect { get; set; }
 
         public DecodeParamCBB DecodeParamCBB { get; set; } = new DecodeParamCBB();
+
+        /// <summary>
+        /// The chip's latch-RAM tables of the display, bad-point and power-on streams.
+        /// </summary>
+        public byte[] LatRamDisplay { get; set; }
+
+        public byte[] LatRamBadPoint { get; set; }
+
+        public byte[] LatRamPowerOn { get; set; }
     }
 
     /// <summary>
@@ -97,5 +106,30 @@ namespace Nova.DMLayer.Object.ScanBoard
         public ushort OeScanExternTime { get; set; }
 
         public ushort OeRefExternTime { get; set; }
+
+        /// <summary>
+        /// The DCLK phase (unit cycles the data is shifted against the clock).
+        /// </summary>
+        public uint DclkPhase { get; set; }
+
+        /// <summary>
+        /// The high share of the DCLK (the duty the chip's register holds).
+        /// </summary>
+        public uint DclkHighRatio { get; set; }
+
+        /// <summary>
+        /// The high time of the DCLK (unit cycles).
+        /// </summary>
+        public uint DclkHigh { get; set; }
+
+        /// <summary>
+        /// The longest DCLK period (ns per 8 DCLK) the highest frame rate allows (3.x chips).
+        /// </summary>
+        public uint TDclkFreMin { get; set; }
+
+        /// <summary>
+        /// The LED points one driver chip drives.
+        /// </summary>
+        public uint PointCountPerDriver { get; set; }
     }
 }

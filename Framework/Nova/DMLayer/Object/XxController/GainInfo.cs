@@ -12,6 +12,13 @@ namespace Nova.DMLayer.Object.XxController
         public int GGain { get; set; }
 
         public int BGain { get; set; }
+
+        /// <summary>
+        /// The range of the gains the chip takes.
+        /// </summary>
+        public int MaxGain { get; set; }
+
+        public int MinGain { get; set; }
     }
 
     /// <summary>

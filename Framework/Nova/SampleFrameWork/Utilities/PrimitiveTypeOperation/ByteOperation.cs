@@ -12,5 +12,14 @@ namespace Nova.SampleFrameWork.Utilities.PrimitiveTypeOperation
         {
             return ((uint)value >> low) & ((1u << (high - low + 1)) - 1);
         }
+
+        /// <summary>
+        /// The value with bits high..low replaced by bits (cut to the field's width).
+        /// </summary>
+        public static byte SetBitsValue(byte value, byte high, byte low, byte bits)
+        {
+            var mask = (uint)((1 << (high - low + 1)) - 1) << low;
+            return (byte)((value & ~mask) | (((uint)bits << low) & mask));
+        }
     }
 }

@@ -25,4 +25,15 @@ namespace Nova.PDLayer.Plugins.ChipCommon
             return (value & ~mask) | ((bits << low) & mask);
         }
     }
+
+    /// <summary>
+    /// Bit fields of 16-bit register values.
+    /// </summary>
+    public static class UShortOperation
+    {
+        public static ushort GetBitsValue(ushort value, int high, int low)
+        {
+            return (ushort)UIntOperation.GetBitsValue(value, high, low);
+        }
+    }
 }

@@ -57,6 +57,11 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Abstracts
 
         public List<RegisterModel> Register { get; set; } = new List<RegisterModel>();
 
+        /// <summary>
+        /// The host's register views of the chip.
+        /// </summary>
+        public RegisterViewList Register3 { get; } = new RegisterViewList();
+
         public List<AddFrequencyModel> FrequencyDefaults { get; set; } = new List<AddFrequencyModel>();
 
         public int SelectIndex { get; set; }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using ChipCommon.Enums;
+using ChipCommon.Helper;
 using ChipCommon.Interfaces;
 using ChipCommon.Model;
 using Common.Public.Enums;
@@ -17,13 +18,17 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Abstracts
     /// The parameters of one frame rate of a 2.1-scheme chip, over its register page and the
     /// receiver card; the chip's capability class adds its own.
     /// </summary>
-    public class Chip_CapabilityBaseV2_1 : ObservableObject, ICapabilityBase
+    public class Chip_CapabilityBaseV2_1 : ChipViewModelBase, ICapabilityBase
     {
         private KeyAndValue _dclkClock;
 
         private int _refreshRate;
 
         private decimal _brightEfficiency;
+
+        private int _dclkPhase;
+
+        private int _dclkDuty;
 
         protected ReceiverCard _receiverCard = CommonConstValue.Instance.ReceiverCardInstance;
 
@@ -69,6 +74,32 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Abstracts
             }
         }
 
+        /// <summary>
+        /// The DCLK phase (unit cycles; the card's DclkPhase).
+        /// </summary>
+        public int DclkPhase
+        {
+            get { return _dclkPhase; }
+            set
+            {
+                _dclkPhase = value;
+                RaisePropertyChanged("DclkPhase");
+            }
+        }
+
+        /// <summary>
+        /// The high share of the DCLK (%; the card's DclkHighRatio).
+        /// </summary>
+        public int DclkDuty
+        {
+            get { return _dclkDuty; }
+            set
+            {
+                _dclkDuty = value;
+                RaisePropertyChanged("DclkDuty");
+            }
+        }
+
         public double BlankTime { get; set; }
 
         public double BalnkStartTimecbb { get; set; }
@@ -111,6 +142,51 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Abstracts
             {
                 _receiverCard.ConstData.CapabilityParam.DclkUnitCycle = (uint)DclkClock.Key;
             }
+        }
+
+        /// <summary>
+        /// The DCLK phase to the card.
+        /// </summary>
+        protected void SaveDclkPhase()
+        {
+            if (_receiverCard != null)
+            {
+                _receiverCard.ConstData.CapabilityParam.DclkPhase = (uint)DclkPhase;
+            }
+        }
+
+        /// <summary>
+        /// The DCLK duty to the card, and its high time: the unit cycle times the duty (a unit
+        /// cycle of 10 at 40 % gives 4).
+        /// </summary>
+        protected void SaveDclkHighRatio()
+        {
+            if (_receiverCard == null)
+            {
+                return;
+            }
+            var capability = _receiverCard.ConstData.CapabilityParam;
+            capability.DclkHighRatio = (uint)DclkDuty;
+            capability.DclkHigh = (uint)(capability.DclkUnitCycle * (long)DclkDuty / 100f);
+        }
+
+        /// <summary>
+        /// The head of the frame rate's block on the card (8 bytes): the frame period in 8 ns
+        /// ticks (125 000 000 / rate), 24 bits low byte first, then the 2.1 mark (ReadScanBoardParamHelper.AutoFre2_1Mark).
+        /// </summary>
+        public byte[] CbbHeadToArray(float fre)
+        {
+            var ticks = (int)(125000000 / (fre > 0 ? fre : 60));
+            return new byte[] { (byte)ticks, (byte)(ticks >> 8), (byte)(ticks >> 16), ReadScanBoardParamHelper.AutoFre2_1Mark, 0, 0, 0, 0 };
+        }
+
+        /// <summary>
+        /// Drops the capability's references to its page and frame rate.
+        /// </summary>
+        public void ClearReferences()
+        {
+            Registers = null;
+            FrequencyModel = null;
         }
 
         public virtual void SaveUIParamToReceiverCard()
@@ -173,6 +249,24 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Abstracts
         }
 
         public virtual void UpdateLanguage()
+        {
+        }
+
+        /// <summary>
+        /// The state of the page's parameter controls: enabled, status and the red marks.
+        /// </summary>
+        public void SetParamStatus()
+        {
+            SetControlEnable();
+            SetControlStatus();
+            SetControlRed();
+        }
+
+        /// <summary>
+        /// The ranges of the decode parameters on the host's page (a chip that limits them sets
+        /// them).
+        /// </summary>
+        public virtual void UpdateDecodeParamRange()
         {
         }
 
