@@ -19,6 +19,7 @@ namespace Nova.DMLayer.Common
         public static readonly ModuleChipType Chip_MBI5756 = new ModuleChipType(-6);
         public static readonly ModuleChipType Chip_MBI5850 = new ModuleChipType(-7);
         public static readonly ModuleChipType Chip_SM16389SF = new ModuleChipType(-8);
+        public static readonly ModuleChipType DP = new ModuleChipType(-9);
 
         public ModuleChipType()
         {
