@@ -7,5 +7,10 @@ namespace ChipCommon.Enums
         ToObject,
         setpF,
         first_Matching,
+        ChipChanged,
+        UpdateChipModelDatas,
+        ReadData,
+        ImportProject,
+        WriteData,
     }
 }

@@ -19,6 +19,7 @@ namespace Nova.DMLayer.Common
         public static readonly ModuleChipType Chip_MBI5756 = new ModuleChipType(-6);
         public static readonly ModuleChipType Chip_MBI5850 = new ModuleChipType(-7);
         public static readonly ModuleChipType Chip_SM16389SF = new ModuleChipType(-8);
+        public static readonly ModuleChipType DP = new ModuleChipType(-9);
 
         public ModuleChipType()
         {
@@ -98,6 +99,12 @@ namespace Nova.DMLayer.Common
         ShowDriver = 0,
         Linear_Decode_138_RMX8649 = 1,
         Serial = 2,
+        Chip48Shift = 3,
+        SingleDriver = 4,
+        Serial16Bit = 5,
+        Driver3 = 6,
+        CONSTANT_CURRENT_ND = 7,
+        CFD656A_PRO = 8,
     }
 
     public enum ModuleStatusType

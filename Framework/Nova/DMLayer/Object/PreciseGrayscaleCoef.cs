@@ -12,6 +12,7 @@ namespace Nova.DMLayer.Object
     {
         Fixed = 0,
         FixedCollect = 0,
+        FixedValue = 0,
         Range = 1,
     }
 
