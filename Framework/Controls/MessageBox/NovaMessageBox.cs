@@ -33,11 +33,6 @@ namespace Controls.MessageBox
             System.Windows.MessageBox.Show(text, string.Empty, MessageBoxButton.OK, ToImage(image));
         }
 
-        public static void ShowSuccess(string text)
-        {
-            Show(text);
-        }
-
         public static void ShowError(string text)
         {
             Show(text, NovaMessageBoxImage.Error);
