@@ -1,15 +1,8 @@
-using Common.CoftLayer.Enums;
-using Common.CommonDef;
 using Common.ImageQuality.Enum;
 using Common.Params;
 using Common.Public.Models;
 using ImageQualityEngine.MVVM;
-using ImageQualityEngine.Simulation;
 using LangStrResource;
-using Nova.Base.Common;
-using Nova.PDLayer.Plugins.ChipCommon.Controller;
-using Nova.PDLayer.Plugins.ChipCommon.Manager;
-using Nova.PDLayer.Plugins.ChipCommon.Model;
 using System;
 using System.Drawing;
 using System.Text;
@@ -18,8 +11,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Shapes;
 using System.Data;
-using Nova.Log;
-using Nova.SampleFrameWork.Common.Utility;
 using Point = System.Windows.Point;
 
 namespace ImageQualityEngine
@@ -196,7 +187,7 @@ namespace ImageQualityEngine
                 return;
             }
 
-
+            vm.Confirm();
             this.Close();
 
         }

@@ -1,6 +1,5 @@
 using ImageQualityEngine.MVVM;
 using LangStrResource;
-using Nova.Base.Common;
 using System;
 using System.Windows;
 using System.Windows.Input;

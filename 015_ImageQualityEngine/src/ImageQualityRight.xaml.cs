@@ -340,7 +340,7 @@ namespace ImageQualityEngine
                 cb_pam.IsChecked = false;
                 ON_OFF_State.Instance.IsGrayCoefficientEN = false;
                 viewMode.SendGrayscale.Execute(null);
-                ChipManager.NewGammaParam.gamma_comp = 0;
+                Nova.DMLayer.Object.ChipManager.NewGammaParam.gamma_comp = 0;
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using BRARARIO.ControllerMode.Equipment;
 using Common.ImageQuality.Enum;
 using Nova.SILayer.CommunicationProtocol;
@@ -54,6 +55,8 @@ namespace ImageQuality
         public const uint ColorAdjustCoefficientAddr = 0x3A000200;
         /// <summary>Ours: the gamut index.</summary>
         public const uint ColorGamutIndexAddr = 0x3A000300;
+        /// <summary>Ours: the dynamic booster (ABL coefficient and full scale, ABL, ITMO and EDE switches, EDE gain).</summary>
+        public const uint DynamicBoosterAddr = 0x3A000400;
         /// <summary>18-bit gamma tables (low R/G/B, high R/G/B), as 018 sends them.</summary>
         public static readonly uint[] Gamma18BitAddr = { 0x2A000000, 0x2A000200, 0x2A000400, 0x2A000800, 0x2A000A00, 0x2A000C00 };
         /// <summary>Ours: the 16-bit gamma tables R/G/B.</summary>
@@ -139,14 +142,21 @@ namespace ImageQuality
         /// </summary>
         public PackageResult ForceToScreen(LEDColorType color, int gray, List<AbstractEquipment> listEquip = null, bool isBroad = false)
         {
+            Func<int, int> level = c => color == LEDColorType.White || (int)color == c ? gray : 0;
+            return ForceToScreen(Tuple.Create(level(1), level(2), level(3)), listEquip, isBroad);
+        }
+
+        /// <summary>
+        /// Shows a mixed colour: the R, G and B gray levels.
+        /// </summary>
+        public PackageResult ForceToScreen(Tuple<int, int, int> grays, List<AbstractEquipment> listEquip = null, bool isBroad = false)
+        {
             var data = new byte[6];
+            var levels = new[] { grays.Item1, grays.Item2, grays.Item3 };
             for (int i = 0; i < 3; i++)
             {
-                if (color == LEDColorType.White || (int)color == i + 1)
-                {
-                    data[i * 2] = (byte)gray;
-                    data[i * 2 + 1] = (byte)(gray >> 8);
-                }
+                data[i * 2] = (byte)levels[i];
+                data[i * 2 + 1] = (byte)(levels[i] >> 8);
             }
             return Send(data, ScreenGrayAddr, listEquip, isBroad);
         }
@@ -223,6 +233,47 @@ namespace ImageQuality
                 | Send(new[] { (byte)(isLowGrayExtend ? 0x05 : 0x00) }, ThirdGenerationAddressMappingScanBoard.LowGrayCorrectEnAddr, listEquip, isBroad);
         }
 
+        /// <summary>
+        /// The 22bit+ switch byte as a whole: low nibble 5 on / 4 off, bit width in the high nibble.
+        /// </summary>
+        public PackageResult SetScannerXBitEN(byte mode, List<AbstractEquipment> listEquip = null, bool isBroad = false)
+        {
+            return Send(new[] { mode }, XBitENAddr, listEquip, isBroad);
+        }
+
+        /// <summary>
+        /// The 18bit+ switch (0x05 on), at the place the card reports it (capability byte 412).
+        /// </summary>
+        public PackageResult Set18bitSwitc(byte[] data, List<AbstractEquipment> listEquip = null, bool isBroad = false)
+        {
+            return Send(data, XBitENAddr, listEquip, isBroad);
+        }
+
+        public PackageResult SetABLCoef(int coefficient, int fullScale, List<AbstractEquipment> listEquip = null, bool isBroad = false)
+        {
+            return Send(new[] { (byte)coefficient, (byte)fullScale }, DynamicBoosterAddr, listEquip, isBroad);
+        }
+
+        public PackageResult SetABLSwitch(bool isOpen, List<AbstractEquipment> listEquip = null, bool isBroad = false)
+        {
+            return Send(new[] { (byte)(isOpen ? 1 : 0) }, DynamicBoosterAddr + 2, listEquip, isBroad);
+        }
+
+        public PackageResult SetItmoSwitch(bool isOpen, List<AbstractEquipment> listEquip = null, bool isBroad = false)
+        {
+            return Send(new[] { (byte)(isOpen ? 1 : 0) }, DynamicBoosterAddr + 3, listEquip, isBroad);
+        }
+
+        public PackageResult SetEdeSwitch(bool isOpen, List<AbstractEquipment> listEquip = null, bool isBroad = false)
+        {
+            return Send(new[] { (byte)(isOpen ? 1 : 0) }, DynamicBoosterAddr + 4, listEquip, isBroad);
+        }
+
+        public PackageResult SetEdeGain(int gain, List<AbstractEquipment> listEquip = null, bool isBroad = false)
+        {
+            return Send(new[] { (byte)gain }, DynamicBoosterAddr + 5, listEquip, isBroad);
+        }
+
         public PackageResult SetGrayDepth(byte grayDepth, List<AbstractEquipment> listEquip = null, bool isBroad = false)
         {
             return Send(new[] { grayDepth }, GrayDepthAddr, listEquip, isBroad);
@@ -246,6 +297,19 @@ namespace ImageQuality
         public PackageResult Set16BitGammaTable(Tuple<byte[], byte[], byte[]> gammaTable, List<AbstractEquipment> listEquip = null, bool isBroad = false)
         {
             return SendTables(new[] { gammaTable.Item1, gammaTable.Item2, gammaTable.Item3 }, Gamma16BitAddr, listEquip, isBroad);
+        }
+
+        /// <summary>
+        /// One colour's 16-bit table (R, G or B), or all three for any other colour.
+        /// </summary>
+        public PackageResult Set16BitGammaTable(Tuple<byte[], byte[], byte[]> gammaTable, LEDColorType color, List<AbstractEquipment> listEquip = null, bool isBroad = false)
+        {
+            var tables = new[] { gammaTable.Item1, gammaTable.Item2, gammaTable.Item3 };
+            if (color >= LEDColorType.Red && color <= LEDColorType.Blue)
+            {
+                tables = tables.Select((table, i) => i + 1 == (int)color ? table : null).ToArray();
+            }
+            return SendTables(tables, Gamma16BitAddr, listEquip, isBroad);
         }
 
         public PackageResult Set18BitGammaTable(Tuple<byte[], byte[], byte[], byte[], byte[], byte[]> gammaTable, List<AbstractEquipment> listEquip = null, bool isBroad = false)

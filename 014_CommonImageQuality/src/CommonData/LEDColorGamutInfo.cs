@@ -14,5 +14,10 @@ namespace Common.ImageQuality.CommonData
         public ColorGamut TargetColorGamnut { get; set; }
 
         public bool IsOpen { get; set; }
+
+        /// <summary>
+        /// When the gamut was collected.
+        /// </summary>
+        public string Time { get; set; }
     }
 }

@@ -4,7 +4,9 @@ using System.IO;
 using System.Linq;
 using Common.ImageQuality.CommonData;
 using Nova.DMLayer.Common;
+using Nova.DMLayer.Object.ChipManager;
 using Nova.DMLayer.Object.Model;
+using Nova.DMLayer.Object.RegValue;
 using Nova.PDLayer.Plugins.ChipCommon.Helper;
 
 namespace ImageQualityEngine.Collection
@@ -27,6 +29,27 @@ namespace ImageQualityEngine.Collection
         {
             var table = ScanBoardAccessor.Helper.Get22BitGammaTable(isLowEffective, maxGammaValue, grayDepth, gammaValue, driverChipType);
             return table?.Select(x => (uint)Math.Round(x * lumRatio)).ToArray();
+        }
+
+        /// <summary>
+        /// The card's 16-bit gamma table (18bit+): the same calculation as the 22-bit one over
+        /// 16 cells, not as a 22-bit (XBit) table.
+        /// </summary>
+        public uint[] Get16BitGammaTable(bool isLowEffective, uint maxGammaValue, int grayDepth, float gammaValue, int driverChipType)
+        {
+            var param = new GammaParameter()
+            {
+                Bit = SourceBitDepth.Unlimited,
+                LowEffect = isLowEffective,
+                MaxGammaValue = maxGammaValue,
+                GrayScale = grayDepth,
+                lumRatio = 1,
+                CellScale = 16,
+                LowGraySet = 0.0625,
+                Gamma = gammaValue,
+                ChipRegisterGroups = Enumerable.Range(0, 16).Select(i => new RegValueGroup()).ToArray(),
+            };
+            return ScanBoardAccessor.Opration.GammaOperate.GetGammaTable((ModuleChipType)driverChipType, param);
         }
 
         public byte[] GetColorGamutCoefficient(ColorGamut led, ColorGamut target, bool haveColorGamut, bool haveGray, bool haveMG, bool isCustom = false)

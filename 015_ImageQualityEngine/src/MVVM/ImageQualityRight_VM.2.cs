@@ -6,9 +6,6 @@ using System.Windows;
 using System.Windows.Media.Media3D;
 using System.Collections.ObjectModel;
 using LiveCharts;
-using LiveCharts.Wpf;
-using LiveCharts.Defaults;
-using LiveCharts.Events;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
@@ -20,52 +17,27 @@ using ImageQuality;
 using Common;
 using Common.Controls;
 using Common.Log;
-using Common.CheckProduct;
-using Common.ExtensionMethod;
 using Commom.Helper;
 using Common.ImageQuality;
-using Common.ImageQuality.ColorCheckModel;
 using Common.ImageQuality.CommonData;
 using Common.ImageQuality.Enum;
-using Common.ImageQuality.ExtendBit;
 using Common.ImageQuality.Helper;
-using Common.Message;
-using Common.Message.UI;
-using Common.MVVM.BaseProperty;
-using Common.NoramlMethod;
-using Common.NoramlMethod.Extend;
 using Common.Params;
-using Common.TBSGamma;
 using Common.Public;
 using Common.Public.Models;
-using Common.WPF;
 using LangStrResource;
-using Nova.SampleFrameWork.LogAndHint;
-using Nova.SampleFrameWork.Utilities.ExtensionMethods;
 using Nova.PDLayer.Plugins.ChipCommon;
 using Nova.PDLayer.Plugins.ChipCommon.Helper;
-using Nova.DMLayer.Common.ResultJudge;
-using Nova.DMLayer.Common.ResultJudge.Interface;
 using Nova.DMLayer.Object;
-using Nova.DMLayer.Object.ModuleProcess;
 using Nova.DMLayer.Object.ScanBoard;
-using Nova.DMLayer.Object.ScanBoard.Interface;
-using Nova.Common;
-using Nova.Common.NoramlMethod;
-using Nova.Common.Xml;
 using Nova.SampleFrameWork.Common;
-using Nova.SampleFrameWork.Messages;
-using Nova.SampleFrameWork.Common.BaseControl.ProcessDialog;
-using Nova.Codec.KeyCodec.DataFileKeyCodec;
-using Nova.Codec.Xml;
 using BRARARIO.ControllerMode;
 using BRARARIO.ControllerMode.Equipment;
-using BRARARIO.ControllerNetworkLayer.Management;
 using Singleton;
 
 namespace ImageQualityEngine.MVVM
 {
-    public partial class ImageQualityRight_VM : ViewModelBase, IDisposable
+    public partial class ImageQualityRight_VM
 	{
         /// <summary>
         /// 判断是不是24Bit数据
@@ -617,7 +589,7 @@ namespace ImageQualityEngine.MVVM
 
             StrengLevel = 8;
             if (CommonConstValue.Instance.ReceiverCardInstance?.ConstData?.CabinetConstructionInfo?.ModuleDriverChipType ==
-                    ModuleDriverChipType.CT533 && ConstValue.Instance.IsCabinetTool)
+                    245 && Common.Params.ConstValue.Instance.IsCabinetTool)
             {
                 IsLowGrayMGVisibility = Visibility.Visible;
                 IsLowGrayMGSelect = false;
@@ -634,15 +606,15 @@ namespace ImageQualityEngine.MVVM
                 IsLowGrayMGSelect = false;
             }
 
-            IsPAMVisibility = ConstValue.Instance.IsCabinetTool && CommonConstValue.Instance.ReceiverCardInstance?.ConstData?.CabinetConstructionInfo?.ModuleDriverChipType ==
-                    ModuleDriverChipType.CT533 ? Visibility.Visible : Visibility.Collapsed;
+            IsPAMVisibility = Common.Params.ConstValue.Instance.IsCabinetTool && CommonConstValue.Instance.ReceiverCardInstance?.ConstData?.CabinetConstructionInfo?.ModuleDriverChipType ==
+                    245 ? Visibility.Visible : Visibility.Collapsed;
 
             // The gray-extension limits are worked out last, after the selection and flags above
             // are reset.
             JudgeIs24BitData(null);
         }
 
-        protected ObservableCollection<KeyAndValue> InitGolorGamutItemSource()
+        internal static ObservableCollection<KeyAndValue> InitGolorGamutItemSource()
         {
             // Key 0 has no Value, so consumers must handle a null gamut for the original
             // selection. Keys 1 to 9 are fixed standard gamuts with a 3120 white luminance.

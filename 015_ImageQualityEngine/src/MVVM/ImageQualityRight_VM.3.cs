@@ -9,7 +9,6 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using CA410;
 using System.Collections.ObjectModel;
-using ImageQualityEngine.Views;
 using ProtocalLibComomon;
 using Common.Params;
 using Singleton;
@@ -18,17 +17,15 @@ using Controls.MessageBox;
 using LangStrResource;
 using System.Windows;
 using Common.Log;
-using Common.ImageQuality.CommonData.RecoverManager;
 using Newtonsoft.Json;
 using Common;
 using Commom.Helper;
-using Common.ImageQuality.CommonData.ControlManager;
 namespace ImageQualityEngine.MVVM
 {
     /// <summary>
     /// 图像质量校正右侧VM
     /// </summary>
-    public partial class ImageQualityRight_VM : ViewModelBase, IDisposable
+    public partial class ImageQualityRight_VM
     {
         private void UpdatePeakBrightness(bool isMannualSelect)
         {

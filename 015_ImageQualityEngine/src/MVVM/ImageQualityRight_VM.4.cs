@@ -10,36 +10,24 @@ using Common.Log;
 using Common.Params;
 using Common.Public.Models;
 using Commom.Helper;
-using FileSelector.FileSelector;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using ImageQuality;
 using ImageQualityEngine.Collection;
-using ImageQualityEngine.Collection.ManualCollect;
-using ImageQualityEngine.Common;
 using LangStrResource;
 using Nova.Base.SplashToWPF;
-using Nova.DMLayer.Common.FileIO;
-using Nova.DMLayer.GlobalToolsClass;
 using Singleton;
 using BRARARIO.ControllerMode.Equipment;
 using System.Windows.Controls;
 using Common.ImageQuality.Enum;
 using System.Security.Policy;
-using Common.ImageQuality.CommonData.Advanced;
 using Newtonsoft.Json;
-using Commom.Helper.ControlHelper;
-using ImageQualityEngine.Views.Controls.PopupWindows.CSItsEditor;
-using QMWordFile;
 using GalaSoft.MvvmLight.Command;
 using InteractiveDataDisplay.WPF;
-using Common.ImageQuality.CommonData.Drive;
-using static Common.ImageQuality.Enum.ModuleNameEnum;
-using Common.ImageQuality.CommonData.TargetFile;
 
 namespace ImageQualityEngine.MVVM
 {
-    public partial class ImageQualityRight_VM : ViewModelBase, IDisposable
+    public partial class ImageQualityRight_VM
     {
         /// <summary>
         /// 快速

@@ -8,7 +8,7 @@ using System.Windows;
 
 namespace ImageQualityEngine.MVVM
 {
-    public partial class ImageQualityRight_VM : GalaSoft.MvvmLight.ViewModelBase, IDisposable
+    public partial class ImageQualityRight_VM
     {
 
         public List<ColorGamutGrid> ColorGamutGridSource

@@ -18,7 +18,7 @@ namespace ImageQualityEngine.MVVM
     /// View层右侧标签界面，可定义公共属性绑定等操作
     /// </summary>
    
-    public partial class ImageQualityRight_VM : ViewModelBase
+    public partial class ImageQualityRight_VM
     {
         private RelayCommand send22bit;
 
@@ -95,11 +95,6 @@ namespace ImageQualityEngine.MVVM
             }
         }
 
-        /// <summary>
-        /// Both send commands test this flag first and do nothing while it is false, which is its
-        /// initial value.
-        /// </summary>
-        private bool SendCommand = false;
         /// <summary>
         /// Reads the image-processing settings from the configuration file and writes them to
         /// receiving-card registers, one byte per package, in the order below. Nothing here catches

@@ -1,10 +1,10 @@
+using Commom.Helper;
 using Common.ImageQuality.CommonData;
 using Common.ImageQuality.Enum;
 using Common.ImageQuality.Helper;
 using Common.Log;
 using Common.Params;
 using Common.Public;
-using Common.Public.Event;
 using Common.Public.Models;
 using Controls.MessageBox;
 using GalaSoft.MvvmLight;
@@ -15,18 +15,15 @@ using LangStrResource;
 using Nova.Base.SplashToWPF;
 using Nova.Codec.KeyCodec;
 using Nova.DMLayer.Common;
-using Nova.DMLayer.DisplayParamOP;
 using Nova.DMLayer.Object;
 using Nova.DMLayer.Object.ChipManager;
 using Nova.DMLayer.Object.DisplayParam;
-using Nova.DMLayer.Object.OperationManagerParam;
 using Nova.DMLayer.Object.RegValue;
 using Nova.DMLayer.Object.ScanBoard;
 using Nova.SampleFrameWork.Utilities;
 using ScanBoardAccessor.Opration;
 using BRARARIO.ControllerMode.Equipment;
 using BRARARIO.ControllerNetworkLayer;
-using SI.FourthGenProtocol;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -38,7 +35,7 @@ namespace ImageQualityEngine.MVVM
     /// <summary>
     /// 色彩增强引擎右侧ViewModel
     /// </summary>
-    public partial class ImageQualityRight_VM : ViewModelBase, IDisposable
+    public partial class ImageQualityRight_VM
     {
         /// <summary>
         /// 18 bit滤镜开关

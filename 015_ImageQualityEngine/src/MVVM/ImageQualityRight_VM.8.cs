@@ -2,26 +2,21 @@ using Common.ImageQuality;
 using Common.ImageQuality.CommonData;
 using Common.ImageQuality.Enum;
 using Common.ImageQuality.Interface;
-using Common.ImageQuality.IO;
-using Common.ImageQuality.Utils;
 using Common.Log;
 using Common.Params;
 using Common.Public;
-using Common.Public.Hardware.Params;
 using Common.Public.Models;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using InteractiveDataDisplay.WPF;
 using GalaSoft.MvvmLight.Messaging;
-using LiveCharts.Definitions.Points;
 using LiveCharts;
 using Nova.SampleFrameWork.Utilities;
 using LangStrResource;
 using System.Windows.Threading;
 using Nova.DMLayer.Object;
 using Nova.PDLayer.Plugins.ChipCommon.Helper;
-using Nova.PDLayer.Plugins.ChipCommon.Job;
 using ImageQualityEngine.MVVM;
 
 namespace ImageQualityEngine.MVVM
@@ -29,7 +24,7 @@ namespace ImageQualityEngine.MVVM
     /// <summary>
     /// 画质引擎-右边部分-视图模型
     /// </summary>
-    public partial class ImageQualityRight_VM : GalaSoft.MvvmLight.ViewModelBase, IDisposable
+    public partial class ImageQualityRight_VM
     {
         #region 界面绑定属性
 

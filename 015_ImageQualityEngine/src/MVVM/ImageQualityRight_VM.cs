@@ -1,7 +1,6 @@
 using Commom.Helper;
 using Common.ImageQuality;
 using Common.ImageQuality.CommonData;
-using Common.ImageQuality.Engine;
 using Common.ImageQuality.Enum;
 using Common.Log;
 using Common.Params;
@@ -25,7 +24,7 @@ namespace ImageQualityEngine.MVVM
     /// <summary>
     /// 图像调整右侧ViewModel
     /// </summary>
-    public partial class ImageQualityRight_VM : ViewModelBase, IDisposable
+    public partial class ImageQualityRight_VM : GalaSoft.MvvmLight.ViewModelBase, IDisposable
     {
         /// <summary>
         /// 左侧ViewModel
@@ -76,7 +75,6 @@ namespace ImageQualityEngine.MVVM
         /// </summary>
         public bool IsSelect { get; set; } = false;
 
-        bool brightnessBur = false;
         /// <summary>
         /// 同步设置事件.
         /// </summary>
@@ -99,21 +97,7 @@ namespace ImageQualityEngine.MVVM
             // this instance reachable and still calls it.
             Common.Params.ConstValue.SwitchLanguage -= UpdateSwitchLanguage;
         }
-        #region 数据可视化
-
-        private ChartValues<GrayLineDataModel> phaseChartValues;
-
-
-        private ChartValues<GrayLineDataModel> phaseChartValuesBlue;
-        private ChartValues<GrayLineDataModel> phaseChartValuesGreen;
-        #endregion
-
         #region 版本一
-
-        /// <summary>
-        /// 亮度修正后灯光
-        /// </summary>
-        private double brightnessAfter;
 
         /// <summary>
         /// 亮度修正前灯光
@@ -305,11 +289,11 @@ namespace ImageQualityEngine.MVVM
         /// </summary>
         public ImageQualityRight_VM()
         {
-            // Registers a global LiveCharts mapping for MeauureModel, with MaxLum on the X axis
-            // and Chromaticity on the Y axis. It applies to every chart that plots this type.
+            // Registers a global LiveCharts mapping for MeauureModel, with the luminance on the X
+            // axis and the chromaticity x on the Y axis. It applies to every chart that plots this type.
             var mapper = LiveCharts.Configurations.Mappers.Xy<MeauureModel>()
-                .X(model => model.MaxLum)
-                .Y(model => model.Chromaticity);
+                .X(model => model.Y_Nit)
+                .Y(model => model.X);
             LiveCharts.Charting.For<MeauureModel>(mapper, LiveCharts.SeriesOrientation.All);
             _defaultColorGamut = new ColorGamut()
             {
@@ -353,8 +337,8 @@ namespace ImageQualityEngine.MVVM
                 IsPAMVisibility = System.Windows.Visibility.Collapsed;
 
             #endregion
-            // Messages reach RefreshProgram only when sent with the "Notify.RefreshProgram" token.
-            Messenger.Default.Register<string>(this, "Notify.RefreshProgram", RefreshProgram);
+            // Messages reach OnRefreshMessage only when sent with the "Notify.RefreshProgram" token.
+            Messenger.Default.Register<string>(this, "Notify.RefreshProgram", OnRefreshMessage);
         }
 
         int _maxExtendGray = 8;
@@ -762,14 +746,6 @@ namespace ImageQualityEngine.MVVM
         /// ExtendGray
         /// </summary>
         private int _extendGray;
-        /// <summary>
-        /// SendBit18
-        /// </summary>
-        RelayCommand send22bit;
-        /// <summary>
-        /// SendGrayscale
-        /// </summary>
-        RelayCommand sendGrayscale;
         /// <summary>
         /// send18Bit
         /// </summary>

@@ -1,7 +1,5 @@
 using Common.ImageQuality.CommonData;
 using Common.ImageQuality.Enum;
-using Common.ImageQuality.IO;
-using Common.ImageQuality.Utils;
 using Common.ImageQuality.Interface;
 using Common.Public;
 using Common.Public.Models;

@@ -27,6 +27,11 @@ namespace Common.Params
         public bool IsSupport20BitLink { get; set; }
 
         /// <summary>
+        /// Brightness super drive: the peak brightness is then not taken from the measured one.
+        /// </summary>
+        public bool IsBrightnessSuperDrive { get; set; }
+
+        /// <summary>
         /// Colour management (gamut) and fine gray are supported, and the multi-mode high-bit
         /// gamma (which refuses the colour temperature) is not: no byte of the function list is
         /// known to say otherwise.

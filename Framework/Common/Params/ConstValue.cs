@@ -69,6 +69,11 @@ namespace Common.Params
         public static event System.Action<string, string> MutiModeRenameEvent;
 
         /// <summary>
+        /// The program's main window (owner of the wait windows).
+        /// </summary>
+        public static System.Windows.Window MainView { get; set; }
+
+        /// <summary>
         /// An image-quality collection is running.
         /// </summary>
         public bool ImageQualityIsStart { get; set; }

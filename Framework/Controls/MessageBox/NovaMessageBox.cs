@@ -33,6 +33,15 @@ namespace Controls.MessageBox
             System.Windows.MessageBox.Show(text, string.Empty, MessageBoxButton.OK, ToImage(image));
         }
 
+        /// <summary>
+        /// Asks a question with the given buttons; true for Yes or OK.
+        /// </summary>
+        public static bool Show(string text, MessageBoxButton button)
+        {
+            var result = System.Windows.MessageBox.Show(text, string.Empty, button, MessageBoxImage.Question);
+            return result == MessageBoxResult.Yes || result == MessageBoxResult.OK;
+        }
+
         public static void ShowError(string text)
         {
             Show(text, NovaMessageBoxImage.Error);

@@ -1,7 +1,7 @@
 // Stand-in for the colour meter (CA-410 "light gun"), a device outside the program: it measures
 // the simulated screen, i.e. the receiver card behind SendScanBoardParameters.Instance.Accessor.
 // It reads back from the card what the engine last wrote (self-test frame colour, the gray shown
-// on R/G/B, global and RGB brightness, correction switch) and computes x, y and luminance from a
+// on R/G/B, global and RGB brightness, correction switch, colour-adjust matrix) and computes x, y and luminance from a
 // fixed set of primaries, adding the three channels in XYZ; a gray level lights its LEDs a
 // little below linear in the gray code (level to the power 1.1). A card that does not answer,
 // or Connected false, gives no reading.
@@ -70,7 +70,7 @@ namespace CA410
             {
                 return false;
             }
-            var levels = ChannelLevels(capability);
+            var levels = ColorAdjusted(ChannelLevels(capability));
             double global = Brightness(capability, 1, 486);
             var correction = ReadCard(ImageQualityCommand.CorrectionSwitchAddr, 1);
             double loss = correction != null && (correction[0] & 0x03) != 0 ? CorrectionLoss : 1.0;
@@ -119,6 +119,29 @@ namespace CA410
         /// <summary>
         /// A 12-bit brightness (4095 full) stored as value &lt;&lt; 4, high and low bytes apart.
         /// </summary>
+        /// <summary>
+        /// With the colour adjustment on, the card drives each LED channel from the matrix
+        /// (target RGB to LED RGB, 1.0 = 4096, row-major) applied to the linear levels.
+        /// </summary>
+        private static double[] ColorAdjusted(double[] levels)
+        {
+            var block = ReadCard(ImageQualityCommand.ColorAdjustCoefficientAddr, 19);
+            if (block == null || block[0] != 1)
+            {
+                return levels;
+            }
+            var adjusted = new double[3];
+            for (int r = 0; r < 3; r++)
+            {
+                for (int c = 0; c < 3; c++)
+                {
+                    adjusted[r] += BitConverter.ToInt16(block, 1 + (r * 3 + c) * 2) / 4096.0 * levels[c];
+                }
+                adjusted[r] = Math.Max(0, Math.Min(1, adjusted[r]));
+            }
+            return adjusted;
+        }
+
         private static double Brightness(byte[] capability, int high, int low)
         {
             return (((capability[high] << 8) | capability[low]) >> 4) / 4095.0;
