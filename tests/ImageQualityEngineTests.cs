@@ -157,16 +157,14 @@ namespace Tests
         }
 
         /// <summary>
-        /// The gray tables a fine-gray run shows: 33 levels of the 16-bit range on a 2.2 curve,
-        /// and 1021 white grays.
+        /// The gray tables a fine-gray run shows, as shipped with the engine: 33 levels of the
+        /// 16-bit range on a 2.2 curve, and 1021 white grays.
         /// </summary>
-        private static int[] WriteGrayTables()
+        private static int[] ShippedGrayTables()
         {
-            var levels = Enumerable.Range(0, 33).Select(i => (int)Math.Round(65535 * Math.Pow(i / 32.0, 2.2))).ToArray();
-            Directory.CreateDirectory(ApplicationConstants.GrayGammaFilePath);
-            File.WriteAllText(Path.Combine(ApplicationConstants.GrayGammaFilePath, "nGray_16bit.txt"), string.Join(" ", levels));
-            File.WriteAllText(Path.Combine(ApplicationConstants.GrayGammaFilePath, "nGray_White.txt"),
-                string.Join(" ", Enumerable.Range(0, 1021).Select(i => (int)Math.Round(65535 * Math.Pow(i / 1020.0, 2.2)))));
+            var levels = ImageQualityEngine.Collection.Helper.Instance.GetGammaArrayFromFile(16, false);
+            Assert.Equal(33, levels.Length);
+            Assert.Equal(1021, ImageQualityEngine.Collection.Helper.Instance.GetWhiteGrayFromFile(Path.Combine(ApplicationConstants.GrayGammaFilePath, "nGray_White.txt")).Length);
             ConstFunctionList.Instance.SelectBitLink = (int)ImageLink.Image22bitLink;
             return levels;
         }
@@ -174,7 +172,7 @@ namespace Tests
         [Fact]
         public void FineGrayMeasuresEachLevelOfEachColourAndSendsItsCoefficientsToTheCard()
         {
-            var levels = WriteGrayTables();
+            var levels = ShippedGrayTables();
 
             var run = Run(CollectTypeEnum.FineGray);
 
@@ -197,7 +195,7 @@ namespace Tests
         [InlineData(true)]
         public void ColorTemperatureAfterFineGrayMovesTheWhiteTowardsD65OnTheCard(bool isSpeedUp)
         {
-            WriteGrayTables();
+            ShippedGrayTables();
 
             var run = Run(isSpeedUp, CollectTypeEnum.FineGray, CollectTypeEnum.ColorTemperature);
 

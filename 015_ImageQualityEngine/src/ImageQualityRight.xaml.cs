@@ -523,8 +523,9 @@ namespace ImageQualityEngine
 
         private void bit18_Checked(object sender, RoutedEventArgs e)
         {
-            // Checked and Unchecked both route here. The value comes from the global switch, not
-            // from the checkbox.
+            // Checked and Unchecked both route here. The global switch takes the checkbox's state,
+            // which is then sent.
+            ON_OFF_State.Instance.Bit18Switch = bit18.IsChecked == true;
             viewMode.Send18Bit = ON_OFF_State.Instance.Bit18Switch;
         }
 

@@ -872,6 +872,7 @@ namespace ImageQualityEngine.MVVM
                     vm = selectCollectModel.UserControl.DataContext as ImageQualityRight_VM;
                     if (vm != null)
                     {
+                        vm.ImageQualityLeft_VM = this;
                         vm.IsSelect = true;
                         //判断24bit最大值初始化
                         vm.JudgeIs24BitData(selectCollectModel);

@@ -64,6 +64,14 @@ namespace Common.Params
         public static event System.Action SwitchLanguage;
 
         /// <summary>
+        /// Tells the panels that the language table changed.
+        /// </summary>
+        public static void OnSwitchLanguage()
+        {
+            SwitchLanguage?.Invoke();
+        }
+
+        /// <summary>
         /// The host renamed a mode (old name, new name).
         /// </summary>
         public static event System.Action<string, string> MutiModeRenameEvent;
