@@ -69,7 +69,7 @@ namespace Tests
             SelectedEquipmentManager.Instance.SelectedEquipmentList = new List<AbstractEquipment>();
         }
 
-        private class Controller : AbstractEquipment
+        internal class Controller : AbstractEquipment
         {
             public override BRARARIO.ControllerMode.EquipmentConnectionMode ConnectionMode
             {

@@ -16,8 +16,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 015 left panel: what its jobs rest on while the panel waits for the right panel's view
-    /// model to join the build: the stand-alone program's saved file (SaveData / Init of
+    /// 015 left panel: what its jobs rest on (its view models hold WPF types and load only where
+    /// WPF runs): the stand-alone program's saved file (SaveData / Init of
     /// ImageQualityLeft_VM_exe go through DataFileKeyCodec), the bit-depth check before a run
     /// (CheckImageLink) and the export's luminance check.
     /// </summary>
