@@ -8,6 +8,7 @@ using Common.ImageQuality.CommonData;
 using Common.Log;
 using ImageQuality;
 using ImageQualityEngine.MVVM;
+using Nova.DMLayer.Object.Model;
 
 namespace ImageQualityEngine.Collection
 {
@@ -153,33 +154,15 @@ namespace ImageQualityEngine.Collection
         private static double[,] RgbToXyz(ColorGamut gamut)
         {
             var points = new[] { gamut.RedPoint, gamut.GreenPoint, gamut.BluePoint };
-            var p = new double[3, 3];
+            var scale = FineGrayCoefManger.ChannelLuminances(points.Select(p => new MeasureInfo() { X = p.X, Y = p.Y }).ToArray(), gamut.WhitePoint.X, gamut.WhitePoint.Y, 1);
+            var m = new double[3, 3];
             for (int c = 0; c < 3; c++)
             {
-                p[0, c] = points[c].X / points[c].Y;
-                p[1, c] = 1;
-                p[2, c] = (1 - points[c].X - points[c].Y) / points[c].Y;
+                m[0, c] = points[c].X / points[c].Y * scale[c];
+                m[1, c] = scale[c];
+                m[2, c] = (1 - points[c].X - points[c].Y) / points[c].Y * scale[c];
             }
-            var white = new[] { gamut.WhitePoint.X / gamut.WhitePoint.Y, 1, (1 - gamut.WhitePoint.X - gamut.WhitePoint.Y) / gamut.WhitePoint.Y };
-            double det = Determinant(p);
-            var scale = new double[3];
-            for (int c = 0; c < 3; c++)
-            {
-                // Cramer's rule: column c replaced by the white.
-                var m = (double[,])p.Clone();
-                for (int r = 0; r < 3; r++)
-                    m[r, c] = white[r];
-                scale[c] = Determinant(m) / det;
-            }
-            for (int r = 0; r < 3; r++)
-                for (int c = 0; c < 3; c++)
-                    p[r, c] *= scale[c];
-            return p;
-        }
-
-        private static double Determinant(double[,] m)
-        {
-            return m[0, 0] * (m[1, 1] * m[2, 2] - m[1, 2] * m[2, 1]) - m[0, 1] * (m[1, 0] * m[2, 2] - m[1, 2] * m[2, 0]) + m[0, 2] * (m[1, 0] * m[2, 1] - m[1, 1] * m[2, 0]);
+            return m;
         }
 
         private static double DeltaE(double[] standard, double[] measured, double[,] rgbToXyz)

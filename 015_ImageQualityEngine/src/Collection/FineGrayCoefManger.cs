@@ -120,7 +120,7 @@ namespace ImageQualityEngine.Collection
         /// The R, G and B luminances that mix to (x, y, lum) with these primaries; null when the
         /// point has no chromaticity or the primaries span no gamut.
         /// </summary>
-        private static double[] ChannelLuminances(MeasureInfo[] primaries, double x, double y, double lum)
+        internal static double[] ChannelLuminances(MeasureInfo[] primaries, double x, double y, double lum)
         {
             if (y <= 0)
             {
