@@ -110,7 +110,7 @@ namespace ImageQualityEngine.MVVM
             if (replaced != null)
                 items[items.IndexOf(replaced)] = new KeyAndValue() { Key = targetColor.Key, Value = targetColor.Value, DispalyName = replaced.DispalyName };
             ColourGamut_ItemSource = items;
-            SelectColourGamut = targetColor != null && replaced != null ? items[items.IndexOf(items.First(x => x.Key == targetColor.Key))] : originalColorGamut;
+            SelectColourGamut = replaced != null ? items.First(x => x.Key == targetColor.Key) : originalColorGamut;
         }
 
         private void SetTarget(ColorGamut gamut)
@@ -134,22 +134,25 @@ namespace ImageQualityEngine.MVVM
 
         /// <summary>
         /// 表格编辑: a primary inside its own region moves its corner; one outside is marked red
-        /// and the corner stays
+        /// and the corner stays. The white row only changes the target's white.
         /// </summary>
         public void ManualColorGamutReturn(ColorGamutGrid colorGamutGrid)
         {
             int row = ColorGamutGridSource == null ? -1 : ColorGamutGridSource.IndexOf(colorGamutGrid);
-            if (row < 0 || row > 2)
+            if (row < 0)
                 return;
-            BoundaryHelper.Instance.JudgePointValid(new System.Drawing.PointF((float)colorGamutGrid.Cx, (float)colorGamutGrid.Cy), out bool isInBound, out LEDColorType colorType);
-            bool valid = isInBound && colorType == new[] { LEDColorType.Red, LEDColorType.Green, LEDColorType.Blue }[row];
-            colorGamutGrid.CxForeColor = colorGamutGrid.CyForeColor = valid ? Brushes.Black : Brushes.Red;
-            if (!valid)
-                return;
-            var point = new Point(colorGamutGrid.Cx * 400, colorGamutGrid.Cy * 400);
-            if (row == 0) R_TargetGamut = point;
-            else if (row == 1) G_TargetGamut = point;
-            else B_TargetGamut = point;
+            if (row < 3)
+            {
+                BoundaryHelper.Instance.JudgePointValid(new System.Drawing.PointF((float)colorGamutGrid.Cx, (float)colorGamutGrid.Cy), out bool isInBound, out LEDColorType colorType);
+                bool valid = isInBound && colorType == new[] { LEDColorType.Red, LEDColorType.Green, LEDColorType.Blue }[row];
+                colorGamutGrid.CxForeColor = colorGamutGrid.CyForeColor = valid ? Brushes.Black : Brushes.Red;
+                if (!valid)
+                    return;
+                var point = new Point(colorGamutGrid.Cx * 400, colorGamutGrid.Cy * 400);
+                if (row == 0) R_TargetGamut = point;
+                else if (row == 1) G_TargetGamut = point;
+                else B_TargetGamut = point;
+            }
             if (!isEdit)
                 SendColor();
         }
