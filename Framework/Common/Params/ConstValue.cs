@@ -64,9 +64,22 @@ namespace Common.Params
         public static event System.Action SwitchLanguage;
 
         /// <summary>
+        /// Tells the panels that the language table changed.
+        /// </summary>
+        public static void OnSwitchLanguage()
+        {
+            SwitchLanguage?.Invoke();
+        }
+
+        /// <summary>
         /// The host renamed a mode (old name, new name).
         /// </summary>
         public static event System.Action<string, string> MutiModeRenameEvent;
+
+        /// <summary>
+        /// The program's main window (owner of the wait windows).
+        /// </summary>
+        public static System.Windows.Window MainView { get; set; }
 
         /// <summary>
         /// An image-quality collection is running.
