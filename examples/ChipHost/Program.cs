@@ -102,18 +102,20 @@ namespace ChipHost
         }
 
         /// <summary>
-        /// A cabinet of one serial 32-scan module and 32 chip register groups: PLL 4/2 over one
+        /// A cabinet of one serial 32-scan module and 60 chip register groups (008 lays out 60): PLL 4/2 over one
         /// part (GCLK = 2 DCLK), 256 GCLKs a scan, DCLK unit cycle 10 (12.5 MHz), blank 100.
         /// </summary>
         private static ReceiverCard NewCard(int chipCode)
         {
             var card = new ReceiverCard();
             card.ConstData.CabinetConstructionInfo.ModuleInfos = new[] { new ModuleInfo { DriverChipType = chipCode, ScanType = 32, ScreenDriverType = ModuleScreenDriverType.Serial } };
-            card.ConstData.ChipRegisterGroups = Enumerable.Range(0, 32).Select(i => new RegValueGroup()).ToArray();
+            card.ConstData.ChipRegisterGroups = Enumerable.Range(0, 60).Select(i => new RegValueGroup()).ToArray();
             card.ConstData.ChipRegisterGroups[2].Red = 2;
             card.ConstData.ChipRegisterGroups[3].Red = 4;
             card.ConstData.ChipRegisterGroups[4].Red = 1;
             card.ConstData.ChipRegisterGroups[5].Red = 64;
+            // 008's part-num-per-ref selection (register 1 V): 2 parts a refresh.
+            card.ConstData.ChipRegisterGroups[1].VRed = 128;
             card.ConstData.CapabilityParam.DclkUnitCycle = 10;
             card.ConstData.DecodeParamCBB.BlankTime = 100;
             return card;

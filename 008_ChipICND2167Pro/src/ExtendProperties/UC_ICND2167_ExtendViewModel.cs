@@ -25,7 +25,6 @@ using Nova.PDLayer.Plugins.ChipsLoader;
 using Nova.SampleFrameWork.UI.Wpf;
 using ScanBoardAccessor;
 using BRARARIO.ControllerMode.Equipment;
-using static Nova.PDLayer.Plugins.ChipCommon.MethodHelper;
 using PackageResult = ProtocalLibComomon.PackageResult;
 using ThirdGenProtocolLib;
 using ConstValue = Common.Params.ConstValue;

@@ -5,37 +5,23 @@ using ChipCommon.Interfaces;
 using ChipCommon.Model;
 using Chip_ICND2167_Pro.ExtendProperties;
 using Chip_ICND2167_Pro.SmartSettings;
-using Common.Controls.NumBox;
-using Common.Controls.ToolTips;
 using Common.Log;
 using Common.Params;
 using Common.Public.Enums;
 using Common.SmartSetting.CommonData;
 using LangStrResource;
 using Nova.DMLayer.Common;
-using Nova.DMLayer.DMExceptions;
 using Nova.DMLayer.Object;
 using Nova.DMLayer.Object.RegValue;
 using Nova.DMLayer.Object.ScanBoard;
 using Nova.PDLayer.Plugins.ChipCommon;
 using Nova.PDLayer.Plugins.ChipCommon.Abstracts;
-using Nova.PDLayer.Plugins.ChipCommon.Interfaces;
-using Nova.PDLayer.Plugins.ChipCommon.Views;
-using Nova.PDLayer.Plugins.ChipCommonData.PluginsData.Nt3950bxData;
-using Nova.PDLayer.Plugins.ChipCommon.Protocal.PackParameters.SendData;
 using Nova.SampleFrameWork.Common;
-using Nova.SampleFrameWork.Editor;
-using Nova.SampleFrameWork.Language;
-using Nova.SampleFrameWork.UI.Wpf.Languages;
-using Nova.SampleFrameWork.UI.Wpf.UserControls;
 using Nova.SILayer.HardwareWrapper;
-using Nova.SILayer.HardwareWrapper.VideoController;
-using PluginsLibrary.Monitor;
 using ScanBoardAccessor;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Chip_ICND2167_Pro.Protocol.AgreementDataConvert;
 
 
 namespace Chip_ICND2167_Pro.SupportFrequency
@@ -63,7 +49,7 @@ namespace Chip_ICND2167_Pro.SupportFrequency
         /// <summary>
         /// 黑场百分比
         /// </summary>
-        public virtual int Blackfield
+        public override int Blackfield
         {
             // When the card's capability parameters are available, reading BlankOptPreSet
             // refreshes the cached field. Otherwise the last cached value is returned.
@@ -71,7 +57,7 @@ namespace Chip_ICND2167_Pro.SupportFrequency
             {
                 if (_receiverCard?.ConstData?.CapabilityParam != null)
                 {
-                    this.m_blackField = _receiverCard.ConstData.CapabilityParam.BlankOptPreSet;
+                    this.m_blackField = (int)_receiverCard.ConstData.CapabilityParam.BlankOptPreSet;
                 }
 
                 return m_blackField;

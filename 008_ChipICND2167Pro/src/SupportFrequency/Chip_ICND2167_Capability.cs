@@ -15,12 +15,12 @@ using Nova.DMLayer.Object.ScanBoard;
 using Nova.PDLayer.Plugins.ChipCommon;
 using Nova.PDLayer.Plugins.ChipCommon.Abstracts;
 using Nova.PDLayer.Plugins.ChipCommon.Helper;
-using Nova.PDLayer.Plugins.ChipCommonUI;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Chip_ICND2167_Pro.SupportFrequency2_1;
+using Common.Public.Models;
 using Nova.SampleFrameWork.UI.Wpf.Controls;
 
 namespace Chip_ICND2167_Pro.SupportFrequency
