@@ -114,8 +114,9 @@ namespace ChipHost
             card.ConstData.ChipRegisterGroups[3].Red = 4;
             card.ConstData.ChipRegisterGroups[4].Red = 1;
             card.ConstData.ChipRegisterGroups[5].Red = 64;
-            // 008's part-num-per-ref selection (register 1 V): 2 parts a refresh.
+            // The parts a refresh of 008 (register 1 V: 2 parts) and 009 (register 5 V: 4 parts).
             card.ConstData.ChipRegisterGroups[1].VRed = 128;
+            card.ConstData.ChipRegisterGroups[5].VRed = 2;
             card.ConstData.CapabilityParam.DclkUnitCycle = 10;
             card.ConstData.DecodeParamCBB.BlankTime = 100;
             return card;

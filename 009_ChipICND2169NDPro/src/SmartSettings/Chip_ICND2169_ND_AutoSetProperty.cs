@@ -102,7 +102,7 @@ namespace Chip_ICND2169_ND_Pro.SmartSettings
             var scanType = ModuleScanType.SIXTY_FOUR_SCAN;
             // ToList copies only the array of references, so setting ScanType on each item still
             // changes the module objects held in ModuleInfos.
-            receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos.ToList().ForEach(x => x.ScanType = scanType);
+            receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos.ToList().ForEach(x => x.ScanType = (byte)scanType);
             receiverCard.ConstData.CabinetConstructionInfo.ModuleScanType = (int)scanType;
 
             // The cast takes the enum's numeric value as the line count, so 64 scan lines give 63
