@@ -314,7 +314,7 @@ namespace Chip_ICND2167_Pro.SupportFrequency
             get { return photoOptimize; }
             set
             {
-                if (value == null || PartNumPerRef_ItemSourse == null)
+                if (value == null || PhotoOptimize_ItemSourse == null)
                 {
                     return;
                 }
