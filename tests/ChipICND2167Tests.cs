@@ -150,6 +150,8 @@ namespace Tests
             // A chip made again over the card reads them back.
             capability = NewChip().CardParam[0];
             Assert.Equal(64, capability.PartNumPerRef.Key);
+            // The GCLK count of a part, as the selection set it.
+            Assert.Equal(64, capability.GclkNumLines);
             Assert.Equal(4, capability.M);
             Assert.Equal(4, capability.Q);
             Assert.True(capability.GrayEnhance);

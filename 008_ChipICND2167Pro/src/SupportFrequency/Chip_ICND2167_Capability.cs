@@ -483,8 +483,9 @@ namespace Chip_ICND2167_Pro.SupportFrequency
             // and then the line count comes from bits 15..8 of the same register.
             var tmp = (byte)UIntOperation.GetBitsValue(base.Registers[1].V, 7, 0);
             PartNumPerRef = PartNumPerRef_ItemSourse.FirstOrDefault(x => x.Key == tmp);
-            // For a preset the line count is the entry's Value, so key 64 gives 4 lines.
-            GclkNumLines = (Int32)PartNumPerRef.Key != 1 ? Convert.ToInt32(PartNumPerRef.Value) :
+            // For a preset the line count is the entry's key (its GCLK count), as the setter sets
+            // it, so key 64 gives 64 lines.
+            GclkNumLines = (Int32)PartNumPerRef.Key != 1 ? Convert.ToInt32(PartNumPerRef.Key) :
                 (byte)UIntOperation.GetBitsValue(base.Registers[1].V, 15, 8);
         }
         void UpdateQUI()
