@@ -15,12 +15,12 @@ using Nova.DMLayer.Object.ScanBoard;
 using Nova.PDLayer.Plugins.ChipCommon;
 using Nova.PDLayer.Plugins.ChipCommon.Abstracts;
 using Nova.PDLayer.Plugins.ChipCommon.Helper;
-using Nova.PDLayer.Plugins.ChipCommonUI;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Chip_ICND2167_Pro.SupportFrequency2_1;
+using Common.Public.Models;
 using Nova.SampleFrameWork.UI.Wpf.Controls;
 
 namespace Chip_ICND2167_Pro.SupportFrequency
@@ -314,7 +314,7 @@ namespace Chip_ICND2167_Pro.SupportFrequency
             get { return photoOptimize; }
             set
             {
-                if (value == null || PartNumPerRef_ItemSourse == null)
+                if (value == null || PhotoOptimize_ItemSourse == null)
                 {
                     return;
                 }
@@ -483,8 +483,9 @@ namespace Chip_ICND2167_Pro.SupportFrequency
             // and then the line count comes from bits 15..8 of the same register.
             var tmp = (byte)UIntOperation.GetBitsValue(base.Registers[1].V, 7, 0);
             PartNumPerRef = PartNumPerRef_ItemSourse.FirstOrDefault(x => x.Key == tmp);
-            // For a preset the line count is the entry's Value, so key 64 gives 4 lines.
-            GclkNumLines = (Int32)PartNumPerRef.Key != 1 ? Convert.ToInt32(PartNumPerRef.Value) :
+            // For a preset the line count is the entry's key (its GCLK count), as the setter sets
+            // it, so key 64 gives 64 lines.
+            GclkNumLines = (Int32)PartNumPerRef.Key != 1 ? Convert.ToInt32(PartNumPerRef.Key) :
                 (byte)UIntOperation.GetBitsValue(base.Registers[1].V, 15, 8);
         }
         void UpdateQUI()
