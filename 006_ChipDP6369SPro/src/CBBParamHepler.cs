@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Nova.DMLayer.Object.ScanBoard;
 using Nova.PDLayer.Plugins.ChipCommon;
 using Nova.DMLayer.Object.RegValue;
+using Nova.SampleFrameWork.Utilities.PrimitiveTypeOperation;
 
 namespace Chip_DP6369S_Pro
 {
@@ -131,9 +132,9 @@ namespace Chip_DP6369S_Pro
                 if (regValueGroups.Length > 10)
                 {
                     // 0xFA寄存器加载后会自动恢复为初始值，为了保证软件与寄存器一致，设置不开关SD，不然无法打开模组
-                    UIntOperation.SetBitsValue(regValueGroups[10].Red, 5, 4, 1);
-                    UIntOperation.SetBitsValue(regValueGroups[10].Green, 5, 4, 1);
-                    UIntOperation.SetBitsValue(regValueGroups[10].Blue, 5, 4, 1);
+                    regValueGroups[10].Red = UIntOperation.SetBitsValue(regValueGroups[10].Red, 5, 4, 1);
+                    regValueGroups[10].Green = UIntOperation.SetBitsValue(regValueGroups[10].Green, 5, 4, 1);
+                    regValueGroups[10].Blue = UIntOperation.SetBitsValue(regValueGroups[10].Blue, 5, 4, 1);
                 }
 
                 // 跳过0xFB寄存器，0xFB寄存器是配置相关寄存器，加载后会自动写入默认配置，避免软件与寄存器配置不一致

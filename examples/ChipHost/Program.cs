@@ -10,6 +10,7 @@ using ChipCommon.Interfaces;
 using Common.SmartSetting.CommonData;
 using Nova.DMLayer.Common;
 using Nova.DMLayer.Object;
+using Nova.DMLayer.Object.ArrayOfDPChipsSetting;
 using Nova.DMLayer.Object.CabinetConstruction;
 using Nova.DMLayer.Object.RegValue;
 using Nova.DMLayer.Object.ScanBoard;
@@ -69,6 +70,8 @@ namespace ChipHost
         {
             var card = NewCard(chipCode);
             CommonConstValue.Instance.ReceiverCardInstance = card;
+            // The DP chips' timing coefficients come with the card, as the host's chip library gives them.
+            CommonConstValue.Instance.DPChipsSetting = new DPChipsSetting { K_ROW_EDGE = 1, K_OPEN_DET = 1, K_PWMWIDTH = 2, K_DISSHD_STEP = 1, K_PWM_STEP = 1 };
             ChipFactoryHelper.RegisterChip(chipCode, 0, type);
             ChipFactoryHelper.CreateUserControl(chipCode.ToString(), "0", TransferState.Normal, out var made, false);
             var chip = (IChipCommon)card.Chip;

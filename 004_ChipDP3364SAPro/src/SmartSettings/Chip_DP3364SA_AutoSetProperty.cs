@@ -31,7 +31,7 @@ namespace Chip_DP3364SA_Pro.SmartSettings {
             // This runs after ShiftUnitCount and LogicalDataGroupCount are set because the
             // capability update reads them; RefNumPerVs is read only after this call so the
             // registers match the recalculated refresh count.
-            smartSettings.UpdateCapability(receiverCard, 20, false, chipSetting);
+            smartSettings.UpdateCapability<ModuleChipType>(receiverCard, 20f, false, chipSetting);
 
             // The address extension is fixed at 5 for this chip whatever the driver type.
             receiverCard.ConstData.CapabilityParam.AddrExtend = (byte)5;
@@ -66,7 +66,7 @@ namespace Chip_DP3364SA_Pro.SmartSettings {
             // Scan setup and distribution recalculate with 60, while module filling and the return
             // to scan setup use 20; the refresh registers below always follow whichever value ran
             // last.
-            smartSettings.UpdateCapability(receiverCard, 60f, false, chipSetting);
+            smartSettings.UpdateCapability<ModuleChipType>(receiverCard, 60f, false, chipSetting);
             var scanType = (byte)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
             // Scan lines are written minus one into bits 6..0 of group 0x0, so 1..128 scan lines
             // fit. Example: a 32-scan module writes 31. ScanType is first cast to byte, so a scan
@@ -94,7 +94,7 @@ namespace Chip_DP3364SA_Pro.SmartSettings {
             //依仗参数设置刷新率相关参数
             var smartSettings = new Chip_DP3364SA_Caculator();
             // Distribution leaves the scan type alone and rewrites only the refresh-count code.
-            smartSettings.UpdateCapability(receiverCard, 60f, false, chipSetting);
+            smartSettings.UpdateCapability<ModuleChipType>(receiverCard, 60f, false, chipSetting);
 
             var configRefNum = receiverCard.ConstData.CapabilityParam.RefNumPerVs;
             receiverCard.ConstData.ChipRegisterGroups[0xD].Red = UIntOperation.SetBitsValue(receiverCard.ConstData.ChipRegisterGroups[0xD].Red, 7, 7, (byte)((configRefNum - 1) >> 7));
@@ -115,7 +115,7 @@ namespace Chip_DP3364SA_Pro.SmartSettings {
             var smartSettings = new Chip_DP3364SA_Caculator();
             // Returning to scan setup rewrites the scan-line code as well, because the scan type
             // may have changed since the last write.
-            smartSettings.UpdateCapability(receiverCard, 20f, false, chipSetting);
+            smartSettings.UpdateCapability<ModuleChipType>(receiverCard, 20f, false, chipSetting);
 
             var scanType = (byte)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
             receiverCard.ConstData.ChipRegisterGroups[0x0].Red = UIntOperation.SetBitsValue(receiverCard.ConstData.ChipRegisterGroups[0x0].Red, 6, 0, (ushort)(scanType - 1));

@@ -21,7 +21,6 @@ using Nova.PDLayer.Plugins.ChipCommon;
 using Nova.PDLayer.Plugins.ChipCommon.Abstracts;
 using Nova.PDLayer.Plugins.ChipCommon.Helper;
 using Nova.SampleFrameWork.Common;
-using Nova.SampleFrameWork.UI.Wpf.Resources;
 using Nova.SILayer.HardwareWrapper;
 using ScanBoardAccessor;
 using System;
@@ -41,7 +40,6 @@ namespace Chip_DP3364SA_Pro.SupportFrequency
         VsFreqVersion =FreVerionEnum.CPN)]
     public class Chip_DP3364SA : ChipAbstract2<Chip_DP3364SA_Capability>, ICommunication2, IConvertChipReadDataFromScanBoard, ICommonCbbInterface
     {
-        private DPChipsSetting _chipSetting;
         private Chip_DP3364SA_Caculator _caculator;
 
         /// <summary>
@@ -323,13 +321,12 @@ namespace Chip_DP3364SA_Pro.SupportFrequency
                             CardParam[i].DrivedDclkMode = CardParam[SelectIndex].DrivedDclkMode;
                         }
                         break;
-                    // The BlankCenterPos case copies BlankTime, and the BlankTime case copies
-                    // BalnkStartTimecbb; each case copies from the selected entry to every entry,
+                    // Each case copies its own field from the selected entry to every entry,
                     // including itself.
-                    case ReceiverParamEnum.BlankCenterPos:
+                    case ReceiverParamEnum.BlankTime:
                         CardParam.ForEach(x => x.BlankTime = CardParam[SelectIndex].BlankTime);
                         break;
-                    case ReceiverParamEnum.BlankTime:
+                    case ReceiverParamEnum.BalnkStartTimecbb:
                         CardParam.ForEach(x => x.BalnkStartTimecbb = CardParam[SelectIndex].BalnkStartTimecbb);
                         break;
                     case ReceiverParamEnum.RowChangPointEndLabCbb:
@@ -405,11 +402,9 @@ namespace Chip_DP3364SA_Pro.SupportFrequency
                 //译码78回0
                 if (i == 10)
                 {//遍历到DCLK分频配置 DCLK_PLL_RES[6:0] 全部清零
-                    // Green and Blue are built from the already-changed Red, so after this all
-                    // three channels of group 10 hold Red with bits 5..4 cleared.
                     regValueGroups[i].Red = regValueGroups[i].Red.SetBitsValue(5, 4, 0x00);
-                    regValueGroups[i].Green = regValueGroups[i].Red.SetBitsValue(5, 4, 0x00);
-                    regValueGroups[i].Blue = regValueGroups[i].Red.SetBitsValue(5, 4, 0x00);
+                    regValueGroups[i].Green = regValueGroups[i].Green.SetBitsValue(5, 4, 0x00);
+                    regValueGroups[i].Blue = regValueGroups[i].Blue.SetBitsValue(5, 4, 0x00);
                 }
 
 

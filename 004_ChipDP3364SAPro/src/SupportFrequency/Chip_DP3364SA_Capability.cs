@@ -139,7 +139,8 @@ namespace Chip_DP3364SA_Pro.SupportFrequency
         public void SetControlStatus(float filedRate)
         {
             CheckDclkRate(filedRate);//DCLK
-            CheckGclk();
+            // The PLLM box is a control of the host's page: left alone while sending (no page shown).
+            if (!Nova.DMLayer.Object.CommonConstValue.Instance.IsSending) CheckGclk();
         }
 
         /// <summary>

@@ -1,8 +1,6 @@
-using ChipCommon.Core;
 using Common.Params;
 using Nova.PDLayer.Plugins.ChipCommon;
 using Nova.PDLayer.Plugins.ChipCommon.Abstracts;
-using BRARARIO.ControllerMode.Numerical;
 using System;
 
 

@@ -1,8 +1,8 @@
 using ChipCommon;
-using ChipCommon.Core;
 using ChipCommon.Interfaces;
 using ChipCommon.Model; 
 using Common.Log;
+using Common.Public.Models;
 using Common.Params;
 using Common.SmartSetting;
 using GalaSoft.MvvmLight;
@@ -296,8 +296,8 @@ namespace Chip_DP3364SA_Pro.ViewModel
             InitConstantCurrentGrade();
 
             //目前只有这个高级界面处理语言切换事件，其余的若有需求自己加
-            ConstValue.SwitchLanguage -= UpdateSwitchLanguage;
-            ConstValue.SwitchLanguage += UpdateSwitchLanguage;
+            Common.Params.ConstValue.SwitchLanguage -= UpdateSwitchLanguage;
+            Common.Params.ConstValue.SwitchLanguage += UpdateSwitchLanguage;
         }
         #endregion
 
@@ -307,7 +307,7 @@ namespace Chip_DP3364SA_Pro.ViewModel
         /// </summary>
         ~UC_DP3364SA_ExtendViewModel()
         {
-            ConstValue.SwitchLanguage -= UpdateSwitchLanguage;
+            Common.Params.ConstValue.SwitchLanguage -= UpdateSwitchLanguage;
         }
 
         public override void CallDllToReg(ref int reg08, ref int reg0f, double gaincacl, byte inflectPointLevel)
@@ -316,7 +316,7 @@ namespace Chip_DP3364SA_Pro.ViewModel
             {
                 // The chip name passed to the library is fixed and does not depend on the selected
                 // chip.
-                IGAIN_REG_CALCULATION(ref reg08, ref reg0f, "DP6369S", gaincacl, inflectPointLevel);//计算拐点寄存器
+                IGAIN_REG_CALCULATION(ref reg08, ref reg0f, "DP3364SA", gaincacl, inflectPointLevel);//计算拐点寄存器
 
                 LogHelper.WriteLog(new MsgInfo() { Content = string.Format("接口CallDllToReg调用的入参ISET为：{0}，CORNER为：{1}", gaincacl, inflectPointLevel), ErrLevel = ErrLevel.Information });
 

@@ -4,13 +4,10 @@ namespace Chip_DP3365SCBB_Pro.ViewModel
     using System.Windows.Controls;
 
     using Nova.PDLayer.Plugins.ChipCommon.Abstracts;
-    using Nova.PDLayer.Plugins.ChipCommon.Enum;
-    using Nova.SampleFrameWork.Utilities.Model;
     using Nova.PDLayer.Plugins.ChipCommon.MVVM;
     using Nova.PDLayer.Plugins.ChipCommon;
-    using Nova.DMLayer.Object.Base;
     using Nova.DMLayer.Object.RegValue;
-    using Common.Param;
+    using Common.Params;
     using Common.Log;
 
     #region UC_DP3365SCBB_Extend.xaml 的交互逻辑

@@ -32,7 +32,7 @@ namespace Chip_DP6369S_Pro.SmartSettings
             var calculator  = new Chip_DP6369S_Caculator();
             // Capability is computed at 20 Hz before RefNumPerVs is read, so the register writes
             // use the new value.
-            calculator.UpdateCapability<ModuleChipType>(receiverCard, 20, false, chipSetting);
+            calculator.UpdateCapability<ModuleChipType>(receiverCard, 20f, false, chipSetting);
             // This value is set after the capability update so that the update does not overwrite
             // it.
             receiverCard.ConstData.CapabilityParam.AddrExtend = 5;

@@ -30,7 +30,6 @@ namespace Chip_DP6369S_Pro.SupportFrequency
         VsFreqVersion = FreVerionEnum.Ver11)]
     public class Chip_DP6369S : ChipAbstract2<Chip_DP6369S_Capability>, ICommunication2, ICommonCbbInterface
     {
-        private DPChipsSetting _chipSetting;
 
         /// <summary>
         /// This plug-in reports version 2 of the frequency scheme to the base class, alongside the

@@ -73,7 +73,8 @@ namespace Chip_DP6369S_Pro.SupportFrequency
         {
             base.SetControlStatus();
 
-            SetControlRedStatus();
+            // The page controls (WPF types) are left alone while sending (no page shown).
+            if (!CommonConstValue.Instance.IsSending) SetControlRedStatus();
         }
 
 
@@ -108,7 +109,7 @@ namespace Chip_DP6369S_Pro.SupportFrequency
                 _receiverCard.ConstData.CapabilityParam.GclkUnitCycle = (uint)(125M / GclkClock);
                 RefreshRate = (int)(_receiverCard.ConstData.CapabilityParam.RefNumPerVs * refreshRate);
                 BrightEfficiency = (decimal)(_receiverCard.ConstData.CapabilityParam.BrightEfficiency * 100);
-                SetControlRedStatus();
+                if (!CommonConstValue.Instance.IsSending) SetControlRedStatus();
             }
             catch (DivideByZeroException ex)
             {
@@ -123,7 +124,7 @@ namespace Chip_DP6369S_Pro.SupportFrequency
             _receiverCard.ConstData.CapabilityParam.MaxGamma = caculator.GetMaxGamma();
             _receiverCard.ConstData.CapabilityParam.GrayDepth = (uint)caculator.GetGrayDepth(_receiverCard);
             GrayDepth = (int)_receiverCard.ConstData.CapabilityParam.GrayDepth;
-            SetGclkNumLinesMaxVal();
+            if (!CommonConstValue.Instance.IsSending) SetGclkNumLinesMaxVal();
             CheckBrightEfficiency();
         }
 

@@ -14,7 +14,6 @@ using Nova.DMLayer.Object.Cabinet;
 using Nova.DMLayer.Object.ScanBoard;
 using Nova.PDLayer.Plugins.ChipCommon;
 using Nova.PDLayer.Plugins.ChipCommon.Abstracts;
-using Nova.PDLayer.Plugins.ChipCommonUI;
 using Nova.SampleFrameWork.Common;
 using Nova.SILayer.HardwareWrapper;
 using ScanBoardAccessor;
@@ -39,13 +38,6 @@ namespace Chip_DP6369S_Pro.SupportFrequency3_0
         , ICommunication2, IConvertChipReadDataFromScanBoard
         , ICommonCbbInterface
     {
-        /// <summary>
-        /// Card whose register groups and scan-board buffers every patch and limit calculation here
-        /// reads and writes; it must be set before any of them run.
-        /// </summary>
-
-        private DPChipsSetting _chipSetting;
-
         #region 常量定义
 
         /// <summary>
