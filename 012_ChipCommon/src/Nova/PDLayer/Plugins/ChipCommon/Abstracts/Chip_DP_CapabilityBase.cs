@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using ChipCommon.Enums;
 using ChipCommon.Helper;
 using ChipCommon.Interfaces;
+using ChipCommon.Model;
 using Common.Public.Models;
 using Nova.DMLayer.Object;
 using Nova.DMLayer.Object.ArrayOfDPChipsSetting;
@@ -93,6 +95,28 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Abstracts
                     _receiverCard.Scanboard02Info.DriverDclkMode = (byte)value.Key;
                 }
             }
+        }
+
+        /// <summary>
+        /// The page's DCLK and PLL lists on the first call, then the card's DCLK and PLL selected.
+        /// </summary>
+        public override void Init(object chip, List<Register> regs, AddFrequencyModel frequencyModel, bool isFirst = true)
+        {
+            base.Init(chip, regs, frequencyModel, isFirst);
+            if (isFirst)
+            {
+                InitDclkItemList();
+                InitPLLMItemSourse();
+            }
+            UpdateReceiverCardToUIParam();
+        }
+
+        /// <summary>
+        /// The DCLKs of the 125 MHz base clock, Key the unit cycle: 64 down to 4 (1.95 to 31.25 MHz).
+        /// </summary>
+        public override void InitDclkItemList()
+        {
+            DclkClock_ItemSourse = new ObservableCollection<KeyAndValue>(Enumerable.Range(4, 61).Reverse().Select(cycle => new KeyAndValue { Key = cycle, Value = (125f / cycle).ToString("f2"), DispalyName = $"{125f / cycle:f2} MHz" }));
         }
 
         /// <summary>

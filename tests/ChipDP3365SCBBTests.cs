@@ -1,0 +1,85 @@
+using System;
+using System.Linq;
+using Chip_DP3365SCBB_Pro.ViewModel;
+using Nova.DMLayer.Object;
+using Nova.DMLayer.Object.ArrayOfDPChipsSetting;
+using Nova.DMLayer.Object.RegValue;
+using Nova.DMLayer.Object.ScanBoard;
+using Nova.PDLayer.Plugins.ChipCommon.Abstracts;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// 005 DP3365SCBB (not a plug-in): its calculator, its default-register helper and its extend
+    /// page's view model over the program's card. Calculator and helper are internal to the chip's
+    /// assembly, so they are reached by their type names.
+    /// </summary>
+    [Collection("ReceiverCardInstance")]
+    public class ChipDP3365SCBBTests : IDisposable
+    {
+        private readonly ReceiverCard _savedCard = CommonConstValue.Instance.ReceiverCardInstance;
+        private readonly ReceiverCard _card = ChipDP3364SATests.NewCard(0);
+
+        public ChipDP3365SCBBTests()
+        {
+            CommonConstValue.Instance.ReceiverCardInstance = _card;
+        }
+
+        public void Dispose()
+        {
+            CommonConstValue.Instance.ReceiverCardInstance = _savedCard;
+        }
+
+        private static Type ChipType(string name)
+        {
+            return typeof(UC_DP3365SCBB_ExtendViewModel).Assembly.GetType(name, true);
+        }
+
+        [Fact]
+        public void Calculator_IsTheDpCalculatorForTheWizardsRate()
+        {
+            var calculator = (Chip_DP_CaculatorBase)Activator.CreateInstance(ChipType("Chip_DP3365SCBB_Pro.SupportFrequency2_1.Chip_DP3365SCBB_Caculator"));
+
+            // The rate as a boxed int, as the smart-settings wizard passes it.
+            Assert.Equal(true, calculator.UpdateCapability<bool>(_card, 60, false, new DPChipsSetting { K_PWMWIDTH = 2, K_DISSHD_STEP = 1, K_PWM_STEP = 1 }));
+            Assert.Equal(101u, _card.ConstData.CapabilityParam.RefNumPerVs);
+        }
+
+        [Fact]
+        public void DefaultRegisters_MarkTheExternalResistor()
+        {
+            var modify = ChipType("Chip_DP3365SCBB_Pro.ChipModifyDefaultHelper").GetMethod("ModifyRegisterDefault");
+            var groups = new RegValueGroup[41];
+            for (int i = 0; i < groups.Length; i++)
+            {
+                groups[i] = new RegValueGroup { Red = 1, Green = 2, Blue = 3 };
+            }
+
+            modify.Invoke(null, new object[] { _card, groups });
+            Assert.Equal(new uint[] { 1, 2, 3 }, new[] { groups[7].Red, groups[7].Green, groups[7].Blue });
+
+            _card.ConstData.CabinetConstructionInfo.ModuleInfos[0].DriverTypePro = 1;
+            modify.Invoke(null, new object[] { _card, groups });
+            Assert.Equal(new uint[] { 0x81, 0x82, 0x83 }, new[] { groups[7].Red, groups[7].Green, groups[7].Blue });
+            // Fewer than 41 groups are left alone.
+            var eightGroups = Enumerable.Range(0, 8).Select(i => new RegValueGroup()).ToArray();
+            modify.Invoke(null, new object[] { _card, eightGroups });
+            Assert.Equal(0u, eightGroups[7].Red);
+        }
+
+        [Fact]
+        public void ViewModel_TakesTheResistorFromTheModule_AndComputesTheCurrentGain()
+        {
+            Assert.Equal(0, new UC_DP3365SCBB_ExtendViewModel().IsExternalResistor);
+            _card.ConstData.CabinetConstructionInfo.ModuleInfos[0].DriverTypePro = 1;
+            var viewModel = new UC_DP3365SCBB_ExtendViewModel();
+            Assert.Equal(1, viewModel.IsExternalResistor);
+
+            // 5 mA of the DP3365S's 20 is step 16 of 64 (code 15), knee grade 1.
+            int reg08 = 0, reg0f = 0;
+            viewModel.CallDllToReg(ref reg08, ref reg0f, 5, 1);
+            Assert.Equal(new[] { 15, 1 }, new[] { reg08, reg0f });
+        }
+    }
+}
