@@ -22,30 +22,22 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 004 DP3364SA through the host's path: the plug-in made by ChipFactoryHelper over the
-    /// program's card and DP chip settings, with no chip page shown (IsSending), the simulated card
-    /// as the Accessor.
+    /// The host's path for a DP chip: the program's card and DP chip settings, no chip page shown
+    /// (IsSending), the simulated card as the Accessor.
     /// </summary>
-    [Collection("ReceiverCardInstance")]
-    public class ChipDP3364SATests : IDisposable
+    public abstract class DpChipHostTestsBase : IDisposable
     {
-        private const int ChipCode = 111;
-
         private readonly ReceiverCard _savedCard = CommonConstValue.Instance.ReceiverCardInstance;
-        private readonly SimulatedReceiverCard _simulated = new SimulatedReceiverCard();
-        private readonly ReceiverCard _card = NewCard(ChipCode);
+        protected readonly SimulatedReceiverCard _simulated = new SimulatedReceiverCard();
+        protected readonly ReceiverCard _card;
 
-        static ChipDP3364SATests()
+        protected DpChipHostTestsBase(int chipCode, DPChipsSetting setting)
         {
-            ChipFactoryHelper.RegisterChip(ChipCode, 0, typeof(Chip_DP3364SA));
-        }
-
-        public ChipDP3364SATests()
-        {
+            _card = NewCard(chipCode);
             SendScanBoardParameters.Instance.Accessor = _simulated;
             CommonConstValue.Instance.IsSending = true;
             CommonConstValue.Instance.ReceiverCardInstance = _card;
-            CommonConstValue.Instance.DPChipsSetting = new DPChipsSetting { K_ROW_EDGE = 0, K_OPEN_DET = 1, K_PWMWIDTH = 2, K_DISSHD_STEP = 1, K_PWM_STEP = 1 };
+            CommonConstValue.Instance.DPChipsSetting = setting;
         }
 
         public void Dispose()
@@ -74,6 +66,25 @@ namespace Tests
             card.ConstData.CapabilityParam.ShiftUnitCount = 320;
             card.ConstData.DecodeParamCBB.BlankTime = 100;
             return card;
+        }
+    }
+
+    /// <summary>
+    /// 004 DP3364SA through the host's path: the plug-in made by ChipFactoryHelper.
+    /// </summary>
+    [Collection("ReceiverCardInstance")]
+    public class ChipDP3364SATests : DpChipHostTestsBase
+    {
+        private const int ChipCode = 111;
+
+        static ChipDP3364SATests()
+        {
+            ChipFactoryHelper.RegisterChip(ChipCode, 0, typeof(Chip_DP3364SA));
+        }
+
+        public ChipDP3364SATests()
+            : base(ChipCode, new DPChipsSetting { K_ROW_EDGE = 0, K_OPEN_DET = 1, K_PWMWIDTH = 2, K_DISSHD_STEP = 1, K_PWM_STEP = 1 })
+        {
         }
 
         private Chip_DP3364SA NewChip(params float[] frameRates)

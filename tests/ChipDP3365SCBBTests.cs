@@ -19,7 +19,7 @@ namespace Tests
     public class ChipDP3365SCBBTests : IDisposable
     {
         private readonly ReceiverCard _savedCard = CommonConstValue.Instance.ReceiverCardInstance;
-        private readonly ReceiverCard _card = ChipDP3364SATests.NewCard(0);
+        private readonly ReceiverCard _card = DpChipHostTestsBase.NewCard(0);
 
         public ChipDP3365SCBBTests()
         {

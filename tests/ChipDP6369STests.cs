@@ -22,19 +22,14 @@ namespace Tests
 {
     /// <summary>
     /// 006 DP6369S, both frame-rate versions (2.1 and 3.x), through the host's path: the plug-in
-    /// made by ChipFactoryHelper over the program's card and DP chip settings, with no chip page
-    /// shown (IsSending), the simulated card as the Accessor.
+    /// made by ChipFactoryHelper.
     /// </summary>
     [Collection("ReceiverCardInstance")]
-    public class ChipDP6369STests : IDisposable
+    public class ChipDP6369STests : DpChipHostTestsBase
     {
         private const int ChipCode21 = 112;
 
         private const int ChipCode30 = 113;
-
-        private readonly ReceiverCard _savedCard = CommonConstValue.Instance.ReceiverCardInstance;
-        private readonly SimulatedReceiverCard _simulated = new SimulatedReceiverCard();
-        private readonly ReceiverCard _card = ChipDP3364SATests.NewCard(ChipCode21);
 
         static ChipDP6369STests()
         {
@@ -43,20 +38,8 @@ namespace Tests
         }
 
         public ChipDP6369STests()
+            : base(ChipCode21, new DPChipsSetting { K_ROW_EDGE = 1, K_OPEN_DET = 0, K_PWMWIDTH = 2, K_DISSHD_STEP = 1, K_PWM_STEP = 1 })
         {
-            SendScanBoardParameters.Instance.Accessor = _simulated;
-            CommonConstValue.Instance.IsSending = true;
-            CommonConstValue.Instance.ReceiverCardInstance = _card;
-            CommonConstValue.Instance.DPChipsSetting = new DPChipsSetting { K_ROW_EDGE = 1, K_OPEN_DET = 0, K_PWMWIDTH = 2, K_DISSHD_STEP = 1, K_PWM_STEP = 1 };
-        }
-
-        public void Dispose()
-        {
-            CommonConstValue.Instance.ReceiverCardInstance = _savedCard;
-            CommonConstValue.Instance.DPChipsSetting = null;
-            CommonConstValue.Instance.IsSending = false;
-            ConstValue.Instance.IsEditing = false;
-            SendScanBoardParameters.Instance.Accessor = null;
         }
 
         private TChip NewChip<TChip>(int chipCode, params float[] frameRates) where TChip : class
