@@ -132,6 +132,14 @@ namespace Tests
 
             capability.UpdateCapability(120);
             Assert.Equal(50u, param.RefNumPerVs);
+
+            // Without a DCLK the PLL makes no GCLK: the refresh rate is kept (logged); the gray
+            // limits are still computed.
+            capability.DclkClock = null;
+            capability.UpdateCapability(60);
+            Assert.Equal(0m, capability.GclkClock);
+            Assert.Equal(6000, capability.RefreshRate);
+            Assert.Equal(201u, param.MaxGamma);
         }
 
         [Fact]

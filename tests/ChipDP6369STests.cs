@@ -10,6 +10,7 @@ using Common.SmartSetting.CommonData;
 using Nova.DMLayer.Common;
 using Nova.DMLayer.Object;
 using Nova.DMLayer.Object.ArrayOfDPChipsSetting;
+using Nova.DMLayer.Object.Cabinet;
 using Nova.DMLayer.Object.ScanBoard;
 using ScanBoardAccessor;
 using StandIns;
@@ -178,6 +179,20 @@ namespace Tests
             Assert.Equal(new[] { 3, 2, 8 }, new[] { chip.CardParam[0].PLLM, chip.CardParam[0].PLLN, chip.CardParam[0].DclkClock.Key });
             chip.UpdatePMNToSelectFreq(new SampleConfig { M1 = 0, N1 = 2, DclkUnitcycle = 4 }, 0);
             Assert.Equal(8, chip.CardParam[0].DclkClock.Key);
+        }
+
+        [Fact]
+        public void ReadBack_OfThe3xVersion_TakesTheRegistersFromTheCard()
+        {
+            var chip = NewChip<Chip30>(ChipCode30);
+            var area02 = new byte[512];
+            chip.Register[0].Registers[1].G = 0x1234;
+            chip.IReplace02Address(ref area02);
+            chip.Register[0].Registers[1].G = 0;
+
+            var card = _card;
+            chip.AnalysisChipRelatedData(new CabinetConvertHelper.RecviverCardReadParam { Address200Data = area02 }, ref card);
+            Assert.Equal(0x1234u, chip.Register[0].Registers[1].G);
         }
 
         [Fact]
