@@ -26,7 +26,6 @@ using Nova.PDLayer.Plugins.ChipCommon.Helper;
 using ImageQualityEngine;
 using ImageQualityEngine.Collection;
 using ImageQualityEngine.MVVM;
-using Commom.Helper.ExtendCoef;
 using BRARARIO.ControllerMode.Equipment;
 using BRARARIO.ControllerMode.NetWork;
 using SI.MarsProxy.Mars;
@@ -83,7 +82,7 @@ namespace ImageQualityWindow
             #endregion
 
             // 中文处理
-            ZipConstants.DefaultCodePage = Encoding.UTF8.CodePage;
+            ZipStrings.CodePage = Encoding.UTF8.CodePage;
             InitializeComponent();
             // This loop runs for the life of the process and refreshes the local IPv4 address list
             // every 3 seconds. The finally block keeps the 3-second pause even when the refresh
@@ -94,7 +93,7 @@ namespace ImageQualityWindow
                 {
                     try
                     {
-                        NetWorkOperUtils.GetIpV4Strs();
+                        NetWorkOperUtils.GetLocalIpV4List();
                     }
                     finally
                     {
@@ -948,8 +947,8 @@ namespace ImageQualityWindow
             // The CBB-aligned magnitude copy is uploaded only when the scan board supports CBB.
             if (ConstFunctionList.Instance.IsSupportScanCbb)
             {
-                address = (uint)((ConstValue.Instance.IsCabinetTool || !ConstFunctionList.Instance.IsSupportScanCbb) ? 0 : ConstValue.Instance.GrayMagnitudeCBBAlignAddr);
-                if ((ProtocalLibComomon.PackageResult)ImageQualityCommon.Instance.ImageQualityCommand.UpLoadGrayMagnitudeCBBAlign(result.Item2, iei.FineGrayInfo.Magnitudes, curImageLink, null, false, address) != PackageResult.Success)
+                address = (uint)((ConstValue.Instance.IsCabinetTool || !ConstFunctionList.Instance.IsSupportScanCbb) ? 0 : ConstValue.Instance.GrayMagnitudeCBBAddr);
+                if ((ProtocalLibComomon.PackageResult)ImageQualityCommon.Instance.ImageQualityCommand.UpLoadGrayMagnitudeCBB(iei.FineGrayInfo.Magnitudes, curImageLink, null, false, address) != PackageResult.Success)
                 {
                     NovaMessageBox.ShowError(ModeBase.GetLangStrEx("上传Magnitude系数失败！", "img_UpMgDataFailed"));
                     return;

@@ -19,6 +19,14 @@ namespace BRARARIO.ControllerMode.Equipment
         public List<AbstractEquipment> SelectedEquipmentList { get; set; } = new List<AbstractEquipment>();
 
         /// <summary>
+        /// An export carries the selected card's software space (a bin) when equipment is selected.
+        /// </summary>
+        public bool ContainsBin
+        {
+            get { return SelectedEquipmentList != null && SelectedEquipmentList.Count > 0; }
+        }
+
+        /// <summary>
         /// The address of the controller the program works with.
         /// </summary>
         public string ConnectionDevice { get; set; }

@@ -95,6 +95,51 @@ namespace ImageQuality
             return Read(ScreenGrayAddr + (uint)(color - 1) * 2, 2, equipment);
         }
 
+        public Tuple<bool, byte[]> ReadScanBoardData(AbstractEquipment equipment, uint address, int length)
+        {
+            return Read(address, length, equipment);
+        }
+
+        /// <summary>
+        /// The 22bit+ switch: on when its low nibble is 5.
+        /// </summary>
+        public Tuple<PackageResult, bool> GetScannerXBitEN()
+        {
+            return ReadSwitch(XBitENAddr, value => (value & 0x0F) == 0x05);
+        }
+
+        /// <summary>
+        /// The 18bit+ switch, which the card keeps in the 22bit+ switch byte.
+        /// </summary>
+        public Tuple<PackageResult, bool> Read18bitSwitc()
+        {
+            return GetScannerXBitEN();
+        }
+
+        public Tuple<PackageResult, bool> GetGrayCoefficientEN()
+        {
+            return ReadSwitch(GrayCoefficientENAddr, value => value != 0);
+        }
+
+        /// <summary>
+        /// The low-gray extension (0x05 on) that SetScanner24BitEN writes.
+        /// </summary>
+        public Tuple<PackageResult, bool> GetLowGraySplitMode()
+        {
+            return ReadSwitch(ThirdGenerationAddressMappingScanBoard.LowGrayCorrectEnAddr, value => value == 0x05);
+        }
+
+        public Tuple<bool, byte[]> ReadColorGamutIndex()
+        {
+            return Read(ColorGamutIndexAddr, 1, null);
+        }
+
+        public Tuple<PackageResult, int> GetChipGrayDepth()
+        {
+            var read = Read(GrayDepthAddr, 1, null);
+            return new Tuple<PackageResult, int>(read.Item1 ? PackageResult.Success : PackageResult.Failed, read.Item1 ? read.Item2[0] : 0);
+        }
+
         public Tuple<bool, byte[], byte[], byte[]> Read16BitGammaTable(AbstractEquipment equipment)
         {
             var tables = new byte[3][];
@@ -227,10 +272,27 @@ namespace ImageQuality
         /// The card's output bits (low 7 bits) and the high-bit link switch (bit 7); low-gray
         /// extension at its own address (0x05 on).
         /// </summary>
-        public PackageResult SetScanner24BitEN(bool isOpen, bool isImage24Bit, bool isLowGrayExtend, byte outputBit = 0, List<AbstractEquipment> listEquip = null, bool isBroad = false)
+        public PackageResult SetScanner24BitEN(bool isOpen, bool isImage24bit, bool isLowGrayExtend, byte outputBit = 0, List<AbstractEquipment> listEquip = null, bool isBroad = false)
         {
-            return Send(new[] { (byte)((outputBit & 0x7F) | (isOpen && isImage24Bit ? 0x80 : 0)) }, ImageLinkAddr, listEquip, isBroad)
+            return Send(new[] { (byte)((outputBit & 0x7F) | (isOpen && isImage24bit ? 0x80 : 0)) }, ImageLinkAddr, listEquip, isBroad)
                 | Send(new[] { (byte)(isLowGrayExtend ? 0x05 : 0x00) }, ThirdGenerationAddressMappingScanBoard.LowGrayCorrectEnAddr, listEquip, isBroad);
+        }
+
+        /// <summary>
+        /// The start-address alignment word of the 24-bit link: bytes 32-35 of the card's block at
+        /// 0x02000800.
+        /// </summary>
+        public PackageResult SetScanner24BitCBBAlign(byte[] data, List<AbstractEquipment> listEquip = null, bool isBroad = false)
+        {
+            return Send(data, CapabilityAddr + 0x820, listEquip, isBroad);
+        }
+
+        /// <summary>
+        /// The software space as a bin the card replays (one write at its address).
+        /// </summary>
+        public byte[] GetBinFileBytes(byte[] softWareSpace)
+        {
+            return new ScanBoardAccessor.Opration.BinOperate().GetBinPage(new List<PackageRequestV3> { new PackageRequestV3 { ScanboardAddr = ThirdGenerationAddressMappingScanBoard.SoftWareSpaceAddr, DataThree = softWareSpace } });
         }
 
         /// <summary>
@@ -412,6 +474,12 @@ namespace ImageQuality
             }
             var package = new PackageRequestV3 { DataThree = data, ScanboardAddr = address };
             return SendScanBoardParameters.Instance.Accessor.SendData(package, listEquip == null, listEquip, isBroad, 2000);
+        }
+
+        private Tuple<PackageResult, bool> ReadSwitch(uint address, Func<byte, bool> isOn)
+        {
+            var read = Read(address, 1, null);
+            return new Tuple<PackageResult, bool>(read.Item1 ? PackageResult.Success : PackageResult.Failed, read.Item1 && isOn(read.Item2[0]));
         }
 
         private Tuple<bool, byte[]> Read(uint address, int length, AbstractEquipment equipment)

@@ -27,5 +27,10 @@ namespace Common.Params
         /// Where an encrypted file is written before it replaces the saved one.
         /// </summary>
         public static readonly string EncryTempDic = Path.Combine(AppContext.BaseDirectory, "Temp", "Encry");
+
+        /// <summary>
+        /// The program's configuration file (its App.config as built beside it).
+        /// </summary>
+        public static readonly string APPLICATION_CONFIG_FILE = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None).FilePath;
     }
 }

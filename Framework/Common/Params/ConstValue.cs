@@ -54,6 +54,16 @@ namespace Common.Params
         public uint GrayMagnitudeCBBAddr { get; set; }
 
         /// <summary>
+        /// The device label of the main window (the selected device, or what it is doing).
+        /// </summary>
+        public string ControlName { get; set; }
+
+        /// <summary>
+        /// A device is selected.
+        /// </summary>
+        public bool IsSelectControl { get; set; }
+
+        /// <summary>
         /// A value is being edited (a chip copies no parameter to its other frame rates then).
         /// </summary>
         public bool IsEditing { get; set; }
@@ -80,6 +90,16 @@ namespace Common.Params
         /// The program's main window (owner of the wait windows).
         /// </summary>
         public static System.Windows.Window MainView { get; set; }
+
+        /// <summary>
+        /// The program's settings (a field: the start reads it as an out argument).
+        /// </summary>
+        public static ToolConfig ProgramConfig;
+
+        /// <summary>
+        /// The language the texts are shown in.
+        /// </summary>
+        public static string CurLang { get; set; }
 
         /// <summary>
         /// An image-quality collection is running.

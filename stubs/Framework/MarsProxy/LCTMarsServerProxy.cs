@@ -3,7 +3,8 @@
 // ("PortName,ModelIdHex,ModuleIdHex,SenderCount;..."); the sender card of each controller
 // (readType 0) and each receiver card behind it (readType 1, by sender, output port and board
 // index) is an in-memory register space that WriteData fills and ReadData answers from.
-// A read of a board that was never written fails, as an absent board does.
+// A read of a board that was never written fails, as an absent board does. The window program
+// names the same proxy under SI.MarsProxy.Mars (at the end of this file).
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -105,6 +106,20 @@ namespace BRARARIO.MarsProxy.Mars
                 }
                 return true;
             }
+        }
+    }
+}
+
+namespace SI.MarsProxy.Mars
+{
+    /// <summary>
+    /// The same Mars proxy under the library's older namespace (the window program names it so).
+    /// </summary>
+    public static class LCTMarsServerProxy
+    {
+        public static BRARARIO.MarsProxy.Mars.LCTMarsServerProxy Instance
+        {
+            get { return BRARARIO.MarsProxy.Mars.LCTMarsServerProxy.Instance; }
         }
     }
 }

@@ -4,7 +4,8 @@
 // (BinOperate.GetBinPage) is replayed write by write. With Connected false the card answers
 // nothing, as an unplugged card does. Waits asked by the packages are not slept. Shown a colour
 // frame (ImageQualityCommand.ColorFrameAddr), it reports the lit colours in capability bytes
-// 371-373, as the image-quality collections wait for.
+// 371-373, as the image-quality collections wait for. Of(equipment) is the card of a selected
+// equipment (one per controller address and card id), which the device selection hands on.
 using System;
 using System.Collections.Generic;
 using BRARARIO.ControllerMode.Equipment;
@@ -15,7 +16,21 @@ namespace StandIns
 {
     public class SimulatedReceiverCard : IDataAccessor
     {
+        private static readonly Dictionary<string, SimulatedReceiverCard> _cards = new Dictionary<string, SimulatedReceiverCard>();
         private readonly Dictionary<uint, byte> _memory = new Dictionary<uint, byte>();
+
+        public static SimulatedReceiverCard Of(AbstractEquipment equipment)
+        {
+            lock (_cards)
+            {
+                var key = equipment.IpAddress + "/" + equipment.Id;
+                if (!_cards.TryGetValue(key, out var card))
+                {
+                    _cards[key] = card = new SimulatedReceiverCard();
+                }
+                return card;
+            }
+        }
 
         public bool Connected { get; set; } = true;
 
