@@ -84,6 +84,8 @@ namespace ImageQualityWindow
             // 中文处理
             ZipStrings.CodePage = Encoding.UTF8.CodePage;
             InitializeComponent();
+            // The wait windows take the main window as their owner.
+            ConstValue.MainView = this;
             // This loop runs for the life of the process and refreshes the local IPv4 address list
             // every 3 seconds. The finally block keeps the 3-second pause even when the refresh
             // throws.
@@ -1022,6 +1024,7 @@ namespace ImageQualityWindow
 
                 if (ScanBoardAccessor.SendScanBoardParameters.Instance.Param.SolidParam(true, null, false, new byte[] { 0x00, 0x01, 0x00, 0x00 }) != PackageResult.Success)
                 {
+                    Splasher.Close();
                     NovaMessageBox.ShowError(ModeBase.GetLangStrEx("固化失败。", "CabinetStr_SolidifyFail"));
                     return;
                 }
@@ -1033,6 +1036,7 @@ namespace ImageQualityWindow
             {
                 if (ScanBoardAccessor.SendScanBoardParameters.Instance.Param.SolidParam(true, null, false, new byte[] { 0x05 }) != PackageResult.Success)
                 {
+                    Splasher.Close();
                     NovaMessageBox.ShowError(ModeBase.GetLangStrEx("固化失败。", "CabinetStr_SolidifyFail"));
                     return;
                 }
@@ -1041,9 +1045,11 @@ namespace ImageQualityWindow
             #endregion
             if (ScanBoardAccessor.SendScanBoardParameters.Instance.Param.SolidParam(true) != PackageResult.Success)
             {
+                Splasher.Close();
                 NovaMessageBox.ShowError(ModeBase.GetLangStrEx("固化失败。", "CabinetStr_SolidifyFail"));
                 return;
             }
+            Splasher.Close();
             NovaMessageBox.Show(ModeBase.GetLangStrEx("固化成功。", "CabinetStr_SolidifySucess"), NovaMessageBoxImage.Warning);
 
         }

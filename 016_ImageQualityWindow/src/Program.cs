@@ -1,5 +1,7 @@
 using Common.Params;
+using BRARARIO.ControllerNetworkLayer;
 using Frame.CustomCommon;
+using Singleton;
 using System;
 using System.Linq;
 using System.Windows;
@@ -17,10 +19,30 @@ namespace ImageQualityWindow
         [STAThread]
         static void Main(string[] args)
         {
-            // Created before argument parsing, because the language argument is written into this
+            // The program works in its own folder (the engine reads Resource\Config from the
+            // working folder).
+            Environment.CurrentDirectory = AppContext.BaseDirectory;
+            // Read before argument parsing, because the language argument is written into this
             // config.
-            ConstValue.ProgramConfig = new ToolConfig();
+            MainWindow.ReadConfigFile();
+            ReadArguments(args);
+            // The controller discovery and its info worker run for the program's life; both close
+            // paths stop them.
+            NormalSingleton<XxControllerScanService>.Instance.StartScan();
 
+            App app = new App();
+            app.InitializeComponent();
+
+            MainWindow mainWindow = new MainWindow();
+            app.MainWindow = mainWindow;
+            // The window runs modally before the message loop starts, so Run only begins after it
+            // closes.
+            mainWindow.ShowDialog();
+            app.Run(); 
+        }
+
+        internal static void ReadArguments(string[] args)
+        {
             // Positional arguments: mode, language, device name, demo flag. Each later one is read
             // only when present, so a shorter list leaves the remaining settings untouched.
             if (args != null && args.Count() > 0)
@@ -59,17 +81,6 @@ namespace ImageQualityWindow
                     }
                 }
             }
-            
-
-            App app = new App();
-            app.InitializeComponent();
-
-            MainWindow mainWindow = new MainWindow();
-            app.MainWindow = mainWindow;
-            // The window runs modally before the message loop starts, so Run only begins after it
-            // closes.
-            mainWindow.ShowDialog();
-            app.Run(); 
         }
     }
 }

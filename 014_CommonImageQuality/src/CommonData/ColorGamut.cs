@@ -8,6 +8,8 @@ namespace Common.ImageQuality.CommonData
     [Serializable]
     public class ColorGamut
     {
+        // The gamut file (.nicc) names it in lower case, as its importer reads it.
+        [Newtonsoft.Json.JsonProperty("name")]
         public string Name { get; set; }
 
         public OneColorPoint RedPoint { get; set; }
@@ -33,10 +35,14 @@ namespace Common.ImageQuality.CommonData
     [Serializable]
     public class OneColorPoint
     {
+        // The gamut file (.nicc) names them in lower case, as its importer reads them.
+        [Newtonsoft.Json.JsonProperty("x")]
         public double X { get; set; }
 
+        [Newtonsoft.Json.JsonProperty("y")]
         public double Y { get; set; }
 
+        [Newtonsoft.Json.JsonProperty("lum")]
         public double Lum { get; set; }
 
         public OneColorPoint Clone()

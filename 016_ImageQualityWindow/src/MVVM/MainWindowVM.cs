@@ -62,7 +62,13 @@ namespace ImageQualityWindow.MVVM
                 // MainWindowVM to set CollectHzs receives Item3 of every result.
                 ConstValue_ImageQuality.RetrurnResult = (a) =>
                 {
-                    ImageEngineCollectInfo = a.Item3;
+                    // 1 hands over the mode's data (none when nothing is saved), 2 and 4 clear it;
+                    // only data reaches the panels. 3 asks for an import, which the window makes
+                    // itself.
+                    if (a.Item1 == 1 && a.Item3 != null)
+                        ImageEngineCollectInfo = a.Item3;
+                    else if (a.Item1 != 3)
+                        _imageEngineCollectInfo = null;
                     // Always answers false with no payload, whatever the result carried.
                     return new Tuple<bool, object>(false, null);
                 };

@@ -5,7 +5,8 @@
 // nothing, as an unplugged card does. Waits asked by the packages are not slept. Shown a colour
 // frame (ImageQualityCommand.ColorFrameAddr), it reports the lit colours in capability bytes
 // 371-373, as the image-quality collections wait for. Of(equipment) is the card of a selected
-// equipment (one per controller address and card id), which the device selection hands on.
+// equipment (one per controller address and card id), which the device selection hands on; such
+// a card starts with its parameter blocks (0x02000000-0x02000823) and software space at zero.
 using System;
 using System.Collections.Generic;
 using BRARARIO.ControllerMode.Equipment;
@@ -27,6 +28,8 @@ namespace StandIns
                 if (!_cards.TryGetValue(key, out var card))
                 {
                     _cards[key] = card = new SimulatedReceiverCard();
+                    card.Write(Nova.SILayer.CommunicationProtocol.ThirdGenerationAddressMappingScanBoard.ScannerCapabilityParamAddr, new byte[0x824]);
+                    card.Write(Nova.SILayer.CommunicationProtocol.ThirdGenerationAddressMappingScanBoard.SoftWareSpaceAddr, new byte[Nova.SILayer.CommunicationProtocol.ThirdGenerationAddressMappingScanBoard.SoftWareSpaceOccupancy]);
                 }
                 return card;
             }

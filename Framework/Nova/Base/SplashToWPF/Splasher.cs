@@ -12,23 +12,28 @@ namespace Nova.Base.SplashToWPF
 
         public static string Status { get; set; }
 
+        /// <summary>
+        /// Shows the splash and returns, so the caller works while it shows; a modal splash
+        /// disables its owner until Close.
+        /// </summary>
         public static void Show(Type windowType, bool isModal = false, object owner = null)
         {
             _splash = (Window)Activator.CreateInstance(windowType);
             _splash.Content = Status;
             _splash.Owner = owner as Window;
-            if (isModal)
+            if (isModal && _splash.Owner != null)
             {
-                _splash.ShowDialog();
+                _splash.Owner.IsEnabled = false;
             }
-            else
-            {
-                _splash.Show();
-            }
+            _splash.Show();
         }
 
         public static void Close()
         {
+            if (_splash?.Owner != null)
+            {
+                _splash.Owner.IsEnabled = true;
+            }
             _splash?.Close();
             _splash = null;
         }

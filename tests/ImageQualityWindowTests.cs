@@ -1,0 +1,382 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using BRARARIO.ControllerMode;
+using BRARARIO.ControllerMode.Equipment;
+using BRARARIO.ControllerMode.Event;
+using BRARARIO.MarsProxy.Mars;
+using BRARARIO.MarsProxy.Mode;
+using Commom.Helper;
+using Common.ImageQuality.CommonData;
+using Common.ImageQuality.Enum;
+using Common.ImageQuality.Helper;
+using Common.Params;
+using Frame.CustomCommon;
+using ImageQuality;
+using LangStrResource;
+using Language;
+using Nova.DeviceManager.MVVM;
+using Nova.DMLayer.Object;
+using Nova.DMLayer.Object.ScanBoard;
+using Nova.PDLayer.Plugins.ChipCommon.Helper;
+using Nova.SampleFrameWork.Utilities;
+using Nova.SILayer.FourthGenerationNetworkLayer;
+using ProtocalLibComomon;
+using ScanBoardAccessor;
+using Singleton;
+using StandIns;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// 016, the window program. Its window and the left/right view models hold WPF types, so the
+    /// jobs are tested through what the window's handlers call: the command line, the settings,
+    /// the language switch, device selection (Mars proxy, Discovery, the device view model), the
+    /// import/export files, and Send/Solidify on the selected card.
+    /// </summary>
+    [Collection("ReceiverCardInstance")]
+    public class ImageQualityWindowTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "iq-window-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            NormalSingleton<SelectedEquipmentManager>.Instance.SelectedEquipmentList = new List<AbstractEquipment>();
+            NormalSingleton<SelectedEquipmentManager>.Instance.LastSelectConnectionDevice = null;
+            SendScanBoardParameters.Instance.Accessor = null;
+            SendScanBoardParameters.Instance.Param = null;
+            SendScanBoardParameters.Instance.ParamRead = null;
+            if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void CommandLineSetsModeLanguageDeviceAndDemo()
+        {
+            ConstValue.ProgramConfig = new ToolConfig { LastLangExtern = "zh-CN" };
+            try
+            {
+                ImageQualityWindow.Program.ReadArguments(new[] { "LCT", "en-US", "COM3", "Demo" });
+                Assert.True(CommonApplication.ConstValue.isLCTStartImage);
+                Assert.False(CommonApplication.ConstValue.IsFindAllControl);
+                Assert.Equal("en-US", ConstValue.ProgramConfig.LastLangExtern);
+                Assert.Equal("COM3", CommonApplication.ConstValue.DeviceName);
+                Assert.True(CommonApplication.ConstValue.IsDemoTest);
+
+                // Only the exact "Demo" turns demo on; an empty language keeps the one set.
+                ImageQualityWindow.Program.ReadArguments(new[] { "lct", "", "COM4", "demo" });
+                Assert.Equal("en-US", ConstValue.ProgramConfig.LastLangExtern);
+                Assert.Equal("COM4", CommonApplication.ConstValue.DeviceName);
+                Assert.False(CommonApplication.ConstValue.IsDemoTest);
+            }
+            finally
+            {
+                CommonApplication.ConstValue.isLCTStartImage = false;
+                CommonApplication.ConstValue.IsFindAllControl = true;
+                CommonApplication.ConstValue.DeviceName = null;
+                CommonApplication.ConstValue.IsDemoTest = false;
+            }
+        }
+
+        [Fact]
+        public void SettingsAreReadFromTheProgramsConfigFile()
+        {
+            Assert.True(ToolConfig.LoadConfigFile(ConstPathValue.APPLICATION_CONFIG_FILE, out var config));
+            Assert.Equal("zh-CN", config.LastLangExtern);
+
+            Directory.CreateDirectory(_folder);
+            var broken = Path.Combine(_folder, "broken.config");
+            File.WriteAllText(broken, "<configuration><appSettings>");
+            Assert.False(ToolConfig.LoadConfigFile(broken, out var none));
+            Assert.Null(none);
+        }
+
+        [Fact]
+        public void LanguageSwitchLoadsTheShippedFileAndTellsThePanels()
+        {
+            int switched = 0;
+            Action count = () => switched++;
+            ConstValue.SwitchLanguage += count;
+            try
+            {
+                Assert.True(LanguageHelper.UpdateLanguage("zh-CN", "en-US"));
+                Assert.Equal(1, switched);
+                Assert.Equal("Sent successfully.", ModeBase.GetLangStrEx("发送成功", "CabinetStr_SendSucess"));
+
+                // A language without a file changes nothing; back to Chinese shows the inline texts.
+                Assert.False(LanguageHelper.UpdateLanguage("en-US", "xx-XX"));
+                Assert.Equal("Sent successfully.", ModeBase.GetLangStrEx("发送成功", "CabinetStr_SendSucess"));
+                Assert.True(LanguageHelper.UpdateLanguage("en-US", "zh-CN"));
+                Assert.Equal("发送成功", ModeBase.GetLangStrEx("发送成功", "CabinetStr_SendSucess"));
+                Assert.Equal(2, switched);
+            }
+            finally
+            {
+                ConstValue.SwitchLanguage -= count;
+                ModeBase.LanguageTable.Clear();
+            }
+        }
+
+        /// <summary>
+        /// The start's auto-connect: the device named on the command line is a serial controller of
+        /// the Mars proxy; DoScanLCT scans its cards, and on MarsControllerScanCompleted the device
+        /// list selects it and the confirm hands its card to the card commands; a device change
+        /// reads the card's switches back.
+        /// </summary>
+        [Fact]
+        public void AutoConnectSelectsTheNamedDeviceAndHandsItsCard()
+        {
+            var com = AddMarsController("COM21");
+            var completed = new ManualResetEventSlim();
+            Action<ICustomEvent> onCompleted = e => completed.Set();
+            var discovery = NormalSingleton<Discovery.Discovery>.Instance;
+            var viewModel = DeviceManagerWindowViewModel.Instance;
+            var changes = 0;
+            Action onChange = () => changes++;
+            discovery.AddEventListener(CustomEventEnum.MarsControllerScanCompleted, onCompleted);
+            viewModel.DeviceChangeEvent += onChange;
+            try
+            {
+                discovery.DoScanLCT("COM21");
+                Assert.True(completed.Wait(10000));
+
+                NormalSingleton<SelectedEquipmentManager>.Instance.LastSelectConnectionDevice = "COM21";
+                viewModel.OnAfterRefreshOrLoad();
+                Assert.Contains("COM21", viewModel.Devices);
+                Assert.Equal("COM21", viewModel.SelectedDevice);
+                viewModel.ConfirmSelectionsCommand.Execute(null);
+
+                var board = Assert.Single(NormalSingleton<SelectedEquipmentManager>.Instance.SelectedEquipmentList);
+                Assert.Equal("COM21", board.IpAddress);
+                Assert.Equal(EquipmentConnectionMode.Serial, NormalSingleton<SelectedEquipmentManager>.Instance.SelectedEquipmentConnectionMode);
+                Assert.Same(SimulatedReceiverCard.Of(board), SendScanBoardParameters.Instance.Accessor);
+                Assert.Equal(1, changes);
+
+                // What the window reads back on a device change.
+                var command = ImageQualityCommon.Instance.ImageQualityCommand;
+                command.SetScannerXBitEN(true);
+                command.SetGrayCoefficientEN(1);
+                command.SetScanner24BitEN(true, true, true, 16);
+                Assert.Equal(Tuple.Create(PackageResult.Success, true), command.GetScannerXBitEN());
+                Assert.Equal(Tuple.Create(PackageResult.Success, true), command.GetGrayCoefficientEN());
+                Assert.Equal(Tuple.Create(PackageResult.Success, true), command.GetLowGraySplitMode());
+                Assert.Equal(Tuple.Create(PackageResult.Success, 0), command.GetChipGrayDepth());
+                // No gamut index was ever written: the read fails and the window takes index 0.
+                Assert.False(command.ReadColorGamutIndex().Item1);
+            }
+            finally
+            {
+                discovery.RemoveEventListener(CustomEventEnum.MarsControllerScanCompleted, onCompleted);
+                viewModel.DeviceChangeEvent -= onChange;
+                LCTMarsServerProxy.Instance.Equipments.Remove(com);
+            }
+        }
+
+        /// <summary>
+        /// The close path stops the card scan: a scan stopped before it ends reports no completion.
+        /// </summary>
+        [Fact]
+        public void StoppedCardScanReportsNoCompletion()
+        {
+            var com = AddMarsController("COM22");
+            var completed = new ManualResetEventSlim();
+            Action<ICustomEvent> onCompleted = e => completed.Set();
+            NormalSingleton<CustomEventCenter>.Instance.AddEventListener(CustomEventEnum.MarsControllerScanCompleted, onCompleted);
+            try
+            {
+                var scan = NormalSingleton<ReceiverCardScanService>.Instance;
+                scan.StartScan("COM22");
+                scan.StopScan();
+                Assert.False(completed.Wait(1000));
+            }
+            finally
+            {
+                NormalSingleton<CustomEventCenter>.Instance.RemoveEventListener(CustomEventEnum.MarsControllerScanCompleted, onCompleted);
+                LCTMarsServerProxy.Instance.Equipments.Remove(com);
+            }
+        }
+
+        [Fact]
+        public void ConfirmingNoDeviceChangesNothing()
+        {
+            var viewModel = DeviceManagerWindowViewModel.Instance;
+            var changes = 0;
+            Action onChange = () => changes++;
+            viewModel.DeviceChangeEvent += onChange;
+            try
+            {
+                viewModel.SelectedDevice = null;
+                viewModel.ConfirmSelectionsCommand.Execute(null);
+                Assert.Equal(0, changes);
+                Assert.Empty(NormalSingleton<SelectedEquipmentManager>.Instance.SelectedEquipmentList);
+                Assert.False(NormalSingleton<SelectedEquipmentManager>.Instance.ContainsBin);
+            }
+            finally
+            {
+                viewModel.DeviceChangeEvent -= onChange;
+            }
+        }
+
+        /// <summary>
+        /// Import reads a package through LoadImageQualityFile; Export writes the window's entries
+        /// (niccpath.nicc, graypath.gray, brightpath.bright, graybit.extend) through ZipUtils and
+        /// FileHelper; the exported file imports again with the same data.
+        /// </summary>
+        [Fact]
+        public void ExportedPackageImportsAgain()
+        {
+            Directory.CreateDirectory(_folder);
+            var fineGray = new LEDFineGrayInfo
+            {
+                RGrayCoeffs = Enumerable.Repeat((byte)7, 2048).ToArray(),
+                GGrayCoeffs = Enumerable.Repeat((byte)8, 2048).ToArray(),
+                BGrayCoeffs = Enumerable.Repeat((byte)9, 2048).ToArray(),
+                Magnitudes = new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9 },
+                CollectLink = ImageLink.Normal,
+            };
+            var gamut = new LEDColorGamutInfo
+            {
+                LEDColorGamnut = Gamut("LED", 0.69, 0.3),
+                TargetColorGamnut = Gamut("sRGB", 0.64, 0.33),
+            };
+            var files = new Dictionary<string, byte[]>
+            {
+                { "niccpath.nicc", Encoding.UTF8.GetBytes(JsonHelper.ToJson(gamut)) },
+                { "graypath.gray", Encoding.UTF8.GetBytes(JsonHelper.ToJson(fineGray, true)) },
+                { "brightpath.bright", Encoding.UTF8.GetBytes(JsonHelper.ToJson(new LEDBrightInfo { PeakBrightness = 800, MaxBrightness = 600 })) },
+                { "graybit.extend", Encoding.UTF8.GetBytes(JsonHelper.ToJson(2)) },
+            };
+            var path = Path.Combine(_folder, "模式1_60.00Hz_.vglcx");
+            FileHelper.WriteFileFromBytes(path, ZipUtils.CompressionData(files, null, 0, Encoding.UTF8));
+
+            Assert.True(ImageQualityHelper.LoadImageQualityFile(path, out var precise, out var measured));
+            Assert.Equal(fineGray.GGrayCoeffs, precise.GGrayCoefData);
+            Assert.Equal(fineGray.Magnitudes, precise.Magnitude);
+            Assert.Equal(2, precise.GrayExtendBit);
+            Assert.Equal(0.69, ColorManagerDataConvert.ConvertGamutExtendToColorGamut(precise.LEDColorGamnut).RedPoint.X, 4);
+            Assert.Equal(800, JsonHelper.FromJson<LEDBrightInfo>(precise.LEDBrightInfo).PeakBrightness);
+        }
+
+        /// <summary>
+        /// Import refuses data of a link the selected card's program does not run: 22bit data
+        /// against a program of the plain link.
+        /// </summary>
+        [Fact]
+        public void ImportOfAnotherLinkIsRefused()
+        {
+            var savedCard = CommonConstValue.Instance.ReceiverCardInstance;
+            try
+            {
+                var functions = new byte[0x40];
+                functions[FunctionHelper.ImageLinkFunctionByte] = 0x01;
+                CommonConstValue.Instance.ReceiverCardInstance = new ReceiverCard();
+                CommonConstValue.Instance.ReceiverCardInstance.Program.IniInfo.FunctionBytes = functions;
+                var iei = new ImageEngineCollectInfo { FineGrayInfo = new LEDFineGrayInfo { CollectLink = ImageLink.Link22, Is24BitLink = true } };
+
+                var imageLink = (ImageLink)ImageEngineHelper.GetCurrentImageLinkFromCard(iei);
+                Assert.Equal(ImageLink.Link22, imageLink);
+                Assert.False(ImageQualityHelper.IsImageLinkCompatible(imageLink, FunctionHelper.GetIntImageLink()));
+                Assert.True(ImageQualityHelper.IsImageLinkCompatible(ImageLink.Normal, FunctionHelper.GetIntImageLink()));
+            }
+            finally
+            {
+                CommonConstValue.Instance.ReceiverCardInstance = savedCard;
+            }
+        }
+
+        /// <summary>
+        /// Send's card steps on the selected card: the two reads it checks first, the coefficient
+        /// tables and magnitudes, the brightness in software-space bytes 460-463; then Solidify
+        /// (serial: the special save, then the default one). A card that does not answer fails
+        /// the first read (the window then asks for a device) and the solidify.
+        /// </summary>
+        [Fact]
+        public void SendAndSolidifyReachTheSelectedCard()
+        {
+            var board = SelectBoard("COM23");
+            var card = (SimulatedReceiverCard)SendScanBoardParameters.Instance.Accessor;
+            var command = ImageQualityCommon.Instance.ImageQualityCommand;
+            var coefficients = Tuple.Create(Enumerable.Repeat((byte)7, 2048).ToArray(), Enumerable.Repeat((byte)8, 2048).ToArray(), Enumerable.Repeat((byte)9, 2048).ToArray());
+
+            Assert.True(command.ReadScanBoardData(board, 0x02000800, 36).Item1);
+            Assert.True(command.ReadScanBoardData(board, 0x02000000, 1024).Item1);
+            Assert.Equal(PackageResult.Success, command.UpLoadGrayCoefficient(coefficients, ImageLink.Normal, null, false, 0));
+            Assert.Equal(PackageResult.Success, command.UpLoadGrayMagnitude(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9 }, ImageLink.Normal, null, false, 0));
+            var soft = command.ReadScanSoftWareSpace(board).Item2;
+            BitConverter.GetBytes((ushort)800).CopyTo(soft, 460);
+            BitConverter.GetBytes((ushort)600).CopyTo(soft, 462);
+            Assert.Equal(PackageResult.Success, command.SendDataToScanSoftWareSpace(soft));
+
+            Assert.Equal(coefficients.Item2, command.ReadScanBoardData(board, Nova.SILayer.CommunicationProtocol.ThirdGenerationAddressMappingScanBoard.GGrayScaleCoefAddr, 2048).Item2);
+            Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9 }, command.ReadScanBoardData(board, ImageQualityCommand.GrayMagnitudeAddr, 9).Item2);
+            Assert.Equal(new byte[] { 0x20, 0x03, 0x58, 0x02 }, command.ReadScanSoftWareSpace(board).Item2.Skip(460).Take(4).ToArray());
+
+            Assert.Equal(PackageResult.Success, SendScanBoardParameters.Instance.Param.SolidParam(true, null, false, new byte[] { 0x05 }));
+            Assert.Equal(new byte[] { 0x05 }, command.ReadScanBoardData(board, 0x01000011, 1).Item2);
+            Assert.Equal(PackageResult.Success, SendScanBoardParameters.Instance.Param.SolidParam(true));
+            Assert.Equal(new byte[] { 0x00 }, command.ReadScanBoardData(board, 0x01000011, 1).Item2);
+
+            card.Connected = false;
+            try
+            {
+                Assert.False(command.ReadScanBoardData(board, 0x02000800, 36).Item1);
+                Assert.NotEqual(PackageResult.Success, SendScanBoardParameters.Instance.Param.SolidParam(true));
+            }
+            finally
+            {
+                card.Connected = true;
+            }
+        }
+
+        private static ColorGamut Gamut(string name, double redX, double redY)
+        {
+            return new ColorGamut
+            {
+                Name = name,
+                RedPoint = new OneColorPoint { X = redX, Y = redY, Lum = 200 },
+                GreenPoint = new OneColorPoint { X = 0.3, Y = 0.6, Lum = 700 },
+                BluePoint = new OneColorPoint { X = 0.15, Y = 0.06, Lum = 70 },
+                WhitePoint = new OneColorPoint { X = 0.3127, Y = 0.329, Lum = 970 },
+            };
+        }
+
+        /// <summary>
+        /// A serial controller of the Mars proxy with one receiver card on output 0.
+        /// </summary>
+        private static Equipment AddMarsController(string port)
+        {
+            var mars = LCTMarsServerProxy.Instance;
+            var com = new Equipment { PortName = port, ModelId = 0x1234, ModuleID = "0x10" };
+            var link = new byte[512];
+            link[31] = 0b0001;
+            mars.WriteData(link, 0x02000000, com);
+            mars.WriteData(new byte[] { 4, 1, 0, 9 }, 0x04000004, com);
+            mars.WriteData(new byte[] { 0x56, 0x34 }, 0x000000, com, 0, 0, 0, 0x01);
+            mars.WriteData(new byte[256], 0x08000000, com, 0, 0, 0, 0x01);
+            mars.WriteData(new byte[] { 0x00, 0x01, 0x80, 0x00 }, 0x02000017, com, 0, 0, 0, 0x01);
+            mars.Equipments.Add(com);
+            return com;
+        }
+
+        private static AbstractEquipment SelectBoard(string port)
+        {
+            var com = AddMarsController(port);
+            try
+            {
+                var viewModel = DeviceManagerWindowViewModel.Instance;
+                viewModel.OnAfterRefreshOrLoad();
+                viewModel.SelectedDevice = port;
+                // The board scan runs on confirm when the serial controller was listed without it.
+                viewModel.ConfirmSelectionsCommand.Execute(null);
+                return Assert.Single(NormalSingleton<SelectedEquipmentManager>.Instance.SelectedEquipmentList);
+            }
+            finally
+            {
+                LCTMarsServerProxy.Instance.Equipments.Remove(com);
+            }
+        }
+    }
+}
