@@ -159,8 +159,8 @@ namespace ImageQualityWindow
                             {
                                 // On an exception the splash is closed here. The finally block
                                 // below still runs, so the empty-selection prompt can still
-                                // appear.
-                                Splasher.Close();
+                                // appear. The splash belongs to the window's thread.
+                                this.Dispatcher.Invoke(Splasher.Close);
                             }
                             finally
                             {
@@ -182,6 +182,10 @@ namespace ImageQualityWindow
                                             Splasher.Close();
                                     });
                                         
+                                }
+                                else if (!closeWindow)
+                                {
+                                    this.Dispatcher.Invoke(Splasher.Close);
                                 }
                             }
                         });
@@ -275,6 +279,8 @@ namespace ImageQualityWindow
         {
             Singleton.NormalSingleton<Discovery.Discovery>.Instance.RemoveEventListener(CustomEventEnum.MarsControllerScanCompleted, this.OnMarsControllerScanCompleted);
             this.Dispatcher.Invoke(()=> {
+                // The scan's end closes the splash the auto-connect opened.
+                Splasher.Close();
                 NormalSingleton<SelectedEquipmentManager>.Instance.LastSelectConnectionDevice = CommonApplication.ConstValue.DeviceName;
                 DeviceManagerWindowViewModel.Instance.OnAfterRefreshOrLoad();
                 DeviceManagerWindowViewModel.Instance.ConfirmSelectionsCommand.Execute(null);

@@ -10,7 +10,23 @@ namespace Nova.Base.SplashToWPF
     {
         private static Window _splash;
 
-        public static string Status { get; set; }
+        private static string _status;
+
+        /// <summary>
+        /// The text shown; a splash already showing shows the new text.
+        /// </summary>
+        public static string Status
+        {
+            get { return _status; }
+            set
+            {
+                _status = value;
+                if (_splash != null)
+                {
+                    _splash.Content = value;
+                }
+            }
+        }
 
         /// <summary>
         /// Shows the splash and returns, so the caller works while it shows; a modal splash
