@@ -42,9 +42,16 @@ namespace Tests
     public class ImageQualityWindowTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "iq-window-" + Guid.NewGuid().ToString("N"));
+        private readonly ReceiverCard _savedCard = CommonConstValue.Instance.ReceiverCardInstance;
+
+        public ImageQualityWindowTests()
+        {
+            CommonConstValue.Instance.ReceiverCardInstance = new ReceiverCard();
+        }
 
         public void Dispose()
         {
+            CommonConstValue.Instance.ReceiverCardInstance = _savedCard;
             NormalSingleton<SelectedEquipmentManager>.Instance.SelectedEquipmentList = new List<AbstractEquipment>();
             NormalSingleton<SelectedEquipmentManager>.Instance.LastSelectConnectionDevice = null;
             SendScanBoardParameters.Instance.Accessor = null;
@@ -261,30 +268,20 @@ namespace Tests
         }
 
         /// <summary>
-        /// Import refuses data of a link the selected card's program does not run: 22bit data
-        /// against a program of the plain link.
+        /// Import refuses data of a link the program of the selected card does not run: 22bit data
+        /// against the plain link the card's function list gives.
         /// </summary>
         [Fact]
         public void ImportOfAnotherLinkIsRefused()
         {
-            var savedCard = CommonConstValue.Instance.ReceiverCardInstance;
-            try
-            {
-                var functions = new byte[0x40];
-                functions[FunctionHelper.ImageLinkFunctionByte] = 0x01;
-                CommonConstValue.Instance.ReceiverCardInstance = new ReceiverCard();
-                CommonConstValue.Instance.ReceiverCardInstance.Program.IniInfo.FunctionBytes = functions;
-                var iei = new ImageEngineCollectInfo { FineGrayInfo = new LEDFineGrayInfo { CollectLink = ImageLink.Link22, Is24BitLink = true } };
+            SelectBoard("COM24");
+            Assert.Equal(1, FunctionHelper.GetIntImageLink());
+            var iei = new ImageEngineCollectInfo { FineGrayInfo = new LEDFineGrayInfo { CollectLink = ImageLink.Link22, Is24BitLink = true } };
 
-                var imageLink = (ImageLink)ImageEngineHelper.GetCurrentImageLinkFromCard(iei);
-                Assert.Equal(ImageLink.Link22, imageLink);
-                Assert.False(ImageQualityHelper.IsImageLinkCompatible(imageLink, FunctionHelper.GetIntImageLink()));
-                Assert.True(ImageQualityHelper.IsImageLinkCompatible(ImageLink.Normal, FunctionHelper.GetIntImageLink()));
-            }
-            finally
-            {
-                CommonConstValue.Instance.ReceiverCardInstance = savedCard;
-            }
+            var imageLink = (ImageLink)ImageEngineHelper.GetCurrentImageLinkFromCard(iei);
+            Assert.Equal(ImageLink.Link22, imageLink);
+            Assert.False(ImageQualityHelper.IsImageLinkCompatible(imageLink, FunctionHelper.GetIntImageLink()));
+            Assert.True(ImageQualityHelper.IsImageLinkCompatible(ImageLink.Normal, FunctionHelper.GetIntImageLink()));
         }
 
         /// <summary>

@@ -6,7 +6,9 @@
 // frame (ImageQualityCommand.ColorFrameAddr), it reports the lit colours in capability bytes
 // 371-373, as the image-quality collections wait for. Of(equipment) is the card of a selected
 // equipment (one per controller address and card id), which the device selection hands on; such
-// a card starts with its parameter blocks (0x02000000-0x02000823) and software space at zero.
+// a card starts with its parameter blocks (0x02000000-0x02000823) and software space at zero,
+// but for a program of the plain (18-bit) image-engine link in its function list (byte 8 at
+// 0x02000220).
 using System;
 using System.Collections.Generic;
 using BRARARIO.ControllerMode.Equipment;
@@ -28,7 +30,9 @@ namespace StandIns
                 if (!_cards.TryGetValue(key, out var card))
                 {
                     _cards[key] = card = new SimulatedReceiverCard();
-                    card.Write(Nova.SILayer.CommunicationProtocol.ThirdGenerationAddressMappingScanBoard.ScannerCapabilityParamAddr, new byte[0x824]);
+                    var parameters = new byte[0x824];
+                    parameters[0x220 + Commom.Helper.FunctionHelper.ImageLinkFunctionByte] = 0x01;
+                    card.Write(Nova.SILayer.CommunicationProtocol.ThirdGenerationAddressMappingScanBoard.ScannerCapabilityParamAddr, parameters);
                     card.Write(Nova.SILayer.CommunicationProtocol.ThirdGenerationAddressMappingScanBoard.SoftWareSpaceAddr, new byte[Nova.SILayer.CommunicationProtocol.ThirdGenerationAddressMappingScanBoard.SoftWareSpaceOccupancy]);
                 }
                 return card;

@@ -5,9 +5,13 @@ using System.Linq;
 using BRARARIO.ControllerMode.Equipment;
 using BRARARIO.ControllerNetworkLayer;
 using BRARARIO.MarsProxy.Mars;
+using Commom.Helper;
 using Frame.CustomCommon;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
+using Nova.DMLayer.Object;
+using Nova.DMLayer.Object.ScanBoard;
+using ProtocalLibComomon;
 using ScanBoardAccessor;
 using Singleton;
 
@@ -16,7 +20,8 @@ namespace Nova.DeviceManager.MVVM
     /// <summary>
     /// The device list: the serial controllers of the Mars server (by port) and the controllers
     /// the network discovery found (by IP address). Confirming a device selects the receiver
-    /// cards behind it and hands their accessor to the card commands.
+    /// cards behind it, hands their accessor to the card commands and takes the program the card
+    /// runs.
     /// </summary>
     public class DeviceManagerWindowViewModel : ViewModelBase
     {
@@ -85,6 +90,15 @@ namespace Nova.DeviceManager.MVVM
                 // The commands keep the accessor they are made with.
                 SendScanBoardParameters.Instance.Param = null;
                 SendScanBoardParameters.Instance.ParamRead = null;
+                // The program the card runs (its function list) is the one the window's link
+                // checks take.
+                var functions = SendScanBoardParameters.Instance.ParamRead.ReadFunctionList();
+                if (functions.Item1 == PackageResult.Success)
+                {
+                    var card = CommonConstValue.Instance.ReceiverCardInstance ?? (CommonConstValue.Instance.ReceiverCardInstance = new ReceiverCard());
+                    card.Program.IniInfo.FunctionBytes = functions.Item2;
+                    FunctionHelper.ConvertToFunctionByByte(functions.Item2);
+                }
             }
             DeviceChangeEvent?.Invoke();
         }
