@@ -59,7 +59,7 @@ namespace ImageQualityWindow.MVVM
             {
                 collectHzs = value;
                 // Replaces the shared result callback each time the list is assigned, so the last
-                // MainWindowVM to set CollectHzs receives Item3 of every result.
+                // MainWindowVM to set CollectHzs receives every result.
                 ConstValue_ImageQuality.RetrurnResult = (a) =>
                 {
                     // 1 hands over the mode's data (none when nothing is saved), 2 and 4 clear it;
