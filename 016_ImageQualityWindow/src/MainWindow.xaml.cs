@@ -26,7 +26,6 @@ using Nova.PDLayer.Plugins.ChipCommon.Helper;
 using ImageQualityEngine;
 using ImageQualityEngine.Collection;
 using ImageQualityEngine.MVVM;
-using Commom.Helper.ExtendCoef;
 using BRARARIO.ControllerMode.Equipment;
 using BRARARIO.ControllerMode.NetWork;
 using SI.MarsProxy.Mars;
@@ -83,8 +82,10 @@ namespace ImageQualityWindow
             #endregion
 
             // 中文处理
-            ZipConstants.DefaultCodePage = Encoding.UTF8.CodePage;
+            ZipStrings.CodePage = Encoding.UTF8.CodePage;
             InitializeComponent();
+            // The wait windows take the main window as their owner.
+            ConstValue.MainView = this;
             // This loop runs for the life of the process and refreshes the local IPv4 address list
             // every 3 seconds. The finally block keeps the 3-second pause even when the refresh
             // throws.
@@ -94,7 +95,7 @@ namespace ImageQualityWindow
                 {
                     try
                     {
-                        NetWorkOperUtils.GetIpV4Strs();
+                        NetWorkOperUtils.GetLocalIpV4List();
                     }
                     finally
                     {
@@ -158,8 +159,8 @@ namespace ImageQualityWindow
                             {
                                 // On an exception the splash is closed here. The finally block
                                 // below still runs, so the empty-selection prompt can still
-                                // appear.
-                                Splasher.Close();
+                                // appear. The splash belongs to the window's thread.
+                                this.Dispatcher.Invoke(Splasher.Close);
                             }
                             finally
                             {
@@ -181,6 +182,10 @@ namespace ImageQualityWindow
                                             Splasher.Close();
                                     });
                                         
+                                }
+                                else if (!closeWindow)
+                                {
+                                    this.Dispatcher.Invoke(Splasher.Close);
                                 }
                             }
                         });
@@ -274,6 +279,8 @@ namespace ImageQualityWindow
         {
             Singleton.NormalSingleton<Discovery.Discovery>.Instance.RemoveEventListener(CustomEventEnum.MarsControllerScanCompleted, this.OnMarsControllerScanCompleted);
             this.Dispatcher.Invoke(()=> {
+                // The scan's end closes the splash the auto-connect opened.
+                Splasher.Close();
                 NormalSingleton<SelectedEquipmentManager>.Instance.LastSelectConnectionDevice = CommonApplication.ConstValue.DeviceName;
                 DeviceManagerWindowViewModel.Instance.OnAfterRefreshOrLoad();
                 DeviceManagerWindowViewModel.Instance.ConfirmSelectionsCommand.Execute(null);
@@ -948,8 +955,8 @@ namespace ImageQualityWindow
             // The CBB-aligned magnitude copy is uploaded only when the scan board supports CBB.
             if (ConstFunctionList.Instance.IsSupportScanCbb)
             {
-                address = (uint)((ConstValue.Instance.IsCabinetTool || !ConstFunctionList.Instance.IsSupportScanCbb) ? 0 : ConstValue.Instance.GrayMagnitudeCBBAlignAddr);
-                if ((ProtocalLibComomon.PackageResult)ImageQualityCommon.Instance.ImageQualityCommand.UpLoadGrayMagnitudeCBBAlign(result.Item2, iei.FineGrayInfo.Magnitudes, curImageLink, null, false, address) != PackageResult.Success)
+                address = (uint)((ConstValue.Instance.IsCabinetTool || !ConstFunctionList.Instance.IsSupportScanCbb) ? 0 : ConstValue.Instance.GrayMagnitudeCBBAddr);
+                if ((ProtocalLibComomon.PackageResult)ImageQualityCommon.Instance.ImageQualityCommand.UpLoadGrayMagnitudeCBB(iei.FineGrayInfo.Magnitudes, curImageLink, null, false, address) != PackageResult.Success)
                 {
                     NovaMessageBox.ShowError(ModeBase.GetLangStrEx("上传Magnitude系数失败！", "img_UpMgDataFailed"));
                     return;
@@ -1023,6 +1030,7 @@ namespace ImageQualityWindow
 
                 if (ScanBoardAccessor.SendScanBoardParameters.Instance.Param.SolidParam(true, null, false, new byte[] { 0x00, 0x01, 0x00, 0x00 }) != PackageResult.Success)
                 {
+                    Splasher.Close();
                     NovaMessageBox.ShowError(ModeBase.GetLangStrEx("固化失败。", "CabinetStr_SolidifyFail"));
                     return;
                 }
@@ -1034,6 +1042,7 @@ namespace ImageQualityWindow
             {
                 if (ScanBoardAccessor.SendScanBoardParameters.Instance.Param.SolidParam(true, null, false, new byte[] { 0x05 }) != PackageResult.Success)
                 {
+                    Splasher.Close();
                     NovaMessageBox.ShowError(ModeBase.GetLangStrEx("固化失败。", "CabinetStr_SolidifyFail"));
                     return;
                 }
@@ -1042,9 +1051,11 @@ namespace ImageQualityWindow
             #endregion
             if (ScanBoardAccessor.SendScanBoardParameters.Instance.Param.SolidParam(true) != PackageResult.Success)
             {
+                Splasher.Close();
                 NovaMessageBox.ShowError(ModeBase.GetLangStrEx("固化失败。", "CabinetStr_SolidifyFail"));
                 return;
             }
+            Splasher.Close();
             NovaMessageBox.Show(ModeBase.GetLangStrEx("固化成功。", "CabinetStr_SolidifySucess"), NovaMessageBoxImage.Warning);
 
         }

@@ -4,7 +4,11 @@
 // (BinOperate.GetBinPage) is replayed write by write. With Connected false the card answers
 // nothing, as an unplugged card does. Waits asked by the packages are not slept. Shown a colour
 // frame (ImageQualityCommand.ColorFrameAddr), it reports the lit colours in capability bytes
-// 371-373, as the image-quality collections wait for.
+// 371-373, as the image-quality collections wait for. Of(equipment) is the card of a selected
+// equipment (one per controller address and card id), which the device selection hands on; such
+// a card starts with its parameter blocks (0x02000000-0x02000823) and software space at zero,
+// but for a program of the plain (18-bit) image-engine link in its function list (byte 8 at
+// 0x02000220).
 using System;
 using System.Collections.Generic;
 using BRARARIO.ControllerMode.Equipment;
@@ -15,7 +19,25 @@ namespace StandIns
 {
     public class SimulatedReceiverCard : IDataAccessor
     {
+        private static readonly Dictionary<string, SimulatedReceiverCard> _cards = new Dictionary<string, SimulatedReceiverCard>();
         private readonly Dictionary<uint, byte> _memory = new Dictionary<uint, byte>();
+
+        public static SimulatedReceiverCard Of(AbstractEquipment equipment)
+        {
+            lock (_cards)
+            {
+                var key = equipment.IpAddress + "/" + equipment.Id;
+                if (!_cards.TryGetValue(key, out var card))
+                {
+                    _cards[key] = card = new SimulatedReceiverCard();
+                    var parameters = new byte[0x824];
+                    parameters[0x220 + Commom.Helper.FunctionHelper.ImageLinkFunctionByte] = 0x01;
+                    card.Write(Nova.SILayer.CommunicationProtocol.ThirdGenerationAddressMappingScanBoard.ScannerCapabilityParamAddr, parameters);
+                    card.Write(Nova.SILayer.CommunicationProtocol.ThirdGenerationAddressMappingScanBoard.SoftWareSpaceAddr, new byte[Nova.SILayer.CommunicationProtocol.ThirdGenerationAddressMappingScanBoard.SoftWareSpaceOccupancy]);
+                }
+                return card;
+            }
+        }
 
         public bool Connected { get; set; } = true;
 

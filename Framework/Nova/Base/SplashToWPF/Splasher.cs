@@ -10,25 +10,46 @@ namespace Nova.Base.SplashToWPF
     {
         private static Window _splash;
 
-        public static string Status { get; set; }
+        private static string _status;
 
+        /// <summary>
+        /// The text shown; a splash already showing shows the new text.
+        /// </summary>
+        public static string Status
+        {
+            get { return _status; }
+            set
+            {
+                _status = value;
+                if (_splash != null)
+                {
+                    _splash.Content = value;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Shows the splash and returns, so the caller works while it shows; a modal splash
+        /// disables its owner until Close.
+        /// </summary>
         public static void Show(Type windowType, bool isModal = false, object owner = null)
         {
             _splash = (Window)Activator.CreateInstance(windowType);
             _splash.Content = Status;
             _splash.Owner = owner as Window;
-            if (isModal)
+            if (isModal && _splash.Owner != null)
             {
-                _splash.ShowDialog();
+                _splash.Owner.IsEnabled = false;
             }
-            else
-            {
-                _splash.Show();
-            }
+            _splash.Show();
         }
 
         public static void Close()
         {
+            if (_splash?.Owner != null)
+            {
+                _splash.Owner.IsEnabled = true;
+            }
             _splash?.Close();
             _splash = null;
         }
