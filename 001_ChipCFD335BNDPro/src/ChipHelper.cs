@@ -8,7 +8,6 @@ using ScanBoardAccessor;
 using ProtocalLibComomon;
 using ThirdGenProtocolLib;
 using Common.Public;
-using Common.Public.Parser;
 
 namespace Chip_CFD335B_ND_Pro
 {

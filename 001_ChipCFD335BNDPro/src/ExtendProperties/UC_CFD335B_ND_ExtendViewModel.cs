@@ -6,7 +6,6 @@ using Chip_CFD335B_ND_Pro.SupportFrequency;
 using Common.Log;
 using Common.Params;
 using Common.Public;
-using Common.SmartSetting.Object;
 using Controls.MessageBox;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;

@@ -1,7 +1,5 @@
 using ChipCommon.Attributes;
-using ChipCommon.ConstTable;
 using ChipCommon.Enums;
-using ChipCommon.Events;
 using ChipCommon.Helper;
 using ChipCommon.Interfaces;
 using GalaSoft.MvvmLight;
@@ -15,18 +13,17 @@ using System.Linq;
 using System.Windows;
 using ChipCommon.Helper;
 using ChipCommon.Model;
+using Common.Public.Models;
 using Common.Log;
 using Nova.DMLayer.Object;
 using Nova.PDLayer.Plugins.ChipCommon;
 using Chip_CFD335B_ND_Pro.SupportFrequency2_1;
-using Nova.SampleFrameWork.UI.Wpf.Models;
 using Nova.PDLayer.Plugins.ChipCommon.Helper;
 using System.Collections.ObjectModel;
 using Nova.DMLayer.Common;
 using Nova.SampleFrameWork.UI.Wpf.Controls;
 using Common.Controls;
 using Common.Public.Enums;
-using Command.Enums;
 
 namespace Chip_CFD335B_ND_Pro.SupportFrequency
 {

@@ -1,6 +1,7 @@
 using ChipCommon.Helper;
 using ChipCommon.Interfaces;
 using ChipCommon.Model;
+using Common.Public.Models;
 using Chip_CFD635_ND_Pro.SupportFrequency;
 using Common.Log;
 using Common.Params;
@@ -18,7 +19,6 @@ using Nova.DMLayer.Object.XxController;
 using Nova.PDLayer.Plugins.ChipCommon;
 using Nova.PDLayer.Plugins.ChipCommon.Abstracts;
 using Nova.PDLayer.Plugins.ChipCommon.Helper;
-using Nova.PDLayer.Plugins.ChipCommon.Packages;
 using Nova.PDLayer.Plugins.ChipsLoader;
 using Nova.SILayer.HardwareWrapper;
 using ProtocalLibComomon;

@@ -7,7 +7,6 @@ using ChipCommon.Model;
 using Chip_CFD635_ND_Pro.ExtendProperties;
 using Chip_CFD635_ND_Pro.SmartSettings;
 using Nova.PDLayer.Plugins.ChipCommon.Abstracts;
-using Nova.DMLayer.Common.UserHelper;
 using Nova.DMLayer.Object.ScanBoard;
 using Nova.PDLayer.Plugins.ChipCommon;
 using Nova.SampleFrameWork.Common;

@@ -1,11 +1,10 @@
 using ChipCommon;
-using ChipCommon.Abstracts;
 using ChipCommon.Attributes;
-using ChipCommon.Converters;
 using ChipCommon.Enums;
 using ChipCommon.Helper;
 using ChipCommon.Interfaces;
 using ChipCommon.Model;
+using Common.Public.Models;
 using Common.Log;
 using Common.Params;
 using Common.Public.Enums;
@@ -320,8 +319,8 @@ namespace Chip_CFD635_ND_Pro.SupportFrequency
             _gclkNumLines = 32;
             // Removing the handler before adding it keeps one subscription per instance, even if
             // this code runs again for the same object.
-            ConstValue.SwitchLanguage -= UpdateLanguage;
-            ConstValue.SwitchLanguage += UpdateLanguage;
+            Common.Params.ConstValue.SwitchLanguage -= UpdateLanguage;
+            Common.Params.ConstValue.SwitchLanguage += UpdateLanguage;
         }
         #endregion
         #region Fields
@@ -373,9 +372,9 @@ namespace Chip_CFD635_ND_Pro.SupportFrequency
         {
             // Two chip classes share this capability. Both look up the frequency default by this
             // object's position in CardParam, and a missing position yields null.
-            if (ConstValue.NowSelectChipCommon is Chip_CFD635_ND_Pro.SupportFrequency3_1.Chip_CFD635_ND)
+            if (ChipCommon.ConstValue.NowSelectChipCommon is Chip_CFD635_ND_Pro.SupportFrequency3_1.Chip_CFD635_ND)
             {
-                var chip = ConstValue.NowSelectChipCommon as Chip_CFD635_ND_Pro.SupportFrequency3_1.Chip_CFD635_ND;
+                var chip = ChipCommon.ConstValue.NowSelectChipCommon as Chip_CFD635_ND_Pro.SupportFrequency3_1.Chip_CFD635_ND;
                 int index = chip.CardParam.IndexOf(this);
                 if (index < 0 || index >= chip.FrequencyDefaults.Count)
                 {
@@ -386,7 +385,7 @@ namespace Chip_CFD635_ND_Pro.SupportFrequency
             else
             {
                 // If the selected chip is neither type, chip is null and the IndexOf call throws.
-                var chip = ConstValue.NowSelectChipCommon as Chip_CFD635_ND;
+                var chip = ChipCommon.ConstValue.NowSelectChipCommon as Chip_CFD635_ND;
                 int index = chip.CardParam.IndexOf(this);
                 if (index < 0 || index >= chip.FrequencyDefaults.Count)
                 {
@@ -795,7 +794,7 @@ namespace Chip_CFD635_ND_Pro.SupportFrequency
         }
         public void Update(Nova.DMLayer.Object.ScanBoard.ReceiverCard receiver, AddFrequencyModel model)
         {
-            Chip = ConstValue.NowSelectChipCommon;
+            Chip = ChipCommon.ConstValue.NowSelectChipCommon;
             FrequencyModel = model;
 
             // 初始化时，执行一次参数获取

@@ -6,7 +6,6 @@ using ChipCommon.Enums;
 using ChipCommon.Helper;
 using ChipCommon.Interfaces;
 using ChipCommon.Model;
-using ChipCommon.Structs;
 using Chip_CFD635_ND_Pro.ExtendProperties;
 using Chip_CFD635_ND_Pro.SmartSettings;
 using Chip_CFD635_ND_Pro.SupportFrequency;
@@ -15,11 +14,9 @@ using Common.Log;
 using Common.Params;
 using Common.Public.Enums;
 using Common.SmartSetting.CommonData;
-using Nova.DMLayer.Common.Helpers;
 using Nova.DMLayer.Object.ScanBoard;
 using Nova.PDLayer.Plugins.ChipCommon;
 using Nova.PDLayer.Plugins.ChipCommon.Abstracts;
-using Nova.PDLayer.Plugins.ChipCommon.Helpers;
 using Nova.SILayer.HardwareWrapper;
 using Nova.SampleFrameWork.Common;
 using ScanBoardAccessor;
@@ -33,10 +30,6 @@ namespace Chip_CFD635_ND_Pro.SupportFrequency3_1;
     , VsFreqVersion = FreVerionEnum.V3_1)]
 public class Chip_CFD635_ND : ChipAbstract3<Chip_CFD635_ND_Capability>, ICommunication2, IConvertChipReadDataFromScanBoard, ICommonCbbInterface
 {
-    /// <summary>
-    /// 接收卡
-    /// </summary>
-    private ReceiverCard? _receiverCard;
     /// <summary>
     /// Cycle counts for the timing formulas; the shown formulas use none of them, only the
     /// inherited values.
@@ -366,7 +359,7 @@ public class Chip_CFD635_ND : ChipAbstract3<Chip_CFD635_ND_Capability>, ICommuni
         try
         {
             // Nothing is synchronized while editing is in progress.
-            if (ConstValue.Instance.IsEditing) return;
+            if (Common.Params.ConstValue.Instance.IsEditing) return;
 
             var cChipCommon = _receiverCard?.ChipList?[_receiverCard.SelectChipModelIndex] as IChipCommon;
 

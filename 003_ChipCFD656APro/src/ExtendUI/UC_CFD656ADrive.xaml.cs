@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using Chip_CFD656A_Pro.ViewModel;
 
 namespace Chip_CFD656A_Pro.ExtendUI
 {

@@ -9,6 +9,7 @@ using System.Windows.Controls;
 using Chip_CFD656A_Pro.SupportFrequency;
 using Chip_CFD656A_Pro.Utils;
 using ChipCommon.Model;
+using Common.Public.Models;
 using GalaSoft.MvvmLight.Command;
 using Nova.DMLayer.Common;
 using Nova.DMLayer.Object;
@@ -24,9 +25,7 @@ using ThirdGenProtocolLib;
 using Common.Log;
 using Controls.MessageBox;
 using LangStrResource;
-using Nova.PDLayer.Plugins.ChipCommon.Interfaces;
 using Common.Params;
-using Nova.PDLayer.Plugins.ChipCommon.Logger;
 using ChipCommon.Interfaces;
 
 #endregion

@@ -5,14 +5,12 @@ using ChipCommon.Factory;
 using ChipCommon.Helper;
 using ChipCommon.Interfaces;
 using ChipCommon.Model;
-using ChipCommon.Tools;
 using Chip_CFD656A_Pro.ExtendUI;
 using Chip_CFD656A_Pro.Utils;
 using Common.Log;
 using Common.Params;
 using Common.Public.Enums;
 using Common.SmartSetting.CommonData;
-using Nova.DMLayer.Common.Data;
 using Nova.DMLayer.Object;
 using Nova.DMLayer.Object.Cabinet;
 using Nova.DMLayer.Object.ScanBoard;
@@ -166,7 +164,7 @@ namespace Chip_CFD656A_Pro.SupportFrequency
         {
             try
             {
-                if (ConstValue.Instance.IsEditing) return;
+                if (Common.Params.ConstValue.Instance.IsEditing) return;
                 var vh = _receiverCard?.ChipList?[_receiverCard.SelectChipModelIndex] as IChipCommon;
                 var vm = this as IChipCommon;
                 // Sync only applies when this instance is the chip currently selected on the card.
@@ -285,7 +283,7 @@ namespace Chip_CFD656A_Pro.SupportFrequency
             if (readScanBoardParam == null
                 || card == null
                 || readScanBoardParam.ChipAutoAdjustRefreshData == null
-                || readScanBoardParam.ChipAutoAdjustRefreshData.Length < ConstValue.Instance.OneFrequencyDataLenghtOfV2_1) //判断检验是否合法
+                || readScanBoardParam.ChipAutoAdjustRefreshData.Length < Common.Params.ConstValue.Instance.OneFrequencyDataLenghtOfV2_1) //判断检验是否合法
                 return;
             if (card != null)
             {
@@ -308,9 +306,9 @@ namespace Chip_CFD656A_Pro.SupportFrequency
             var index = 0;
             // Trailing bytes shorter than one full rate block are ignored. Blocks whose header
             // fails verification are skipped without advancing index, so the slots stay packed.
-            for (int indexFre = 0; indexFre < oneFreData.Length / ConstValue.Instance.OneFrequencyDataLenghtOfV2_1; indexFre++)
+            for (int indexFre = 0; indexFre < oneFreData.Length / Common.Params.ConstValue.Instance.OneFrequencyDataLenghtOfV2_1; indexFre++)
             {
-                byte[] arrOneCapData = new byte[ConstValue.Instance.OneFrequencyDataLenghtOfV2_1];
+                byte[] arrOneCapData = new byte[Common.Params.ConstValue.Instance.OneFrequencyDataLenghtOfV2_1];
                 byte[] cbbHead = new byte[8]; //cbb头信息
                 byte[] cbbData = new byte[1024 * 1]; //cbb寄存器数据
                 byte[] regInfo = new byte[1024 * 1]; //驱动IC寄存器

@@ -5,6 +5,7 @@ using ChipCommon.Attributes;
 using ChipCommon.Enums;
 using ChipCommon.Interfaces;
 using ChipCommon.Model;
+using Common.Public.Models;
 using Chip_CFD656A_Pro.SupportFrequency2_1;
 using Chip_CFD656A_Pro.Utils;
 using Common.Log;
