@@ -8,6 +8,7 @@ using ChipCommon.Model;
 using Chip_CFD656A_Pro.ExtendUI;
 using Chip_CFD656A_Pro.Utils;
 using Common.Log;
+using FourthGenProtocolLib;
 using Common.Params;
 using Common.Public.Enums;
 using Common.SmartSetting.CommonData;
@@ -120,9 +121,9 @@ namespace Chip_CFD656A_Pro.SupportFrequency
                 Array.Copy(cbbBytes, 0, data, 0, cbbBytes.Length >= 1024 ? 1024 : cbbBytes.Length);  //CBB寄存器
                 Array.Copy(regBytes, 0, data, 1024, regBytes.Length >= 1024 ? 1024 : regBytes.Length);
 
-                if (typeof(TSource) == typeof(PackageRequest))
+                if (typeof(TSource) == typeof(PackageRequestV4))
                 {
-                    pkgs.Add((TSource)(object)GetPackage<PackageRequest>(new PackageRequest { TagAddr = 36 + 133, DataFour = data, Offset = (int)offset, SleepTime = sleep }));
+                    pkgs.Add((TSource)(object)GetPackage<PackageRequestV4>(new PackageRequestV4 { TagAddr = 36 + 133, DataFour = data, Offset = (int)offset, SleepTime = sleep }));
                 }
                 else
                 {
@@ -135,13 +136,13 @@ namespace Chip_CFD656A_Pro.SupportFrequency
 
             var colorpkg = ImageEngineHelper.GetColorGamutPackageList<TSource>(list);
 
-            if (typeof(TSource) == typeof(PackageRequest))
+            if (typeof(TSource) == typeof(PackageRequestV4))
             {
                 // After all rate blocks, the same trailing two-step sequence is queued for either
                 // package type, followed by any colour-gamut packages. Colour data follows only
                 // this sequence.
-                pkgs.Add((TSource)(object)GetPackage<PackageRequest>(new PackageRequest { TagAddr = 160, DataFour = new byte[] { 5 }, Offset = 130 }));
-                pkgs.Add((TSource)(object)GetPackage<PackageRequest>(new PackageRequest { TagAddr = 163, DataFour = new byte[1], Offset = -1, Timeout = 2000, AfterTimeout = 100 }));
+                pkgs.Add((TSource)(object)GetPackage<PackageRequestV4>(new PackageRequestV4 { TagAddr = 160, DataFour = new byte[] { 5 }, Offset = 130 }));
+                pkgs.Add((TSource)(object)GetPackage<PackageRequestV4>(new PackageRequestV4 { TagAddr = 163, DataFour = new byte[1], Offset = -1, Timeout = 2000, AfterTimeout = 100 }));
                 if (colorpkg?.Count > 0)
                 {
                     pkgs.AddRange(colorpkg);

@@ -518,11 +518,7 @@ namespace Chip_CFD656A_Pro.SupportFrequency
             // disabled otherwise.
             if (_receiverCard.ConstData.CapabilityParam.GrayDepth < 16)//小于16
             {
-                var enableGrayEnhance = ExpandHelper.FindFrequencyControl(nameof(EnableGrayEnhance), FreqyencyGroupEnum.FreqV3_1) as NovaCheckBox;
-                if (enableGrayEnhance != null)
-                {
-                    enableGrayEnhance.IsEnabled = true;
-                }
+                if (!CommonConstValue.Instance.IsSending) SetGrayEnhanceEnabled(true);
                 if (EnableGrayEnhance)
                 {
                     // Enhance adds one bit of depth, for example 14 to 15, and doubles MaxGamma,
@@ -533,15 +529,23 @@ namespace Chip_CFD656A_Pro.SupportFrequency
                                                                         : _receiverCard.ConstData.CapabilityParam.MaxGamma * 2;
                 }
             }
-            else
+            else if (!CommonConstValue.Instance.IsSending)
             {
-                var enableGrayEnhance = ExpandHelper.FindFrequencyControl(nameof(EnableGrayEnhance), FreqyencyGroupEnum.FreqV3_1) as NovaCheckBox;
-                if (enableGrayEnhance != null)
-                {
-                    enableGrayEnhance.IsEnabled = false;
-                }
+                SetGrayEnhanceEnabled(false);
             }
             GrayDepth = (int)_receiverCard.ConstData.CapabilityParam.GrayDepth;
+        }
+
+        /// <summary>
+        /// The page's gray-enhance box (a WPF control: none is touched while sending).
+        /// </summary>
+        private void SetGrayEnhanceEnabled(bool isEnabled)
+        {
+            var enableGrayEnhance = ExpandHelper.FindFrequencyControl(nameof(EnableGrayEnhance), FreqyencyGroupEnum.FreqV3_1) as NovaCheckBox;
+            if (enableGrayEnhance != null)
+            {
+                enableGrayEnhance.IsEnabled = isEnabled;
+            }
         }
 
         public override void SetControlStatus()

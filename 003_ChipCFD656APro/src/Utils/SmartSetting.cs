@@ -23,12 +23,12 @@ namespace Chip_CFD656A_Pro.Utils
                 receiverCard.VarData.LogicalDataGroupCount = 16;
             }
 
-            // The capability update takes explicit arguments here, unlike the scan-setting paths,
-            // which use the parameterless overload.
+            // The capability update for 20 Hz here, for 60 Hz after a scan setting and 20 Hz before
+            // returning to it (as the other chips' smart settings).
             SupportFrequency2_1.Chip_CFD656A_Caculator caculator = new SupportFrequency2_1.Chip_CFD656A_Caculator();
 
             //更新基Capability录的参数
-            caculator.UpdateCapability(receiverCard, 20, ModuleChipType.DP);
+            caculator.UpdateCapability<ModuleChipType>(receiverCard, 20f, ModuleChipType.DP);
             //因为项目组提供的FPGA通过双进制读写地址等于实际地址32
             receiverCard.ConstData.CapabilityParam.AddrExtend = 0x05;
 
@@ -51,7 +51,7 @@ namespace Chip_CFD656A_Pro.Utils
         {
             SupportFrequency2_1.Chip_CFD656A_Caculator caculator = new SupportFrequency2_1.Chip_CFD656A_Caculator();
             //更新基Capability录的参数
-            caculator.UpdateCapability(receiverCard);
+            caculator.UpdateCapability<bool>(receiverCard, 60f);
             //因为项目组提供的FPGA通过双进制读写地址等于实际地址32
             receiverCard.ConstData.CapabilityParam.AddrExtend = 0x05;
 
@@ -78,7 +78,7 @@ namespace Chip_CFD656A_Pro.Utils
         {
             SupportFrequency2_1.Chip_CFD656A_Caculator caculator = new SupportFrequency2_1.Chip_CFD656A_Caculator();
             //更新基Capability录的参数
-            caculator.UpdateCapability(receiverCard);
+            caculator.UpdateCapability<bool>(receiverCard, 20f);
             //因为项目组提供的FPGA通过双进制读写地址等于实际地址32
             receiverCard.ConstData.CapabilityParam.AddrExtend = 0x05;
 

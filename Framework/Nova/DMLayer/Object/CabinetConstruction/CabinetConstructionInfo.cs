@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace Nova.DMLayer.Object.CabinetConstruction
 {
@@ -31,6 +33,29 @@ namespace Nova.DMLayer.Object.CabinetConstruction
         public CabinetPropertySet PropertySet { get; set; } = new CabinetPropertySet();
 
         public FilePropertySet FilePropertySet { get; set; } = new FilePropertySet();
+
+        /// <summary>
+        /// The most points a data group of the cabinet drives on one scan line: each module's
+        /// points (its point table, else its pixels) over its scans, shared by its data groups,
+        /// summed per data group; 0 when no module names its data groups.
+        /// </summary>
+        public int GetMaxSumOfScanPointInGroup()
+        {
+            var sums = new Dictionary<int, int>();
+            foreach (var module in ModuleInfos ?? new ModuleInfo[0])
+            {
+                if (!(module.ScanType > 0) || !(module.ModuleGroupInfoArr?.Length > 0))
+                {
+                    continue;
+                }
+                var points = (module.ModulePointInfos?.Length ?? module.PixelCols * module.PixelRows) / module.ScanType.Value / module.ModuleGroupInfoArr.Length;
+                foreach (var group in module.ModuleGroupInfoArr)
+                {
+                    sums[group.DataGroupInCabinet] = sums.GetValueOrDefault(group.DataGroupInCabinet) + points;
+                }
+            }
+            return sums.Count == 0 ? 0 : sums.Values.Max();
+        }
     }
 
     /// <summary>
