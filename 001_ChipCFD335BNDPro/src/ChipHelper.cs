@@ -192,9 +192,7 @@ namespace Chip_CFD335B_ND_Pro
             PackageResult result = PackageResult.Success;
 
 
-            // Fails if the bad-point array is still null, even though it is about to be replaced;
-            // it has to be set once before this can succeed.
-            if (receiverCard == null || receiverCard.ConstData.ChipRegisterBadPoint == null || receiverCard.ConstData.ChipRegisterGroups == null)
+            if (receiverCard == null || receiverCard.ConstData.ChipRegisterGroups == null)
             {
                 return PackageResult.Failed;
             }
@@ -213,7 +211,7 @@ namespace Chip_CFD335B_ND_Pro
         public static PackageResult SetBadPointRegiserAndSend(ReceiverCard receiverCard)
         {
             PackageResult result = PackageResult.Success;
-            if (receiverCard == null || receiverCard.ConstData.ChipRegisterBadPoint == null || receiverCard.ConstData.ChipRegisterGroups == null)
+            if (receiverCard == null || receiverCard.ConstData.ChipRegisterGroups == null)
             {
                 return PackageResult.Failed;
             }
@@ -243,7 +241,7 @@ namespace Chip_CFD335B_ND_Pro
                                ScanboardAddr = 0x37204C00u,
                                DataThree = temp
                            },
-                           tryAgain: true, countDown: 30000);
+                           isPublicDevice: true, clientTimeout: 30000);
             // Success is reported only when the send succeeded; otherwise the accessor's own
             // result is passed back.
             if (res != PackageResult.Success)

@@ -3030,7 +3030,7 @@ namespace Chip_CFD335B_ND_Pro.ExtendProperties
             {
                 ScanboardAddr = 0x020001A9,
                 DataThree = new byte[] { (byte)(RemoveBadPointEn ? 0x5A : 0x54) }
-            }, true, null, isForceReturnDefSize: false, expectReturnDataSize: 30000);
+            }, true, null, isBroadcast: false, clientTimeout: 30000);
         }
         /// <summary>
         /// 发送坏点去除IC参数
@@ -3055,7 +3055,7 @@ namespace Chip_CFD335B_ND_Pro.ExtendProperties
                 {
                     ScanboardAddr = (uint)(922747904 + 0x2000 * j),
                     DataThree = dataThree
-                }, true, null, isForceReturnDefSize: false, expectReturnDataSize: 30000);
+                }, true, null, isBroadcast: false, clientTimeout: 30000);
             }
 
             #region Model:Addr=0x32 3.  7x=F是RGB
@@ -3068,7 +3068,7 @@ namespace Chip_CFD335B_ND_Pro.ExtendProperties
             {
                 ScanboardAddr = 0x010000B5,
                 DataThree = regs1
-            }, true, null, isForceReturnDefSize: false, expectReturnDataSize: 30000);
+            }, true, null, isBroadcast: false, clientTimeout: 30000);
             #endregion
 
             #region Model:Addr =0x32 3.  7x==F是RGB
@@ -3079,7 +3079,7 @@ namespace Chip_CFD335B_ND_Pro.ExtendProperties
             {
                 ScanboardAddr = 0x010000B5,
                 DataThree = regs2
-            }, true, null, isForceReturnDefSize: false, expectReturnDataSize: 30000);
+            }, true, null, isBroadcast: false, clientTimeout: 30000);
             #endregion
 
             #region 4 Model:Addr=0x32 3.  7x==F是RGB
@@ -3090,7 +3090,7 @@ namespace Chip_CFD335B_ND_Pro.ExtendProperties
             {
                 ScanboardAddr = 0x010000B5,
                 DataThree = regs3
-            }, true, null, isForceReturnDefSize: false, expectReturnDataSize: 30000);
+            }, true, null, isBroadcast: false, clientTimeout: 30000);
             #endregion
 
             #region 1）第一组，通过6’h88[5]切换，为了尽快响应，该切换操作尽量集中在一定时间段内按照自上而下的顺序写入到接收卡，但每个设置值之间尽量控制时间在10us以内  Model:7x32  Addr:0x37  3. 7x==F是RGB
@@ -3102,7 +3102,7 @@ namespace Chip_CFD335B_ND_Pro.ExtendProperties
             {
                 ScanboardAddr = 0x010000B5,
                 DataThree = regs
-            }, true, null, isForceReturnDefSize: false, expectReturnDataSize: 30000);
+            }, true, null, isBroadcast: false, clientTimeout: 30000);
             #endregion
 
             #region 1）第一组，通过6’h88[5]切换，为了尽快响应，该切换操作尽量集中在一定时间段内按照自上而下的顺序写入到接收卡，但每个设置值之间尽量控制时间在10us以内  Model:7x32  Addr:0x37  3. 7x==F是RGB
@@ -3112,7 +3112,7 @@ namespace Chip_CFD335B_ND_Pro.ExtendProperties
             {
                 ScanboardAddr = 0x010000B5,
                 DataThree = regs5
-            }, true, null, isForceReturnDefSize: false, expectReturnDataSize: 30000);
+            }, true, null, isBroadcast: false, clientTimeout: 30000);
             #endregion
 
             #region 1）第一组，通过6’h88[5]切换，为了尽快响应，该切换操作尽量集中在一定时间段内按照自上而下的顺序写入到接收卡，但每个设置值之间尽量控制时间在10us以内  Model:7x32  Addr:0x37  3. 7x==F是RGB
@@ -3122,7 +3122,7 @@ namespace Chip_CFD335B_ND_Pro.ExtendProperties
             {
                 ScanboardAddr = 0x010000B5,
                 DataThree = regs6
-            }, true, null, isForceReturnDefSize: false, expectReturnDataSize: 30000);
+            }, true, null, isBroadcast: false, clientTimeout: 30000);
             #endregion
             // A nonzero result from any of the six writes shows the failure splash. The group
             // writes above are not checked.
@@ -3140,7 +3140,7 @@ namespace Chip_CFD335B_ND_Pro.ExtendProperties
             {
                 ScanboardAddr = 0x020001A9,
                 DataThree = new byte[] { (byte)(RemoveBadPointEn ? 0x5A : 0x54) }
-            }, true, null, isForceReturnDefSize: false, expectReturnDataSize: 30000);
+            }, true, null, isBroadcast: false, clientTimeout: 30000);
         }
         /// <summary>
         /// 坏点去除
@@ -3189,7 +3189,7 @@ namespace Chip_CFD335B_ND_Pro.ExtendProperties
                 {
                     ScanboardAddr = 0x020001A9,
                     DataThree = new byte[] { (byte)(RemoveBadPointEn ? 0x5A : 0x54) }
-                }, true, null, isForceReturnDefSize: false, expectReturnDataSize: 30000);
+                }, true, null, isBroadcast: false, clientTimeout: 30000);
                 #endregion
 
                 byte[] sendDatas;
@@ -3202,7 +3202,7 @@ namespace Chip_CFD335B_ND_Pro.ExtendProperties
                 {
                     ScanboardAddr = 0x37205000,
                     DataThree = sendDatas
-                }, true, null, isForceReturnDefSize: false, expectReturnDataSize: 30000);
+                }, true, null, isBroadcast: false, clientTimeout: 30000);
                 #endregion
 
                 #region 6）最后一组，发生坏点去除命令
@@ -3212,7 +3212,7 @@ namespace Chip_CFD335B_ND_Pro.ExtendProperties
                 {
                     ScanboardAddr = 0x0100009E,
                     DataThree = new byte[] { 2 }
-                }, true, null, isForceReturnDefSize: false, expectReturnDataSize: 30000);
+                }, true, null, isBroadcast: false, clientTimeout: 30000);
                 #endregion
                 // Only the helper result and the trigger result decide success. The flag and CBB
                 // write results are not examined.
@@ -3501,37 +3501,37 @@ namespace Chip_CFD335B_ND_Pro.ExtendProperties
 
             //灰阶寄存器1
             WriteRegisterHelper.WriteReceiverRegister(this._receiverCard, RGBType.RGB, index: 0,
-                startBitIndex: 10, endBitIndex: 6, value: (uint)index);
+                high: 10, low: 6, value: (uint)index);
 
             //灰阶寄存器1
             WriteRegisterHelper.WriteReceiverRegister(this._receiverCard, RGBType.RGB, index: 0,
-                startBitIndex: 13, endBitIndex: 12, value: (uint)high1);
+                high: 13, low: 12, value: (uint)high1);
 
             //灰阶寄存器2 bits0-1
             WriteRegisterHelper.WriteReceiverRegister(this._receiverCard, RGBType.RGB, index: 1,
-                startBitIndex: 1, endBitIndex: 0, value: (uint)low4);
+                high: 1, low: 0, value: (uint)low4);
 
             //灰阶寄存器5  bits6-7
             WriteRegisterHelper.WriteReceiverRegister(this._receiverCard, RGBType.RGB, index: 4,
-                startBitIndex: 7, endBitIndex: 6, value: (uint)high3);
+                high: 7, low: 6, value: (uint)high3);
 
             //灰阶寄存器5  bits0-5
             WriteRegisterHelper.WriteReceiverRegister(this._receiverCard, RGBType.RGB, index: 4,
-                startBitIndex: 5, endBitIndex: 0, value: (uint)low3);
+                high: 5, low: 0, value: (uint)low3);
 
             //灰阶寄存器6 bits2-2
             WriteRegisterHelper.WriteReceiverRegister(this._receiverCard, RGBType.RGB, index: 5,
-                startBitIndex: 2, endBitIndex: 2, value: (uint)bits2);
+                high: 2, low: 2, value: (uint)bits2);
 
             // The VRed fields are written back to the receiver card directly as well.
             WriteRegisterHelper.WriteReceiverRegister(this._receiverCard, RGBType.RV, index: 0,
-                startBitIndex: 9, endBitIndex: 9, value: (uint)high1v);
+                high: 9, low: 9, value: (uint)high1v);
 
             WriteRegisterHelper.WriteReceiverRegister(this._receiverCard, RGBType.RV, index: 0,
-                startBitIndex: 8, endBitIndex: 2, value: (uint)low4v);
+                high: 8, low: 2, value: (uint)low4v);
 
             WriteRegisterHelper.WriteReceiverRegister(this._receiverCard, RGBType.RV, index: 1,
-                startBitIndex: 4, endBitIndex: 0, value: (uint)low3v);
+                high: 4, low: 0, value: (uint)low3v);
 
             // The panel is refreshed from the restored registers only after the preserved fields
             // have been written back.

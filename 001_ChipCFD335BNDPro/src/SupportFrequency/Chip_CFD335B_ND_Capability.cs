@@ -420,6 +420,9 @@ namespace Chip_CFD335B_ND_Pro.SupportFrequency
         /// </summary>
         public override void SetControlStatus()
         {
+            // The page's controls are left alone while sending (no page is shown then).
+            if (CommonConstValue.Instance.IsSending)
+                return;
             this.SetControlRed();
             this.UpdateLowGrayOptimeStatus();
             this.UpdateGrayEnhanceStatus();
@@ -617,7 +620,7 @@ namespace Chip_CFD335B_ND_Pro.SupportFrequency
             }
             if (this._receiverCard == null)
                 return;
-            this._receiverCard.ConstData.CapabilityParam.SubFields = (uint)this._partNumPerRef;
+            this._receiverCard.ConstData.CapabilityParam.SubFields = this._partNumPerRef;
             this._receiverCard.WriteReceiverRegister(RGBType.All, 0, 13, 12, (uint)reg);
         }
         /// <summary>

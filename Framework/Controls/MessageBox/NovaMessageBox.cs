@@ -33,6 +33,15 @@ namespace Controls.MessageBox
             System.Windows.MessageBox.Show(text, string.Empty, MessageBoxButton.OK, ToImage(image));
         }
 
+        /// <summary>
+        /// Asks the user (title, text and the buttons given); true for OK or Yes.
+        /// </summary>
+        public static bool? Show(string title, string text, MessageBoxButton button)
+        {
+            var result = System.Windows.MessageBox.Show(text, title, button, MessageBoxImage.Question);
+            return result == MessageBoxResult.OK || result == MessageBoxResult.Yes;
+        }
+
         public static void ShowError(string text)
         {
             Show(text, NovaMessageBoxImage.Error);
