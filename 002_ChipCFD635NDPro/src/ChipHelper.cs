@@ -118,8 +118,8 @@ namespace Chip_CFD635_ND_Pro
             ReceiverCardConstData chipConstData = CommonConstValue.Instance.ReceiverCardInstance.ConstData;
             RegValueGroup[] chipRegisterGroup = chipConstData.ChipRegisterGroups;
             uint redColor = chipRegisterGroup[13].Red.GetBitsValue(15, 0);
-            uint greenColor = chipRegisterGroup[13].Red.GetBitsValue(15, 0);
-            uint blueColor = chipRegisterGroup[13].Red.GetBitsValue(15, 0);
+            uint greenColor = chipRegisterGroup[13].Green.GetBitsValue(15, 0);
+            uint blueColor = chipRegisterGroup[13].Blue.GetBitsValue(15, 0);
             // Only bit 11 is set here; the other low 16 bits keep their current register value.
             uint value1 = redColor.SetBitsValue(11, 11, 1);
             uint value2 = greenColor.SetBitsValue(11, 11, 1);

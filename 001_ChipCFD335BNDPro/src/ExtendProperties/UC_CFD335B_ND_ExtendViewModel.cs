@@ -2165,7 +2165,7 @@ namespace Chip_CFD335B_ND_Pro.ExtendProperties
                 // Only bit 1 of the combined value goes to the high-bit property in register 2.
                 // Both part setters notify before the combined property is raised.
                 RCoupledOptimization2ModeHigh = (byte)((value >> 1) & 0x01);
-                RCoupledOptimization2ModeLow = (byte)(value & 0xff);
+                RCoupledOptimization2ModeLow = (byte)(value & 0x01);
 
                 this.RaisePropertyChanged("RCoupledOptimization2Mode");
             }
@@ -2192,7 +2192,7 @@ namespace Chip_CFD335B_ND_Pro.ExtendProperties
                 }
                 this._gCoupledOptimization2Mode = value;
                 GCoupledOptimization2ModeHigh = (byte)((value >> 1) & 0x01);
-                GCoupledOptimization2ModeLow = (byte)(value & 0xff);
+                GCoupledOptimization2ModeLow = (byte)(value & 0x01);
 
                 this.RaisePropertyChanged("GCoupledOptimization2Mode");
             }
@@ -2219,7 +2219,7 @@ namespace Chip_CFD335B_ND_Pro.ExtendProperties
                 }
                 this._bCoupledOptimization2Mode = value;
                 BCoupledOptimization2ModeHigh = (byte)((value >> 1) & 0x01);
-                BCoupledOptimization2ModeLow = (byte)(value & 0xff);
+                BCoupledOptimization2ModeLow = (byte)(value & 0x01);
 
                 this.RaisePropertyChanged("BCoupledOptimization2Mode");
             }
@@ -3405,7 +3405,7 @@ namespace Chip_CFD335B_ND_Pro.ExtendProperties
 
             // These fields are read from the current receiver data before the registers are
             // overwritten with defaults, so they survive the restore. ScanType is stored minus
-            // one, for example 16 becomes 15, written to bits 10..6 of group 0.
+            // one, for example 16 becomes 15, written to bits 11..6 of group 0.
             var index = (int)this._recieverConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType - 1;
             var high1 = (int)UIntOperation.GetBitsValue(this._recieverConstData.ChipRegisterGroups[0].Red, 13, 12);
             var low4 = (int)UIntOperation.GetBitsValue(this._recieverConstData.ChipRegisterGroups[1].Red, 1, 0);
@@ -3437,7 +3437,7 @@ namespace Chip_CFD335B_ND_Pro.ExtendProperties
                 {
                     Index=0 ,
                     RGBType=RGBType.RGB ,
-                    StartBitIndex=10 ,
+                    StartBitIndex=11 ,
                     EndBitIndex=6 ,
                     Value=index
                 },
@@ -3485,9 +3485,17 @@ namespace Chip_CFD335B_ND_Pro.ExtendProperties
                 {
                     Index=0 ,
                     RGBType=RGBType.RV ,
-                    StartBitIndex=3 ,
-                    EndBitIndex=3,
+                    StartBitIndex=9 ,
+                    EndBitIndex=9,
                     Value=high1v
+                },
+                new UCPropertyNotifyModel()
+                {
+                    Index=0 ,
+                    RGBType=RGBType.RV ,
+                    StartBitIndex=8 ,
+                    EndBitIndex=2,
+                    Value=low4v
                 },
                 new UCPropertyNotifyModel()
                 {
@@ -3501,7 +3509,7 @@ namespace Chip_CFD335B_ND_Pro.ExtendProperties
 
             //灰阶寄存器1
             WriteRegisterHelper.WriteReceiverRegister(this._receiverCard, RGBType.RGB, index: 0,
-                high: 10, low: 6, value: (uint)index);
+                high: 11, low: 6, value: (uint)index);
 
             //灰阶寄存器1
             WriteRegisterHelper.WriteReceiverRegister(this._receiverCard, RGBType.RGB, index: 0,

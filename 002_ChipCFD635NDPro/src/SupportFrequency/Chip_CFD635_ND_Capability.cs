@@ -657,8 +657,8 @@ namespace Chip_CFD635_ND_Pro.SupportFrequency
             }
             // The value is written to the local register copy and to the receiver card's register,
             // so both stay in sync. N minus one fits the 2-bit field for N 1..4.
-            WriteRegisterHelper.WriteRegister(Registers, RGBType.G, 2, 7, 6, (uint)(N - 1));
-            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.G, 2, 7, 6, (uint)(N - 1));
+            WriteRegisterHelper.WriteRegister(Registers, RGBType.All, 2, 7, 6, (uint)(N - 1));
+            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.All, 2, 7, 6, (uint)(N - 1));
         }
         private void SaveM()
         {
@@ -670,8 +670,8 @@ namespace Chip_CFD635_ND_Pro.SupportFrequency
             }
             // M minus one fits the 6-bit field for M 1..64. M = 0 would wrap to a large uint when
             // cast.
-            WriteRegisterHelper.WriteRegister(Registers, RGBType.G, 2, 5, 0, (uint)(M - 1));
-            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.G, 2, 5, 0, (uint)(M - 1));
+            WriteRegisterHelper.WriteRegister(Registers, RGBType.All, 2, 5, 0, (uint)(M - 1));
+            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.All, 2, 5, 0, (uint)(M - 1));
         }
         /// <summary>保存GCLK时钟频率使用的过采样行数</summary>
         private void SaveGclkNumLines()
@@ -682,8 +682,8 @@ namespace Chip_CFD635_ND_Pro.SupportFrequency
             {
                 return;
             }
-            WriteRegisterHelper.WriteRegister(Registers, RGBType.G, 1, 14, 8, (uint)(GclkNumLines - 1));
-            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.G, 1, 14, 8, (uint)(GclkNumLines - 1));
+            WriteRegisterHelper.WriteRegister(Registers, RGBType.All, 1, 14, 8, (uint)(GclkNumLines - 1));
+            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.All, 1, 14, 8, (uint)(GclkNumLines - 1));
         }
         /// <summary>
         /// 保存UI高低增强选择值到接收卡
@@ -699,17 +699,17 @@ namespace Chip_CFD635_ND_Pro.SupportFrequency
             // SaveUIParamToReceiverCard before a gray enhance item is resolved throws.
             if (GrayEnhance.Key == 0)
             {
-                WriteRegisterHelper.WriteRegister(Registers, RGBType.G, 11, 4, 4, 0);
-                WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.G, 11, 4, 4, 0);
+                WriteRegisterHelper.WriteRegister(Registers, RGBType.All, 11, 4, 4, 0);
+                WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.All, 11, 4, 4, 0);
             }
             else
             {
                 // Key 0 only clears the enable bit and leaves bits 6..5 as they were. Any other
                 // key sets the enable bit and then writes the level minus one.
-                WriteRegisterHelper.WriteRegister(Registers, RGBType.G, 11, 4, 4, 1);///代表Ehanace0自动增强二进制数加1开启
-                WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.G, 11, 4, 4, 1);
-                WriteRegisterHelper.WriteRegister(Registers, RGBType.G, 11, 6, 5, (uint)(GrayEnhance.Key - 1));
-                WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.G, 11, 6, 5, (uint)(GrayEnhance.Key - 1));
+                WriteRegisterHelper.WriteRegister(Registers, RGBType.All, 11, 4, 4, 1);///代表Ehanace0自动增强二进制数加1开启
+                WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.All, 11, 4, 4, 1);
+                WriteRegisterHelper.WriteRegister(Registers, RGBType.All, 11, 6, 5, (uint)(GrayEnhance.Key - 1));
+                WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.All, 11, 6, 5, (uint)(GrayEnhance.Key - 1));
             }
         }
         /// <summary>
@@ -724,8 +724,8 @@ namespace Chip_CFD635_ND_Pro.SupportFrequency
             }
             // LowGrayOpt is dereferenced without a null check. Unlike the other savers, this one
             // does not check the register count.
-            WriteRegisterHelper.WriteRegister(Registers, RGBType.G, 00, 11, 10, (uint)LowGrayOpt.Key);
-            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.G, 00, 11, 10, (uint)LowGrayOpt.Key);
+            WriteRegisterHelper.WriteRegister(Registers, RGBType.All, 00, 11, 10, (uint)LowGrayOpt.Key);
+            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.All, 00, 11, 10, (uint)LowGrayOpt.Key);
         }
 
         /// <summary>保存帧周期分割因子，即将一帧分割为多个子帧，在每个子帧中显示灰度</summary>
@@ -745,8 +745,8 @@ namespace Chip_CFD635_ND_Pro.SupportFrequency
             // 式子中去除"RefNumPerVs / Divide / 扫描线个数(ScanLine)"中的"/扫描线个数(ScanLine)"，是因为扫描线个数无法在此获取
             uint value = refnum / divide - 1;
 
-            WriteRegisterHelper.WriteRegister(Registers, RGBType.G, 1, 7, 0, value);
-            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.G, 1, 7, 0, value);
+            WriteRegisterHelper.WriteRegister(Registers, RGBType.All, 1, 7, 0, value);
+            WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.All, 1, 7, 0, value);
         }
         private void SaveGclk()
         {
