@@ -2249,7 +2249,7 @@ namespace Chip_CFD635_ND_Pro.ExtendProperties
             SendScanBoardParameters.Instance.Accessor.SendData(new PackageRequestV3
             {
                 ScanboardAddr = 0x020001A9,
-                DataThree = new byte[] { (byte)(RemoveBadPointEn ? 0x0A : 0x04) }
+                DataThree = new byte[] { (byte)(RemoveBadPointEn ? 0x5A : 0x54) }
             });
         }
 

@@ -119,8 +119,14 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Abstracts
             FrequencyModel = frequencyModel;
         }
 
+        /// <summary>
+        /// The DCLKs of the 125 MHz clock: one per unit cycle from 64 down to 4 (key the unit
+        /// cycle, value the frequency in MHz to two decimals), a frequency listed once.
+        /// </summary>
         public virtual void InitDclkItemList()
         {
+            var items = Enumerable.Range(4, 61).Reverse().Select(cycle => new KeyAndValue { Key = cycle, Value = (125f / cycle).ToString("f2") }).GroupBy(item => item.Value).Select(group => group.First());
+            DclkClock_ItemSourse = new ObservableCollection<KeyAndValue>(items.Select(item => { item.DispalyName = item.Value + " MHz"; return item; }));
         }
 
         /// <summary>
