@@ -52,10 +52,10 @@ namespace Chip_CFD335B_ND_Pro.SmartSettings
             // The scan type is narrowed to a byte before subtracting 1, so a scan type of 0 gives
             // 255 here; a scan type of 16 writes 15.
             byte scantype = (byte)(int)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
-            // Writes scan type minus one into register 0 of the B channel, at the field given by
+            // Writes scan type minus one into register 0 of every colour, at the field given by
             // 11 and 6; the other three entry points write the same value so the register follows
             // every scan change.
-            WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.B, 0, 11, 6, (uint)(byte)(scantype - 1));
+            WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.RGB, 0, 11, 6, (uint)(byte)(scantype - 1));
 
             return true;
         }
@@ -65,7 +65,7 @@ namespace Chip_CFD335B_ND_Pro.SmartSettings
             Chip_CFD335B_ND_Caculator caculator = new Chip_CFD335B_ND_Caculator();
             caculator.UpdateCapability<bool>(receiverCard, 60f, false);
             byte scantype = (byte)(int)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
-            WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.B, 0, 11, 6, (uint)(scantype - 1));
+            WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.RGB, 0, 11, 6, (uint)(scantype - 1));
             return true;
         }
 
@@ -74,10 +74,10 @@ namespace Chip_CFD335B_ND_Pro.SmartSettings
             Chip_CFD335B_ND_Caculator caculator = new Chip_CFD335B_ND_Caculator();
             caculator.UpdateCapability<bool>(receiverCard, 60f, false);
             byte scantype = (byte)(int)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
-            WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.B, 0, 11, 6, (uint)(scantype - 1));
+            WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.RGB, 0, 11, 6, (uint)(scantype - 1));
             // Gray depth is stored as 14 minus the depth, so a depth of 12 writes 2; a depth above
             // 14 wraps to a large unsigned value.
-            WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.B, 1, 1, 0,(uint)(14 - receiverCard.ConstData.CapabilityParam.GrayDepth));
+            WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.RGB, 1, 1, 0,(uint)(14 - receiverCard.ConstData.CapabilityParam.GrayDepth));
             return true;
         }
 
@@ -86,7 +86,7 @@ namespace Chip_CFD335B_ND_Pro.SmartSettings
             Chip_CFD335B_ND_Caculator caculator = new Chip_CFD335B_ND_Caculator();
             caculator.UpdateCapability<bool>(receiverCard, 20f, false);
             byte scantype = (byte)(int)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
-            WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.B, 0, 11, 6, (uint)(scantype - 1));
+            WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.RGB, 0, 11, 6, (uint)(scantype - 1));
         }
 
     }
