@@ -23,34 +23,20 @@ namespace Tests
 {
     /// <summary>
     /// 001 CFD335B_ND through the host's path: the plug-in made by ChipFactoryHelper over the
-    /// program's card, no chip page (IsSending), the simulated card as the Accessor.
+    /// program's card.
     /// </summary>
     [Collection("ReceiverCardInstance")]
-    public class ChipCFD335BNDTests : IDisposable
+    public class ChipCFD335BNDTests : ChipHostTestBase
     {
         private const int ChipCode = 101;
-
-        private readonly ReceiverCard _savedCard = CommonConstValue.Instance.ReceiverCardInstance;
-        private readonly ReceiverCard _card = NewCard();
 
         static ChipCFD335BNDTests()
         {
             ChipFactoryHelper.RegisterChip(ChipCode, 0, typeof(Chip_CFD335B_ND));
         }
 
-        public ChipCFD335BNDTests()
+        public ChipCFD335BNDTests() : base(NewCard())
         {
-            SendScanBoardParameters.Instance.Accessor = new SimulatedReceiverCard();
-            CommonConstValue.Instance.IsSending = true;
-            CommonConstValue.Instance.ReceiverCardInstance = _card;
-        }
-
-        public void Dispose()
-        {
-            CommonConstValue.Instance.ReceiverCardInstance = _savedCard;
-            CommonConstValue.Instance.IsSending = false;
-            ConstValue.Instance.IsEditing = false;
-            SendScanBoardParameters.Instance.Accessor = null;
         }
 
         /// <summary>
@@ -72,14 +58,7 @@ namespace Tests
 
         private Chip_CFD335B_ND NewChip(params float[] frameRates)
         {
-            ChipFactoryHelper.CreateUserControl(ChipCode.ToString(), "0", TransferState.Normal, out _, false);
-            var chip = (Chip_CFD335B_ND)_card.Chip;
-            if (frameRates.Length > 0)
-            {
-                chip.FrequencyDefaults = frameRates.Select(rate => new AddFrequencyModel { FixedValue = rate }).ToList();
-                chip.InitParam(TransferState.Normal);
-            }
-            return chip;
+            return NewChip<Chip_CFD335B_ND>(ChipCode, frameRates);
         }
 
         [Fact]

@@ -27,18 +27,13 @@ namespace Tests
 {
     /// <summary>
     /// 002 CFD635_ND, both versions (2.x and 3.1), through the host's path: each plug-in made by
-    /// ChipFactoryHelper over the program's card, no chip page (IsSending), the simulated card as
-    /// the Accessor.
+    /// ChipFactoryHelper over the program's card.
     /// </summary>
     [Collection("ReceiverCardInstance")]
-    public class ChipCFD635NDTests : IDisposable
+    public class ChipCFD635NDTests : ChipHostTestBase
     {
         private const int ChipCode = 102;
         private const int ChipCode31 = 103;
-
-        private readonly ReceiverCard _savedCard = CommonConstValue.Instance.ReceiverCardInstance;
-        private readonly SimulatedReceiverCard _simulated = new SimulatedReceiverCard();
-        private readonly ReceiverCard _card = NewCard();
 
         static ChipCFD635NDTests()
         {
@@ -46,19 +41,8 @@ namespace Tests
             ChipFactoryHelper.RegisterChip(ChipCode31, 0, typeof(Chip31));
         }
 
-        public ChipCFD635NDTests()
+        public ChipCFD635NDTests() : base(NewCard())
         {
-            SendScanBoardParameters.Instance.Accessor = _simulated;
-            CommonConstValue.Instance.IsSending = true;
-            CommonConstValue.Instance.ReceiverCardInstance = _card;
-        }
-
-        public void Dispose()
-        {
-            CommonConstValue.Instance.ReceiverCardInstance = _savedCard;
-            CommonConstValue.Instance.IsSending = false;
-            ConstValue.Instance.IsEditing = false;
-            SendScanBoardParameters.Instance.Accessor = null;
         }
 
         /// <summary>
@@ -74,26 +58,6 @@ namespace Tests
             card.ConstData.CapabilityParam.DclkUnitCycle = 10;
             card.ConstData.DecodeParamCBB.BlankTime = 100;
             return card;
-        }
-
-        /// <summary>
-        /// The plug-in of a version as the host makes it, with a capability for each frame rate.
-        /// </summary>
-        private T NewChip<T>(int code, params float[] frameRates) where T : ChipAbstract<Chip_CFD635_ND_Capability>
-        {
-            ChipFactoryHelper.CreateUserControl(code.ToString(), "0", TransferState.Normal, out _, false);
-            var chip = (T)_card.Chip;
-            if (frameRates.Length > 0)
-            {
-                chip.FrequencyDefaults = frameRates.Select(rate => new AddFrequencyModel { FixedValue = rate, RangeValueMax = rate }).ToList();
-                chip.InitParam(TransferState.Normal);
-            }
-            return chip;
-        }
-
-        private byte[] Read(uint address, int length)
-        {
-            return _simulated.ReadData(new PackageRequestV3 { ScanboardAddr = address, Length = length }, true).Data;
         }
 
         [Fact]

@@ -27,39 +27,29 @@ namespace Tests
 {
     /// <summary>
     /// 003 CFD656A through the host's path: the plug-in made by ChipFactoryHelper over the
-    /// program's card, no chip page (IsSending), the simulated card as the Accessor.
+    /// program's card.
     /// </summary>
     [Collection("ReceiverCardInstance")]
-    public class ChipCFD656ATests : IDisposable
+    public class ChipCFD656ATests : ChipHostTestBase
     {
         private const int ChipCode = 104;
         private const int FrameBlock = 8192;
-
-        private readonly ReceiverCard _savedCard = CommonConstValue.Instance.ReceiverCardInstance;
-        private readonly SimulatedReceiverCard _simulated = new SimulatedReceiverCard();
-        private readonly ReceiverCard _card = NewCard();
 
         static ChipCFD656ATests()
         {
             ChipFactoryHelper.RegisterChip(ChipCode, 0, typeof(Chip_CFD656A));
         }
 
-        public ChipCFD656ATests()
+        public ChipCFD656ATests() : base(NewCard())
         {
-            SendScanBoardParameters.Instance.Accessor = _simulated;
-            CommonConstValue.Instance.IsSending = true;
-            CommonConstValue.Instance.ReceiverCardInstance = _card;
             // The host's length of a 2.1 frame-rate block (this chip's 8 KB).
             ConstValue.Instance.OneFrequencyDataLenghtOfV2_1 = FrameBlock;
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            CommonConstValue.Instance.ReceiverCardInstance = _savedCard;
-            CommonConstValue.Instance.IsSending = false;
-            ConstValue.Instance.IsEditing = false;
+            base.Dispose();
             ConstValue.Instance.OneFrequencyDataLenghtOfV2_1 = 0;
-            SendScanBoardParameters.Instance.Accessor = null;
         }
 
         /// <summary>
@@ -89,19 +79,7 @@ namespace Tests
 
         private Chip_CFD656A NewChip(params float[] frameRates)
         {
-            ChipFactoryHelper.CreateUserControl(ChipCode.ToString(), "0", TransferState.Normal, out _, false);
-            var chip = (Chip_CFD656A)_card.Chip;
-            if (frameRates.Length > 0)
-            {
-                chip.FrequencyDefaults = frameRates.Select(rate => new AddFrequencyModel { FixedValue = rate }).ToList();
-                chip.InitParam(TransferState.Normal);
-            }
-            return chip;
-        }
-
-        private byte[] Read(uint address, int length)
-        {
-            return _simulated.ReadData(new PackageRequestV3 { ScanboardAddr = address, Length = length }, true).Data;
+            return NewChip<Chip_CFD656A>(ChipCode, frameRates);
         }
 
         [Fact]
