@@ -1,7 +1,5 @@
 using ChipCommon.Attributes;
-using ChipCommon.ConstTable;
 using ChipCommon.Enums;
-using ChipCommon.Events;
 using ChipCommon.Helper;
 using ChipCommon.Interfaces;
 using GalaSoft.MvvmLight;
@@ -15,18 +13,17 @@ using System.Linq;
 using System.Windows;
 using ChipCommon.Helper;
 using ChipCommon.Model;
+using Common.Public.Models;
 using Common.Log;
 using Nova.DMLayer.Object;
 using Nova.PDLayer.Plugins.ChipCommon;
 using Chip_CFD335B_ND_Pro.SupportFrequency2_1;
-using Nova.SampleFrameWork.UI.Wpf.Models;
 using Nova.PDLayer.Plugins.ChipCommon.Helper;
 using System.Collections.ObjectModel;
 using Nova.DMLayer.Common;
 using Nova.SampleFrameWork.UI.Wpf.Controls;
 using Common.Controls;
 using Common.Public.Enums;
-using Command.Enums;
 
 namespace Chip_CFD335B_ND_Pro.SupportFrequency
 {
@@ -423,6 +420,9 @@ namespace Chip_CFD335B_ND_Pro.SupportFrequency
         /// </summary>
         public override void SetControlStatus()
         {
+            // The page's controls are left alone while sending (no page is shown then).
+            if (CommonConstValue.Instance.IsSending)
+                return;
             this.SetControlRed();
             this.UpdateLowGrayOptimeStatus();
             this.UpdateGrayEnhanceStatus();
@@ -620,7 +620,7 @@ namespace Chip_CFD335B_ND_Pro.SupportFrequency
             }
             if (this._receiverCard == null)
                 return;
-            this._receiverCard.ConstData.CapabilityParam.SubFields = (uint)this._partNumPerRef;
+            this._receiverCard.ConstData.CapabilityParam.SubFields = this._partNumPerRef;
             this._receiverCard.WriteReceiverRegister(RGBType.All, 0, 13, 12, (uint)reg);
         }
         /// <summary>

@@ -34,12 +34,17 @@ namespace Controls.MessageBox
         }
 
         /// <summary>
-        /// Asks a question with the given buttons; true for Yes or OK.
+        /// Asks the user (title, text and the buttons given); true for OK or Yes.
         /// </summary>
+        public static bool? Show(string title, string text, MessageBoxButton button)
+        {
+            var result = System.Windows.MessageBox.Show(text, title, button, MessageBoxImage.Question);
+            return result == MessageBoxResult.OK || result == MessageBoxResult.Yes;
+        }
+
         public static bool Show(string text, MessageBoxButton button)
         {
-            var result = System.Windows.MessageBox.Show(text, string.Empty, button, MessageBoxImage.Question);
-            return result == MessageBoxResult.Yes || result == MessageBoxResult.OK;
+            return Show(string.Empty, text, button) == true;
         }
 
         public static void ShowError(string text)
