@@ -70,7 +70,7 @@ namespace Chip_MBI5756_ND_Pro.SmartSettings
             Chip_MBI5756_ND_Caculator calc = new Chip_MBI5756_ND_Caculator();
             // During first configuration the last argument is always true and the frequency is
             // 20Hz. A later recalculation reads that flag from DriverDclkMode instead.
-            calc.UpdateCapability(receiverCard, INIT_VSFREQ, false, true);
+            calc.UpdateCapability<ModuleChipType>(receiverCard, INIT_VSFREQ, false, true);
 
             // The address extension is written after UpdateCapability, so it replaces any value
             // that call set.
@@ -132,7 +132,7 @@ namespace Chip_MBI5756_ND_Pro.SmartSettings
 
             // The flag is true only when DriverDclkMode is 0.
             bool f = receiverCard.Scanboard02Info.DriverDclkMode == 0; //是否是降频
-            calc.UpdateCapability(receiverCard, vsFreq, false, f);
+            calc.UpdateCapability<ModuleChipType>(receiverCard, vsFreq, false, f);
 
             byte num = (byte)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
             int num2 = num - 1;
@@ -174,7 +174,7 @@ namespace Chip_MBI5756_ND_Pro.SmartSettings
                 return;
             }
             // Every module is forced to 1/64 scanning regardless of its earlier type.
-            receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos.ToList().ForEach(module => module.ScanType = ModuleScanType.Scan1_64);
+            receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos.ToList().ForEach(module => module.ScanType = (byte)ModuleScanType.Scan1_64);
             // The cabinet-level scan type copies the first module's value, so the two stay in
             // step.
             receiverCard.ConstData.CabinetConstructionInfo.ModuleScanType = (int)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;

@@ -88,7 +88,7 @@ namespace Chip_MBI5756_ND_Pro.SupportFrequency2_1
         {
             try
             {
-                if (!ConstValue.Instance.IsEditing && CardParam != null && SelectIndex < CardParam.Count)
+                if (!Common.Params.ConstValue.Instance.IsEditing && CardParam != null && SelectIndex < CardParam.Count)
                 {
                     var currentParam = CardParam[SelectIndex];
                     switch (paramEnum)

@@ -4,10 +4,10 @@ using ChipCommon.Helper;
 using ChipCommon.Interfaces;
 using ChipCommon.Model;
 using Common.Controls;
-using Common.Controls.EditBoxs;
 using Common.Log;
 using Common.Params;
 using Common.Public.Enums;
+using Common.Public.Models;
 using GalaSoft.MvvmLight;
 using Nova.DMLayer.Common;
 using Nova.DMLayer.Object;
@@ -35,17 +35,17 @@ namespace Chip_MBI5756_ND_Pro.SupportFrequency2_1
         private readonly ReceiverCardConstData _receiverConstData;
 
         // 基础字段
-        private ChipCommon.Model.KeyAndValue _dclkClock;
+        private KeyAndValue _dclkClock;
         private string _gclkFreq;
         private float dllNum;
 
         // 新增的字段
-        private ObservableCollection<ChipCommon.Model.KeyAndValue> coefficientM_ItemSourse;
-        private ChipCommon.Model.KeyAndValue coefficientM;
+        private ObservableCollection<KeyAndValue> coefficientM_ItemSourse;
+        private KeyAndValue coefficientM;
         private ObservableCollection<int> g_ItemSourse;
         private int g;
-        private ObservableCollection<ChipCommon.Model.KeyAndValue> doubleRefresh_ItemSourse;
-        private ChipCommon.Model.KeyAndValue doubleRefresh;
+        private ObservableCollection<KeyAndValue> doubleRefresh_ItemSourse;
+        private KeyAndValue doubleRefresh;
         private ObservableCollection<int> grayDepth_ItemSourse;
         private int grayDepth;
         private bool grayScaleEnhanceMode;
@@ -144,22 +144,22 @@ namespace Chip_MBI5756_ND_Pro.SupportFrequency2_1
 
         private void InitDoubleRefresh()
         {
-            DoubleRefresh_ItemSourse = new ObservableCollection<ChipCommon.Model.KeyAndValue>
+            DoubleRefresh_ItemSourse = new ObservableCollection<KeyAndValue>
             {
-                new ChipCommon.Model.KeyAndValue() { Key = 0, Value = 0, DispalyName = "1x" },
-                new ChipCommon.Model.KeyAndValue() { Key = 1, Value = 1, DispalyName = "2x" },
+                new KeyAndValue() { Key = 0, Value = 0, DispalyName = "1x" },
+                new KeyAndValue() { Key = 1, Value = 1, DispalyName = "2x" },
             };
         }
 
         private void InitCoefficientM_ItemSourse()
         {
-            CoefficientM_ItemSourse = new ObservableCollection<ChipCommon.Model.KeyAndValue>
+            CoefficientM_ItemSourse = new ObservableCollection<KeyAndValue>
             {
-                new ChipCommon.Model.KeyAndValue() { Key = 0, Value = 12, DispalyName = "12" },
-                new ChipCommon.Model.KeyAndValue() { Key = 1, Value = 14, DispalyName = "14" },
-                new ChipCommon.Model.KeyAndValue() { Key = 2, Value = 16, DispalyName = "16" },
-                new ChipCommon.Model.KeyAndValue() { Key = 3, Value = 18, DispalyName = "18" },
-                new ChipCommon.Model.KeyAndValue() { Key = 4, Value = 20, DispalyName = "20" }
+                new KeyAndValue() { Key = 0, Value = 12, DispalyName = "12" },
+                new KeyAndValue() { Key = 1, Value = 14, DispalyName = "14" },
+                new KeyAndValue() { Key = 2, Value = 16, DispalyName = "16" },
+                new KeyAndValue() { Key = 3, Value = 18, DispalyName = "18" },
+                new KeyAndValue() { Key = 4, Value = 20, DispalyName = "20" }
             };
         }
 
@@ -189,7 +189,7 @@ namespace Chip_MBI5756_ND_Pro.SupportFrequency2_1
                 minRateDclkNum = 8;
             }
 
-            var rateList = new List<ChipCommon.Model.KeyAndValue>();
+            var rateList = new List<KeyAndValue>();
             var existingRates = new List<string>();
 
             // Counts run from highest to lowest, so the list goes from slowest clock to fastest.
@@ -201,14 +201,14 @@ namespace Chip_MBI5756_ND_Pro.SupportFrequency2_1
                 var rateString = rate.ToString("f2");
                 if (!existingRates.Contains(rateString))
                 {
-                    rateList.Add(new ChipCommon.Model.KeyAndValue { Key = i, Value = rateString, DispalyName = rateString + " MHz" });
+                    rateList.Add(new KeyAndValue { Key = i, Value = rateString, DispalyName = rateString + " MHz" });
                     existingRates.Add(rateString);
                 }
             }
-            DclkClock_ItemSourse = new ObservableCollection<ChipCommon.Model.KeyAndValue>(rateList);
+            DclkClock_ItemSourse = new ObservableCollection<KeyAndValue>(rateList);
         }
         #region 属性定义
-        public override ChipCommon.Model.KeyAndValue DclkClock
+        public override KeyAndValue DclkClock
         {
             get { return _dclkClock; }
             set
@@ -275,7 +275,7 @@ namespace Chip_MBI5756_ND_Pro.SupportFrequency2_1
             return (Convert.ToSingle(DclkClock?.Value) * Convert.ToSingle(CoefficientM?.Value));
         }
 
-        public ObservableCollection<ChipCommon.Model.KeyAndValue> CoefficientM_ItemSourse
+        public ObservableCollection<KeyAndValue> CoefficientM_ItemSourse
         {
             get { return coefficientM_ItemSourse; }
             set
@@ -285,7 +285,7 @@ namespace Chip_MBI5756_ND_Pro.SupportFrequency2_1
             }
         }
 
-        public ChipCommon.Model.KeyAndValue CoefficientM
+        public KeyAndValue CoefficientM
         {
             get { return coefficientM; }
             set
@@ -323,7 +323,7 @@ namespace Chip_MBI5756_ND_Pro.SupportFrequency2_1
             }
         }
 
-        public ObservableCollection<ChipCommon.Model.KeyAndValue> DoubleRefresh_ItemSourse
+        public ObservableCollection<KeyAndValue> DoubleRefresh_ItemSourse
         {
             get { return doubleRefresh_ItemSourse; }
             set
@@ -333,7 +333,7 @@ namespace Chip_MBI5756_ND_Pro.SupportFrequency2_1
             }
         }
 
-        public ChipCommon.Model.KeyAndValue DoubleRefresh
+        public KeyAndValue DoubleRefresh
         {
             get { return doubleRefresh; }
             set
@@ -520,7 +520,8 @@ namespace Chip_MBI5756_ND_Pro.SupportFrequency2_1
                 grayDepth = registerGrayDepth;
             }
 
-            UpdateGrayDepthControlReadOnly(enhanced);
+            // The host's page controls (WPF) are left alone while sending, as in SetControlStatus.
+            if (!CommonConstValue.Instance.IsSending) UpdateGrayDepthControlReadOnly(enhanced);
             RaisePropertyChanged(() => GrayDepth);
         }
 
@@ -835,7 +836,8 @@ namespace Chip_MBI5756_ND_Pro.SupportFrequency2_1
             }
 
             UpdateCapabilityParamGrayDepth();
-            UpdateGrayDepthControlReadOnly(enhanced);
+            // The host's page controls (WPF) are left alone while sending, as in SetControlStatus.
+            if (!CommonConstValue.Instance.IsSending) UpdateGrayDepthControlReadOnly(enhanced);
             RaisePropertyChanged("GrayDepth");
         }
         #endregion
@@ -895,7 +897,7 @@ namespace Chip_MBI5756_ND_Pro.SupportFrequency2_1
 
             // Must run after the calculation. When not sending, SetControlEnable later overwrites
             // the maximum set here with RefNumPerVs.
-            UpdataRefMax();
+            if (!CommonConstValue.Instance.IsSending) UpdataRefMax();
             SetControlStatus();
         }
 

@@ -253,10 +253,12 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Abstracts
         }
 
         /// <summary>
-        /// The state of the page's parameter controls: enabled, status and the red marks.
+        /// The state of the page's parameter controls: enabled, status and the red marks (none while
+        /// sending: no page then).
         /// </summary>
         public void SetParamStatus()
         {
+            if (CommonConstValue.Instance.IsSending) return;
             SetControlEnable();
             SetControlStatus();
             SetControlRed();
