@@ -7,7 +7,6 @@ using Common.Params;
 using Nova.SILayer.HardwareWrapper;
 using Nova.DMLayer.Object;
 using Nova.DMLayer.Object.ScanBoard;
-using Nova.DMLayer.Common.Data;
 
 using Nova.PDLayer.Plugins.ChipCommon.Abstracts;
 using Nova.PDLayer.Plugins.ChipCommon.Helper;
@@ -16,11 +15,11 @@ using ChipCommon.Attributes;
 using ChipCommon.Enums;
 using ChipCommon.Interfaces;
 using ChipCommon.Model;
-using ChipCommon.Handler;
 using ChipCommon.Helper;
 using ChipCommon.Factory;
 
 using ScanBoardAccessor;
+using FourthGenProtocolLib;
 
 using Nova.DMLayer.Object.Cabinet;
 
@@ -114,7 +113,7 @@ namespace Chip_SM16719_Pro.SupportFrequency
             // card's BlankOptPreSet.
             if (card != null)
             {
-                Blackfield = card.ConstData.CapabilityParam.BlankOptPreSet;
+                Blackfield = (int)card.ConstData.CapabilityParam.BlankOptPreSet;
             }
         }
 
@@ -269,9 +268,9 @@ namespace Chip_SM16719_Pro.SupportFrequency
                 Array.Copy(head_bak, 0, data, 0, head_bak.Length >= 8 ? 8 : head_bak.Length);
                 Array.Copy(data, 0, senddata, 0, data.Length >= 512 * 2 ? 512 * 2 : data.Length);
                 Array.Copy(register, 0, senddata, 512 * 2, register.Length >= 512 * 2 ? 512 * 2 : register.Length);
-                if (typeof(TSource) == typeof(PackageRequest))
+                if (typeof(TSource) == typeof(PackageRequestV4))
                 {
-                    list.Add((TSource)(object)GetPackage<PackageRequest>(new PackageRequest() { TagAddr = 169, DataFour = senddata, Offset = (int)currentAddress, SleepTime = delayTime }));
+                    list.Add((TSource)(object)GetPackage<PackageRequestV4>(new PackageRequestV4() { TagAddr = 169, DataFour = senddata, Offset = (int)currentAddress, SleepTime = delayTime }));
                 }
                 else
                 {
@@ -282,10 +281,10 @@ namespace Chip_SM16719_Pro.SupportFrequency
             List<TSource> temp = ImageEngineHelper.GetColorGamutPackageList<TSource>(imageEngineData);
             // The two trailing packages and the colour gamut packages always follow the per-rate
             // packages, whatever the number of rates.
-            if (typeof(TSource) == typeof(PackageRequest))
+            if (typeof(TSource) == typeof(PackageRequestV4))
             {
-                list.Add((TSource)(object)GetPackage<PackageRequest>(new PackageRequest() { TagAddr = 160, DataFour = new byte[1] { 5 }, Offset = 130 }));
-                list.Add((TSource)(object)GetPackage<PackageRequest>(new PackageRequest() { TagAddr = 163, DataFour = new byte[1], Offset = -1, Timeout = 2000, AfterTimeout = 100 }));
+                list.Add((TSource)(object)GetPackage<PackageRequestV4>(new PackageRequestV4() { TagAddr = 160, DataFour = new byte[1] { 5 }, Offset = 130 }));
+                list.Add((TSource)(object)GetPackage<PackageRequestV4>(new PackageRequestV4() { TagAddr = 163, DataFour = new byte[1], Offset = -1, Timeout = 2000, AfterTimeout = 100 }));
                 if (temp?.Count > 0)
                 {
                     list.AddRange(temp);

@@ -10,8 +10,10 @@ using ChipCommon.Interfaces;
 using ChipCommon.Model;
 using Chip_SM16719_Pro.SupportFrequency2_1;
 using Common.Log;
+using Common.Public.Models;
 using Nova.DMLayer.Common;
 using Nova.DMLayer.Object;
+using Nova.DMLayer.Object.ScanBoard;
 using Nova.PDLayer.Plugins.ChipCommon.Abstracts;
 using Nova.PDLayer.Plugins.ChipCommon.Helper;
 using Nova.SampleFrameWork.UI.Wpf.Controls;
@@ -61,7 +63,12 @@ namespace Chip_SM16719_Pro.SupportFrequency
         public Chip_SM16719_Capability()
         {
             // These are shared settings, so creating this panel hides the blue and green columns
-            // for the whole application.
+            // for the whole application (the host's pages, WPF: none while sending).
+            if (!CommonConstValue.Instance.IsSending) HideBlueAndGreenColumns();
+        }
+
+        private static void HideBlueAndGreenColumns()
+        {
             CommonConstValue.Instance.IsShowBlueColunm = Visibility.Collapsed;
             CommonConstValue.Instance.IsShowGreenColunm = Visibility.Collapsed;
         }

@@ -20,7 +20,6 @@ namespace Chip_SM16719_Pro.ViewModel
 {
     using Nova.DMLayer.Object;
 
-    using BRARARIO.ControllerMode.Common.CommonData;
 
     public class UC_SM16719_ExtendViewModel : ViewModelBase, IUCPropertyNotify, IChipCurrentGain
     {

@@ -40,5 +40,16 @@ namespace Nova.DMLayer.Object
         /// The licence the program was started with; null until the licence loader sets it.
         /// </summary>
         public global::PDLayer.License.LicenseFile LicenseFile { get; set; }
+
+        // Kept boxed (null: shown), so the state loads where WPF does not.
+        private object _isShowBlueColunm;
+        private object _isShowGreenColunm;
+
+        /// <summary>
+        /// Whether the host's pages show the blue and green columns (a chip of one colour hides them).
+        /// </summary>
+        public System.Windows.Visibility IsShowBlueColunm { get { return (System.Windows.Visibility)(_isShowBlueColunm ?? System.Windows.Visibility.Visible); } set { _isShowBlueColunm = value; } }
+
+        public System.Windows.Visibility IsShowGreenColunm { get { return (System.Windows.Visibility)(_isShowGreenColunm ?? System.Windows.Visibility.Visible); } set { _isShowGreenColunm = value; } }
     }
 }
