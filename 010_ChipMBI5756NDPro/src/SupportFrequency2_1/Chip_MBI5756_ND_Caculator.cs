@@ -140,7 +140,7 @@ namespace Chip_MBI5756_ND_Pro.SupportFrequency2_1 {
             // G/M scales gclk cycles into DCLK units; e.g. sum 300 with G=4 and M=12 (register 0)
             // gives 100. M comes from RegToUIvalueForM, so it is 0 only when the register group is
             // missing.
-            double gclkUnitNumPerScan = (shadowTime + gradientTime + red4 + gclkNumPerScan + wTime) * G / M;
+            double gclkUnitNumPerScan = (double)(shadowTime + gradientTime + red4 + gclkNumPerScan + wTime) * G / M;
             return (int)Math.Ceiling(gclkUnitNumPerScan);
         }
 
