@@ -10,11 +10,13 @@ using ChipCommon.Interfaces;
 using Common.SmartSetting.CommonData;
 using Nova.DMLayer.Common;
 using Nova.DMLayer.Object;
+using Nova.DMLayer.Object.Cabinet;
 using Nova.DMLayer.Object.CabinetConstruction;
 using Nova.DMLayer.Object.RegValue;
 using Nova.DMLayer.Object.ScanBoard;
 using Nova.PDLayer.Plugins.ChipCommon.Abstracts;
 using Nova.SILayer.HardwareWrapper;
+using PDLayer.Bin;
 using ScanBoardAccessor;
 using StandIns;
 using ThirdGenProtocolLib;
@@ -37,6 +39,8 @@ namespace ChipHost
             SendScanBoardParameters.Instance.Accessor = simulatedCard;
             // The host shows no chip page here: the chips leave their page controls alone.
             CommonConstValue.Instance.IsSending = true;
+            // The length of a 2.1 frame-rate block on the card.
+            Common.Params.ConstValue.Instance.OneFrequencyDataLenghtOfV2_1 = 8192;
             var chipCode = 0;
             foreach (var file in Directory.GetFiles(AppContext.BaseDirectory, "Chip_*.dll"))
             {
@@ -99,6 +103,21 @@ namespace ChipHost
             Console.WriteLine($"  0x02 area on the card: {Hex(Read(simulatedCard, 0x02000000 + 425, 1))} at 425, {Hex(Read(simulatedCard, 0x02000000 + 493, 1))} at 493");
             Console.WriteLine($"  CBB area on the card (first 16 bytes): {Hex(Read(simulatedCard, 0x02000800, 16))}");
             Console.WriteLine($"  streams: display {info.SendDataDisplay?.Length}, bad point {info.SendDataBadPoint?.Length}, power on {info.SendDataPowerOn?.Length}, point detect {info.SendDataPointDtect?.Length} bytes; bad-point registers {card.ConstData.ChipRegisterBadPoint?.Length}, point-detect registers {card.ConstData.ChipRegisterPointDetect?.Length}");
+
+            // The frame-rate packages the host sends (ICommunication2); building them ends the send
+            // (IsSending off), and the host shows no chip page here.
+            var packages = ((ICommunication2)chip).GetPackages<Block>();
+            CommonConstValue.Instance.IsSending = true;
+            Console.WriteLine($"  packages: {packages.Count}, at {string.Join(", ", packages.Select(block => $"{block.RegisterAddr:X8} ({block.Data?.Length} bytes)"))}");
+            // The card's first frame-rate block read back (the first package, the rest of the block
+            // blank), for a plug-in that reads its own.
+            if (packages.Count > 0 && chip is IConvertChipReadDataFromScanBoard reader)
+            {
+                var block = new byte[Common.Params.ConstValue.Instance.OneFrequencyDataLenghtOfV2_1];
+                Array.Copy(packages[0].Data, block, Math.Min(block.Length, packages[0].Data.Length));
+                reader.AnalysisChipRelatedData(new CabinetConvertHelper.RecviverCardReadParam { ChipAutoAdjustRefreshData = block }, ref card);
+                Console.WriteLine($"  read back: frame rate {chip.FrequencyDefaults[0].FixedValue} Hz ({chip.FrequencyDefaults[0].FrequencyType}), calibration modes {card.MutiModeCalibrationInfo.PreciseGrayscaleCoefsList.Count}");
+            }
         }
 
         /// <summary>

@@ -53,10 +53,8 @@ namespace Chip_SM16719_Pro.SupportFrequency2_1
             _littleRefNumPerVs = (int)capability.RefNumPerVs - 1;
             capability.TotalGclkUintCountPerScan = (ushort)Math.Max(0, GetTotalGclkUnitNumPerScan(card, vsFreq));
             capability.TotalUnitCount = (uint)(capability.TotalGclkUintCountPerScan + GetLineOpUnitNumPerScan(card));
-            int gammaMax = GetGammaMax(card);
-            int grayDepth = Math.Min(MaxGrayDepth, (int)Math.Floor(Math.Log(gammaMax + 1, 2)));
             // The GCLKs a scan line takes in a refresh for the gray depth shown.
-            capability.GclkCountPerScan = (uint)((1 << grayDepth) / Math.Max(1, capability.RefNumPerVs));
+            capability.GclkCountPerScan = (uint)((1 << GrayDepthOf(GetGammaMax(card))) / Math.Max(1, capability.RefNumPerVs));
             capability.BrightEfficiency = GetBrightEfficiency(card, vsFreq);
             capability.GclkUnitCycle = capability.DclkUnitCycle;
             return true;
@@ -77,7 +75,12 @@ namespace Chip_SM16719_Pro.SupportFrequency2_1
         /// </summary>
         public int GetGrayDepth(ReceiverCard receiverCard)
         {
-            return Math.Min(MaxGrayDepth, (int)Math.Floor(Math.Log(receiverCard.ConstData.CapabilityParam.MaxGamma + 1.0, 2)));
+            return GrayDepthOf(receiverCard.ConstData.CapabilityParam.MaxGamma);
+        }
+
+        private static int GrayDepthOf(long maxGray)
+        {
+            return Math.Min(MaxGrayDepth, (int)Math.Floor(Math.Log(maxGray + 1.0, 2)));
         }
 
         /// <summary>
