@@ -38,6 +38,7 @@ namespace Tests
         private const int BlockLength = 8192;
 
         private readonly ReceiverCard _savedCard = CommonConstValue.Instance.ReceiverCardInstance;
+        private readonly int _savedBlockLength = ConstValue.Instance.OneFrequencyDataLenghtOfV2_1;
         private readonly SimulatedReceiverCard _simulated = new SimulatedReceiverCard();
         private readonly ReceiverCard _card = NewCard();
 
@@ -59,7 +60,7 @@ namespace Tests
             CommonConstValue.Instance.ReceiverCardInstance = _savedCard;
             CommonConstValue.Instance.IsSending = false;
             ConstValue.Instance.IsEditing = false;
-            ConstValue.Instance.OneFrequencyDataLenghtOfV2_1 = 0;
+            ConstValue.Instance.OneFrequencyDataLenghtOfV2_1 = _savedBlockLength;
             SendScanBoardParameters.Instance.Accessor = null;
         }
 
