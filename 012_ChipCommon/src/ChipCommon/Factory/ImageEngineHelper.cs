@@ -21,20 +21,24 @@ namespace ChipCommon.Factory
         }
 
         /// <summary>
-        /// The card's colour-management block (the one a card read gives back as its colour-gamut
-        /// data) from the first frequency's coefficients that have a colour gamut, as a Block;
-        /// none when no coefficient has one, or for other package types (no tag of that area is
-        /// known).
+        /// The colour-management block of the first coefficient set that holds one, as a package
+        /// to the card's colour-adjust area (a Block or a PackageRequestV3); none when no set holds
+        /// one, or for a package type addressed otherwise.
         /// </summary>
-        public static List<TSource> GetColorGamutPackageList<TSource>(List<PreciseGrayscaleCoef> list)
+        public static List<T> GetColorGamutPackageList<T>(List<Nova.DMLayer.Object.PreciseGrayscaleCoef> coefs)
         {
-            var packages = new List<TSource>();
-            var colorData = list?.FirstOrDefault(coef => coef != null && coef.IsHaveColorGamut && coef.ColorManageData?.Length > 0)?.ColorManageData;
-            if (colorData != null && typeof(TSource) == typeof(Block))
+            var list = new List<T>();
+            var data = coefs?.Find(coef => coef?.IsHaveColorGamut == true && coef.ColorManageData?.Length > 0)?.ColorManageData;
+            uint address = Nova.SILayer.CommunicationProtocol.ThirdGenerationAddressMappingScanBoard.ColorAdjustDataAddr;
+            if (data != null && typeof(T) == typeof(PDLayer.Bin.Block))
             {
-                packages.Add((TSource)(object)SendPackage.GetBlock(colorData, ThirdGenerationAddressMappingScanBoard.ColorAdjustDataAddr, 0, 0, 0));
+                list.Add((T)(object)ScanBoardAccessor.SendPackage.GetBlock(data, address, 0, 0, 0));
             }
-            return packages;
+            else if (data != null && typeof(T) == typeof(ThirdGenProtocolLib.PackageRequestV3))
+            {
+                list.Add((T)(object)new ThirdGenProtocolLib.PackageRequestV3 { ScanboardAddr = address, DataThree = data });
+            }
+            return list;
         }
     }
 }
