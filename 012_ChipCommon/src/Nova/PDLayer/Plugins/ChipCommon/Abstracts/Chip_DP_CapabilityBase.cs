@@ -112,14 +112,6 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Abstracts
         }
 
         /// <summary>
-        /// The DCLKs of the 125 MHz base clock, Key the unit cycle: 64 down to 4 (1.95 to 31.25 MHz).
-        /// </summary>
-        public override void InitDclkItemList()
-        {
-            DclkClock_ItemSourse = new ObservableCollection<KeyAndValue>(Enumerable.Range(4, 61).Reverse().Select(cycle => new KeyAndValue { Key = cycle, Value = (125f / cycle).ToString("f2"), DispalyName = $"{125f / cycle:f2} MHz" }));
-        }
-
-        /// <summary>
         /// The PLL choices (the DP chip fills them).
         /// </summary>
         public virtual void InitPLLMItemSourse()
