@@ -10,13 +10,10 @@ using Common.Params;
 using Common.Public.Enums;
 using Common.SmartSetting.CommonData;
 using Nova.DMLayer.Common;
-using Nova.DMLayer.Object;
 using Nova.DMLayer.Object.CabinetConstruction;
-using Nova.DMLayer.Object.RegValue;
 using Nova.DMLayer.Object.ScanBoard;
 using Nova.DMLayer.Object.XxController;
 using ScanBoardAccessor;
-using StandIns;
 using Xunit;
 
 namespace Tests
@@ -45,14 +42,9 @@ namespace Tests
         /// </summary>
         private static ReceiverCard NewCard()
         {
-            var card = new ReceiverCard();
-            card.ConstData.CabinetConstructionInfo.ModuleInfos = new[] { new ModuleInfo { DriverChipType = ChipCode, ScanType = 32, ScreenDriverType = ModuleScreenDriverType.Serial } };
-            card.ConstData.ChipRegisterGroups = Enumerable.Range(0, 16).Select(i => new RegValueGroup()).ToArray();
+            var card = SerialCard(ChipCode, 16, 320);
             card.ConstData.ChipRegisterGroups[4].Red = (1 << 6) | 3;
             card.ConstData.ChipRegisterGroups[0].Red = 1 << 12;
-            card.ConstData.CapabilityParam.DclkUnitCycle = 10;
-            card.ConstData.CapabilityParam.ShiftUnitCount = 320;
-            card.ConstData.DecodeParamCBB.BlankTime = 100;
             return card;
         }
 

@@ -1,24 +1,20 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Chip_CFD635_ND_Pro.ExtendProperties;
 using Chip_CFD635_ND_Pro.SupportFrequency;
 using ChipCommon.Enums;
 using ChipCommon.Factory;
-using ChipCommon.Interfaces;
 using ChipCommon.Model;
 using Common.Params;
 using Common.Public.Enums;
 using Common.SmartSetting.CommonData;
 using Nova.DMLayer.Common;
-using Nova.DMLayer.Object;
 using Nova.DMLayer.Object.CabinetConstruction;
 using Nova.DMLayer.Object.RegValue;
 using Nova.DMLayer.Object.ScanBoard;
 using Nova.DMLayer.Object.XxController;
 using Nova.PDLayer.Plugins.ChipCommon.Abstracts;
 using ScanBoardAccessor;
-using StandIns;
 using ThirdGenProtocolLib;
 using Xunit;
 using Chip31 = Chip_CFD635_ND_Pro.SupportFrequency3_1.Chip_CFD635_ND;
@@ -51,12 +47,8 @@ namespace Tests
         /// </summary>
         private static ReceiverCard NewCard()
         {
-            var card = new ReceiverCard();
-            card.ConstData.CabinetConstructionInfo.ModuleInfos = new[] { new ModuleInfo { DriverChipType = ChipCode, ScanType = 32, ScreenDriverType = ModuleScreenDriverType.Serial } };
-            card.ConstData.ChipRegisterGroups = Enumerable.Range(0, 32).Select(i => new RegValueGroup()).ToArray();
+            var card = SerialCard(ChipCode, 32, 0);
             card.ConstData.ChipRegisterGroups[2].Red = (1 << 6) | 3;
-            card.ConstData.CapabilityParam.DclkUnitCycle = 10;
-            card.ConstData.DecodeParamCBB.BlankTime = 100;
             return card;
         }
 

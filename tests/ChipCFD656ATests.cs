@@ -19,7 +19,6 @@ using Nova.DMLayer.Object.ScanBoard;
 using Nova.SILayer.CommunicationProtocol;
 using PDLayer.Bin;
 using ScanBoardAccessor;
-using StandIns;
 using ThirdGenProtocolLib;
 using Xunit;
 
@@ -44,12 +43,6 @@ namespace Tests
         {
             // The host's length of a 2.1 frame-rate block (this chip's 8 KB).
             ConstValue.Instance.OneFrequencyDataLenghtOfV2_1 = FrameBlock;
-        }
-
-        public override void Dispose()
-        {
-            base.Dispose();
-            ConstValue.Instance.OneFrequencyDataLenghtOfV2_1 = 0;
         }
 
         /// <summary>

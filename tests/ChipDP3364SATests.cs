@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Chip_DP3364SA_Pro.SupportFrequency;
@@ -10,65 +9,14 @@ using Common.Params;
 using Common.Public.Enums;
 using Common.SmartSetting.CommonData;
 using Nova.DMLayer.Common;
-using Nova.DMLayer.Object;
 using Nova.DMLayer.Object.ArrayOfDPChipsSetting;
-using Nova.DMLayer.Object.CabinetConstruction;
 using Nova.DMLayer.Object.RegValue;
 using Nova.DMLayer.Object.ScanBoard;
 using ScanBoardAccessor;
-using StandIns;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>
-    /// The host's path for a DP chip: the program's card and DP chip settings, no chip page shown
-    /// (IsSending), the simulated card as the Accessor.
-    /// </summary>
-    public abstract class DpChipHostTestsBase : IDisposable
-    {
-        private readonly ReceiverCard _savedCard = CommonConstValue.Instance.ReceiverCardInstance;
-        protected readonly SimulatedReceiverCard _simulated = new SimulatedReceiverCard();
-        protected readonly ReceiverCard _card;
-
-        protected DpChipHostTestsBase(int chipCode, DPChipsSetting setting)
-        {
-            _card = NewCard(chipCode);
-            SendScanBoardParameters.Instance.Accessor = _simulated;
-            CommonConstValue.Instance.IsSending = true;
-            CommonConstValue.Instance.ReceiverCardInstance = _card;
-            CommonConstValue.Instance.DPChipsSetting = setting;
-        }
-
-        public void Dispose()
-        {
-            CommonConstValue.Instance.ReceiverCardInstance = _savedCard;
-            CommonConstValue.Instance.DPChipsSetting = null;
-            CommonConstValue.Instance.IsSending = false;
-            ConstValue.Instance.IsEditing = false;
-            SendScanBoardParameters.Instance.Accessor = null;
-        }
-
-        /// <summary>
-        /// One serial 32-scan module over 32 register groups; PWM count 101 (register 2), shadow
-        /// steps 0 and 4 (register 3), two PWM frames (register 4); DCLK unit cycle 10
-        /// (12.5 MHz); blank 100; 320 shift units.
-        /// </summary>
-        internal static ReceiverCard NewCard(int chipCode)
-        {
-            var card = new ReceiverCard();
-            card.ConstData.CabinetConstructionInfo.ModuleInfos = new[] { new ModuleInfo { DriverChipType = chipCode, ScanType = 32, ScreenDriverType = ModuleScreenDriverType.Serial } };
-            card.ConstData.ChipRegisterGroups = Enumerable.Range(0, 32).Select(i => new RegValueGroup()).ToArray();
-            card.ConstData.ChipRegisterGroups[2].Red = 100;
-            card.ConstData.ChipRegisterGroups[3].Red = 4;
-            card.ConstData.ChipRegisterGroups[4].Red = 1;
-            card.ConstData.CapabilityParam.DclkUnitCycle = 10;
-            card.ConstData.CapabilityParam.ShiftUnitCount = 320;
-            card.ConstData.DecodeParamCBB.BlankTime = 100;
-            return card;
-        }
-    }
-
     /// <summary>
     /// 004 DP3364SA through the host's path: the plug-in made by ChipFactoryHelper.
     /// </summary>
@@ -89,14 +37,7 @@ namespace Tests
 
         private Chip_DP3364SA NewChip(params float[] frameRates)
         {
-            ChipFactoryHelper.CreateUserControl(ChipCode.ToString(), "0", TransferState.Normal, out _, false);
-            var chip = (Chip_DP3364SA)_card.Chip;
-            if (frameRates.Length > 0)
-            {
-                chip.FrequencyDefaults = frameRates.Select(rate => new AddFrequencyModel { FixedValue = rate }).ToList();
-                chip.InitParam(TransferState.Normal);
-            }
-            return chip;
+            return NewChip<Chip_DP3364SA>(ChipCode, frameRates);
         }
 
         [Fact]

@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
 using Chip_DP3365SCBB_Pro.ViewModel;
-using Nova.DMLayer.Object;
 using Nova.DMLayer.Object.ArrayOfDPChipsSetting;
 using Nova.DMLayer.Object.RegValue;
-using Nova.DMLayer.Object.ScanBoard;
 using Nova.PDLayer.Plugins.ChipCommon.Abstracts;
 using Xunit;
 
@@ -16,19 +14,10 @@ namespace Tests
     /// assembly, so they are reached by their type names.
     /// </summary>
     [Collection("ReceiverCardInstance")]
-    public class ChipDP3365SCBBTests : IDisposable
+    public class ChipDP3365SCBBTests : ChipHostTestBase
     {
-        private readonly ReceiverCard _savedCard = CommonConstValue.Instance.ReceiverCardInstance;
-        private readonly ReceiverCard _card = DpChipHostTestsBase.NewCard(0);
-
-        public ChipDP3365SCBBTests()
+        public ChipDP3365SCBBTests() : base(DpChipHostTestsBase.NewCard(0))
         {
-            CommonConstValue.Instance.ReceiverCardInstance = _card;
-        }
-
-        public void Dispose()
-        {
-            CommonConstValue.Instance.ReceiverCardInstance = _savedCard;
         }
 
         private static Type ChipType(string name)

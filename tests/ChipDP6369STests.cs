@@ -3,17 +3,13 @@ using System.Linq;
 using Chip_DP6369S_Pro.ViewModel;
 using ChipCommon.Enums;
 using ChipCommon.Factory;
-using ChipCommon.Model;
 using Common.Params;
 using Common.Public.Enums;
 using Common.SmartSetting.CommonData;
 using Nova.DMLayer.Common;
-using Nova.DMLayer.Object;
 using Nova.DMLayer.Object.ArrayOfDPChipsSetting;
 using Nova.DMLayer.Object.Cabinet;
-using Nova.DMLayer.Object.ScanBoard;
 using ScanBoardAccessor;
-using StandIns;
 using ThirdGenProtocolLib;
 using Xunit;
 using Chip21 = Chip_DP6369S_Pro.SupportFrequency.Chip_DP6369S;
@@ -41,18 +37,6 @@ namespace Tests
         public ChipDP6369STests()
             : base(ChipCode21, new DPChipsSetting { K_ROW_EDGE = 1, K_OPEN_DET = 0, K_PWMWIDTH = 2, K_DISSHD_STEP = 1, K_PWM_STEP = 1 })
         {
-        }
-
-        private TChip NewChip<TChip>(int chipCode, params float[] frameRates) where TChip : class
-        {
-            ChipFactoryHelper.CreateUserControl(chipCode.ToString(), "0", TransferState.Normal, out _, false);
-            dynamic chip = _card.Chip;
-            if (frameRates.Length > 0)
-            {
-                chip.FrequencyDefaults = frameRates.Select(rate => new AddFrequencyModel { FixedValue = rate }).ToList();
-                chip.InitParam(TransferState.Normal);
-            }
-            return (TChip)chip;
         }
 
         [Fact]
@@ -203,7 +187,7 @@ namespace Tests
 
             viewModel.RemoveBadPointBut.Execute(null);
             // Six register groups, 8 bytes each; the first clears the buffer (bit 7).
-            var sent = _simulated.ReadData(new PackageRequestV3 { ScanboardAddr = 0x37000400, Length = 1024 }, true).Data;
+            var sent = Read(0x37000400, 1024);
             Assert.Equal(48, sent.Length);
             Assert.Equal(new byte[] { 0x85, 0x00, 0x80, 0x00 }, sent.Take(4).ToArray());
 

@@ -5,7 +5,11 @@ using ChipCommon.Factory;
 using ChipCommon.Interfaces;
 using ChipCommon.Model;
 using Common.Params;
+using Nova.DMLayer.Common;
 using Nova.DMLayer.Object;
+using Nova.DMLayer.Object.ArrayOfDPChipsSetting;
+using Nova.DMLayer.Object.CabinetConstruction;
+using Nova.DMLayer.Object.RegValue;
 using Nova.DMLayer.Object.ScanBoard;
 using ScanBoardAccessor;
 using StandIns;
@@ -20,6 +24,7 @@ namespace Tests
     public abstract class ChipHostTestBase : IDisposable
     {
         private readonly ReceiverCard _savedCard = CommonConstValue.Instance.ReceiverCardInstance;
+        private readonly int _savedBlockLength = ConstValue.Instance.OneFrequencyDataLenghtOfV2_1;
         protected readonly SimulatedReceiverCard _simulated = new SimulatedReceiverCard();
         protected readonly ReceiverCard _card;
 
@@ -36,7 +41,24 @@ namespace Tests
             CommonConstValue.Instance.ReceiverCardInstance = _savedCard;
             CommonConstValue.Instance.IsSending = false;
             ConstValue.Instance.IsEditing = false;
+            ConstValue.Instance.OneFrequencyDataLenghtOfV2_1 = _savedBlockLength;
+            ConstFunctionList.Instance.IsSupportScanP615 = false;
             SendScanBoardParameters.Instance.Accessor = null;
+        }
+
+        /// <summary>
+        /// One serial 32-scan module of the chip over groupCount register groups; DCLK unit cycle
+        /// 10 (12.5 MHz); blank 100; the shift units given.
+        /// </summary>
+        protected static ReceiverCard SerialCard(int chipCode, int groupCount, uint shiftUnits)
+        {
+            var card = new ReceiverCard();
+            card.ConstData.CabinetConstructionInfo.ModuleInfos = new[] { new ModuleInfo { DriverChipType = chipCode, ScanType = 32, ScreenDriverType = ModuleScreenDriverType.Serial } };
+            card.ConstData.ChipRegisterGroups = Enumerable.Range(0, groupCount).Select(i => new RegValueGroup()).ToArray();
+            card.ConstData.CapabilityParam.DclkUnitCycle = 10;
+            card.ConstData.CapabilityParam.ShiftUnitCount = shiftUnits;
+            card.ConstData.DecodeParamCBB.BlankTime = 100;
+            return card;
         }
 
         /// <summary>
@@ -58,6 +80,38 @@ namespace Tests
         protected byte[] Read(uint address, int length)
         {
             return _simulated.ReadData(new PackageRequestV3 { ScanboardAddr = address, Length = length }, true).Data;
+        }
+    }
+
+    /// <summary>
+    /// The host's path for a DP chip: the base's, with the program's DP chip settings.
+    /// </summary>
+    public abstract class DpChipHostTestsBase : ChipHostTestBase
+    {
+        protected DpChipHostTestsBase(int chipCode, DPChipsSetting setting)
+            : base(NewCard(chipCode))
+        {
+            CommonConstValue.Instance.DPChipsSetting = setting;
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            CommonConstValue.Instance.DPChipsSetting = null;
+        }
+
+        /// <summary>
+        /// One serial 32-scan module over 32 register groups; PWM count 101 (register 2), shadow
+        /// steps 0 and 4 (register 3), two PWM frames (register 4); DCLK unit cycle 10
+        /// (12.5 MHz); blank 100; 320 shift units.
+        /// </summary>
+        internal static ReceiverCard NewCard(int chipCode)
+        {
+            var card = SerialCard(chipCode, 32, 320);
+            card.ConstData.ChipRegisterGroups[2].Red = 100;
+            card.ConstData.ChipRegisterGroups[3].Red = 4;
+            card.ConstData.ChipRegisterGroups[4].Red = 1;
+            return card;
         }
     }
 }

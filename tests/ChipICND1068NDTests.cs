@@ -1,23 +1,18 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Chip_ICND1068_ND_Pro.SupportFrequency;
 using Chip_ICND1068_ND_Pro.ViewModel;
 using ChipCommon.Enums;
 using ChipCommon.Factory;
-using ChipCommon.Interfaces;
 using ChipCommon.Model;
 using Common.Params;
 using Common.Public.Enums;
 using Common.SmartSetting.CommonData;
 using Nova.DMLayer.Common;
-using Nova.DMLayer.Object;
 using Nova.DMLayer.Object.CabinetConstruction;
-using Nova.DMLayer.Object.RegValue;
 using Nova.DMLayer.Object.ScanBoard;
 using Nova.DMLayer.Object.XxController;
 using ScanBoardAccessor;
-using StandIns;
 using ThirdGenProtocolLib;
 using Xunit;
 
@@ -28,33 +23,17 @@ namespace Tests
     /// program's card, with no chip page shown (IsSending), the simulated card as the Accessor.
     /// </summary>
     [Collection("ReceiverCardInstance")]
-    public class ChipICND1068NDTests : IDisposable
+    public class ChipICND1068NDTests : ChipHostTestBase
     {
         private const int ChipCode = 1068;
-
-        private readonly ReceiverCard _savedCard = CommonConstValue.Instance.ReceiverCardInstance;
-        private readonly SimulatedReceiverCard _simulated = new SimulatedReceiverCard();
-        private readonly ReceiverCard _card = NewCard();
 
         static ChipICND1068NDTests()
         {
             ChipFactoryHelper.RegisterChip(ChipCode, 0, typeof(Chip_ICND1068_ND));
         }
 
-        public ChipICND1068NDTests()
+        public ChipICND1068NDTests() : base(NewCard())
         {
-            SendScanBoardParameters.Instance.Accessor = _simulated;
-            CommonConstValue.Instance.IsSending = true;
-            CommonConstValue.Instance.ReceiverCardInstance = _card;
-        }
-
-        public void Dispose()
-        {
-            CommonConstValue.Instance.ReceiverCardInstance = _savedCard;
-            CommonConstValue.Instance.IsSending = false;
-            ConstValue.Instance.IsEditing = false;
-            ConstFunctionList.Instance.IsSupportScanP615 = false;
-            SendScanBoardParameters.Instance.Accessor = null;
         }
 
         /// <summary>
@@ -63,37 +42,17 @@ namespace Tests
         /// </summary>
         private static ReceiverCard NewCard()
         {
-            var card = new ReceiverCard();
-            card.ConstData.CabinetConstructionInfo.ModuleInfos = new[] { new ModuleInfo { DriverChipType = ChipCode, ScanType = 32, ScreenDriverType = ModuleScreenDriverType.Serial } };
-            card.ConstData.ChipRegisterGroups = Enumerable.Range(0, 32).Select(i => new RegValueGroup()).ToArray();
+            var card = SerialCard(ChipCode, 32, 768);
             card.ConstData.ChipRegisterGroups[2].Red = 2;
             card.ConstData.ChipRegisterGroups[3].Red = 4;
             card.ConstData.ChipRegisterGroups[4].Red = 1;
             card.ConstData.ChipRegisterGroups[5].Red = 64;
-            card.ConstData.CapabilityParam.DclkUnitCycle = 10;
-            card.ConstData.CapabilityParam.ShiftUnitCount = 768;
-            card.ConstData.DecodeParamCBB.BlankTime = 100;
             return card;
         }
 
-        /// <summary>
-        /// The plug-in as the host makes it, with a capability for each frame rate given.
-        /// </summary>
         private Chip_ICND1068_ND NewChip(params float[] frameRates)
         {
-            ChipFactoryHelper.CreateUserControl(ChipCode.ToString(), "0", TransferState.Normal, out _, false);
-            var chip = (Chip_ICND1068_ND)_card.Chip;
-            if (frameRates.Length > 0)
-            {
-                chip.FrequencyDefaults = frameRates.Select(rate => new AddFrequencyModel { FixedValue = rate }).ToList();
-                chip.InitParam(TransferState.Normal);
-            }
-            return chip;
-        }
-
-        private byte[] Read(uint address, int length)
-        {
-            return _simulated.ReadData(new PackageRequestV3 { ScanboardAddr = address, Length = length }, true).Data;
+            return NewChip<Chip_ICND1068_ND>(ChipCode, frameRates);
         }
 
         [Fact]

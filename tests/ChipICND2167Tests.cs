@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Chip_ICND2167_Pro.ExtendProperties;
@@ -11,13 +10,10 @@ using Common.Public.Enums;
 using Common.Public.Models;
 using Common.SmartSetting.CommonData;
 using Nova.DMLayer.Common;
-using Nova.DMLayer.Object;
 using Nova.DMLayer.Object.CabinetConstruction;
-using Nova.DMLayer.Object.RegValue;
 using Nova.DMLayer.Object.ScanBoard;
 using Nova.DMLayer.Object.XxController;
 using ScanBoardAccessor;
-using StandIns;
 using ThirdGenProtocolLib;
 using Xunit;
 
@@ -28,33 +24,17 @@ namespace Tests
     /// program's card, with no chip page shown (IsSending), the simulated card as the Accessor.
     /// </summary>
     [Collection("ReceiverCardInstance")]
-    public class ChipICND2167Tests : IDisposable
+    public class ChipICND2167Tests : ChipHostTestBase
     {
         private const int ChipCode = 121;
-
-        private readonly ReceiverCard _savedCard = CommonConstValue.Instance.ReceiverCardInstance;
-        private readonly SimulatedReceiverCard _simulated = new SimulatedReceiverCard();
-        private readonly ReceiverCard _card = NewCard();
 
         static ChipICND2167Tests()
         {
             ChipFactoryHelper.RegisterChip(ChipCode, 0, typeof(Chip_ICND2167));
         }
 
-        public ChipICND2167Tests()
+        public ChipICND2167Tests() : base(NewCard())
         {
-            SendScanBoardParameters.Instance.Accessor = _simulated;
-            CommonConstValue.Instance.IsSending = true;
-            CommonConstValue.Instance.ReceiverCardInstance = _card;
-        }
-
-        public void Dispose()
-        {
-            CommonConstValue.Instance.ReceiverCardInstance = _savedCard;
-            CommonConstValue.Instance.IsSending = false;
-            ConstValue.Instance.IsEditing = false;
-            ConstFunctionList.Instance.IsSupportScanP615 = false;
-            SendScanBoardParameters.Instance.Accessor = null;
         }
 
         /// <summary>
@@ -64,35 +44,18 @@ namespace Tests
         /// </summary>
         private static ReceiverCard NewCard()
         {
-            var card = new ReceiverCard();
-            card.ConstData.CabinetConstructionInfo.ModuleInfos = new[] { new ModuleInfo { DriverChipType = ChipCode, ScanType = 32, ScreenDriverType = ModuleScreenDriverType.Serial } };
-            card.ConstData.ChipRegisterGroups = Enumerable.Range(0, 60).Select(i => new RegValueGroup()).ToArray();
+            var card = SerialCard(ChipCode, 60, 320);
             card.ConstData.ChipRegisterGroups[1].VRed = 128;
             card.ConstData.ChipRegisterGroups[2].Red = 4 << 2 | 2;
             card.ConstData.ChipRegisterGroups[4].Red = 128;
             card.ConstData.CapabilityParam.GclkFreqP = 4;
             card.ConstData.CapabilityParam.GclkFreqM = 2;
-            card.ConstData.CapabilityParam.DclkUnitCycle = 10;
-            card.ConstData.CapabilityParam.ShiftUnitCount = 320;
-            card.ConstData.DecodeParamCBB.BlankTime = 100;
             return card;
         }
 
         private Chip_ICND2167 NewChip(params float[] frameRates)
         {
-            ChipFactoryHelper.CreateUserControl(ChipCode.ToString(), "0", TransferState.Normal, out _, false);
-            var chip = (Chip_ICND2167)_card.Chip;
-            if (frameRates.Length > 0)
-            {
-                chip.FrequencyDefaults = frameRates.Select(rate => new AddFrequencyModel { FixedValue = rate }).ToList();
-                chip.InitParam(TransferState.Normal);
-            }
-            return chip;
-        }
-
-        private byte[] Read(uint address, int length)
-        {
-            return _simulated.ReadData(new PackageRequestV3 { ScanboardAddr = address, Length = length }, true).Data;
+            return NewChip<Chip_ICND2167>(ChipCode, frameRates);
         }
 
         [Fact]

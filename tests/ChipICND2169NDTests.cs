@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Chip_ICND2169_ND_Pro.SupportFrequency;
@@ -10,13 +9,10 @@ using Common.Params;
 using Common.Public.Enums;
 using Common.SmartSetting.CommonData;
 using Nova.DMLayer.Common;
-using Nova.DMLayer.Object;
 using Nova.DMLayer.Object.CabinetConstruction;
-using Nova.DMLayer.Object.RegValue;
 using Nova.DMLayer.Object.ScanBoard;
 using Nova.DMLayer.Object.XxController;
 using ScanBoardAccessor;
-using StandIns;
 using ThirdGenProtocolLib;
 using Xunit;
 
@@ -27,33 +23,17 @@ namespace Tests
     /// program's card, with no chip page shown (IsSending), the simulated card as the Accessor.
     /// </summary>
     [Collection("ReceiverCardInstance")]
-    public class ChipICND2169NDTests : IDisposable
+    public class ChipICND2169NDTests : ChipHostTestBase
     {
         private const int ChipCode = 122;
-
-        private readonly ReceiverCard _savedCard = CommonConstValue.Instance.ReceiverCardInstance;
-        private readonly SimulatedReceiverCard _simulated = new SimulatedReceiverCard();
-        private readonly ReceiverCard _card = NewCard(40);
 
         static ChipICND2169NDTests()
         {
             ChipFactoryHelper.RegisterChip(ChipCode, 0, typeof(Chip_ICND2169_ND));
         }
 
-        public ChipICND2169NDTests()
+        public ChipICND2169NDTests() : base(NewCard(40))
         {
-            SendScanBoardParameters.Instance.Accessor = _simulated;
-            CommonConstValue.Instance.IsSending = true;
-            CommonConstValue.Instance.ReceiverCardInstance = _card;
-        }
-
-        public void Dispose()
-        {
-            CommonConstValue.Instance.ReceiverCardInstance = _savedCard;
-            CommonConstValue.Instance.IsSending = false;
-            ConstValue.Instance.IsEditing = false;
-            ConstFunctionList.Instance.IsSupportScanP615 = false;
-            SendScanBoardParameters.Instance.Accessor = null;
         }
 
         /// <summary>
@@ -62,34 +42,17 @@ namespace Tests
         /// </summary>
         private static ReceiverCard NewCard(int groupCount)
         {
-            var card = new ReceiverCard();
-            card.ConstData.CabinetConstructionInfo.ModuleInfos = new[] { new ModuleInfo { DriverChipType = ChipCode, ScanType = 32, ScreenDriverType = ModuleScreenDriverType.Serial } };
-            card.ConstData.ChipRegisterGroups = Enumerable.Range(0, groupCount).Select(i => new RegValueGroup()).ToArray();
+            var card = SerialCard(ChipCode, groupCount, 320);
             card.ConstData.ChipRegisterGroups[2].Red = 2;
             card.ConstData.ChipRegisterGroups[3].Red = 4;
             card.ConstData.ChipRegisterGroups[4].Red = 1;
             card.ConstData.ChipRegisterGroups[5].VRed = 2;
-            card.ConstData.CapabilityParam.DclkUnitCycle = 10;
-            card.ConstData.CapabilityParam.ShiftUnitCount = 320;
-            card.ConstData.DecodeParamCBB.BlankTime = 100;
             return card;
         }
 
         private Chip_ICND2169_ND NewChip(params float[] frameRates)
         {
-            ChipFactoryHelper.CreateUserControl(ChipCode.ToString(), "0", TransferState.Normal, out _, false);
-            var chip = (Chip_ICND2169_ND)_card.Chip;
-            if (frameRates.Length > 0)
-            {
-                chip.FrequencyDefaults = frameRates.Select(rate => new AddFrequencyModel { FixedValue = rate }).ToList();
-                chip.InitParam(TransferState.Normal);
-            }
-            return chip;
-        }
-
-        private byte[] Read(uint address, int length)
-        {
-            return _simulated.ReadData(new PackageRequestV3 { ScanboardAddr = address, Length = length }, true).Data;
+            return NewChip<Chip_ICND2169_ND>(ChipCode, frameRates);
         }
 
         [Fact]

@@ -1,21 +1,16 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Chip_MBI5756_ND_Pro.ViewModel;
 using ChipCommon.Enums;
 using ChipCommon.Factory;
-using ChipCommon.Interfaces;
 using ChipCommon.Model;
 using Common.Params;
 using Common.Public.Enums;
 using Common.SmartSetting.CommonData;
 using Nova.DMLayer.Common;
-using Nova.DMLayer.Object;
 using Nova.DMLayer.Object.CabinetConstruction;
-using Nova.DMLayer.Object.RegValue;
 using Nova.DMLayer.Object.ScanBoard;
 using ScanBoardAccessor;
-using StandIns;
 using ThirdGenProtocolLib;
 using Xunit;
 using Chip2_1 = Chip_MBI5756_ND_Pro.SupportFrequency2_1.Chip_MBI5756_ND;
@@ -29,14 +24,10 @@ namespace Tests
     /// card as the Accessor.
     /// </summary>
     [Collection("ReceiverCardInstance")]
-    public class ChipMBI5756NDTests : IDisposable
+    public class ChipMBI5756NDTests : ChipHostTestBase
     {
         private const int ChipCode2_1 = 131;
         private const int ChipCode3_0 = 132;
-
-        private readonly ReceiverCard _savedCard = CommonConstValue.Instance.ReceiverCardInstance;
-        private readonly SimulatedReceiverCard _simulated = new SimulatedReceiverCard();
-        private readonly ReceiverCard _card = NewCard();
 
         static ChipMBI5756NDTests()
         {
@@ -44,51 +35,12 @@ namespace Tests
             ChipFactoryHelper.RegisterChip(ChipCode3_0, 0, typeof(Chip3_0));
         }
 
-        public ChipMBI5756NDTests()
-        {
-            SendScanBoardParameters.Instance.Accessor = _simulated;
-            CommonConstValue.Instance.IsSending = true;
-            CommonConstValue.Instance.ReceiverCardInstance = _card;
-        }
-
-        public void Dispose()
-        {
-            CommonConstValue.Instance.ReceiverCardInstance = _savedCard;
-            CommonConstValue.Instance.IsSending = false;
-            ConstValue.Instance.IsEditing = false;
-            SendScanBoardParameters.Instance.Accessor = null;
-        }
-
         /// <summary>
         /// One serial 32-scan module over 32 register groups (M code 0: 12, G 1, gray depth 16);
         /// DCLK unit cycle 10 (12.5 MHz); blank 100; 960 shift units.
         /// </summary>
-        private static ReceiverCard NewCard()
+        public ChipMBI5756NDTests() : base(SerialCard(ChipCode2_1, 32, 960))
         {
-            var card = new ReceiverCard();
-            card.ConstData.CabinetConstructionInfo.ModuleInfos = new[] { new ModuleInfo { DriverChipType = ChipCode2_1, ScanType = 32, ScreenDriverType = ModuleScreenDriverType.Serial } };
-            card.ConstData.ChipRegisterGroups = Enumerable.Range(0, 32).Select(i => new RegValueGroup()).ToArray();
-            card.ConstData.CapabilityParam.DclkUnitCycle = 10;
-            card.ConstData.CapabilityParam.ShiftUnitCount = 960;
-            card.ConstData.DecodeParamCBB.BlankTime = 100;
-            return card;
-        }
-
-        private T NewChip<T>(int chipCode, params float[] frameRates) where T : class, IChipCommon
-        {
-            ChipFactoryHelper.CreateUserControl(chipCode.ToString(), "0", TransferState.Normal, out _, false);
-            var chip = (T)_card.Chip;
-            if (frameRates.Length > 0)
-            {
-                chip.FrequencyDefaults = frameRates.Select(rate => new AddFrequencyModel { FixedValue = rate }).ToList();
-                chip.InitParam(TransferState.Normal);
-            }
-            return chip;
-        }
-
-        private byte[] Read(uint address, int length)
-        {
-            return _simulated.ReadData(new PackageRequestV3 { ScanboardAddr = address, Length = length }, true).Data;
         }
 
         [Fact]

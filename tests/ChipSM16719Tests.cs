@@ -5,7 +5,6 @@ using Chip_SM16719_Pro.SupportFrequency;
 using Chip_SM16719_Pro.ViewModel;
 using ChipCommon.Enums;
 using ChipCommon.Factory;
-using ChipCommon.Interfaces;
 using ChipCommon.Model;
 using Common.Params;
 using Common.Public.Enums;
@@ -15,12 +14,10 @@ using Nova.DMLayer.Common;
 using Nova.DMLayer.Object;
 using Nova.DMLayer.Object.Cabinet;
 using Nova.DMLayer.Object.CabinetConstruction;
-using Nova.DMLayer.Object.RegValue;
 using Nova.DMLayer.Object.ScanBoard;
 using Nova.DMLayer.Object.XxController;
 using PDLayer.Bin;
 using ScanBoardAccessor;
-using StandIns;
 using ThirdGenProtocolLib;
 using Xunit;
 
@@ -32,68 +29,28 @@ namespace Tests
     /// host's 2.1 frame-rate block length (8192 bytes).
     /// </summary>
     [Collection("ReceiverCardInstance")]
-    public class ChipSM16719Tests : IDisposable
+    public class ChipSM16719Tests : ChipHostTestBase
     {
         private const int ChipCode = 133;
         private const int BlockLength = 8192;
-
-        private readonly ReceiverCard _savedCard = CommonConstValue.Instance.ReceiverCardInstance;
-        private readonly int _savedBlockLength = ConstValue.Instance.OneFrequencyDataLenghtOfV2_1;
-        private readonly SimulatedReceiverCard _simulated = new SimulatedReceiverCard();
-        private readonly ReceiverCard _card = NewCard();
 
         static ChipSM16719Tests()
         {
             ChipFactoryHelper.RegisterChip(ChipCode, 0, typeof(Chip_SM16719));
         }
 
-        public ChipSM16719Tests()
-        {
-            SendScanBoardParameters.Instance.Accessor = _simulated;
-            CommonConstValue.Instance.IsSending = true;
-            CommonConstValue.Instance.ReceiverCardInstance = _card;
-            ConstValue.Instance.OneFrequencyDataLenghtOfV2_1 = BlockLength;
-        }
-
-        public void Dispose()
-        {
-            CommonConstValue.Instance.ReceiverCardInstance = _savedCard;
-            CommonConstValue.Instance.IsSending = false;
-            ConstValue.Instance.IsEditing = false;
-            ConstValue.Instance.OneFrequencyDataLenghtOfV2_1 = _savedBlockLength;
-            SendScanBoardParameters.Instance.Accessor = null;
-        }
-
         /// <summary>
         /// One 32-scan module over 24 register groups (refresh multiple code 0: 16, P 1); DCLK unit
         /// cycle 10 (12.5 MHz); blank 100; 160 shift units (10 chips).
         /// </summary>
-        private static ReceiverCard NewCard()
+        public ChipSM16719Tests() : base(SerialCard(ChipCode, 24, 160))
         {
-            var card = new ReceiverCard();
-            card.ConstData.CabinetConstructionInfo.ModuleInfos = new[] { new ModuleInfo { DriverChipType = ChipCode, ScanType = 32, ScreenDriverType = ModuleScreenDriverType.Serial } };
-            card.ConstData.ChipRegisterGroups = Enumerable.Range(0, 24).Select(i => new RegValueGroup()).ToArray();
-            card.ConstData.CapabilityParam.DclkUnitCycle = 10;
-            card.ConstData.CapabilityParam.ShiftUnitCount = 160;
-            card.ConstData.DecodeParamCBB.BlankTime = 100;
-            return card;
+            ConstValue.Instance.OneFrequencyDataLenghtOfV2_1 = BlockLength;
         }
 
         private Chip_SM16719 NewChip(params float[] frameRates)
         {
-            ChipFactoryHelper.CreateUserControl(ChipCode.ToString(), "0", TransferState.Normal, out _, false);
-            var chip = (Chip_SM16719)_card.Chip;
-            if (frameRates.Length > 0)
-            {
-                chip.FrequencyDefaults = frameRates.Select(rate => new AddFrequencyModel { FixedValue = rate }).ToList();
-                chip.InitParam(TransferState.Normal);
-            }
-            return chip;
-        }
-
-        private byte[] Read(uint address, int length)
-        {
-            return _simulated.ReadData(new PackageRequestV3 { ScanboardAddr = address, Length = length }, true).Data;
+            return NewChip<Chip_SM16719>(ChipCode, frameRates);
         }
 
         [Fact]
