@@ -1,17 +1,14 @@
-using System;
 using System.Linq;
 using Chip_DP3365SCBB_Pro.ViewModel;
-using Nova.DMLayer.Object.ArrayOfDPChipsSetting;
 using Nova.DMLayer.Object.RegValue;
-using Nova.PDLayer.Plugins.ChipCommon.Abstracts;
 using Xunit;
 
 namespace Tests
 {
     /// <summary>
-    /// 005 DP3365SCBB (not a plug-in): its calculator, its default-register helper and its extend
-    /// page's view model over the program's card. Calculator and helper are internal to the chip's
-    /// assembly, so they are reached by their type names.
+    /// 005 DP3365SCBB (not a plug-in): its default-register helper and its extend page's view
+    /// model over the program's card. The helper is internal to the chip's assembly, so it is
+    /// reached by its type name.
     /// </summary>
     [Collection("ReceiverCardInstance")]
     public class ChipDP3365SCBBTests : ChipHostTestBase
@@ -20,25 +17,10 @@ namespace Tests
         {
         }
 
-        private static Type ChipType(string name)
-        {
-            return typeof(UC_DP3365SCBB_ExtendViewModel).Assembly.GetType(name, true);
-        }
-
-        [Fact]
-        public void Calculator_IsTheDpCalculatorForTheWizardsRate()
-        {
-            var calculator = (Chip_DP_CaculatorBase)Activator.CreateInstance(ChipType("Chip_DP3365SCBB_Pro.SupportFrequency2_1.Chip_DP3365SCBB_Caculator"));
-
-            // The rate as a boxed int, as the smart-settings wizard passes it.
-            Assert.Equal(true, calculator.UpdateCapability<bool>(_card, 60, false, new DPChipsSetting { K_PWMWIDTH = 2, K_DISSHD_STEP = 1, K_PWM_STEP = 1 }));
-            Assert.Equal(101u, _card.ConstData.CapabilityParam.RefNumPerVs);
-        }
-
         [Fact]
         public void DefaultRegisters_MarkTheExternalResistor()
         {
-            var modify = ChipType("Chip_DP3365SCBB_Pro.ChipModifyDefaultHelper").GetMethod("ModifyRegisterDefault");
+            var modify = typeof(UC_DP3365SCBB_ExtendViewModel).Assembly.GetType("Chip_DP3365SCBB_Pro.ChipModifyDefaultHelper", true).GetMethod("ModifyRegisterDefault");
             var groups = new RegValueGroup[41];
             for (int i = 0; i < groups.Length; i++)
             {

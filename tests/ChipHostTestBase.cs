@@ -11,9 +11,11 @@ using Nova.DMLayer.Object.ArrayOfDPChipsSetting;
 using Nova.DMLayer.Object.CabinetConstruction;
 using Nova.DMLayer.Object.RegValue;
 using Nova.DMLayer.Object.ScanBoard;
+using Nova.PDLayer.Plugins.ChipCommon.Abstracts;
 using ScanBoardAccessor;
 using StandIns;
 using ThirdGenProtocolLib;
+using Xunit;
 
 namespace Tests
 {
@@ -75,6 +77,19 @@ namespace Tests
                 chip.InitParam(TransferState.Normal);
             }
             return chip;
+        }
+
+        /// <summary>
+        /// The chip's register streams leave a parameter area and a CBB too short for their
+        /// offsets untouched.
+        /// </summary>
+        protected static void AssertShortBuffersAreLeftAlone<T>(ChipAbstract<T> chip) where T : class, ICapabilityBase, new()
+        {
+            var area02 = new byte[400];
+            chip.IReplace02Address(ref area02);
+            var cbb = new byte[1000];
+            chip.IReplacecbbAddress(cbb);
+            Assert.All(area02.Concat(cbb), value => Assert.Equal(0, value));
         }
 
         protected byte[] Read(uint address, int length)

@@ -173,13 +173,7 @@ namespace Tests
         [Fact]
         public void ShortBuffers_AreLeftAlone()
         {
-            var chip = NewChip();
-            var area02 = new byte[400];
-            chip.IReplace02Address(ref area02);
-            var cbb = new byte[1000];
-            chip.IReplacecbbAddress(cbb);
-
-            Assert.All(area02.Concat(cbb), value => Assert.Equal(0, value));
+            AssertShortBuffersAreLeftAlone(NewChip());
         }
 
         [Fact]

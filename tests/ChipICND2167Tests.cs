@@ -202,11 +202,7 @@ namespace Tests
         public void ShortBuffersAndOtherGroupCounts_AreLeftAlone()
         {
             var chip = NewChip();
-            var area02 = new byte[400];
-            chip.IReplace02Address(ref area02);
-            var cbb = new byte[1000];
-            chip.IReplacecbbAddress(cbb);
-            Assert.All(area02.Concat(cbb), value => Assert.Equal(0, value));
+            AssertShortBuffersAreLeftAlone(chip);
 
             // The power-on order is laid out for 60 groups; other counts give none.
             _card.ConstData.ChipRegisterGroups = _card.ConstData.ChipRegisterGroups.Take(32).ToArray();

@@ -170,11 +170,7 @@ namespace Tests
         public void ShortBuffersAndFewGroups_AreLeftAlone()
         {
             var chip = NewChip();
-            var area02 = new byte[400];
-            chip.IReplace02Address(ref area02);
-            var cbb = new byte[1000];
-            chip.IReplacecbbAddress(cbb);
-            Assert.All(area02.Concat(cbb), value => Assert.Equal(0, value));
+            AssertShortBuffersAreLeftAlone(chip);
 
             // Fewer than 16 groups take no bad-point patterns: they stay the card's own.
             _card.ConstData.ChipRegisterGroups = NewCard(12).ConstData.ChipRegisterGroups;

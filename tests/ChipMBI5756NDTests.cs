@@ -185,14 +185,10 @@ namespace Tests
         [Fact]
         public void ShortBuffers_AreLeftAlone()
         {
-            var chip2 = NewChip<Chip2_1>(ChipCode2_1);
-            var area02 = new byte[400];
-            chip2.IReplace02Address(ref area02);
+            AssertShortBuffersAreLeftAlone(NewChip<Chip2_1>(ChipCode2_1));
             var cbb = new byte[1000];
-            chip2.IReplacecbbAddress(cbb);
             NewChip<Chip3_0>(ChipCode3_0).IReplacecbbAddress(cbb);
-
-            Assert.All(area02.Concat(cbb), value => Assert.Equal(0, value));
+            Assert.All(cbb, value => Assert.Equal(0, value));
         }
 
         [Fact]

@@ -69,7 +69,10 @@ namespace Tests
         }
     }
 
-    [CollectionDefinition("Controllers")]
+    /// <summary>
+    /// Run alone: the listener reads the selected equipment that the image-quality tests set.
+    /// </summary>
+    [CollectionDefinition("Controllers", DisableParallelization = true)]
     public class ControllersCollection : ICollectionFixture<ControllersFixture>
     {
     }
