@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -109,8 +110,21 @@ namespace ChipHost
 
             // The frame-rate packages the host sends (ICommunication2); building them ends the send
             // (IsSending off), and the host shows no chip page here.
-            var packages = ((ICommunication2)chip).GetPackages<Block>();
-            CommonConstValue.Instance.IsSending = true;
+            List<Block> packages;
+            try
+            {
+                packages = ((ICommunication2)chip).GetPackages<Block>();
+            }
+            catch (Exception ex)
+            {
+                // 003 packs exactly its own 17 register groups by the modules' serial colour code.
+                Console.WriteLine($"  packages: none for this card ({ex.GetType().Name})");
+                return;
+            }
+            finally
+            {
+                CommonConstValue.Instance.IsSending = true;
+            }
             Console.WriteLine($"  packages: {packages.Count}, at {string.Join(", ", packages.Select(block => $"{block.RegisterAddr:X8} ({block.Data?.Length} bytes)"))}");
             // The card's first frame-rate block read back (the first package, the rest of the block
             // blank), for a plug-in that reads its own.
