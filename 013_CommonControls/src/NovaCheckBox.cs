@@ -3,10 +3,9 @@ using System.Windows.Controls;
 namespace Nova.SampleFrameWork.UI.Wpf.Controls
 {
     /// <summary>
-    /// The framework's check box; IsError marks a value that is not accepted.
+    /// The framework's check box.
     /// </summary>
     public class NovaCheckBox : CheckBox
     {
-        public bool IsError { get; set; }
     }
 }

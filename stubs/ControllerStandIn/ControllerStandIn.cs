@@ -170,28 +170,6 @@ namespace StandIns
         /// <summary>"METHOD /path" of every request no handler knew.</summary>
         public List<string> UnhandledRequests { get; } = new List<string>();
 
-        public int SolidCount
-        {
-            get
-            {
-                lock (_sync)
-                {
-                    return Solids.Count;
-                }
-            }
-        }
-
-        public int RebootCount
-        {
-            get
-            {
-                lock (_sync)
-                {
-                    return Reboots.Count;
-                }
-            }
-        }
-
         // ---- start and stop ----
 
         public bool IsRunning

@@ -8,10 +8,6 @@ namespace StandIns
 {
     public sealed class StandInCabinet
     {
-        public StandInCabinet()
-        {
-        }
-
         public StandInCabinet(ulong id, short outputId, uint index, int width, int height)
         {
             Id = id;

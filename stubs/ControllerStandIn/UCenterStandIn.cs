@@ -71,14 +71,6 @@ namespace StandIns
             }
         }
 
-        public void Unregister(ControllerStandIn controller)
-        {
-            lock (_sync)
-            {
-                _controllers.Remove(controller);
-            }
-        }
-
         public bool IsRunning
         {
             get { return _host != null && _host.IsListening; }

@@ -12,8 +12,6 @@ namespace LiveCharts
 
     public enum SeriesOrientation
     {
-        Horizontal,
-        Vertical,
         All
     }
 

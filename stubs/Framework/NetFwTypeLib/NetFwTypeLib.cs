@@ -11,7 +11,6 @@ namespace NetFwTypeLib
     {
         NET_FW_ACTION_BLOCK = 0,
         NET_FW_ACTION_ALLOW = 1,
-        NET_FW_ACTION_MAX = 2,
     }
 
     public enum NET_FW_PROFILE_TYPE2_
@@ -19,7 +18,6 @@ namespace NetFwTypeLib
         NET_FW_PROFILE2_DOMAIN = 1,
         NET_FW_PROFILE2_PRIVATE = 2,
         NET_FW_PROFILE2_PUBLIC = 4,
-        NET_FW_PROFILE2_ALL = 0x7fffffff,
     }
 
     public enum NET_FW_IP_PROTOCOL_

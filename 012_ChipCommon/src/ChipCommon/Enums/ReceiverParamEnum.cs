@@ -53,7 +53,6 @@ namespace ChipCommon.Enums
         ParamAll = 7,
         GclkDelayCfg = 8,
         TgxclkDelayCfg = 9,
-        BlankCenterPos = 10,
         ActiveParam = 11,
         SETTING_CHANGE = 12,
         Frequency = 13,
