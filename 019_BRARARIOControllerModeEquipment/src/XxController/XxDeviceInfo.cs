@@ -83,7 +83,6 @@ namespace BRARARIO.ControllerMode.XxController
     /// </summary>
     public enum SelfTestLocked
     {
-        _Unlocked = 0,
         _Locked = 1,
     }
 
