@@ -142,32 +142,18 @@ namespace ImageQuality
 
         public Tuple<bool, byte[], byte[], byte[]> Read16BitGammaTable(AbstractEquipment equipment)
         {
-            var tables = new byte[3][];
-            for (int i = 0; i < 3; i++)
-            {
-                var read = Read(Gamma16BitAddr[i], GammaTableLength, equipment);
-                if (!read.Item1)
-                {
-                    return new Tuple<bool, byte[], byte[], byte[]>(false, null, null, null);
-                }
-                tables[i] = read.Item2;
-            }
-            return new Tuple<bool, byte[], byte[], byte[]>(true, tables[0], tables[1], tables[2]);
+            var tables = ReadTables(Gamma16BitAddr, equipment);
+            return tables == null
+                ? new Tuple<bool, byte[], byte[], byte[]>(false, null, null, null)
+                : new Tuple<bool, byte[], byte[], byte[]>(true, tables[0], tables[1], tables[2]);
         }
 
         public Tuple<bool, byte[], byte[], byte[], byte[], byte[], byte[]> Read18BitGammaTable(AbstractEquipment equipment)
         {
-            var tables = new byte[6][];
-            for (int i = 0; i < 6; i++)
-            {
-                var read = Read(Gamma18BitAddr[i], GammaTableLength, equipment);
-                if (!read.Item1)
-                {
-                    return new Tuple<bool, byte[], byte[], byte[], byte[], byte[], byte[]>(false, null, null, null, null, null, null);
-                }
-                tables[i] = read.Item2;
-            }
-            return new Tuple<bool, byte[], byte[], byte[], byte[], byte[], byte[]>(true, tables[0], tables[1], tables[2], tables[3], tables[4], tables[5]);
+            var tables = ReadTables(Gamma18BitAddr, equipment);
+            return tables == null
+                ? new Tuple<bool, byte[], byte[], byte[], byte[], byte[], byte[]>(false, null, null, null, null, null, null)
+                : new Tuple<bool, byte[], byte[], byte[], byte[], byte[], byte[]>(true, tables[0], tables[1], tables[2], tables[3], tables[4], tables[5]);
         }
         #endregion
 
@@ -474,6 +460,24 @@ namespace ImageQuality
             }
             var package = new PackageRequestV3 { DataThree = data, ScanboardAddr = address };
             return SendScanBoardParameters.Instance.Accessor.SendData(package, listEquip == null, listEquip, isBroad, 2000);
+        }
+
+        /// <summary>
+        /// The gamma tables at the addresses given; null when one does not read.
+        /// </summary>
+        private byte[][] ReadTables(uint[] addresses, AbstractEquipment equipment)
+        {
+            var tables = new byte[addresses.Length][];
+            for (int i = 0; i < addresses.Length; i++)
+            {
+                var read = Read(addresses[i], GammaTableLength, equipment);
+                if (!read.Item1)
+                {
+                    return null;
+                }
+                tables[i] = read.Item2;
+            }
+            return tables;
         }
 
         private Tuple<PackageResult, bool> ReadSwitch(uint address, Func<byte, bool> isOn)
