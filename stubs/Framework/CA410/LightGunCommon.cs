@@ -96,18 +96,18 @@ namespace CA410
         private static double[] ChannelLevels(byte[] capability)
         {
             var levels = new double[3];
-            bool isHitScreen = (capability[ImageQualityCommand.HitScreenSwitchAddr - ThirdGenerationAddressMappingScanBoard.ScannerCapabilityParamAddr] & 1) != 0;
-            if (!isHitScreen && capability[ImageQualityCommand.SelfTestModeAddr - ThirdGenerationAddressMappingScanBoard.ScannerCapabilityParamAddr] == 11)
+            bool isHitScreen = (capability[Offset(ImageQualityCommand.HitScreenSwitchAddr)] & 1) != 0;
+            if (!isHitScreen && capability[Offset(ImageQualityCommand.SelfTestModeAddr)] == 11)
             {
-                int color = capability[ImageQualityCommand.ColorFrameAddr - ThirdGenerationAddressMappingScanBoard.ScannerCapabilityParamAddr];
+                int color = capability[Offset(ImageQualityCommand.ColorFrameAddr)];
                 for (int c = 0; c < 3; c++)
                 {
                     levels[c] = color == c + 1 || color == 4 ? 1 : 0;
                 }
                 return levels;
             }
-            int offset = (int)(ImageQualityCommand.ScreenGrayAddr - ThirdGenerationAddressMappingScanBoard.ScannerCapabilityParamAddr);
-            int depth = capability[ImageQualityCommand.GrayDepthAddr - ThirdGenerationAddressMappingScanBoard.ScannerCapabilityParamAddr] & 0x7F;
+            int offset = Offset(ImageQualityCommand.ScreenGrayAddr);
+            int depth = capability[Offset(ImageQualityCommand.GrayDepthAddr)] & 0x7F;
             double max = (1 << Math.Max(8, Math.Min(depth, 22))) - 1;
             for (int c = 0; c < 3; c++)
             {
@@ -116,9 +116,6 @@ namespace CA410
             return levels;
         }
 
-        /// <summary>
-        /// A 12-bit brightness (4095 full) stored as value &lt;&lt; 4, high and low bytes apart.
-        /// </summary>
         /// <summary>
         /// With the colour adjustment on, the card drives each LED channel from the matrix
         /// (target RGB to LED RGB, 1.0 = 4096, row-major) applied to the linear levels.
@@ -142,9 +139,20 @@ namespace CA410
             return adjusted;
         }
 
+        /// <summary>
+        /// A 12-bit brightness (4095 full) stored as value &lt;&lt; 4, high and low bytes apart.
+        /// </summary>
         private static double Brightness(byte[] capability, int high, int low)
         {
             return (((capability[high] << 8) | capability[low]) >> 4) / 4095.0;
+        }
+
+        /// <summary>
+        /// Where a capability-block address lies in the block.
+        /// </summary>
+        private static int Offset(uint address)
+        {
+            return (int)(address - ThirdGenerationAddressMappingScanBoard.ScannerCapabilityParamAddr);
         }
 
         private static byte[] ReadCard(uint address, int length)

@@ -12,6 +12,7 @@
 using System;
 using System.Collections.Generic;
 using BRARARIO.ControllerMode.Equipment;
+using Nova.SILayer.CommunicationProtocol;
 using ProtocalLibComomon;
 using ThirdGenProtocolLib;
 
@@ -32,8 +33,8 @@ namespace StandIns
                     _cards[key] = card = new SimulatedReceiverCard();
                     var parameters = new byte[0x824];
                     parameters[0x220 + Commom.Helper.FunctionHelper.ImageLinkFunctionByte] = 0x01;
-                    card.Write(Nova.SILayer.CommunicationProtocol.ThirdGenerationAddressMappingScanBoard.ScannerCapabilityParamAddr, parameters);
-                    card.Write(Nova.SILayer.CommunicationProtocol.ThirdGenerationAddressMappingScanBoard.SoftWareSpaceAddr, new byte[Nova.SILayer.CommunicationProtocol.ThirdGenerationAddressMappingScanBoard.SoftWareSpaceOccupancy]);
+                    card.Write(ThirdGenerationAddressMappingScanBoard.ScannerCapabilityParamAddr, parameters);
+                    card.Write(ThirdGenerationAddressMappingScanBoard.SoftWareSpaceAddr, new byte[ThirdGenerationAddressMappingScanBoard.SoftWareSpaceOccupancy]);
                 }
                 return card;
             }
@@ -115,7 +116,7 @@ namespace StandIns
             {
                 flags[i] = (byte)(color == i + 1 || color == 4 ? 0xFF : 0);
             }
-            Write(Nova.SILayer.CommunicationProtocol.ThirdGenerationAddressMappingScanBoard.ScannerCapabilityParamAddr + 371, flags);
+            Write(ThirdGenerationAddressMappingScanBoard.ScannerCapabilityParamAddr + 371, flags);
         }
 
         private void Write(uint address, byte[] data)
