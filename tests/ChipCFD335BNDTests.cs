@@ -113,22 +113,8 @@ namespace Tests
         public void ParameterChange_ReachesTheOtherFrameRates()
         {
             var chip = NewChip(60, 120);
-            _card.ChipList = new List<object> { chip };
-            chip.SelectIndex = 1;
-            chip.CardParam[1].BlankTime = 300;
 
-            chip.CardParam[1].CapParamChangeComplete(ReceiverParamEnum.BlankTime, MessengerToken.CapParam_ValueChange);
-            Assert.Equal(300, chip.CardParam[0].BlankTime);
-
-            // Nothing is copied while a value is being edited, nor for a chip the card has not
-            // selected.
-            chip.CardParam[1].BlankTime = 400;
-            ConstValue.Instance.IsEditing = true;
-            chip.SynAllFreParam(ReceiverParamEnum.BlankTime);
-            ConstValue.Instance.IsEditing = false;
-            _card.ChipList = null;
-            chip.SynAllFreParam(ReceiverParamEnum.BlankTime);
-            Assert.Equal(300, chip.CardParam[0].BlankTime);
+            AssertBlankTimeReachesTheOtherFrameRates(chip);
         }
 
         [Fact]

@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using ChipCommon.Enums;
 using ChipCommon.Factory;
 using ChipCommon.Interfaces;
 using ChipCommon.Model;
 using Common.Params;
+using Common.Public.Enums;
 using Nova.DMLayer.Common;
 using Nova.DMLayer.Object;
 using Nova.DMLayer.Object.ArrayOfDPChipsSetting;
@@ -90,6 +92,29 @@ namespace Tests
             var cbb = new byte[1000];
             chip.IReplacecbbAddress(cbb);
             Assert.All(area02.Concat(cbb), value => Assert.Equal(0, value));
+        }
+
+        /// <summary>
+        /// A blank time changed at the second frame rate reaches the first; nothing is copied
+        /// while a value is being edited, nor for a chip the card has not selected. The chip is
+        /// made for 60 and 120 Hz.
+        /// </summary>
+        protected void AssertBlankTimeReachesTheOtherFrameRates<T>(ChipAbstract<T> chip) where T : Chip_CapabilityBaseV2_1, new()
+        {
+            _card.ChipList = new List<object> { chip };
+            chip.SelectIndex = 1;
+            chip.CardParam[1].BlankTime = 300;
+
+            chip.CardParam[1].CapParamChangeComplete(ReceiverParamEnum.BlankTime, MessengerToken.CapParam_ValueChange);
+            Assert.Equal(300, chip.CardParam[0].BlankTime);
+
+            chip.CardParam[1].BlankTime = 400;
+            ConstValue.Instance.IsEditing = true;
+            chip.SynAllFreParam(ReceiverParamEnum.BlankTime);
+            ConstValue.Instance.IsEditing = false;
+            _card.ChipList = null;
+            chip.SynAllFreParam(ReceiverParamEnum.BlankTime);
+            Assert.Equal(300, chip.CardParam[0].BlankTime);
         }
 
         protected byte[] Read(uint address, int length)
