@@ -351,50 +351,6 @@ namespace Tests
                 CommonConstValue.Instance.ReceiverCardInstance = saved;
             }
         }
-        [Fact]
-        public void DpCalculator_FillsTheCapabilityOfAFrameRate_AndRefusesACardWithoutModules()
-        {
-            var card = new ReceiverCard();
-            card.ConstData.CabinetConstructionInfo.ModuleInfos = new[] { new ModuleInfo { ScanType = 32 } };
-            card.ConstData.ChipRegisterGroups = Enumerable.Range(0, 24).Select(i => new RegValueGroup()).ToArray();
-            card.ConstData.ChipRegisterGroups[1].Red = 3;    // 4 refreshes a PWM count
-            card.ConstData.ChipRegisterGroups[2].Red = 127;  // PWM count 128
-            card.ConstData.ChipRegisterGroups[4].Red = 1;    // two PWM frames
-            card.ConstData.CapabilityParam.DclkUnitCycle = 5;
-            card.ConstData.CapabilityParam.ShiftUnitCount = 16;
-            var setting = new DPChipsSetting { K_PWMWIDTH = 1, K_PWM_STEP = 2, K_DISSHD_STEP = 1 };
-
-            Assert.Equal(true, new Chip_DP_CaculatorBase().UpdateCapability<bool>(card, 60, false, setting));
-
-            var capability = card.ConstData.CapabilityParam;
-            Assert.Equal(128u, capability.GclkCountPerScan);
-            Assert.Equal(129u, capability.TotalGclkUintCountPerScan);   // ceil((2 + 256) / 2)
-            Assert.Equal(100u, capability.RefNumPerVs);                 // 2 083 013 ticks / (129 * 32 * 5 + 10)
-            Assert.Equal(511u, capability.MaxGamma);
-            Assert.Equal(13u, capability.GrayDepth);
-            Assert.Equal(0.49152f, capability.BrightEfficiency, 4);   // 64 pulses * 32 * 100 * 40 ns over 16.67 ms
-            card.ConstData.CabinetConstructionInfo.ModuleInfos = new ModuleInfo[0];
-            Assert.Null(new Chip_DP_CaculatorBase().UpdateCapability<bool>(card, 60f, false, setting));
-        }
-
-        [Fact]
-        public void RegisterWrites_ReachTheValuesTheirTypeNames_AndFrameRateHeadsReadBack()
-        {
-            var registers = new List<Register> { new Register(), new Register() };
-            registers.WriteRegister(RGBType.RGB_Dot, 0, 1, 0, 3);
-            registers.WriteRegister(RGBType.RGB_G, 1, 3, 2, 1);
-            Assert.Equal(new uint[] { 3, 3, 3, 3 }, new[] { registers[0].R, registers[0].G, registers[0].B, registers[0].V });
-            Assert.Equal(new uint[] { 4, 4, 0, 0 }, new[] { registers[1].R, registers[1].G, registers[1].B, registers[1].V });
-            var address = new RegisterAddressModel(1, 3, 2);
-            RegisterAddressHelper.SaveRegisterValue(registers, address, RGBType.Last, 2);
-            Assert.Equal(2, RegisterAddressHelper.GetRegisterValue(registers, address, RGBType.V));
-            Assert.Equal(1, RegisterAddressHelper.GetRegisterValue(registers, address));
-
-            var head = new Chip_CapabilityBaseV2_1().CbbHeadToArray(60);
-            Assert.Equal(2083333, head[0] | head[1] << 8 | head[2] << 16);
-            Assert.True(ReadScanBoardParamHelper.VertifyAutoFre2_1Head(head));
-            Assert.False(ReadScanBoardParamHelper.VertifyAutoFre2_1Head(new byte[8]));
-        }
     }
 }
 

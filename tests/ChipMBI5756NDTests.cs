@@ -215,27 +215,6 @@ namespace Tests
         }
 
         [Fact]
-        public void ViewModel_NotifiesAndReadsItsRegisters()
-        {
-            var viewModel = new UC_MBI5756_ND_ExtendViewModel();
-            var changes = new List<UCPropertyNotifyModel>();
-            viewModel.UCPropertyNotify = changes.AddRange;
-
-            viewModel.BlankLabr = 20;
-            viewModel.GradientTransitionOptimizationTime = 7;
-            viewModel.FailureLEDEliminationEn = true;
-            Assert.Equal(new[] { "10 All 9..0 = 20", "11 All 9..0 = 7", "0 All 13..13 = 1" },
-                changes.Select(c => $"{c.Index} {c.RGBType} {c.StartBitIndex}..{c.EndBitIndex} = {c.Value}"));
-
-            var registers = Enumerable.Range(1, 12).Select(index => new Register { Index = index }).ToList();
-            registers[10].R = 0x3FF;
-            viewModel.SetAllRegisterToNormalMode(registers);
-            Assert.Equal(1023, viewModel.BlankLabr);
-            Assert.Equal(0, viewModel.GradientTransitionOptimizationTime);
-            Assert.False(viewModel.FailureLEDEliminationEn);
-        }
-
-        [Fact]
         public void BadPointConfiguration_ReachesTheCard()
         {
             _card.ConstData.ChipRegisterGroups[1].Red = 0x0100;

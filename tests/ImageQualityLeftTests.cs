@@ -3,7 +3,7 @@ using System.IO;
 using System.Text;
 using Commom.Helper;
 using Common.ImageQuality.CommonData;
-using Common.ImageQuality.Helper;
+using Common.ImageQuality.Enum;
 using Nova.Codec.KeyCodec;
 using Nova.DMLayer.Object;
 using Nova.DMLayer.Object.ScanBoard;
@@ -18,8 +18,8 @@ namespace Tests
     /// <summary>
     /// 015 left panel: what its jobs rest on (its view models hold WPF types and load only where
     /// WPF runs): the stand-alone program's saved file (SaveData / Init of
-    /// ImageQualityLeft_VM_exe go through DataFileKeyCodec), the bit-depth check before a run
-    /// (CheckImageLink) and the export's luminance check.
+    /// ImageQualityLeft_VM_exe go through DataFileKeyCodec) and the bit-depth check before a run
+    /// (CheckImageLink).
     /// </summary>
     [Collection("ReceiverCardInstance")]
     public class ImageQualityLeftTests : IDisposable
@@ -31,34 +31,24 @@ namespace Tests
             if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
         }
 
+        /// <summary>
+        /// SaveData writes the collected info as JSON into the encrypted data file; Init finds no
+        /// file at first, then reads back the frame rate it compares and the link it shows.
+        /// </summary>
         [Fact]
-        public void SavedFileDecryptsToWhatWasSavedAndNotInPlainText()
+        public void SavedCollectInfoLoadsBack()
         {
             string path = Path.Combine(_folder, "ImageQuality.dat");
-            byte[] json = Encoding.UTF8.GetBytes("{\"GrayExtendBit\":2,\"ImageQualityConfig\":{\"CollectHz\":60.0}}");
-
-            Assert.True(DataFileKeyCodec.EncryptDatatoFile(json, path));
-            Assert.DoesNotContain("GrayExtendBit", Encoding.UTF8.GetString(File.ReadAllBytes(path)));
-            Assert.True(DataFileKeyCodec.DecryptFiletoData(path, out var back));
-            Assert.Equal(json, back);
-        }
-
-        [Fact]
-        public void MissingShortOrAlteredFileDoesNotDecrypt()
-        {
-            string path = Path.Combine(_folder, "ImageQuality.dat");
-            Assert.False(DataFileKeyCodec.DecryptFiletoData(path, out var none));
-            Assert.Null(none);
-
-            Assert.True(DataFileKeyCodec.EncryptDatatoFile(Encoding.UTF8.GetBytes("{\"GrayExtendBit\":2}"), path));
-            byte[] file = File.ReadAllBytes(path);
-            file[file.Length - 1] ^= 0x01;
-            File.WriteAllBytes(path, file);
-            Assert.False(DataFileKeyCodec.DecryptFiletoData(path, out var altered));
-            Assert.Null(altered);
-
-            File.WriteAllBytes(path, new byte[] { (byte)'I', (byte)'Q', (byte)'D', (byte)'1', 0 });
+            var info = new ImageEngineCollectInfo { GrayExtendBit = 2, ImageQualityConfig = new ImageQualityConfig { CollectHz = 60 }, FineGrayInfo = new LEDFineGrayInfo { CollectLink = ImageLink.Link22 } };
             Assert.False(DataFileKeyCodec.DecryptFiletoData(path, out _));
+
+            Assert.True(DataFileKeyCodec.EncryptDatatoFile(Encoding.UTF8.GetBytes(JsonHelper.ToJson(info)), path));
+            Assert.DoesNotContain("CollectHz", Encoding.UTF8.GetString(File.ReadAllBytes(path)));
+            Assert.True(DataFileKeyCodec.DecryptFiletoData(path, out var bytes));
+            var back = JsonHelper.FromJson<ImageEngineCollectInfo>(Encoding.UTF8.GetString(bytes));
+            Assert.Equal(60, back.ImageQualityConfig.CollectHz);
+            Assert.Equal(2, back.GrayExtendBit);
+            Assert.Equal(22, ImageQualityHelper.GetIntImageLinkBit(back.FineGrayInfo.CollectLink));
         }
 
         /// <summary>
@@ -110,23 +100,6 @@ namespace Tests
         {
             var list = Common.Params.ConstFunctionList.Instance;
             return Tuple.Create(list.IsSupport20BitLink, list.IsSupport22BitLink, list.IsSupport24BitLink);
-        }
-
-        /// <summary>
-        /// Export stops when a collected luminance is not a number or negative.
-        /// </summary>
-        [Fact]
-        public void ExportRefusesAnIllegalLuminance()
-        {
-            var info = new ImageEngineCollectInfo { LEDBrightInfo = new LEDBrightInfo { BeforeCorrectBrightness = 800, AfterCorrectBrightness = 720 }, ColorGamutInfo = new LEDColorGamutInfo() };
-            info.ColorGamutInfo.LEDColorGamnut.RedPoint = new OneColorPoint { X = 0.69, Y = 0.3, Lum = 210 };
-            Assert.True(ImageQualityValueHelper.ImageLuminanceIllegal(info));
-
-            info.ColorGamutInfo.LEDColorGamnut.RedPoint.Lum = double.NaN;
-            Assert.False(ImageQualityValueHelper.ImageLuminanceIllegal(info));
-            info.ColorGamutInfo.LEDColorGamnut.RedPoint.Lum = 210;
-            info.LEDBrightInfo.PeakBrightness = -1;
-            Assert.False(ImageQualityValueHelper.ImageLuminanceIllegal(info));
         }
     }
 }

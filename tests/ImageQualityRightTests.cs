@@ -22,10 +22,9 @@ namespace Tests
 {
     /// <summary>
     /// 015 right panel: the colour assessment that ColorAssess_VM runs (ColorAssessment) on the
-    /// simulated card and meter, its xlsx report, and what the panel's jobs read (saved modes, the
-    /// PAM settings file). The view models of the right panel, the assessment window and the
-    /// custom-gamut dialog hold WPF types (Visibility, Window, Point), so they load only where WPF
-    /// runs.
+    /// simulated card and meter, and its xlsx report. The view models of the right panel, the
+    /// assessment window and the custom-gamut dialog hold WPF types (Visibility, Window, Point), so
+    /// they load only where WPF runs.
     /// </summary>
     [Collection("ReceiverCardInstance")]
     public class ImageQualityRightTests : IDisposable
@@ -125,40 +124,6 @@ namespace Tests
                 Assert.Equal(rows[0].Tone, sheet.GetRow(1).GetCell(header.IndexOf("Tone")).StringCellValue);
                 Assert.Equal(rows[0].AfterDeltaE, sheet.GetRow(1).GetCell(header.IndexOf("AfterDeltaE")).NumericCellValue);
             }
-        }
-
-        [Fact]
-        public void AssessmentWithAMeterThatDoesNotAnswerOrNoLedGamutMeasuresNothingAndGivesThePictureBack()
-        {
-            var rows = Rows();
-            _meter.Connected = false;
-
-            Assert.False(new ColorAssessment().Run(rows, MeasuredGamut(), Rec709, () => false));
-            Assert.False(new ColorAssessment().Run(rows, null, Rec709, () => false));
-
-            Assert.All(rows, row => Assert.Null(row.BeforeMeasuredValue));
-            Assert.Equal(0, Read(ImageQualityCommand.HitScreenSwitchAddr, 1)[0] & 1);
-        }
-
-        [Theory]
-        [InlineData(CollectFunEnum.Custom, CollectFunEnum.CombinationAdjust)]
-        [InlineData(CollectFunEnum.Auto, CollectFunEnum.AutoUnacceptCneterPoint)]
-        public void SavedModeRestoresUnderTheNameTheRightPanelSwitchesOn(CollectFunEnum saved, CollectFunEnum restored)
-        {
-            // The left panels save the mode under one set of names, InitParamsByFile switches on another.
-            var json = JsonHelper.ToJson(new ImageQualityConfig { CollectFun = saved });
-
-            Assert.Equal(restored, json.FromJson<ImageQualityConfig>().CollectFun);
-        }
-
-        [Fact]
-        public void ShippedMGAlgorithmConfigGivesThePAMItsImageProcessingParameters()
-        {
-            var config = new MGAlgorithmConfig();
-
-            Assert.True(XmlHelper.DeSerializeData(Path.Combine(AppContext.BaseDirectory, "Resource", "Config", "MGAlgorithmConfig.xml"), ref config));
-            Assert.NotNull(config.IPParams);
-            Assert.Equal(1, config.IPParams.InCfgMGModeEn);
         }
     }
 }

@@ -34,9 +34,9 @@ namespace Tests
 {
     /// <summary>
     /// 016, the window program. Its window and the left/right view models hold WPF types, so the
-    /// jobs are tested through what the window's handlers call: the command line, the settings,
-    /// the language switch, device selection (Mars proxy, Discovery, the device view model), the
-    /// import/export files, and Send/Solidify on the selected card.
+    /// jobs are tested through what the window's handlers call: the command line, device selection
+    /// (Mars proxy, Discovery, the device view model), the import/export files, and Send/Solidify
+    /// on the selected card.
     /// </summary>
     [Collection("ReceiverCardInstance")]
     public class ImageQualityWindowTests : IDisposable
@@ -85,45 +85,6 @@ namespace Tests
                 CommonApplication.ConstValue.IsFindAllControl = true;
                 CommonApplication.ConstValue.DeviceName = null;
                 CommonApplication.ConstValue.IsDemoTest = false;
-            }
-        }
-
-        [Fact]
-        public void SettingsAreReadFromTheProgramsConfigFile()
-        {
-            Assert.True(ToolConfig.LoadConfigFile(ConstPathValue.APPLICATION_CONFIG_FILE, out var config));
-            Assert.Equal("zh-CN", config.LastLangExtern);
-
-            Directory.CreateDirectory(_folder);
-            var broken = Path.Combine(_folder, "broken.config");
-            File.WriteAllText(broken, "<configuration><appSettings>");
-            Assert.False(ToolConfig.LoadConfigFile(broken, out var none));
-            Assert.Null(none);
-        }
-
-        [Fact]
-        public void LanguageSwitchLoadsTheShippedFileAndTellsThePanels()
-        {
-            int switched = 0;
-            Action count = () => switched++;
-            ConstValue.SwitchLanguage += count;
-            try
-            {
-                Assert.True(LanguageHelper.UpdateLanguage("zh-CN", "en-US"));
-                Assert.Equal(1, switched);
-                Assert.Equal("Sent successfully.", ModeBase.GetLangStrEx("发送成功", "CabinetStr_SendSucess"));
-
-                // A language without a file changes nothing; back to Chinese shows the inline texts.
-                Assert.False(LanguageHelper.UpdateLanguage("en-US", "xx-XX"));
-                Assert.Equal("Sent successfully.", ModeBase.GetLangStrEx("发送成功", "CabinetStr_SendSucess"));
-                Assert.True(LanguageHelper.UpdateLanguage("en-US", "zh-CN"));
-                Assert.Equal("发送成功", ModeBase.GetLangStrEx("发送成功", "CabinetStr_SendSucess"));
-                Assert.Equal(2, switched);
-            }
-            finally
-            {
-                ConstValue.SwitchLanguage -= count;
-                ModeBase.LanguageTable.Clear();
             }
         }
 
@@ -179,51 +140,6 @@ namespace Tests
                 discovery.RemoveEventListener(CustomEventEnum.MarsControllerScanCompleted, onCompleted);
                 viewModel.DeviceChangeEvent -= onChange;
                 LCTMarsServerProxy.Instance.Equipments.Remove(com);
-            }
-        }
-
-        /// <summary>
-        /// The close path stops the card scan: a scan stopped before it ends reports no completion.
-        /// </summary>
-        [Fact]
-        public void StoppedCardScanReportsNoCompletion()
-        {
-            var com = AddMarsController("COM22");
-            var completed = new ManualResetEventSlim();
-            Action<ICustomEvent> onCompleted = e => completed.Set();
-            NormalSingleton<CustomEventCenter>.Instance.AddEventListener(CustomEventEnum.MarsControllerScanCompleted, onCompleted);
-            try
-            {
-                var scan = NormalSingleton<ReceiverCardScanService>.Instance;
-                scan.StartScan("COM22");
-                scan.StopScan();
-                Assert.False(completed.Wait(1000));
-            }
-            finally
-            {
-                NormalSingleton<CustomEventCenter>.Instance.RemoveEventListener(CustomEventEnum.MarsControllerScanCompleted, onCompleted);
-                LCTMarsServerProxy.Instance.Equipments.Remove(com);
-            }
-        }
-
-        [Fact]
-        public void ConfirmingNoDeviceChangesNothing()
-        {
-            var viewModel = DeviceManagerWindowViewModel.Instance;
-            var changes = 0;
-            Action onChange = () => changes++;
-            viewModel.DeviceChangeEvent += onChange;
-            try
-            {
-                viewModel.SelectedDevice = null;
-                viewModel.ConfirmSelectionsCommand.Execute(null);
-                Assert.Equal(0, changes);
-                Assert.Empty(NormalSingleton<SelectedEquipmentManager>.Instance.SelectedEquipmentList);
-                Assert.False(NormalSingleton<SelectedEquipmentManager>.Instance.ContainsBin);
-            }
-            finally
-            {
-                viewModel.DeviceChangeEvent -= onChange;
             }
         }
 

@@ -86,9 +86,9 @@ namespace Common.Log
         private static readonly object _lock = new object();
 
         /// <summary>
-        /// The folder the log folders go in; the program's own folder unless set.
+        /// The folder the log folders go in: the program's own folder.
         /// </summary>
-        public static string LogRoot { get; set; } = Path.Combine(AppContext.BaseDirectory, "Log");
+        public static string LogRoot { get; } = Path.Combine(AppContext.BaseDirectory, "Log");
 
         public static void WriteLog(MsgInfo msg)
         {

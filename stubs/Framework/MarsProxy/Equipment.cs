@@ -27,15 +27,13 @@ namespace BRARARIO.MarsProxy.Mode
 namespace BRARARIO.MarsProxy.Commom
 {
     /// <summary>
-    /// Output ports of each controller model (16 unless a model is set otherwise).
+    /// Output ports of each controller model: 16 for every model.
     /// </summary>
     public static class PortNumHelper
     {
-        public static System.Collections.Generic.Dictionary<int, int> PortsByModel { get; } = new System.Collections.Generic.Dictionary<int, int>();
-
         public static int GetPortNumber(int modelId)
         {
-            return PortsByModel.TryGetValue(modelId, out var ports) ? ports : 16;
+            return 16;
         }
     }
 

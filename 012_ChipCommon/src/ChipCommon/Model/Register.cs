@@ -48,10 +48,6 @@ namespace ChipCommon.Model
     }
 
     /// <summary>
-    /// A register change an extend view asks for: bits StartBitIndex (high) to EndBitIndex (low)
-    /// of the values RGBType names in register Index take Value.
-    /// </summary>
-    /// <summary>
     /// The register views the host shows of a chip (third-generation register page): each with
     /// its view model, and the views still loading.
     /// </summary>
@@ -67,6 +63,10 @@ namespace ChipCommon.Model
         public UserControl View { get; set; }
     }
 
+    /// <summary>
+    /// A register change an extend view asks for: bits StartBitIndex (high) to EndBitIndex (low)
+    /// of the values RGBType names in register Index take Value.
+    /// </summary>
     public class UCPropertyNotifyModel
     {
         public int Index { get; set; }
