@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using BRARARIO.ControllerMode.Equipment;
@@ -7,6 +8,7 @@ using CA410;
 using Commom.Helper;
 using Common.ImageQuality.CommonData;
 using Common.ImageQuality.Enum;
+using Common.Public.Models;
 using ImageQuality;
 using ImageQualityEngine.Collection;
 using ImageQualityEngine.MVVM;
@@ -149,6 +151,22 @@ namespace Tests
             var json = JsonHelper.ToJson(new ImageQualityConfig { CollectFun = saved });
 
             Assert.Equal(restored, json.FromJson<ImageQualityConfig>().CollectFun);
+        }
+
+        [Fact]
+        public void EditedCustomGamutTakesOutTheSavedEntryOfItsKeyAndANewNameIsShown()
+        {
+            // The gamut list as the saved config gives it back; an edit hands a new entry under the
+            // old key to the left panel's delete (Remove), then adds it.
+            var saved = new ImageQualityConfig { ColourGamut_ItemSource = new ObservableCollection<KeyAndValue> { new KeyAndValue { Key = 0 }, new KeyAndValue { Key = 1, DispalyName = "A" } } };
+            var list = JsonHelper.ToJson(saved).FromJson<ImageQualityConfig>().ColourGamut_ItemSource;
+
+            Assert.True(list.Remove(new KeyAndValue { Key = 1, DispalyName = "B" }));
+            Assert.Equal(new[] { 0 }, list.Select(x => x.Key));
+            var shown = new List<string>();
+            list[0].PropertyChanged += (s, e) => shown.Add(e.PropertyName);
+            list[0].DispalyName = "LED(87.34%)";
+            Assert.Equal(new[] { "DispalyName" }, shown);
         }
 
         [Fact]

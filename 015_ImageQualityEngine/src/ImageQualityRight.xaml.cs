@@ -305,7 +305,8 @@ namespace ImageQualityEngine
             }
             LstCMDs.Clear();
             LstCMDs = new ObservableCollection<KeyAndValue>(observableCollection);
-            comboBox.ItemsSource = LstCMDs;
+            // The renumbered list is the view model's, which the combo box's binding shows.
+            viewMode.ColourGamut_ItemSource = LstCMDs;
             comboBox.SelectedIndex = 0;
 
 
@@ -350,10 +351,12 @@ namespace ImageQualityEngine
         private void Action()
         {
             // Copies the MG toggle state onto 22bit, grayscale and PAM before sending, so the
-            // commands read the new states.
-            btnBit22.IsChecked = cb_mg.IsChecked;
-            btnGray.IsChecked = cb_mg.IsChecked;
-            cb_pam.IsChecked = cb_mg.IsChecked;
+            // commands read the new states. The state is taken once: the MG box follows the two
+            // switches, which change on the way.
+            var isOpen = cb_mg.IsChecked;
+            btnBit22.IsChecked = isOpen;
+            btnGray.IsChecked = isOpen;
+            cb_pam.IsChecked = isOpen;
             viewMode.Send22bit.Execute(null);
             viewMode.SendGrayscale.Execute(null);
         }

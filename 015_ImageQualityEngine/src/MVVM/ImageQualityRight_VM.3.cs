@@ -415,8 +415,8 @@ namespace ImageQualityEngine.MVVM
                     NovaMessageBox.Show(LangStrResource.ModeBase.GetLangStrEx("自定义色域名称重复", "image_customReName"), NovaMessageBoxImage.Error);
                     return;
                 }
-                // The edited gamut keeps its old key. Deleting and then re-adding through the left
-                // panel replaces the entry in place instead of appending a new one.
+                // The edited gamut keeps its old key. Deleting it (the entry of that key) and then
+                // re-adding through the left panel replaces the entry, at the end of each list.
                 KeyValue.Key = tempColor.Key;
                 ImageQualityLeft_VM?.DeleteColourGamut_ItemSource(KeyValue);
 

@@ -313,22 +313,20 @@ namespace ImageQualityEngine.MVVM
             }
         }
 
+        /// <summary>
+        /// MG is on while both switches its box sends (22bit+ and grayscale) are on, as the card's
+        /// read-back sets them; the box's handler sets and sends them, so the setter keeps only the
+        /// box's state.
+        /// </summary>
         public bool IsOpenMagicGray
         {
-            get => isOpenMagicGray;
-            set
-            {
-                isOpenMagicGray = value;
-                // These shared flags are only ever raised here. Clearing this option leaves
-                // IsXbitEN and IsGrayCoefficientEN as they were, because a flag that is already
-                // true is never rewritten.
-                if (!Common.ImageQuality.CommonData.ON_OFF_State.Instance.IsXbitEN)
-                    Common.ImageQuality.CommonData.ON_OFF_State.Instance.IsXbitEN = value;
+            get => Common.ImageQuality.CommonData.ON_OFF_State.Instance.IsXbitEN && Common.ImageQuality.CommonData.ON_OFF_State.Instance.IsGrayCoefficientEN;
+            set => isOpenMagicGray = value;
+        }
 
-                if (!Common.ImageQuality.CommonData.ON_OFF_State.Instance.IsGrayCoefficientEN)
-                    Common.ImageQuality.CommonData.ON_OFF_State.Instance.IsGrayCoefficientEN = value;
-                RaisePropertyChanged("IsOpenMagicGray");
-            }
+        private void OnOffStateChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            RaisePropertyChanged("IsOpenMagicGray");
         }
 
         public bool IsOpen22bit
@@ -337,7 +335,7 @@ namespace ImageQualityEngine.MVVM
             set
             {
                 isOpen22bit = value;
-                // Like IsOpenMagicGray, this can switch IsXbitEN on but never off.
+                // This can switch IsXbitEN on but never off.
                 if (!Common.ImageQuality.CommonData.ON_OFF_State.Instance.IsXbitEN)
                     Common.ImageQuality.CommonData.ON_OFF_State.Instance.IsXbitEN = value;
                 RaisePropertyChanged("IsOpen22bit");

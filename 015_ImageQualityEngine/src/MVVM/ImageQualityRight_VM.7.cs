@@ -587,6 +587,7 @@ namespace ImageQualityEngine.MVVM
             if (!disposedValue)
             {
                 ConstValue.SwitchLanguage -= UpdateSwitchLanguage;
+                ON_OFF_State.Instance.PropertyChanged -= OnOffStateChanged;
                 disposedValue = true;
             }
         }

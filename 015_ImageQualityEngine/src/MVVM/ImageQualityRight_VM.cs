@@ -307,6 +307,8 @@ namespace ImageQualityEngine.MVVM
             // again.
             Common.Params.ConstValue.SwitchLanguage -= UpdateSwitchLanguage;
             Common.Params.ConstValue.SwitchLanguage += UpdateSwitchLanguage;
+            // The MG box follows the shared switches; Dispose removes the handler.
+            ON_OFF_State.Instance.PropertyChanged += OnOffStateChanged;
             this.BitWideItemSource = new ObservableCollection<int>()
             {
                 6,5,4,3,2
