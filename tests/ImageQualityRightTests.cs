@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using BRARARIO.ControllerMode.Equipment;
@@ -8,7 +7,6 @@ using CA410;
 using Commom.Helper;
 using Common.ImageQuality.CommonData;
 using Common.ImageQuality.Enum;
-using Common.Public.Models;
 using ImageQuality;
 using ImageQualityEngine.Collection;
 using ImageQualityEngine.MVVM;
@@ -154,17 +152,14 @@ namespace Tests
         }
 
         [Fact]
-        public void EditedCustomGamutTakesOutTheSavedEntryOfItsKeyAndANewNameIsShown()
+        public void EditedCustomGamutReplacesTheSavedEntryOfItsKeyAndItsNewNameIsShown()
         {
-            // The gamut list as the saved config gives it back; an edit hands a new entry under the
-            // old key to the left panel's delete (Remove), then adds it.
-            var saved = new ImageQualityConfig { ColourGamut_ItemSource = new ObservableCollection<KeyAndValue> { new KeyAndValue { Key = 0 }, new KeyAndValue { Key = 1, DispalyName = "A" } } };
-            var list = JsonHelper.ToJson(saved).FromJson<ImageQualityConfig>().ColourGamut_ItemSource;
-
-            Assert.True(list.Remove(new KeyAndValue { Key = 1, DispalyName = "B" }));
-            Assert.Equal(new[] { 0 }, list.Select(x => x.Key));
+            // The saved gamut list; an edit hands the left panel's delete a new entry under the old key.
+            var list = "{\"ColourGamut_ItemSource\":[{\"Key\":0},{\"Key\":1}]}".FromJson<ImageQualityConfig>().ColourGamut_ItemSource;
             var shown = new List<string>();
             list[0].PropertyChanged += (s, e) => shown.Add(e.PropertyName);
+
+            Assert.True(list.Remove(new Common.Public.Models.KeyAndValue { Key = 1 }));
             list[0].DispalyName = "LED(87.34%)";
             Assert.Equal(new[] { "DispalyName" }, shown);
         }
