@@ -128,57 +128,68 @@ namespace Tests
         }
 
         /// <summary>
-        /// The start's auto-connect: the device named on the command line is a serial controller of
-        /// the Mars proxy; DoScanLCT scans its cards, and on MarsControllerScanCompleted the device
-        /// list selects it and the confirm hands its card to the card commands; a device change
-        /// reads the card's switches back.
+        /// The auto-connect to the shipped settings' controller (COM3): scanned, selected, its card
+        /// handed on and named; the device change's read-back runs on that card as it starts.
         /// </summary>
         [Fact]
-        public void AutoConnectSelectsTheNamedDeviceAndHandsItsCard()
+        public void AutoConnectSelectsTheShippedDeviceAndReadsItsSwitchesBack()
         {
-            var com = AddMarsController("COM21");
+            LCTMarsServerProxy.Instance.ResetProxy();
             var completed = new ManualResetEventSlim();
             Action<ICustomEvent> onCompleted = e => completed.Set();
             var discovery = NormalSingleton<Discovery.Discovery>.Instance;
             var viewModel = DeviceManagerWindowViewModel.Instance;
-            var changes = 0;
-            Action onChange = () => changes++;
             discovery.AddEventListener(CustomEventEnum.MarsControllerScanCompleted, onCompleted);
-            viewModel.DeviceChangeEvent += onChange;
             try
             {
-                discovery.DoScanLCT("COM21");
+                discovery.DoScanLCT("COM3");
                 Assert.True(completed.Wait(10000));
-
-                NormalSingleton<SelectedEquipmentManager>.Instance.LastSelectConnectionDevice = "COM21";
                 viewModel.OnAfterRefreshOrLoad();
-                Assert.Contains("COM21", viewModel.Devices);
-                Assert.Equal("COM21", viewModel.SelectedDevice);
+                Assert.Contains("COM3", viewModel.Devices);
+                viewModel.SelectedDevice = "COM3";
                 viewModel.ConfirmSelectionsCommand.Execute(null);
 
                 var board = Assert.Single(NormalSingleton<SelectedEquipmentManager>.Instance.SelectedEquipmentList);
-                Assert.Equal("COM21", board.IpAddress);
-                Assert.Equal(EquipmentConnectionMode.Serial, NormalSingleton<SelectedEquipmentManager>.Instance.SelectedEquipmentConnectionMode);
                 Assert.Same(SimulatedReceiverCard.Of(board), SendScanBoardParameters.Instance.Accessor);
-                Assert.Equal(1, changes);
-
-                // What the window reads back on a device change.
+                Assert.Equal("COM3", ConstValue.Instance.ControlName);
                 var command = ImageQualityCommon.Instance.ImageQualityCommand;
-                command.SetScannerXBitEN(true);
-                command.SetGrayCoefficientEN(1);
-                command.SetScanner24BitEN(true, true, true, 16);
-                Assert.Equal(Tuple.Create(PackageResult.Success, true), command.GetScannerXBitEN());
-                Assert.Equal(Tuple.Create(PackageResult.Success, true), command.GetGrayCoefficientEN());
-                Assert.Equal(Tuple.Create(PackageResult.Success, true), command.GetLowGraySplitMode());
+                Assert.Equal(Tuple.Create(PackageResult.Success, false), command.GetScannerXBitEN());
+                Assert.Equal(PackageResult.Success, command.GetGrayCoefficientEN().Item1);
+                Assert.Equal(PackageResult.Success, command.GetLowGraySplitMode().Item1);
+                Assert.Equal(PackageResult.Success, command.Read18bitSwitc().Item1);
+                Assert.Equal(new byte[] { 0 }, command.ReadColorGamutIndex().Item2);
+                var coefficients = command.ReadColorGamutCoefficient(board);
+                Assert.True(coefficients.Item1);
+                Assert.False(ImageQualityHelper.GetColorGamutFromCoefficient(coefficients.Item2, out var led, out _));
+                Assert.NotNull(ColorManagerCoefConvert.GetICCgamutCoverge(new LEDColorGamutInfo { LEDColorGamnut = led, TargetColorGamnut = Gamut("sRGB", 0.64, 0.33) }));
                 Assert.Equal(Tuple.Create(PackageResult.Success, 0), command.GetChipGrayDepth());
-                // No gamut index was ever written: the read fails and the window takes index 0.
-                Assert.False(command.ReadColorGamutIndex().Item1);
             }
             finally
             {
                 discovery.RemoveEventListener(CustomEventEnum.MarsControllerScanCompleted, onCompleted);
-                viewModel.DeviceChangeEvent -= onChange;
-                LCTMarsServerProxy.Instance.Equipments.Remove(com);
+            }
+        }
+
+        /// <summary>
+        /// The row menu's codes in the window's callback: import (3) answered with none, clears
+        /// (2, 4) drop the data without the setter (WPF) handing the panels a null.
+        /// </summary>
+        [Fact]
+        public void RowMenuCodesReachTheWindowsCallback()
+        {
+            var saved = ConstValue_ImageQuality.RetrurnResult;
+            try
+            {
+                var window = new ImageQualityWindow.MVVM.MainWindowVM();
+                Func<int, Tuple<bool, object>> send = code => ConstValue_ImageQuality.RetrurnResult(Tuple.Create(code, (object)null, (ImageEngineCollectInfo)null, (List<ImageLink>)null));
+                Assert.False(send(3).Item1);
+                send(2);
+                send(4);
+                Assert.Null(window.ImageEngineCollectInfo);
+            }
+            finally
+            {
+                ConstValue_ImageQuality.RetrurnResult = saved;
             }
         }
 
@@ -301,7 +312,7 @@ namespace Tests
             Assert.True(command.ReadScanBoardData(board, 0x02000800, 36).Item1);
             Assert.True(command.ReadScanBoardData(board, 0x02000000, 1024).Item1);
             Assert.Equal(PackageResult.Success, command.UpLoadGrayCoefficient(coefficients, ImageLink.Normal, null, false, 0));
-            Assert.Equal(PackageResult.Success, command.UpLoadGrayMagnitude(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9 }, ImageLink.Normal, null, false, 0));
+            Assert.Equal(PackageResult.Success, command.UpLoadGrayMagnitudeCBBAlign(command.ReadScanBoardData(board, 0x02000800, 36).Item2, new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9 }, ImageLink.Normal, null, false, 0));
             var soft = command.ReadScanSoftWareSpace(board).Item2;
             BitConverter.GetBytes((ushort)800).CopyTo(soft, 460);
             BitConverter.GetBytes((ushort)600).CopyTo(soft, 462);

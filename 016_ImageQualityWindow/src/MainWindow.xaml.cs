@@ -109,6 +109,7 @@ namespace ImageQualityWindow
             // the close handler compare deviceName.Text with ControlName, so ControlName must
             // always hold the full label text.
             ConstValue.Instance.ControlName = ModeBase.GetLangStrEx("正在同步设备信息...", "Device_Syncronizing");
+            deviceName.Text = ConstValue.Instance.ControlName;
             LCTMarsServerProxy.Instance.ResetProxy();
             deviceName.IsEnabled = true;
             // Auto-connect only runs when the tool was started for a named device. Demo mode shows
@@ -955,8 +956,8 @@ namespace ImageQualityWindow
             // The CBB-aligned magnitude copy is uploaded only when the scan board supports CBB.
             if (ConstFunctionList.Instance.IsSupportScanCbb)
             {
-                address = (uint)((ConstValue.Instance.IsCabinetTool || !ConstFunctionList.Instance.IsSupportScanCbb) ? 0 : ConstValue.Instance.GrayMagnitudeCBBAddr);
-                if ((ProtocalLibComomon.PackageResult)ImageQualityCommon.Instance.ImageQualityCommand.UpLoadGrayMagnitudeCBB(iei.FineGrayInfo.Magnitudes, curImageLink, null, false, address) != PackageResult.Success)
+                address = (uint)((ConstValue.Instance.IsCabinetTool || !ConstFunctionList.Instance.IsSupportScanCbb) ? 0 : ConstValue.Instance.GrayMagnitudeCBBAlignAddr);
+                if ((ProtocalLibComomon.PackageResult)ImageQualityCommon.Instance.ImageQualityCommand.UpLoadGrayMagnitudeCBBAlign(result.Item2, iei.FineGrayInfo.Magnitudes, curImageLink, null, false, address) != PackageResult.Success)
                 {
                     NovaMessageBox.ShowError(ModeBase.GetLangStrEx("上传Magnitude系数失败！", "img_UpMgDataFailed"));
                     return;

@@ -409,6 +409,17 @@ namespace ImageQuality
         }
 
         /// <summary>
+        /// The scan-CBB magnitudes of the window's Send, given the card's block at 0x02000800 as
+        /// read before the send (its alignment word, bytes 32-35, is what SetScanner24BitCBBAlign
+        /// sets); the tree shows no other use of the block, so the magnitudes go where
+        /// UpLoadGrayMagnitudeCBB puts them.
+        /// </summary>
+        public PackageResult UpLoadGrayMagnitudeCBBAlign(byte[] scannerAlign, byte[] magnitudes, ImageLink link, List<AbstractEquipment> listEquip = null, bool isBroad = false, uint addr = 0)
+        {
+            return UpLoadGrayMagnitudeCBB(magnitudes, link, listEquip, isBroad, addr);
+        }
+
+        /// <summary>
         /// The skip-gray setting of a mode (switch, R and G levels, B level) at its address.
         /// </summary>
         public PackageResult UploadSkipGray(byte[] skipGray, uint addr)

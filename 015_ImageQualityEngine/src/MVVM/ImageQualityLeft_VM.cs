@@ -466,7 +466,7 @@ namespace ImageQualityEngine.MVVM
                         List<Common.ImageQuality.Enum.ImageLink> imageLinks = new List<Common.ImageQuality.Enum.ImageLink>();
                         // The collected link of every stored entry is gathered, and entries
                         // without fine gray count as Invalid.
-                        foreach (var ent in CommonConstValue.Instance.ReceiverCardInstance.ChipListImageQuality)
+                        foreach (var ent in CommonConstValue.Instance.ReceiverCardInstance?.ChipListImageQuality ?? new Dictionary<object, object>())
                         {
                             CollectModelParent key = JsonHelper.FromJson<CollectModelParent>(ent.Key.ToString());
                             if (key != null && ent.Value is ImageEngineCollectInfo value)
@@ -488,7 +488,7 @@ namespace ImageQualityEngine.MVVM
                         var result1 = new List<Tuple<bool, object>>();
                         foreach (var item1 in results)
                         {
-                            result1.Add(((Func<Tuple<int, object, ImageEngineCollectInfo, List<ImageLink>>, Tuple<bool, object>>)item1)?.Invoke(new Tuple<int, object, ImageEngineCollectInfo, List<ImageLink>>(3, keyValues.FirstOrDefault(x => x.Item1 == item.Item2).Item2, null, imageLinks)));
+                            result1.Add(((Func<Tuple<int, object, ImageEngineCollectInfo, List<ImageLink>>, Tuple<bool, object>>)item1)?.Invoke(new Tuple<int, object, ImageEngineCollectInfo, List<ImageLink>>(3, keyValues.FirstOrDefault(x => x.Item1 == item.Item2)?.Item2, null, imageLinks)));
                         }
                         //看一下字典里是否存在导入的模式频率
                         if (!result1.Exists(r => r.Item1))
@@ -531,8 +531,8 @@ namespace ImageQualityEngine.MVVM
                     {
                         // A failed import clears this row's stored data and parameters, and resets
                         // its completion state.
-                        ConstValue_ImageQuality.RetrurnResult?.Invoke(new Tuple<int, object, ImageEngineCollectInfo, List<ImageLink>>(2, keyValues.FirstOrDefault(x => x.Item1 == item.Item2).Item2, null,null));
-                        CommonConstValue.Instance.ReceiverCardInstance.ChipListImageQuality[item.Item2] = new ImageEngineCollectInfo();
+                        ConstValue_ImageQuality.RetrurnResult?.Invoke(new Tuple<int, object, ImageEngineCollectInfo, List<ImageLink>>(2, keyValues.FirstOrDefault(x => x.Item1 == item.Item2)?.Item2, null,null));
+                        CommonConstValue.Instance.ReceiverCardInstance?.ChipListImageQuality?[item.Item2] = new ImageEngineCollectInfo();
                         ((ImageQualityRight_VM)item.Item2.UserControl.DataContext).ClearParams();
                         item.Item2.IsComplete = null;
                         NovaMessageBox.Show(LangStrResource.ModeBase.GetLangStrEx("画质文件错误,导入失败", "img_quiltyFileErrorImportFailed"), NovaMessageBoxImage.Information);
@@ -566,7 +566,8 @@ namespace ImageQualityEngine.MVVM
                         Splasher.Show(typeof(WaitWindow));
                         Splasher.Status = LangStrResource.ModeBase.GetLangStrEx("开始导出", "img_StartExport");
 
-                        if (CommonConstValue.Instance.ReceiverCardInstance.ChipListImageQuality[item.Item2] is ImageEngineCollectInfo infos)
+                        // The stand-alone program keeps no list on the card: the row's data is its panel's.
+                        if ((CommonConstValue.Instance.ReceiverCardInstance?.ChipListImageQuality?[item.Item2] ?? ((ImageQualityRight_VM)item.Item2.UserControl.DataContext).imageEngineCollectInfo) is ImageEngineCollectInfo infos)
                         {
                             // Export stops with a warning when ImageLuminanceIllegal returns
                             // false.
@@ -708,8 +709,8 @@ namespace ImageQualityEngine.MVVM
 
                     // Subscribers are told first, and then the stored entry and the pane are
                     // reset.
-                    ConstValue_ImageQuality.RetrurnResult?.Invoke(new Tuple<int, object, ImageEngineCollectInfo, List<ImageLink>>(2, keyValues.FirstOrDefault(x => x.Item1 == item.Item2).Item2, null, null));
-                    CommonConstValue.Instance.ReceiverCardInstance.ChipListImageQuality[item.Item2] = new ImageEngineCollectInfo();
+                    ConstValue_ImageQuality.RetrurnResult?.Invoke(new Tuple<int, object, ImageEngineCollectInfo, List<ImageLink>>(2, keyValues.FirstOrDefault(x => x.Item1 == item.Item2)?.Item2, null, null));
+                    CommonConstValue.Instance.ReceiverCardInstance?.ChipListImageQuality?[item.Item2] = new ImageEngineCollectInfo();
                     ((ImageQualityRight_VM)item.Item2.UserControl.DataContext).ClearParams();
                     item.Item2.IsComplete = null;
                     item.Item2.XbitValue = string.Empty;

@@ -235,6 +235,15 @@ namespace ImageQualityEngine.MVVM
                     }
                 }
 
+                // The meter follows the row's frame rate, as in the base run; manual mode goes
+                // ahead even when the switch fails, the other modes stop.
+                bool? hzResult = CollectHz?.Invoke(SelectCollectModel.CollectHz);
+                if (hzResult != true && !imageQualityRight_VM.IsManualSelect)
+                {
+                    NovaMessageBox.Show(LangStrResource.ModeBase.GetLangStrEx("切换光枪失败", "img_SwitchGunFailed"), NovaMessageBoxImage.Warning);
+                    return;
+                }
+
                 if (SelectCollectModel != null && SelectCollectModel.UserControl != null) userControl = SelectCollectModel.UserControl as ImageQualityRight;
                 // Passing a None colour type curve clears the chart before new points arrive.
                 if (userControl != null) userControl.SetChat(new GrayLineDataModel() { ColorType = LEDColorType.None });

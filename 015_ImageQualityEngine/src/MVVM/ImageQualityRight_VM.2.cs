@@ -64,7 +64,7 @@ namespace ImageQualityEngine.MVVM
             // If the card has no stored image-quality entries, fixed defaults are used: 6 as the
             // maximum extension and 2 as the current one. The null-conditional yields null when
             // there is no card, so a null card takes the else branch, not this one.
-            if (CommonConstValue.Instance.ReceiverCardInstance?.ChipListImageQuality.Count == 0)
+            if (CommonConstValue.Instance.ReceiverCardInstance?.ChipListImageQuality?.Count == 0)
             {
                 this.MaxExtendGray = 6;
                 this.ExtendGray = 2;
@@ -183,11 +183,13 @@ namespace ImageQualityEngine.MVVM
         /// </summary>
         private ImageEngineCollectInfo GetImageCodecInfoFromCard()
         {
-            ImageEngineCollectInfo imageEngineCollectInfo = null;
-            if (CommonConstValue.Instance.ReceiverCardInstance == null)
+            // A card without an image-quality list is the stand-alone program's: its data is this
+            // view model's own, as ImageEngineHelper reads a missing list.
+            if (CommonConstValue.Instance.ReceiverCardInstance?.ChipListImageQuality == null)
             {
-                return imageEngineCollectInfo;
+                return this.imageEngineCollectInfo;
             }
+            ImageEngineCollectInfo imageEngineCollectInfo = null;
 
             foreach (var one in CommonConstValue.Instance.ReceiverCardInstance.ChipListImageQuality)
             {

@@ -54,6 +54,11 @@ namespace Common.Params
         public uint GrayMagnitudeCBBAddr { get; set; }
 
         /// <summary>
+        /// Where the window's Send puts the scan-CBB magnitudes (the aligned copy).
+        /// </summary>
+        public uint GrayMagnitudeCBBAlignAddr { get; set; }
+
+        /// <summary>
         /// The device label of the main window (the selected device, or what it is doing).
         /// </summary>
         public string ControlName { get; set; }

@@ -3,7 +3,9 @@
 // ("PortName,ModelIdHex,ModuleIdHex,SenderCount;..."); the sender card of each controller
 // (readType 0) and each receiver card behind it (readType 1, by sender, output port and board
 // index) is an in-memory register space that WriteData fills and ReadData answers from.
-// A read of a board that was never written fails, as an absent board does. The window program
+// A read of a board that was never written fails, as an absent board does. Each configured
+// controller starts with the registers the card scan reads: output 0 linked, version 4.1.0.9,
+// and one receiver card on output 0 of each sender (model 0x3456, 256 x 128, boot block at zero). The window program
 // names the same proxy under SI.MarsProxy.Mars (at the end of this file).
 using System;
 using System.Collections.Generic;
@@ -43,15 +45,39 @@ namespace BRARARIO.MarsProxy.Mars
             foreach (var entry in (setting ?? string.Empty).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 var parts = entry.Split(',');
-                equipments.Add(new Equipment
+                var equipment = new Equipment
                 {
                     PortName = parts[0].Trim(),
                     ModelId = parts.Length > 1 ? Convert.ToInt32(parts[1].Trim(), 16) : 0,
                     ModuleID = parts.Length > 2 ? parts[2].Trim() : "0",
                     Count = parts.Length > 3 ? int.Parse(parts[3]) : 1,
-                });
+                };
+                StartRegisters(equipment);
+                equipments.Add(equipment);
             }
             Equipments = equipments;
+        }
+
+        /// <summary>
+        /// Gives a controller that has no registers yet its link state, version and cards.
+        /// </summary>
+        private void StartRegisters(Equipment equipment)
+        {
+            byte[] held;
+            if (ReadData(out held, 0x04000004, 4, equipment))
+            {
+                return;
+            }
+            var link = new byte[512];
+            link[31] = 0b0001;
+            WriteData(link, 0x02000000, equipment);
+            WriteData(new byte[] { 4, 1, 0, 9 }, 0x04000004, equipment);
+            for (byte sender = 0; sender < equipment.Count; sender++)
+            {
+                WriteData(new byte[] { 0x56, 0x34 }, 0x000000, equipment, 0, 0, sender, 0x01);
+                WriteData(new byte[256], 0x08000000, equipment, 0, 0, sender, 0x01);
+                WriteData(new byte[] { 0x00, 0x01, 0x80, 0x00 }, 0x02000017, equipment, 0, 0, sender, 0x01);
+            }
         }
 
         public void CloseServer()

@@ -6,9 +6,9 @@
 // frame (ImageQualityCommand.ColorFrameAddr), it reports the lit colours in capability bytes
 // 371-373, as the image-quality collections wait for. Of(equipment) is the card of a selected
 // equipment (one per controller address and card id), which the device selection hands on; such
-// a card starts with its parameter blocks (0x02000000-0x02000823) and software space at zero,
-// but for a program of the plain (18-bit) image-engine link in its function list (byte 8 at
-// 0x02000220).
+// a card starts with its parameter blocks (0x02000000-0x02000823), software space, colour-adjust
+// block (0x3A000000, 256 bytes) and gamut index (0x3A000300) at zero, but for a program of the
+// plain (18-bit) image-engine link in its function list (byte 8 at 0x02000220).
 using System;
 using System.Collections.Generic;
 using BRARARIO.ControllerMode.Equipment;
@@ -35,6 +35,8 @@ namespace StandIns
                     parameters[0x220 + Commom.Helper.FunctionHelper.ImageLinkFunctionByte] = 0x01;
                     card.Write(ThirdGenerationAddressMappingScanBoard.ScannerCapabilityParamAddr, parameters);
                     card.Write(ThirdGenerationAddressMappingScanBoard.SoftWareSpaceAddr, new byte[ThirdGenerationAddressMappingScanBoard.SoftWareSpaceOccupancy]);
+                    card.Write(ThirdGenerationAddressMappingScanBoard.ColorAdjustDataAddr, new byte[ThirdGenerationAddressMappingScanBoard.ColorAdjustDataOccupancy]);
+                    card.Write(ImageQuality.ImageQualityCommand.ColorGamutIndexAddr, new byte[1]);
                 }
                 return card;
             }

@@ -82,6 +82,8 @@ namespace Nova.DeviceManager.MVVM
             var selected = NormalSingleton<SelectedEquipmentManager>.Instance;
             selected.ConnectionDevice = device;
             selected.LastSelectConnectionDevice = device;
+            // The window's device button shows the chosen device (ControlName) once the dialog closes.
+            Common.Params.ConstValue.Instance.ControlName = device;
             selected.SelectedEquipmentList = equipments;
             if (equipments.Count > 0)
             {
