@@ -63,7 +63,7 @@ namespace ImageQualityEngine.MVVM
             IsCollectionSpeedUpVisibility = !Common.ImageQuality.Helper.ImageEngineHelper.Is24bitLink(null) ? Visibility.Visible : Visibility.Collapsed;
             // If the card has no stored image-quality entries, fixed defaults are used: 6 as the
             // maximum extension and 2 as the current one. The null-conditional yields null when
-            // there is no card, so a null card takes the else branch, not this one.
+            // there is no card or no list, so those take the else branch, not this one.
             if (CommonConstValue.Instance.ReceiverCardInstance?.ChipListImageQuality?.Count == 0)
             {
                 this.MaxExtendGray = 6;
