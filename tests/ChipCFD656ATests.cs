@@ -312,6 +312,11 @@ namespace Tests
             // holds the subfields, 127).
             viewModel.RemoveBadPointCmd.Execute(null);
             Assert.Equal(new byte[] { 0x00, 0x01, 0x01, 0x01, 0x7F, 0x01, 0, 0, 0x43, 0x00 }, Read(ChipCommon.Helper.ChipRegisterHelper.GetScanAddr2_1(0), 10));
+
+            // A page register given alone: register 2, bits 15..14 the low-gray balance.
+            chip.Register[0].Registers[1].R = 0x8000;
+            viewModel.SetUCPropertyValue(chip.Register[0].Registers[1]);
+            Assert.Equal(2, viewModel.LowGrayBlance);
         }
     }
 }

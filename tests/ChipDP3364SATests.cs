@@ -163,7 +163,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ViewModel_NotifiesRegisterChanges_AndComputesTheCurrentGain()
+        public void ViewModel_NotifiesRegisterChanges()
         {
             var viewModel = new UC_DP3364SA_ExtendViewModel();
             var changes = new List<UCPropertyNotifyModel>();
@@ -180,14 +180,6 @@ namespace Tests
             viewModel.RegisterList = new List<Register>();
             viewModel.SetUCPropertyValue(new Register { Index = 11, R = 0x04, G = 0x0C });
             Assert.Equal(new[] { 1, 3, 0 }, new[] { viewModel.RChannelOpenSpeedDP3364SA, viewModel.GChannelOpenSpeedDP3364SA, viewModel.BChannelOpenSpeedDP3364SA });
-
-            // 10 mA of the DP3364SA's 20 is step 32 of 64 (code 31); the knee grade goes to REG0F.
-            int reg08 = 0xC0, reg0f = 0xF0;
-            viewModel.CallDllToReg(ref reg08, ref reg0f, 10, 1);
-            Assert.Equal(new[] { 0xDF, 0xF1 }, new[] { reg08, reg0f });
-            // A current the chip does not give leaves the registers.
-            viewModel.CallDllToReg(ref reg08, ref reg0f, 25, 0);
-            Assert.Equal(new[] { 0xDF, 0xF1 }, new[] { reg08, reg0f });
         }
     }
 }

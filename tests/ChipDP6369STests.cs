@@ -1,14 +1,18 @@
 using System;
 using System.Linq;
+using BRARARIO.ControllerMode;
+using BRARARIO.ControllerMode.Equipment;
 using Chip_DP6369S_Pro.ViewModel;
 using ChipCommon.Enums;
 using ChipCommon.Factory;
 using Common.Params;
 using Common.Public.Enums;
 using Common.SmartSetting.CommonData;
+using FourthGenProtocolLib;
 using Nova.DMLayer.Common;
 using Nova.DMLayer.Object.ArrayOfDPChipsSetting;
 using Nova.DMLayer.Object.Cabinet;
+using PDLayer.Bin;
 using ScanBoardAccessor;
 using ThirdGenProtocolLib;
 using Xunit;
@@ -44,6 +48,7 @@ namespace Tests
         {
             var chip21 = NewChip<Chip21>(ChipCode21, 60, 120);
             Assert.Equal("DP6369S", chip21.ChipPlugin.ChipName);
+            Assert.Equal(FreVerionEnum.V2, chip21.ChipPlugin.VsFreqVersion);
             Assert.Equal(2f, chip21.VsFreqVersion);
             Assert.Equal(new[] { 60f, 120f }, chip21.CardParam.Select(cap => cap.GetFrequencyModel().FixedValue));
             Assert.Equal(Enumerable.Range(1, 8), chip21.CardParam[0].PLLM_ItemSourse);
@@ -94,6 +99,29 @@ namespace Tests
             ConstValue.Instance.IsEditing = false;
             chip30.SynAllFreParam(ReceiverParamEnum.LatOff);
             Assert.Equal(9, chip30.CardParam[0].BalnkStartTimecbb);
+        }
+
+        [Fact]
+        public void Packages_PutEachFrameRateAtItsSlot_AsAskedFor()
+        {
+            var chip21 = NewChip<Chip21>(ChipCode21, 60, 120);
+            try
+            {
+                // USB: the V2 slots of 60 and 120 Hz, the selected page also at 0x1b000000.
+                SelectedEquipmentManager.Instance.SelectedEquipmentConnectionMode = EquipmentConnectionMode.USB;
+                Assert.Equal(new uint[] { 0x1b000000, 0x3700D000, 0x37017000 }, chip21.GetPackages<Block>().Select(block => block.RegisterAddr));
+                Assert.Empty(chip21.GetPackages<PackageRequestV4>());
+                Assert.Equal(new uint[] { 0x1b000000, 0x37000400, 0x37010400 }, NewChip<Chip30>(ChipCode30, 60, 120).GetPackages<Block>().Select(block => block.RegisterAddr));
+
+                // UDP: each page at its tag, as Blocks at the same card areas.
+                SelectedEquipmentManager.Instance.SelectedEquipmentConnectionMode = EquipmentConnectionMode.UDP;
+                Assert.Equal(new[] { 0xD000, 0 }, chip21.GetPackages<PackageRequestV4>().Take(2).Select(request => request.Offset));
+                Assert.Equal(new uint[] { 0x3700D000, 0x1b000000, 0x37017000, 0x1b000000 }, chip21.GetPackages<Block>().Select(block => block.RegisterAddr));
+            }
+            finally
+            {
+                SelectedEquipmentManager.Instance.SelectedEquipmentConnectionMode = EquipmentConnectionMode.None;
+            }
         }
 
         [Fact]

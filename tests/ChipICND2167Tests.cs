@@ -39,8 +39,8 @@ namespace Tests
 
         /// <summary>
         /// One serial 32-scan module over the chip's 60 register groups: PLL P 4 / M code 2 (PMN
-        /// 2; the card's GCLK P 4, M 2), 2 parts a refresh (key 128, 128 GCLKs); DCLK unit cycle
-        /// 10; blank 100; 320 shift units.
+        /// 2), 2 parts a refresh (key 128, 128 GCLKs); DCLK unit cycle 10; blank 100; 320 shift
+        /// units.
         /// </summary>
         private static ReceiverCard NewCard()
         {
@@ -48,8 +48,6 @@ namespace Tests
             card.ConstData.ChipRegisterGroups[1].VRed = 128;
             card.ConstData.ChipRegisterGroups[2].Red = 4 << 2 | 2;
             card.ConstData.ChipRegisterGroups[4].Red = 128;
-            card.ConstData.CapabilityParam.GclkFreqP = 4;
-            card.ConstData.CapabilityParam.GclkFreqM = 2;
             return card;
         }
 

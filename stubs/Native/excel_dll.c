@@ -1,8 +1,8 @@
 /*
  * Stand-in for the DP chip vendor's gain library excel_dll.dll, whose IGAIN_REG_CALCULATION the
- * extend pages of the DP chips (004 DP3364SA, 005 DP3365SCBB as "DP3365S", 006 DP6369S) call for
- * the current-gain registers 0x08 and 0x0F. The vendor's library and tables are not available;
- * this one computes the registers from its inputs with a linear current DAC:
+ * extend pages of the DP chips (004 DP3364SA and 006 DP6369S as "DP6369S", 005 DP3365SCBB as
+ * "DP3365S") call for the current-gain registers 0x08 and 0x0F. The vendor's library and tables
+ * are not available; this one computes the registers from its inputs with a linear current DAC:
  *  - ISET is the output current (mA) asked of the chip; the chip's full-scale current (the
  *    figures below are this stand-in's own) splits into 64 steps, and the step of ISET, less
  *    one, goes into bits 5..0 of REG08;
@@ -20,7 +20,6 @@
 typedef struct { const char *name; double fullScaleMa; } DpChip;
 
 static const DpChip Chips[] = {
-    { "DP3364SA", 20.0 },
     { "DP3365S", 20.0 },
     { "DP6369S", 16.0 },
 };

@@ -316,7 +316,7 @@ namespace Chip_DP3364SA_Pro.ViewModel
             {
                 // The chip name passed to the library is fixed and does not depend on the selected
                 // chip.
-                IGAIN_REG_CALCULATION(ref reg08, ref reg0f, "DP3364SA", gaincacl, inflectPointLevel);//计算拐点寄存器
+                IGAIN_REG_CALCULATION(ref reg08, ref reg0f, "DP6369S", gaincacl, inflectPointLevel);//计算拐点寄存器
 
                 LogHelper.WriteLog(new MsgInfo() { Content = string.Format("接口CallDllToReg调用的入参ISET为：{0}，CORNER为：{1}", gaincacl, inflectPointLevel), ErrLevel = ErrLevel.Information });
 

@@ -59,10 +59,11 @@ namespace ChipCommon.Helper
         /// 频率补偿地址
         /// </summary>
         /// <returns></returns>
-        public static uint GetScanAddr2(IChipCommon chipCommon)
+        public static uint GetScanAddr2(IChipCommon chipCommon, int index = -1)
         {
             uint addr = 0u;
-            if (chipCommon.FrequencyDefaults?.Count > chipCommon.SelectIndex && chipCommon.FrequencyDefaults != null)
+            index = index < 0 ? chipCommon.SelectIndex : index;
+            if (chipCommon.FrequencyDefaults?.Count > index && chipCommon.FrequencyDefaults != null)
             {
                 var listKeys = new List<float>();
                 foreach (var key in FrequencyAddressOffsetMapping.Keys)
@@ -74,7 +75,7 @@ namespace ChipCommon.Helper
                 // every unlisted rate above it to a new address.
                 var defaultValue = chipCommon.FrequencyDefaults.Where(item => !listKeys.Contains(item.FixedValue));
                 var lsitDefaults = defaultValue.OrderBy(t => t.FixedValue).ToList();
-                var selectFrequencyValue = chipCommon.FrequencyDefaults[chipCommon.SelectIndex];
+                var selectFrequencyValue = chipCommon.FrequencyDefaults[index];
                 var indexk = listKeys.FindIndex(c => c == selectFrequencyValue.FixedValue);
 
                 if (indexk >= 0)
@@ -320,7 +321,7 @@ namespace ChipCommon.Helper
         }
         /// <summary>
         /// registerLists are indexed per frequency slot. Only the list whose index equals
-        /// SelectIndex also goes to the 0x1b000000 area; for V4 each list goes to its own slot.
+        /// SelectIndex also goes to the 0x1b000000 area; each list goes to its own slot.
         /// </summary>
         private static void GetPackages2(IChipCommon chipCommon, byte[] data, List<IPackage> listPackage, int index)
         {
@@ -330,13 +331,12 @@ namespace ChipCommon.Helper
                 case BRARARIO.ControllerMode.EquipmentConnectionMode.UDP:
                     if (chipCommon.ChipPlugin.VsFreqVersion == FreVerionEnum.V3)
                     {
-                        // On Small/UDP the index is not used, so every list is written to the
-                        // selected slot and to tag 0x1c.
-                        listPackage.Add(new PackageRequestV4 { DataFour = data, TagAddr = 0xa2, Offset = (int)(0x400 + chipCommon.SelectIndex * AddrInterval) });
+                        // On Small/UDP every list is also written to tag 0x1c.
+                        listPackage.Add(new PackageRequestV4 { DataFour = data, TagAddr = 0xa2, Offset = (int)(0x400 + index * AddrInterval) });
                     }
                     else if (chipCommon.ChipPlugin.VsFreqVersion == FreVerionEnum.V2)
                     {
-                        listPackage.Add(new PackageRequestV4 { DataFour = data, TagAddr = 0xa9, Offset = (int)(GetScanAddr2(chipCommon) + 0x800) });
+                        listPackage.Add(new PackageRequestV4 { DataFour = data, TagAddr = 0xa9, Offset = (int)(GetScanAddr2(chipCommon, index) + 0x800) });
                     }
                     listPackage.Add(new PackageRequestV4 { DataFour = data, TagAddr = 0x1c });
                     break;
@@ -351,18 +351,18 @@ namespace ChipCommon.Helper
                         {
                             var tempdata = new byte[1024];
                             Array.Copy(data, tempdata, 1024);
-                            listPackage.Add(new PackageRequestV3 { DataThree = tempdata, ScanboardAddr = GetScanAddr(chipCommon.SelectIndex) });
+                            listPackage.Add(new PackageRequestV3 { DataThree = tempdata, ScanboardAddr = GetScanAddr(index) });
                             tempdata = new byte[data.Length - 1024];
                             Array.Copy(data, 1024, tempdata, 0, data.Length - 1024);
-                            listPackage.Add(new PackageRequestV3 { DataThree = tempdata, ScanboardAddr = GetScanAddr(chipCommon.SelectIndex) + 0x2000 });
+                            listPackage.Add(new PackageRequestV3 { DataThree = tempdata, ScanboardAddr = GetScanAddr(index) + 0x2000 });
                         }
                         else
                         {
-                            listPackage.Add(new PackageRequestV3 { DataThree = data, ScanboardAddr = GetScanAddr(chipCommon.SelectIndex) });
+                            listPackage.Add(new PackageRequestV3 { DataThree = data, ScanboardAddr = GetScanAddr(index) });
                         }
                     }
                     else if (chipCommon.ChipPlugin.VsFreqVersion == FreVerionEnum.V2)
-                        listPackage.Add(new PackageRequestV3 { DataThree = data, ScanboardAddr = GetScanAddr2(chipCommon) + StartAddr2 });
+                        listPackage.Add(new PackageRequestV3 { DataThree = data, ScanboardAddr = GetScanAddr2(chipCommon, index) + StartAddr2 });
                     else if (chipCommon.ChipPlugin.VsFreqVersion == FreVerionEnum.V4)
                         listPackage.Add(new PackageRequestV3 { DataThree = data, ScanboardAddr = GetScanAddr2_1(index) });
                     break;

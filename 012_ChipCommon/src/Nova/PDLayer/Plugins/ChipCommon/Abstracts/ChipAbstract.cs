@@ -8,6 +8,7 @@ using ChipCommon.Interfaces;
 using ChipCommon.Model;
 using Common.Public.Enums;
 using Common.SmartSetting.CommonData;
+using FourthGenProtocolLib;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 using Nova.DMLayer.Object;
@@ -244,14 +245,30 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Abstracts
         }
 
         /// <summary>
-        /// The register pages of all frame rates as packages for the card.
+        /// The card areas of the fourth-generation tags the package builder writes, as its third-
+        /// generation branches write the same bytes: 0xa2 and 0xa9 the frame-rate slots (at their
+        /// offset from 0x37000000), 0x1c the current page at 0x1b000000.
+        /// </summary>
+        private static readonly Dictionary<uint, uint> _tagAreas = new Dictionary<uint, uint> { { 0xa2, 0x37000000 }, { 0xa9, 0x37000000 }, { 0x1c, 0x1b000000 } };
+
+        /// <summary>
+        /// The register pages of all frame rates as packages for the card, of the kind asked for
+        /// (the connection mode's, or as Blocks).
         /// </summary>
         public virtual List<TSource> GetPackages<TSource>()
         {
             var packages = ChipRegisterHelper.GetSpecialNormalGroupPackages2_1(Register.Select(model => model.Registers).ToArray(), this, new List<ProtocalLibComomon.IPackage>());
-            return packages.OfType<PackageRequestV3>().Select(package => (TSource)(typeof(TSource) == typeof(Block)
-                ? new Block { Data = package.DataThree, RegisterAddr = package.ScanboardAddr, SleepTime = package.SleepTime }
-                : (object)package)).ToList();
+            return (typeof(TSource) == typeof(Block) ? packages.Select(ToBlock) : packages).OfType<TSource>().ToList();
+        }
+
+        private static object ToBlock(ProtocalLibComomon.IPackage package)
+        {
+            return package switch
+            {
+                PackageRequestV4 request => new Block { Data = request.DataFour, RegisterAddr = _tagAreas[request.TagAddr] + (uint)request.Offset, SleepTime = request.SleepTime },
+                PackageRequestV3 request => new Block { Data = request.DataThree, RegisterAddr = request.ScanboardAddr, SleepTime = request.SleepTime },
+                _ => null,
+            };
         }
 
         /// <summary>

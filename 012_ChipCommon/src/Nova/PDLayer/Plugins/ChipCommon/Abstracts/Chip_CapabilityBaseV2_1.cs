@@ -121,12 +121,14 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Abstracts
 
         /// <summary>
         /// The DCLKs of the 125 MHz clock: one per unit cycle from 64 down to 4 (key the unit
-        /// cycle, value the frequency in MHz to two decimals), a frequency listed once.
+        /// cycle, value the frequency in MHz to two decimals), a frequency listed once; the card's
+        /// DCLK selected.
         /// </summary>
         public virtual void InitDclkItemList()
         {
             var items = Enumerable.Range(4, 61).Reverse().Select(cycle => new KeyAndValue { Key = cycle, Value = (125f / cycle).ToString("f2") }).GroupBy(item => item.Value).Select(group => group.First());
             DclkClock_ItemSourse = new ObservableCollection<KeyAndValue>(items.Select(item => { item.DispalyName = item.Value + " MHz"; return item; }));
+            SelectCardDclk();
         }
 
         /// <summary>
@@ -204,6 +206,11 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Abstracts
         /// Selects the card's DCLK.
         /// </summary>
         public virtual void UpdateReceiverCardToUIParam()
+        {
+            SelectCardDclk();
+        }
+
+        private void SelectCardDclk()
         {
             var dclk = DclkClock_ItemSourse?.FirstOrDefault(item => item.Key == (_receiverCard?.ConstData.CapabilityParam.DclkUnitCycle ?? 0));
             if (dclk != null && dclk != DclkClock)

@@ -33,9 +33,13 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Helper
     /// </summary>
     public static class RegisterAddressHelper
     {
+        /// <summary>
+        /// The setting in the register of its index (Register.Index counts from 1); a list of
+        /// registers without an index is taken by position.
+        /// </summary>
         public static int GetRegisterValue(List<Register> registers, RegisterAddressModel address, RGBType rgbType = RGBType.Red)
         {
-            var register = registers[address.Index];
+            var register = registers.Find(item => item.Index == address.Index + 1) ?? registers[address.Index];
             return GetBits(rgbType, register.R, register.G, register.B, register.V, address);
         }
 
