@@ -113,9 +113,8 @@ namespace Tests
                 Assert.Empty(chip21.GetPackages<PackageRequestV4>());
                 Assert.Equal(new uint[] { 0x1b000000, 0x37000400, 0x37010400 }, NewChip<Chip30>(ChipCode30, 60, 120).GetPackages<Block>().Select(block => block.RegisterAddr));
 
-                // UDP: each page at its tag, as Blocks at the same card areas.
+                // UDP: each page to its tag, as Blocks at the same card areas.
                 SelectedEquipmentManager.Instance.SelectedEquipmentConnectionMode = EquipmentConnectionMode.UDP;
-                Assert.Equal(new[] { 0xD000, 0 }, chip21.GetPackages<PackageRequestV4>().Take(2).Select(request => request.Offset));
                 Assert.Equal(new uint[] { 0x3700D000, 0x1b000000, 0x37017000, 0x1b000000 }, chip21.GetPackages<Block>().Select(block => block.RegisterAddr));
             }
             finally

@@ -4,10 +4,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using BRARARIO.ControllerMode;
+using BRARARIO.ControllerMode.Equipment;
 using ChipCommon.Attributes;
 using ChipCommon.Enums;
 using ChipCommon.Factory;
 using ChipCommon.Interfaces;
+using ChipCommon.Model;
 using Common.SmartSetting.CommonData;
 using Nova.DMLayer.Common;
 using Nova.DMLayer.Object;
@@ -28,8 +31,8 @@ namespace ChipHost
     /// <summary>
     /// The host's part for the chip plug-ins: loads each chip assembly built beside it, finds its
     /// [ChipPlugin] classes and, for each, creates it over a receiver card as the host does, runs
-    /// its smart-settings steps, its calculator for a frame rate, and builds its register streams,
-    /// sending them to the simulated receiver card.
+    /// its smart-settings steps, its calculator for a frame rate, and builds its register streams
+    /// and frame-rate packages, sending them to the simulated receiver card and reading them back.
     /// </summary>
     internal static class Program
     {
@@ -43,6 +46,8 @@ namespace ChipHost
             CommonConstValue.Instance.IsSending = true;
             // The length of a 2.1 frame-rate block on the card.
             Common.Params.ConstValue.Instance.OneFrequencyDataLenghtOfV2_1 = 8192;
+            // A card reached over USB: the packages are third-generation writes.
+            SelectedEquipmentManager.Instance.SelectedEquipmentConnectionMode = EquipmentConnectionMode.USB;
             var chipCode = 0;
             foreach (var file in Directory.GetFiles(AppContext.BaseDirectory, "Chip_*.dll"))
             {
@@ -73,7 +78,7 @@ namespace ChipHost
 
         private static void Run(Type type, int chipCode, SimulatedReceiverCard simulatedCard)
         {
-            var card = NewCard(chipCode);
+            var card = NewCard(chipCode, type.GetCustomAttribute<ChipPluginAttribute>().ChipName);
             CommonConstValue.Instance.ReceiverCardInstance = card;
             // The DP chips' timing coefficients come with the card, as the host's chip library gives them.
             CommonConstValue.Instance.DPChipsSetting = new DPChipsSetting { K_ROW_EDGE = 1, K_OPEN_DET = 1, K_PWMWIDTH = 2, K_DISSHD_STEP = 1, K_PWM_STEP = 1 };
@@ -109,44 +114,36 @@ namespace ChipHost
             Console.WriteLine($"  streams: display {info.SendDataDisplay?.Length}, bad point {info.SendDataBadPoint?.Length}, power on {info.SendDataPowerOn?.Length}, point detect {info.SendDataPointDtect?.Length} bytes; bad-point registers {card.ConstData.ChipRegisterBadPoint?.Length}, point-detect registers {card.ConstData.ChipRegisterPointDetect?.Length}");
 
             // The frame-rate packages the host sends (ICommunication2); building them ends the send
-            // (IsSending off), and the host shows no chip page here.
-            List<Block> packages;
-            try
-            {
-                packages = ((ICommunication2)chip).GetPackages<Block>();
-            }
-            catch (Exception ex)
-            {
-                // 003 packs exactly its own 17 register groups by the modules' serial colour code.
-                Console.WriteLine($"  packages: none for this card ({ex.GetType().Name})");
-                return;
-            }
-            finally
-            {
-                CommonConstValue.Instance.IsSending = true;
-            }
+            // (IsSending off) for some, and the host shows no chip page here.
+            var packages = ((ICommunication2)chip).GetPackages<Block>();
+            CommonConstValue.Instance.IsSending = true;
             Console.WriteLine($"  packages: {packages.Count}, at {string.Join(", ", packages.Select(block => $"{block.RegisterAddr:X8} ({block.Data?.Length} bytes)"))}");
-            // The card's first frame-rate block read back (the first package, the rest of the block
-            // blank), for a plug-in that reads its own.
-            if (packages.Count > 0 && chip is IConvertChipReadDataFromScanBoard reader)
-            {
-                var block = new byte[Common.Params.ConstValue.Instance.OneFrequencyDataLenghtOfV2_1];
-                Array.Copy(packages[0].Data, block, Math.Min(block.Length, packages[0].Data.Length));
-                reader.AnalysisChipRelatedData(new CabinetConvertHelper.RecviverCardReadParam { ChipAutoAdjustRefreshData = block }, ref card);
-                Console.WriteLine($"  read back: frame rate {chip.FrequencyDefaults[0].FixedValue} Hz ({chip.FrequencyDefaults[0].FrequencyType}), calibration modes {card.MutiModeCalibrationInfo.PreciseGrayscaleCoefsList.Count}");
-            }
+            packages.ForEach(block => simulatedCard.SendData(new PackageRequestV3 { ScanboardAddr = block.RegisterAddr, DataThree = block.Data }));
+            // Read back as the plug-in reads the card, into a blank first page: the base plug-ins
+            // take the 0x02 area, 003 and 011 the first 2.1 frame-rate block (its unwritten rest blank).
+            var page = ((IEnumerable<RegisterModel>)type.GetProperty("Register").GetValue(chip)).First().Registers;
+            page.ForEach(register => register.R = 0);
+            var frameBlock = new byte[Common.Params.ConstValue.Instance.OneFrequencyDataLenghtOfV2_1];
+            var held = Read(simulatedCard, 0x37000000, frameBlock.Length);
+            Array.Copy(held, frameBlock, held.Length);
+            var readArgs = new object[] { new CabinetConvertHelper.RecviverCardReadParam { Address200Data = Read(simulatedCard, 0x02000000, 512), ChipAutoAdjustRefreshData = frameBlock }, card };
+            type.GetMethod("AnalysisChipRelatedData").Invoke(chip, readArgs);
+            Console.WriteLine($"  read back: frame rate {chip.FrequencyDefaults[0].FixedValue} Hz, registers 1-6 (red) {string.Join(", ", page.Take(6).Select(register => register.R))}");
         }
 
         /// <summary>
-        /// A cabinet of one serial 32-scan module and 60 chip register groups (008 lays out 60): PLL 4/2 over one
-        /// part (GCLK = 2 DCLK), 256 GCLKs a scan, DCLK unit cycle 10 (12.5 MHz), blank 100.
+        /// A cabinet of one serial 32-scan module (serial colour code R, G, B in order) and the chip
+        /// register groups the plug-in lays out (003 17, the others 60, which 008 lays out): PLL
+        /// 4/2 over one part (GCLK = 2 DCLK), 256 GCLKs a scan, DCLK unit cycle 10 (12.5 MHz),
+        /// blank 100.
         /// </summary>
-        private static ReceiverCard NewCard(int chipCode)
+        private static ReceiverCard NewCard(int chipCode, string chipName)
         {
             var card = new ReceiverCard();
-            card.ConstData.CabinetConstructionInfo.ModuleInfos = new[] { new ModuleInfo { DriverChipType = chipCode, ScanType = 32, ScreenDriverType = ModuleScreenDriverType.Serial } };
-            card.ConstData.ChipRegisterGroups = Enumerable.Range(0, 60).Select(i => new RegValueGroup()).ToArray();
-            card.ConstData.ChipRegisterGroups[2].Red = 2;
+            card.ConstData.CabinetConstructionInfo.ModuleInfos = new[] { new ModuleInfo { DriverChipType = chipCode, ScanType = 32, ScreenDriverType = ModuleScreenDriverType.Serial, SerialRGBCode = new byte[] { 0, 1, 2, 3 } } };
+            card.ConstData.ChipRegisterGroups = Enumerable.Range(0, chipName == "CFD656A" ? 17 : 60).Select(i => new RegValueGroup()).ToArray();
+            // 008 holds its PLL in register 2 (P 4 in bits 6..2, M code 2), the others their M.
+            card.ConstData.ChipRegisterGroups[2].Red = chipName == "ICND2167" ? 4 << 2 | 2 : 2u;
             card.ConstData.ChipRegisterGroups[3].Red = 4;
             card.ConstData.ChipRegisterGroups[4].Red = 1;
             card.ConstData.ChipRegisterGroups[5].Red = 64;
