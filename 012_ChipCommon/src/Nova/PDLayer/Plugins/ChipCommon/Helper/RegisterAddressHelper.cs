@@ -34,12 +34,11 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Helper
     public static class RegisterAddressHelper
     {
         /// <summary>
-        /// The setting in the register of its index (Register.Index counts from 1); a list of
-        /// registers without an index is taken by position.
+        /// The setting in the register of its index (Register.Index counts from 1).
         /// </summary>
         public static int GetRegisterValue(List<Register> registers, RegisterAddressModel address, RGBType rgbType = RGBType.Red)
         {
-            var register = registers.Find(item => item.Index == address.Index + 1) ?? registers[address.Index];
+            var register = registers.Find(item => item.Index == address.Index + 1);
             return GetBits(rgbType, register.R, register.G, register.B, register.V, address);
         }
 
