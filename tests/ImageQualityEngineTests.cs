@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Threading;
+using System.Threading.Tasks;
 using BRARARIO.ControllerMode.Equipment;
 using CA410;
 using Common.Params;
@@ -15,6 +15,7 @@ using ImageQualityEngine;
 using ImageQualityEngine.Collection;
 using Nova.DMLayer.Common;
 using Nova.SILayer.CommunicationProtocol;
+using ProtocalLibComomon;
 using ScanBoardAccessor;
 using StandIns;
 using ThirdGenProtocolLib;
@@ -64,6 +65,7 @@ namespace Tests
         public void Dispose()
         {
             _meter.Connected = true;
+            ImageQualityConstConfigValue.Instance.Tempreture_FirstCollectBot = 0;
             ConstFunctionList.Instance.SelectBitLink = 0;
             SendScanBoardParameters.Instance.Accessor = null;
             SelectedEquipmentManager.Instance.SelectedEquipmentList = new List<AbstractEquipment>();
@@ -88,35 +90,90 @@ namespace Tests
         }
 
         /// <summary>
+        /// Hears a run's progress (with its DispatchHelper); the parameters of a manual run.
+        /// </summary>
+        private Action<DispatchHelper, ProcessDataModel> _progress;
+        private object[] _pars;
+
+        /// <summary>
         /// Runs the given jobs as a row's run does; the results its listener got and whether the
         /// run ended well.
         /// </summary>
-        private static Tuple<List<Tuple<ICollectable, object>>, bool> Run(params CollectTypeEnum[] types)
+        private Tuple<List<Tuple<ICollectable, object>>, bool> Run(params CollectTypeEnum[] types)
         {
             return Run(false, types);
         }
 
-        private static Tuple<List<Tuple<ICollectable, object>>, bool> Run(bool isColorTemperatureSpeedUp, params CollectTypeEnum[] types)
+        private Tuple<List<Tuple<ICollectable, object>>, bool> Run(bool isColorTemperatureSpeedUp, params CollectTypeEnum[] types)
         {
             var dispatch = new DispatchHelper(new List<Tuple<CollectTypeEnum, bool>> { new Tuple<CollectTypeEnum, bool>(CollectTypeEnum.ColorTemperature, isColorTemperatureSpeedUp) });
             foreach (var type in types)
             {
-                dispatch.CreateCollect(type);
+                dispatch.CreateCollect(type, _pars);
             }
-            var init = dispatch.InitCollect(progress => { }, 60);
+            var init = dispatch.InitCollect(progress => _progress?.Invoke(dispatch, progress), 60);
             Assert.All(init, x => Assert.True(x.Item2));
             var results = new List<Tuple<ICollectable, object>>();
             bool? isSuccess = null;
-            using (var ended = new ManualResetEventSlim())
-            {
-                dispatch.StartCollect((collect, data, message) => results.Add(new Tuple<ICollectable, object>(collect, data)), ok =>
-                {
-                    isSuccess = ok;
-                    ended.Set();
-                }, true);
-                Assert.True(ended.Wait(TimeSpan.FromSeconds(60)));
-            }
+            Assert.True(Task.Run(() => dispatch.StartCollect((collect, data, message) => results.Add(new Tuple<ICollectable, object>(collect, data)), ok => isSuccess = ok, _pars == null)).Wait(TimeSpan.FromSeconds(60)));
             return new Tuple<List<Tuple<ICollectable, object>>, bool>(results, isSuccess.Value);
+        }
+
+        [Fact]
+        public void StartCollectReturnsWhenItsJobsHaveEndedAndEndsOnTheCallersThreadThoughTheListenerThrows()
+        {
+            var dispatch = new DispatchHelper();
+            dispatch.CreateCollect(CollectTypeEnum.Brightness);
+            dispatch.InitCollect(progress => { }, 60);
+            var run = Task.Run(() =>
+            {
+                int caller = Environment.CurrentManagedThreadId, ended = 0;
+                dispatch.StartCollect((collect, data, message) => throw new InvalidOperationException(), ok => ended = Environment.CurrentManagedThreadId, true);
+                return ended == caller;
+            });
+
+            Assert.True(run.Wait(TimeSpan.FromSeconds(60)) && run.Result);
+        }
+
+        [Fact]
+        public void StopReachesTheColourTemperatureRunningBehindFineGray()
+        {
+            ShippedGrayTables();
+            int whites = 0;
+            _progress = (dispatch, progress) =>
+            {
+                if ((progress.Value as GrayLineDataModel)?.ColorType == LEDColorType.White && whites++ == 0)
+                    dispatch.SetCollectStatus(CollectStatus.Stop);
+            };
+
+            var run = Run(CollectTypeEnum.FineGray, CollectTypeEnum.ColorTemperature);
+
+            Assert.False(run.Item2);
+            Assert.Equal(1, whites);
+        }
+
+        [Fact]
+        public void FastColourTemperatureWithoutFineGrayEndsTheRunFailed()
+        {
+            var run = Run(true, CollectTypeEnum.ColorTemperature);
+
+            Assert.False(run.Item2);
+            Assert.Equal(CollectStateEnum.Canceled, Assert.Single(run.Item1).Item1.CollectState);
+        }
+
+        [Fact]
+        public void NoImageQualityRunIsActiveAtStart()
+        {
+            Assert.True(new ConstValue().ImageQualityIsStart);
+        }
+
+        [Fact]
+        public void LowGrayMGGivenNoTablesGivesNoResult()
+        {
+            var run = Run(CollectTypeEnum.LowGrayMG);
+
+            Assert.True(run.Item2);
+            Assert.Null(Assert.Single(run.Item1).Item2);
         }
 
         [Fact]
@@ -139,6 +196,9 @@ namespace Tests
         [Fact]
         public void ColorGamutMeasuresRedGreenBlueAndWhiteAndUploadsItsCoefficients()
         {
+            // An assessment leaves a gamut matrix on (here red and green swapped); the job measures the LEDs.
+            ImageQualityCommon.Instance.ImageQualityCommand.UpLoadColorAdjustCoefficient(true, new short[] { 0, 4096, 0, 4096, 0, 0, 0, 0, 4096 });
+
             var run = Run(CollectTypeEnum.ColorGamut);
 
             Assert.True(run.Item2);
@@ -154,6 +214,21 @@ namespace Tests
             Assert.Equal(points.Sum(x => x.Lum), gamut.WhitePoint.Lum, 3);
             var coefficient = ImageQualityEngine.Collection.Helper.Instance.GetColorGamutCoefficient(gamut, gamut, true, false, false, false);
             Assert.Equal(coefficient, Read(ThirdGenerationAddressMappingScanBoard.ColorAdjustDataAddr, coefficient.Length));
+        }
+
+        [Fact]
+        public void ManualColorGamutRestoresTheBrightnessItRaised()
+        {
+            var command = ImageQualityCommon.Instance.ImageQualityCommand;
+            command.SetGlobalBrightness(3000);
+            command.SetRGBBrightness(Tuple.Create(4095u, 2048u, 3000u));
+            var before = Read(Capability, 512);
+            _pars = new object[] { ImageQualityRightTests.MeasuredGamut() };
+
+            Assert.True(Run(CollectTypeEnum.ColorGamut).Item2);
+
+            var after = Read(Capability, 512);
+            Assert.Equal(before.Take(5).Concat(before.Skip(483).Take(4)), after.Take(5).Concat(after.Skip(483).Take(4)));
         }
 
         /// <summary>
@@ -190,14 +265,36 @@ namespace Tests
             Assert.Equal(4096, BitConverter.ToUInt16(fineGray.GGrayCoeffs, 32 * 2));
         }
 
-        [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void ColorTemperatureAfterFineGrayMovesTheWhiteTowardsD65OnTheCard(bool isSpeedUp)
+        /// <summary>
+        /// The simulated card refusing the writes at one address.
+        /// </summary>
+        private class RefusingCard : IDataAccessor
+        {
+            public SimulatedReceiverCard Card;
+            public uint Refused;
+            public PackageResult SendData(IPackage package, bool isPublicDevice = true, List<AbstractEquipment> listEquipment = null, bool isBroadcast = false, int clientTimeout = 30000, bool X6 = false) => ((PackageRequestV3)package).ScanboardAddr == Refused ? PackageResult.Failed : Card.SendData(package);
+            public PackageResult SendBinData(IPackage package, bool isPublicDevice = true, List<AbstractEquipment> listEquipment = null, bool isBroadcast = false) => Card.SendBinData(package);
+            public PackageReadResult ReadData(PackageRequestV3 package, bool isPublicDevice, AbstractEquipment equipment = null, int timeout = 30000) => Card.ReadData(package, isPublicDevice);
+        }
+
+        [Fact]
+        public void FineGrayFailsWhenTheCardRefusesItsCoefficients()
+        {
+            ShippedGrayTables();
+            SendScanBoardParameters.Instance.Accessor = new RefusingCard { Card = _card, Refused = ThirdGenerationAddressMappingScanBoard.RGrayScaleCoefAddr };
+
+            var run = Run(CollectTypeEnum.FineGray);
+
+            Assert.False(run.Item2);
+            Assert.Equal(CollectStateEnum.CollectFailure, Assert.Single(run.Item1).Item1.CollectState);
+        }
+
+        [Fact]
+        public void ColorTemperatureAfterFineGrayMovesTheWhiteTowardsD65OnTheCard()
         {
             ShippedGrayTables();
 
-            var run = Run(isSpeedUp, CollectTypeEnum.FineGray, CollectTypeEnum.ColorTemperature);
+            var run = Run(CollectTypeEnum.FineGray, CollectTypeEnum.ColorTemperature);
 
             Assert.True(run.Item2);
             // The colour temperature reports to fine gray, whose result carries its coefficients.
@@ -210,17 +307,46 @@ namespace Tests
             // The simulated white (x 0.285, y 0.338) lacks red and has too much blue for D65.
             Assert.True(BitConverter.ToUInt16(red, 32 * 2) > 4096);
             Assert.True(BitConverter.ToUInt16(blue, 32 * 2) < 4096);
+            // The next round measures as many whites as this one.
+            Assert.Equal(1021, fineGray.LutWhiteLength[0]);
         }
 
         [Fact]
-        public void AMeterThatDoesNotAnswerEndsTheRunUnsuccessfulAndUploadsNothing()
+        public void FastColorTemperatureAfterFineGrayBringsEachLevelItAdjustsToTheTargetWhite()
+        {
+            var levels = ShippedGrayTables();
+            // The main rounds measure whites at the top, several of them on one level.
+            ImageQualityConstConfigValue.Instance.Tempreture_FirstCollectBot = 1000;
+
+            Assert.True(Run(true, CollectTypeEnum.FineGray, CollectTypeEnum.ColorTemperature).Item2);
+
+            // Fine gray gives a level's colours one gain; the colour temperature changes those it adjusts.
+            var red = Read(ThirdGenerationAddressMappingScanBoard.RGrayScaleCoefAddr, levels.Length * 2);
+            var blue = Read(ThirdGenerationAddressMappingScanBoard.RGrayScaleCoefAddr + 0x1000, levels.Length * 2);
+            var adjusted = Enumerable.Range(1, levels.Length - 1).Where(i => BitConverter.ToUInt16(red, i * 2) != BitConverter.ToUInt16(blue, i * 2)).ToList();
+            Assert.NotEmpty(adjusted);
+            var judge = ImageQualityConstConfigValue.Instance;
+            foreach (int level in adjusted)
+            {
+                ImageQualityCommon.Instance.ImageQualityCommand.ForceToScreen(LEDColorType.White, levels[level]);
+                Assert.True(_meter.Read(out var white));
+                // X and Z over Y against D65's (0.9505, 1.0891).
+                Assert.InRange(white.Item1 / white.Item2 / 0.9505, 1 - judge.Tempreture_JudgeX, 1 + judge.Tempreture_JudgeX);
+                Assert.InRange((1 - white.Item1 - white.Item2) / white.Item2 / 1.0891, 1 - judge.Tempreture_JudgeZ, 1 + judge.Tempreture_JudgeZ);
+            }
+        }
+
+        [Fact]
+        public void AMeterThatDoesNotAnswerEndsBrightnessAndGamutInErrorAndUploadsNothing()
         {
             _meter.Connected = false;
 
-            var run = Run(CollectTypeEnum.ColorGamut);
+            var run = Run(CollectTypeEnum.Brightness, CollectTypeEnum.ColorGamut);
 
             Assert.False(run.Item2);
-            Assert.Equal(CollectStateEnum.MeasureError, Assert.Single(run.Item1).Item1.CollectState);
+            Assert.Equal(2, run.Item1.Count);
+            Assert.All(run.Item1, x => Assert.Equal(CollectStateEnum.Error, x.Item1.CollectState));
+            Assert.Equal(new byte[512], Read(ThirdGenerationAddressMappingScanBoard.SoftWareSpaceAddr, 512));
             Assert.Equal(new byte[0x100], Read(ThirdGenerationAddressMappingScanBoard.ColorAdjustDataAddr, 0x100));
         }
 

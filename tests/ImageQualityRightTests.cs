@@ -68,7 +68,7 @@ namespace Tests
         /// What the assessment window gets from the right panel: the measured LED gamut (the
         /// simulated screen's primaries) and Rec.709 chosen; the 24 rows the window builds.
         /// </summary>
-        private static ColorGamut MeasuredGamut()
+        internal static ColorGamut MeasuredGamut()
         {
             var points = SimulatedScreenMeter.Primaries.Select(p => new OneColorPoint { X = p[0], Y = p[1], Lum = p[2] }).ToArray();
             var led = new ColorGamut { Name = "LED", RedPoint = points[0], GreenPoint = points[1], BluePoint = points[2] };

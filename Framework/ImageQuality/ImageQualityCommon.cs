@@ -370,6 +370,10 @@ namespace ImageQuality
             return Send(data, ThirdGenerationAddressMappingScanBoard.ColorAdjustDataAddr, listEquip, isBroad);
         }
 
+        /// <summary>
+        /// The colour-adjust matrix with its enable byte; the enable is also the card's colour-adjust
+        /// switch (SetColorAdjustEnable), the one the collections turn off and restore.
+        /// </summary>
         public PackageResult UpLoadColorAdjustCoefficient(bool isEnable, short[] coefficients, List<AbstractEquipment> listEquip = null, bool isBroad = false)
         {
             var data = new byte[1 + coefficients.Length * 2];
@@ -379,7 +383,7 @@ namespace ImageQuality
                 data[1 + i * 2] = (byte)coefficients[i];
                 data[2 + i * 2] = (byte)(coefficients[i] >> 8);
             }
-            return Send(data, ColorAdjustCoefficientAddr, listEquip, isBroad);
+            return Send(data, ColorAdjustCoefficientAddr, listEquip, isBroad) | SetColorAdjustEnable(data[0], listEquip, isBroad);
         }
 
         public PackageResult SendColorGamutIndex(int index, List<AbstractEquipment> listEquip = null, bool isBroad = false)

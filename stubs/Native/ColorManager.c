@@ -10,9 +10,9 @@
  *  - the RGB luminances that mix to a given temperature's white, and the white of an RGB mix.
  *  - the fast colour-temperature rounds (ColTemCom*, behind the engine's FineGrayDLL_SpeedUp):
  *    white grays to measure, and per measured white the R, G and B gains that move it to the
- *    target white at the same luminance (from the primaries fine gray measured), applied to
- *    the coefficients of the nearest fine-gray level; grays within the allowed error leave
- *    the list, so an empty list ends the rounds.
+ *    target white at the same luminance (from the primaries fine gray measured); each
+ *    fine-gray level's coefficients take, once, the mean gain of the whites nearest it; grays
+ *    within the allowed error leave the list, so an empty list ends the rounds.
  * Functions that return a double return 0 on success and -1 when the inputs have no answer.
  * Built by stubs/Native/Native.csproj into ColorManager.dll.so beside the assemblies.
  */
@@ -287,10 +287,13 @@ static int channel_lums(const LED_parameters *screen, double x, double y, double
     return 0;
 }
 
-/* One round over the measured whites; keep decides which grays stay in the list. */
+/* One round over the measured whites; keep decides which grays stay in the list. Each level's
+ * coefficients take the mean gain of the whites nearest it, once. */
 static void round_whites(LED_parameters *screen, const double *whitePoint, int *bind, int *size, const double *measures,
     double judgeX, double judgeY, double judgeZ, int keepAll, int lowGray, int dropLowGray)
 {
+    double gains[3][1024] = { { 0 } };
+    int counts[1024] = { 0 };
     int kept = 0;
     for (int j = 0; j < *size; j++)
     {
@@ -302,19 +305,26 @@ static void round_whites(LED_parameters *screen, const double *whitePoint, int *
         xyY_to_XYZ(m[0], m[1], m[2], mv);
         xyY_to_XYZ(whitePoint[0], whitePoint[1], m[2], tv);
         int level = nearest_level(screen, screen->standerlutwhite[white]);
+        counts[level]++;
         for (int c = 0; c < 3; c++)
         {
-            double gain = now[c] > 0 && want[c] > 0 ? want[c] / now[c] : 1;
-            int coefficient = (int)lround(screen->coef22bit[c][level] * gain);
-            int cut = coefficient < 0 ? 0 : coefficient > 65535 ? 65535 : coefficient;
-            screen->coef22bit[c][level] = coefficient;
-            screen->coef[c][2 * level] = cut & 0xFF;
-            screen->coef[c][2 * level + 1] = cut >> 8;
+            gains[c][level] += now[c] > 0 && want[c] > 0 ? want[c] / now[c] : 1;
             if (white <= WHITE_TOP) screen->lumtarget[c][white] = want[c];
         }
         int inError = fabs(mv[0] - tv[0]) > judgeX * tv[0] || fabs(mv[1] - tv[1]) > judgeY * tv[1] || fabs(mv[2] - tv[2]) > judgeZ * tv[2];
         if (keepAll || (inError && !(dropLowGray && white < lowGray)))
             bind[kept++] = white;
+    }
+    for (int level = 0; level < 1024; level++)
+    {
+        for (int c = 0; c < 3 && counts[level] > 0; c++)
+        {
+            int coefficient = (int)lround(screen->coef22bit[c][level] * gains[c][level] / counts[level]);
+            int cut = coefficient < 0 ? 0 : coefficient > 65535 ? 65535 : coefficient;
+            screen->coef22bit[c][level] = coefficient;
+            screen->coef[c][2 * level] = cut & 0xFF;
+            screen->coef[c][2 * level + 1] = cut >> 8;
+        }
     }
     *size = kept;
 }

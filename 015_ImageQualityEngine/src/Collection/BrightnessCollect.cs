@@ -133,7 +133,10 @@ namespace ImageQualityEngine.Collection
                     }
                     
 
-                    CollectState = CollectStateEnum.End;
+                    // UploadData ends the job (End) when the peak was stored; any other way it
+                    // failed.
+                    if (CollectState != CollectStateEnum.End)
+                        CollectState = CollectStateEnum.Error;
                 }
                 catch (Exception e)
                 {

@@ -138,8 +138,8 @@ namespace ImageQualityEngine.Collection
                 {
 
                     // The manual path skips measuring. It uploads whatever gamut is already in
-                    // _colorGamutInfo, and the upload's result is not checked. RestoreData is
-                    // never called, so the preparation settings stay on the card.
+                    // _colorGamutInfo, and the upload's result is not checked; the preparation
+                    // settings are restored after it, as the auto path restores them.
                     if (isAutoCollect == false)
                     {
                         //采集前准备数据
@@ -158,6 +158,7 @@ namespace ImageQualityEngine.Collection
                         {
                             //单调的上传操作
                             UpLoadClolorGamut();
+                            RestoreData();
                             CollectState = CollectStateEnum.MeasureComplete;
                         }
                     }

@@ -78,6 +78,10 @@ namespace ImageQualityEngine.Collection
             /****************************一代色温参数【】*****************/
             if (pars == null || pars.Count() != 6)
             {
+                // Without fine gray's parameter block there is nothing to adjust: the job ends
+                // failed and says so, as the base does.
+                CollectState = CollectStateEnum.Canceled;
+                action?.Invoke(this, _colorTemptureCompsention, LangStrResource.ModeBase.GetLangStrEx("色温采集结束", "img_CollectClrDataComp"));
                 return;
             }
 

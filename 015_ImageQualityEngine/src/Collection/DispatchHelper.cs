@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Common.ImageQuality.CommonData;
 using Common.ImageQuality.Enum;
 using Common.ImageQuality.Interface;
+using Nova.SampleFrameWork.Utilities;
 
 namespace ImageQualityEngine.Collection
 {
@@ -103,13 +104,14 @@ namespace ImageQualityEngine.Collection
         }
 
         /// <summary>
-        /// Runs the collectors that are no one's slave, one after another; end gets whether all
-        /// of them completed.
+        /// Runs the collectors that are no one's slave, one after another, and returns when they
+        /// have ended; end then gets, on the caller's thread, whether all of them completed. While
+        /// it waits, the caller's window goes on handling its messages (ThreadUtils.Delay).
         /// </summary>
         public void StartCollect(Action<ICollectable, object, string> result, Action<bool> end, bool isAutoCollect)
         {
             _isStopped = false;
-            Task.Run(() =>
+            var run = Task.Run(() =>
             {
                 bool isSuccess = true;
                 foreach (var item in _collects.Where(x => !_slaves.Contains(x.Item2)).OrderBy(x => x.Item2.Index))
@@ -125,36 +127,58 @@ namespace ImageQualityEngine.Collection
                         item.Item2.CollectStatus = CollectStatus.Start;
                         item.Item2.StartCollectAsync((collect, data, message) =>
                         {
-                            result?.Invoke(collect, data, message);
-                            finished.Set();
+                            // A listener that throws still ends the job's wait.
+                            try
+                            {
+                                result?.Invoke(collect, data, message);
+                            }
+                            finally
+                            {
+                                finished.Set();
+                            }
                         }, isAutoCollect, item.Item3);
                         finished.Wait();
                     }
                     isSuccess &= item.Item2.CollectState == CollectStateEnum.Complete;
                 }
                 _current = null;
-                end?.Invoke(isSuccess && !_isStopped);
+                return isSuccess && !_isStopped;
             });
+            while (!run.IsCompleted)
+            {
+                ThreadUtils.Delay(20, 20);
+            }
+            end?.Invoke(run.Status == TaskStatus.RanToCompletion && run.Result);
         }
 
         /// <summary>
-        /// Pauses, continues or stops the running collector.
+        /// Pauses, continues or stops the running collector and the slaves it runs.
         /// </summary>
         public void SetCollectStatus(CollectStatus status)
         {
             var current = _current;
-            switch (status)
+            if (status == CollectStatus.Stop)
             {
-                case CollectStatus.Pause:
-                    current?.PauseCollect();
-                    break;
-                case CollectStatus.Continue:
-                    current?.ContinuedCollect();
-                    break;
-                case CollectStatus.Stop:
-                    _isStopped = true;
-                    current?.StopCollect();
-                    break;
+                _isStopped = true;
+            }
+            if (current == null)
+            {
+                return;
+            }
+            foreach (var collect in _slaves.Prepend(current))
+            {
+                switch (status)
+                {
+                    case CollectStatus.Pause:
+                        collect.PauseCollect();
+                        break;
+                    case CollectStatus.Continue:
+                        collect.ContinuedCollect();
+                        break;
+                    case CollectStatus.Stop:
+                        collect.StopCollect();
+                        break;
+                }
             }
         }
 

@@ -51,13 +51,6 @@ namespace ImageQualityEngine.Collection
         }
 
         /// <summary>
-        /// Moves white towards the target white point (ColorCoordinateSet): for each white
-        /// measurement, the R, G and B luminances of the measured white and of a white of the
-        /// same luminance at the target give each colour's gain (from the primaries measured by
-        /// fine gray); each level's coefficients take the mean gain of its whites to the power
-        /// CaliStep.
-        /// </summary>
-        /// <summary>
         /// The 22bit effect settings' recomputation: the coefficients again from the measures the
         /// fine gray kept, over the first levels of its gray list (the gray list given, cut at the
         /// gamma compensation). Both the 16-bit and the 24-bit tables are written, whichever the
@@ -68,6 +61,14 @@ namespace ImageQualityEngine.Collection
             return fineGrayInfo != null && GetFineGrayCoefExtendBit(ref fineGrayInfo, gammaArray, fineGrayInfo.CollectLink, grayDepth, isExtendGray);
         }
 
+        /// <summary>
+        /// Moves white towards the target white point (ColorCoordinateSet): for each white
+        /// measurement, the R, G and B luminances of the measured white and of a white of the
+        /// same luminance at the target give each colour's gain (from the primaries measured by
+        /// fine gray); each level's coefficients take the mean gain of its whites to the power
+        /// CaliStep. The next round measures as many whites: CaliLength and the white table's
+        /// length (LutWhiteLength) are the number measured.
+        /// </summary>
         public static bool ColorTemptureCompsentionExtendBit(ref ColorTemptureCompsention compsention, int[] gammaArray, ImageLink link, int grayDepth, bool isLowEffective)
         {
             var info = compsention?.FineGrayInfo;
@@ -112,6 +113,8 @@ namespace ImageQualityEngine.Collection
             compsention.Red_Lum_Target = targets[0];
             compsention.Green_Lum_Target = targets[1];
             compsention.Blue_Lum_Target = targets[2];
+            compsention.CaliLength = white.Count;
+            info.LutWhiteLength = new[] { white.Count };
             info.CollectLink = link;
             return true;
         }

@@ -195,8 +195,12 @@ namespace ImageQualityEngine.Collection
                         RestoreData();
                         if (result)
                         {
-                            UpLoadData();
-                            if (_slaveCollect != null)
+                            // An upload the cards refused fails the job.
+                            if (!UpLoadData())
+                            {
+                                CollectState = CollectStateEnum.CollectFailure;
+                            }
+                            else if (_slaveCollect != null)
                             {
                                 bool isAllow = false;
                                 bool isSuccess = false;//加辅助判断件
@@ -224,9 +228,7 @@ namespace ImageQualityEngine.Collection
                                     (_slaveCollect as ColorTempretureCollect).CorrectionData = _correctionData;
                                 }
                                 _slaveCollect.CollectStatus = CollectStatus.Start;
-                                // lED_Parameters is assigned near the end of UpLoadData. If the
-                                // upload returned early, it is passed on unchanged from before,
-                                // which may be null.
+                                // lED_Parameters is assigned near the end of UpLoadData.
                                 _slaveCollect.StartCollectAsync(slaveCallback, isAutoCollect, _fineGrayInfo, _grayDepth, _isLowEffective, _maxGammaValue, _totalCollectTime, lED_Parameters);
                                 // Polls until the slave callback runs. The callback sets isAllow
                                 // on every outcome, so the wait ends only when the slave reports
@@ -1132,7 +1134,7 @@ namespace ImageQualityEngine.Collection
             }
         }
 
-        protected virtual void UpLoadData()
+        protected virtual bool UpLoadData()
         {
             if (_fineGrayInfo == null)
             {
@@ -1148,7 +1150,7 @@ namespace ImageQualityEngine.Collection
                     ProcessMsg = ModeBase.GetLangStrEx("采集的数据为空！", "img_CollectDataIsNull") + ""
                 });
                 LogHelper.WriteLog(new MsgInfo { Content = "UpLoadData >> 采集的数据为空！", FileNamePath = PathEnum.Sys, ErrLevel = ErrLevel.Normal });
-                return;
+                return false;
             }
 
             _fineGrayInfo.RMeasure = _rMeasureList.ToArray();
@@ -1175,7 +1177,7 @@ namespace ImageQualityEngine.Collection
                     ProcessMsg = ModeBase.GetLangStrEx("生成精细灰度系数失败！", "img_GenerateMagicDataFailed") + ""
                 });
                 LogHelper.WriteLog(new MsgInfo { Content = "UpLoadData >> 生成精细灰度系数失败！", FileNamePath = PathEnum.Sys, ErrLevel = ErrLevel.Normal });
-                return;
+                return false;
             }
 
             // The coefficients are uploaded only when the checked OrgMagbits entries are all zero
@@ -1188,7 +1190,7 @@ namespace ImageQualityEngine.Collection
                     ProcessMsg = "准出失败！"
                 });
                 LogHelper.WriteLog(new MsgInfo { Content = "UpLoadData >> 准出失败！", FileNamePath = PathEnum.Sys, ErrLevel = ErrLevel.Normal });
-                return;
+                return false;
             }
 
             //保存测量数据和生成的数据
@@ -1208,7 +1210,7 @@ namespace ImageQualityEngine.Collection
                     ProcessMsg = ModeBase.GetLangStrEx("上传精细灰度系数失败！", "img_UpMagicGrayFailed") + ""
                 });
                 LogHelper.WriteLog(new MsgInfo { Content = "UpLoadData >> 上传精细灰度系数失败！", FileNamePath = PathEnum.Sys, ErrLevel = ErrLevel.Normal });
-                return;
+                return false;
             }
 
             //保存80bit的Magnitudes
@@ -1221,7 +1223,7 @@ namespace ImageQualityEngine.Collection
                     ProcessMsg = ModeBase.GetLangStrEx("上传Magnitude系数失败！", "img_UpMgDataFailed") + ""
                 });
                 LogHelper.WriteLog(new MsgInfo { Content = "UpLoadData >> 上传Magnitude系数失败！", FileNamePath = PathEnum.Sys, ErrLevel = ErrLevel.Normal });
-                return;
+                return false;
             }
             //保存80bit的cbb Magnitudes
             if (ConstFunctionList.Instance.IsSupportScanCbb)
@@ -1235,7 +1237,7 @@ namespace ImageQualityEngine.Collection
                         ProcessMsg = ModeBase.GetLangStrEx("上传Magnitude系数失败！", "img_UpMgDataFailed") + ""
                     });
                     LogHelper.WriteLog(new MsgInfo { Content = "UpLoadData >> 上传Magnitude系数失败！", FileNamePath = PathEnum.Sys, ErrLevel = ErrLevel.Normal });
-                    return;
+                    return false;
                 }
             }
             //保存pwmlut
@@ -1245,7 +1247,7 @@ namespace ImageQualityEngine.Collection
                 if (ImageQualityCommon.Instance.ImageQualityCommand.UpLoadGray24BitPwmLut(tuple, _fineGrayInfo.Quantilize_Model, null, false, 0) != CmdErrCode.NONE)
                 {
                     NovaMessageBox.ShowError(@"上传PWMLUT系数失败！");
-                    return;
+                    return false;
                 }
             }
 
@@ -1498,7 +1500,7 @@ namespace ImageQualityEngine.Collection
                 ProcessValue = _totalCollectTime,
                 ProcessMsg = ModeBase.GetLangStrEx("上传精细灰度系数成功！", "img_UpMagicGraySuccess") + ""
             });
-
+            return true;
         }
 
         private LED_parameters lED_Parameters;

@@ -9,11 +9,12 @@ namespace ImageQualityEngine.Collection
     /// <summary>
     /// The low-gray MG item of a run. The tree says nothing of how its tables are measured, so it
     /// reports the LowGrayMGInfo it holds (given to InitCollect, e.g. an imported one) as its
-    /// result; its type is what the result handlers match on.
+    /// result, null when it was given none (the panel then keeps the saved tables); its type is
+    /// what the result handlers match on.
     /// </summary>
     public class MGCollect : ICollectable
     {
-        private LowGrayMGInfo _lowGrayMGInfo = new LowGrayMGInfo();
+        private LowGrayMGInfo _lowGrayMGInfo;
 
         public bool IsInit { get; set; }
         public CollectStateEnum CollectState { get; set; } = CollectStateEnum.Idle;

@@ -102,9 +102,10 @@ namespace Common.Params
         public static string CurLang { get; set; }
 
         /// <summary>
-        /// An image-quality collection is running.
+        /// False while an image-quality collection is running (the run clears it and sets it back
+        /// when it ends): true when none runs.
         /// </summary>
-        public bool ImageQualityIsStart { get; set; }
+        public bool ImageQualityIsStart { get; set; } = true;
 
         /// <summary>
         /// The image-quality panel's controls are enabled (no collection running).

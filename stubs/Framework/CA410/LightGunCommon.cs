@@ -1,12 +1,17 @@
 // Stand-in for the colour meter (CA-410 "light gun"), a device outside the program: it measures
 // the simulated screen, i.e. the receiver card behind SendScanBoardParameters.Instance.Accessor.
 // It reads back from the card what the engine last wrote (self-test frame colour, the gray shown
-// on R/G/B, global and RGB brightness, correction switch, colour-adjust matrix) and computes x, y and luminance from a
+// on R/G/B, global and RGB brightness, correction switch, colour-adjust switch and matrix,
+// fine-gray coefficient switch and tables) and computes x, y and luminance from a
 // fixed set of primaries, adding the three channels in XYZ; a gray level lights its LEDs a
 // little below linear in the gray code (level to the power 1.1). A card that does not answer,
 // or Connected false, gives no reading.
 using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
 using ImageQuality;
+using Nova.DMLayer.Common;
 using Nova.SILayer.CommunicationProtocol;
 using ProtocalLibComomon;
 using ScanBoardAccessor;
@@ -70,7 +75,7 @@ namespace CA410
             {
                 return false;
             }
-            var levels = ColorAdjusted(ChannelLevels(capability));
+            var levels = ColorAdjusted(capability, ChannelLevels(capability));
             double global = Brightness(capability, 1, 486);
             var correction = ReadCard(ImageQualityCommand.CorrectionSwitchAddr, 1);
             double loss = correction != null && (correction[0] & 0x03) != 0 ? CorrectionLoss : 1.0;
@@ -91,7 +96,8 @@ namespace CA410
         /// <summary>
         /// How far each channel is lit (0..1): in self-test mode 11 without the fine-gray hit
         /// screen the colour frame at full level, otherwise the gray shown on each channel over
-        /// the gray depth's range, to the power of the LEDs' gamma.
+        /// the gray depth's range, to the power of the LEDs' gamma, times the gray's fine-gray
+        /// coefficient while the coefficient switch is on.
         /// </summary>
         private static double[] ChannelLevels(byte[] capability)
         {
@@ -109,21 +115,52 @@ namespace CA410
             int offset = Offset(ImageQualityCommand.ScreenGrayAddr);
             int depth = capability[Offset(ImageQualityCommand.GrayDepthAddr)] & 0x7F;
             double max = (1 << Math.Max(8, Math.Min(depth, 22))) - 1;
+            bool isCoefficientOn = capability[Offset(ImageQualityCommand.GrayCoefficientENAddr)] != 0;
             for (int c = 0; c < 3; c++)
             {
-                levels[c] = Math.Pow(Math.Min(1, BitConverter.ToUInt16(capability, offset + c * 2) / max), ScreenGamma);
+                int gray = BitConverter.ToUInt16(capability, offset + c * 2);
+                levels[c] = Math.Pow(Math.Min(1, gray / max), ScreenGamma) * (isCoefficientOn ? Coefficient(c, Math.Min(depth, 16), gray) : 1);
             }
             return levels;
         }
 
+        private static readonly ConcurrentDictionary<int, int[]> _grayLevels = new ConcurrentDictionary<int, int[]>();
+
         /// <summary>
-        /// With the colour adjustment on, the card drives each LED channel from the matrix
-        /// (target RGB to LED RGB, 1.0 = 4096, row-major) applied to the linear levels.
+        /// The gain (1.0 = 4096) the card's fine-gray table of a colour gives a gray: the entry of
+        /// the level nearest the gray, the levels being the engine's gray list for the gray depth
+        /// (nGray_&lt;depth&gt;bit.txt, one entry a level; at most 16 bits, the gray shown being a
+        /// 16-bit code); 1 without a list or an entry.
         /// </summary>
-        private static double[] ColorAdjusted(double[] levels)
+        private static double Coefficient(int color, int depth, int gray)
+        {
+            var grays = _grayLevels.GetOrAdd(depth, d =>
+            {
+                string path = Path.Combine(ApplicationConstants.GrayGammaFilePath, $"nGray_{d}bit.txt");
+                return File.Exists(path) ? File.ReadAllText(path).Split((char[])null, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray() : new int[0];
+            });
+            int level = 0;
+            for (int i = 1; i < grays.Length; i++)
+            {
+                if (Math.Abs(grays[i] - gray) < Math.Abs(grays[level] - gray))
+                {
+                    level = i;
+                }
+            }
+            uint table = ThirdGenerationAddressMappingScanBoard.RGrayScaleCoefAddr + (uint)color * (ThirdGenerationAddressMappingScanBoard.GGrayScaleCoefAddr - ThirdGenerationAddressMappingScanBoard.RGrayScaleCoefAddr);
+            var entry = grays.Length == 0 ? null : ReadCard(table + (uint)level * 2, 2);
+            return entry == null ? 1 : BitConverter.ToUInt16(entry, 0) / 4096.0;
+        }
+
+        /// <summary>
+        /// With the colour-adjust switch on (capability byte 304), the card drives each LED channel
+        /// from the matrix (target RGB to LED RGB, 1.0 = 4096, row-major) applied to the linear
+        /// levels.
+        /// </summary>
+        private static double[] ColorAdjusted(byte[] capability, double[] levels)
         {
             var block = ReadCard(ImageQualityCommand.ColorAdjustCoefficientAddr, 19);
-            if (block == null || block[0] != 1)
+            if (block == null || capability[Offset(ImageQualityCommand.ColorAdjustEnableAddr)] == 0)
             {
                 return levels;
             }
