@@ -9,13 +9,10 @@ using Common.Params;
 using Common.Public.Enums;
 using Common.SmartSetting.CommonData;
 using Nova.DMLayer.Common;
-using Nova.DMLayer.Object.CabinetConstruction;
-using Nova.DMLayer.Object.RegValue;
 using Nova.DMLayer.Object.ScanBoard;
 using Nova.DMLayer.Object.XxController;
 using Nova.PDLayer.Plugins.ChipCommon.Abstracts;
 using ScanBoardAccessor;
-using ThirdGenProtocolLib;
 using Xunit;
 using Chip31 = Chip_CFD635_ND_Pro.SupportFrequency3_1.Chip_CFD635_ND;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Chip_CFD656A_Pro.ExtendUI;
 using Chip_CFD656A_Pro.SupportFrequency;
-using ChipCommon.Enums;
 using ChipCommon.Factory;
 using ChipCommon.Model;
 using Common.Params;
@@ -19,7 +18,6 @@ using Nova.DMLayer.Object.ScanBoard;
 using Nova.SILayer.CommunicationProtocol;
 using PDLayer.Bin;
 using ScanBoardAccessor;
-using ThirdGenProtocolLib;
 using Xunit;
 
 namespace Tests

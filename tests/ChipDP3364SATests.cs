@@ -10,8 +10,6 @@ using Common.Public.Enums;
 using Common.SmartSetting.CommonData;
 using Nova.DMLayer.Common;
 using Nova.DMLayer.Object.ArrayOfDPChipsSetting;
-using Nova.DMLayer.Object.RegValue;
-using Nova.DMLayer.Object.ScanBoard;
 using ScanBoardAccessor;
 using Xunit;
 

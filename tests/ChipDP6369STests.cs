@@ -14,7 +14,6 @@ using Nova.DMLayer.Object.ArrayOfDPChipsSetting;
 using Nova.DMLayer.Object.Cabinet;
 using PDLayer.Bin;
 using ScanBoardAccessor;
-using ThirdGenProtocolLib;
 using Xunit;
 using Chip21 = Chip_DP6369S_Pro.SupportFrequency.Chip_DP6369S;
 using Chip30 = Chip_DP6369S_Pro.SupportFrequency3_0.Chip_DP6369S;

@@ -14,7 +14,6 @@ using Nova.DMLayer.Object.CabinetConstruction;
 using Nova.DMLayer.Object.ScanBoard;
 using Nova.DMLayer.Object.XxController;
 using ScanBoardAccessor;
-using ThirdGenProtocolLib;
 using Xunit;
 
 namespace Tests

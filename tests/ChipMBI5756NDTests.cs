@@ -1,17 +1,13 @@
-using System.Collections.Generic;
 using System.Linq;
 using Chip_MBI5756_ND_Pro.ViewModel;
 using ChipCommon.Enums;
 using ChipCommon.Factory;
-using ChipCommon.Model;
 using Common.Params;
 using Common.Public.Enums;
 using Common.SmartSetting.CommonData;
 using Nova.DMLayer.Common;
 using Nova.DMLayer.Object.CabinetConstruction;
-using Nova.DMLayer.Object.ScanBoard;
 using ScanBoardAccessor;
-using ThirdGenProtocolLib;
 using Xunit;
 using Chip2_1 = Chip_MBI5756_ND_Pro.SupportFrequency2_1.Chip_MBI5756_ND;
 using Chip3_0 = Chip_MBI5756_ND_Pro.SupportFrequency3_0.Chip_MBI5756_ND;

@@ -14,11 +14,9 @@ using Nova.DMLayer.Common;
 using Nova.DMLayer.Object;
 using Nova.DMLayer.Object.Cabinet;
 using Nova.DMLayer.Object.CabinetConstruction;
-using Nova.DMLayer.Object.ScanBoard;
 using Nova.DMLayer.Object.XxController;
 using PDLayer.Bin;
 using ScanBoardAccessor;
-using ThirdGenProtocolLib;
 using Xunit;
 
 namespace Tests

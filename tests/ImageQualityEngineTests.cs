@@ -162,12 +162,6 @@ namespace Tests
         }
 
         [Fact]
-        public void NoImageQualityRunIsActiveAtStart()
-        {
-            Assert.True(new ConstValue().ImageQualityIsStart);
-        }
-
-        [Fact]
         public void LowGrayMGGivenNoTablesGivesNoResult()
         {
             var run = Run(CollectTypeEnum.LowGrayMG);

@@ -6,7 +6,6 @@ using BRARARIO.ControllerMode.Equipment;
 using CA410;
 using Commom.Helper;
 using Common.ImageQuality.CommonData;
-using Common.ImageQuality.Enum;
 using ImageQuality;
 using ImageQualityEngine.Collection;
 using ImageQualityEngine.MVVM;
@@ -31,7 +30,6 @@ namespace Tests
     {
         private const uint Capability = ThirdGenerationAddressMappingScanBoard.ScannerCapabilityParamAddr;
         private readonly SimulatedReceiverCard _card = new SimulatedReceiverCard();
-        private readonly SimulatedScreenMeter _meter = (SimulatedScreenMeter)LightGunCommon.Instance.LightGunCommand;
         private readonly string _report = Path.Combine(Path.GetTempPath(), "iq-right-" + Guid.NewGuid().ToString("N") + ".xlsx");
 
         public ImageQualityRightTests()
@@ -52,7 +50,6 @@ namespace Tests
 
         public void Dispose()
         {
-            _meter.Connected = true;
             SendScanBoardParameters.Instance.Accessor = null;
             SelectedEquipmentManager.Instance.SelectedEquipmentList = new List<AbstractEquipment>();
             File.Delete(_report);
