@@ -15,6 +15,7 @@ using Nova.DMLayer.Object.Cabinet;
 using Nova.DMLayer.Object.CabinetConstruction;
 using Nova.DMLayer.Object.RegValue;
 using Nova.DMLayer.Object.ScanBoard;
+using Nova.DMLayer.Object.XxController;
 using Nova.SILayer.CommunicationProtocol;
 using PDLayer.Bin;
 using ScanBoardAccessor;
@@ -286,6 +287,17 @@ namespace Tests
             Assert.Equal(1f, steps.GainStepMapping[63].CurrentGain);
             var defaults = viewModel.GetDefaultGain();
             Assert.Equal(new[] { 29, 23, 21 }, new[] { defaults.RLevel, defaults.GLevel, defaults.BLevel });
+        }
+
+        [Fact]
+        public void CurrentGain_SynchronousAdjustmentGivesOneGainToAllChannels()
+        {
+            var viewModel = new UC_CFD656A_ExtendViewModel();
+
+            // The host's order: sync first, then R, G and B; the last gain set holds everywhere.
+            viewModel.SetGainInfo(new GainInfo { IsSynAdjust = true, RGain = 20, GGain = 30, BGain = 40 });
+            var gains = viewModel.GetGainInfo();
+            Assert.Equal(new[] { 40, 40, 40 }, new[] { gains.RGain, gains.GGain, gains.BGain });
         }
 
         [Fact]

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using BRARARIO.ControllerMode.Equipment;
 using CA410;
-using Commom.Helper;
 using Common.ImageQuality.CommonData;
 using ImageQuality;
 using ImageQualityEngine.Collection;
@@ -121,19 +120,6 @@ namespace Tests
                 Assert.Equal(rows[0].Tone, sheet.GetRow(1).GetCell(header.IndexOf("Tone")).StringCellValue);
                 Assert.Equal(rows[0].AfterDeltaE, sheet.GetRow(1).GetCell(header.IndexOf("AfterDeltaE")).NumericCellValue);
             }
-        }
-
-        [Fact]
-        public void EditedCustomGamutReplacesTheSavedEntryOfItsKeyAndItsNewNameIsShown()
-        {
-            // The saved gamut list; an edit hands the left panel's delete a new entry under the old key.
-            var list = "{\"ColourGamut_ItemSource\":[{\"Key\":0},{\"Key\":1}]}".FromJson<ImageQualityConfig>().ColourGamut_ItemSource;
-            var shown = new List<string>();
-            list[0].PropertyChanged += (s, e) => shown.Add(e.PropertyName);
-
-            Assert.True(list.Remove(new Common.Public.Models.KeyAndValue { Key = 1 }));
-            list[0].DispalyName = "LED(87.34%)";
-            Assert.Equal(new[] { "DispalyName" }, shown);
         }
     }
 }

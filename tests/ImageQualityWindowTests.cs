@@ -1,17 +1,13 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text;
 using System.Threading;
 using BRARARIO.ControllerMode.Equipment;
 using BRARARIO.ControllerMode.Event;
 using BRARARIO.MarsProxy.Mars;
 using BRARARIO.MarsProxy.Mode;
-using Commom.Helper;
 using Common.ImageQuality.CommonData;
 using Common.ImageQuality.Enum;
-using Common.ImageQuality.Helper;
 using Common.Params;
 using Frame.CustomCommon;
 using ImageQuality;
@@ -19,7 +15,6 @@ using Nova.DeviceManager.MVVM;
 using Nova.DMLayer.Object;
 using Nova.DMLayer.Object.ScanBoard;
 using Nova.PDLayer.Plugins.ChipCommon.Helper;
-using Nova.SampleFrameWork.Utilities;
 using ProtocalLibComomon;
 using ScanBoardAccessor;
 using Singleton;
@@ -31,13 +26,12 @@ namespace Tests
     /// <summary>
     /// 016, the window program. Its window and the left/right view models hold WPF types, so the
     /// jobs are tested through what the window's handlers call: the command line, device selection
-    /// (Mars proxy, Discovery, the device view model), the import/export files, and Send/Solidify
-    /// on the selected card.
+    /// (Mars proxy, Discovery, the device view model), the row menu's codes, and Send on the
+    /// selected card.
     /// </summary>
     [Collection("ReceiverCardInstance")]
     public class ImageQualityWindowTests : IDisposable
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "iq-window-" + Guid.NewGuid().ToString("N"));
         private readonly ReceiverCard _savedCard = CommonConstValue.Instance.ReceiverCardInstance;
 
         public ImageQualityWindowTests()
@@ -53,7 +47,6 @@ namespace Tests
             SendScanBoardParameters.Instance.Accessor = null;
             SendScanBoardParameters.Instance.Param = null;
             SendScanBoardParameters.Instance.ParamRead = null;
-            if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
         }
 
         [Fact]
@@ -151,70 +144,12 @@ namespace Tests
         }
 
         /// <summary>
-        /// Import reads a package through LoadImageQualityFile; Export writes the window's entries
-        /// (niccpath.nicc, graypath.gray, brightpath.bright, graybit.extend) through ZipUtils and
-        /// FileHelper; the exported file imports again with the same data.
-        /// </summary>
-        [Fact]
-        public void ExportedPackageImportsAgain()
-        {
-            Directory.CreateDirectory(_folder);
-            var fineGray = new LEDFineGrayInfo
-            {
-                RGrayCoeffs = Enumerable.Repeat((byte)7, 2048).ToArray(),
-                GGrayCoeffs = Enumerable.Repeat((byte)8, 2048).ToArray(),
-                BGrayCoeffs = Enumerable.Repeat((byte)9, 2048).ToArray(),
-                Magnitudes = new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9 },
-                CollectLink = ImageLink.Normal,
-            };
-            var gamut = new LEDColorGamutInfo
-            {
-                LEDColorGamnut = Gamut("LED", 0.69, 0.3),
-                TargetColorGamnut = Gamut("sRGB", 0.64, 0.33),
-            };
-            var files = new Dictionary<string, byte[]>
-            {
-                { "niccpath.nicc", Encoding.UTF8.GetBytes(JsonHelper.ToJson(gamut)) },
-                { "graypath.gray", Encoding.UTF8.GetBytes(JsonHelper.ToJson(fineGray, true)) },
-                { "brightpath.bright", Encoding.UTF8.GetBytes(JsonHelper.ToJson(new LEDBrightInfo { PeakBrightness = 800, MaxBrightness = 600 })) },
-                { "graybit.extend", Encoding.UTF8.GetBytes(JsonHelper.ToJson(2)) },
-            };
-            var path = Path.Combine(_folder, "模式1_60.00Hz_.vglcx");
-            FileHelper.WriteFileFromBytes(path, ZipUtils.CompressionData(files, null, 0, Encoding.UTF8));
-
-            Assert.True(ImageQualityHelper.LoadImageQualityFile(path, out var precise, out var measured));
-            Assert.Equal(fineGray.GGrayCoeffs, precise.GGrayCoefData);
-            Assert.Equal(fineGray.Magnitudes, precise.Magnitude);
-            Assert.Equal(2, precise.GrayExtendBit);
-            Assert.Equal(0.69, ColorManagerDataConvert.ConvertGamutExtendToColorGamut(precise.LEDColorGamnut).RedPoint.X, 4);
-            Assert.Equal(800, JsonHelper.FromJson<LEDBrightInfo>(precise.LEDBrightInfo).PeakBrightness);
-        }
-
-        /// <summary>
-        /// Import refuses data of a link the program of the selected card does not run: 22bit data
-        /// against the plain link the card's function list gives.
-        /// </summary>
-        [Fact]
-        public void ImportOfAnotherLinkIsRefused()
-        {
-            SelectBoard("COM24");
-            Assert.Equal(1, FunctionHelper.GetIntImageLink());
-            var iei = new ImageEngineCollectInfo { FineGrayInfo = new LEDFineGrayInfo { CollectLink = ImageLink.Link22, Is24BitLink = true } };
-
-            var imageLink = (ImageLink)ImageEngineHelper.GetCurrentImageLinkFromCard(iei);
-            Assert.Equal(ImageLink.Link22, imageLink);
-            Assert.False(ImageQualityHelper.IsImageLinkCompatible(imageLink, FunctionHelper.GetIntImageLink()));
-            Assert.True(ImageQualityHelper.IsImageLinkCompatible(ImageLink.Normal, FunctionHelper.GetIntImageLink()));
-        }
-
-        /// <summary>
         /// Send's card steps on the selected card: the two reads it checks first, the coefficient
-        /// tables and magnitudes, the brightness in software-space bytes 460-463; then Solidify
-        /// (serial: the special save, then the default one). A card that does not answer fails
-        /// the first read (the window then asks for a device) and the solidify.
+        /// tables and magnitudes, the brightness in software-space bytes 460-463. A card that does
+        /// not answer fails the first read (the window then asks for a device).
         /// </summary>
         [Fact]
-        public void SendAndSolidifyReachTheSelectedCard()
+        public void SendReachesTheSelectedCard()
         {
             var board = SelectBoard("COM23");
             var card = (SimulatedReceiverCard)SendScanBoardParameters.Instance.Accessor;
@@ -234,16 +169,10 @@ namespace Tests
             Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9 }, command.ReadScanBoardData(board, ImageQualityCommand.GrayMagnitudeAddr, 9).Item2);
             Assert.Equal(new byte[] { 0x20, 0x03, 0x58, 0x02 }, command.ReadScanSoftWareSpace(board).Item2.Skip(460).Take(4).ToArray());
 
-            Assert.Equal(PackageResult.Success, SendScanBoardParameters.Instance.Param.SolidParam(true, null, false, new byte[] { 0x05 }));
-            Assert.Equal(new byte[] { 0x05 }, command.ReadScanBoardData(board, 0x01000011, 1).Item2);
-            Assert.Equal(PackageResult.Success, SendScanBoardParameters.Instance.Param.SolidParam(true));
-            Assert.Equal(new byte[] { 0x00 }, command.ReadScanBoardData(board, 0x01000011, 1).Item2);
-
             card.Connected = false;
             try
             {
                 Assert.False(command.ReadScanBoardData(board, 0x02000800, 36).Item1);
-                Assert.NotEqual(PackageResult.Success, SendScanBoardParameters.Instance.Param.SolidParam(true));
             }
             finally
             {

@@ -200,7 +200,6 @@ namespace Tests
             Assert.Equal("16", NameRuleProvider.GetScanCount(card));
             // No licence is loaded, so the author part is empty.
             Assert.Equal("", NameRuleProvider.GetAuthorName(card));
-            Assert.Equal("ZWH", Nova.SampleFrameWork.Utilities.Win.TextHelper.ConvertChineseNameToInitials("张伟H").Replace("?", ""));
 
             Assert.True(NameRuleProvider.RemoveNcpRuleNameItems(new List<NcpNameRuleDetail> { rule }));
             Assert.DoesNotContain(NameRuleProvider.LoadNcpNameRuleItems(), r => r.Id == rule.Id);

@@ -377,14 +377,13 @@ namespace Chip_CFD656A_Pro.ExtendUI
                 // The register write happens first and the sibling gains are updated afterwards.
                 // Each sibling setter then writes its own register through its own SetProperty
                 // call.
-                SetProperty(ref _currentGainA, value,
+                bool changed = SetProperty(ref _currentGainA, value,
                     () => RegisterAddressHelper.SaveToRegister(UCPropertyNotify,
                     RegisterMapper.CurrentGainA, RGBType.Red, value));
 
                 // With synchronous adjustment on, setting one gain also sets the other two. The
-                // recursion ends because SetProperty stops once the value is unchanged. When all
-                // three gains already equal the new value, the nested setters store nothing.
-                if (SynAdjustEnable)
+                // recursion ends because a gain whose value is unchanged sets no sibling.
+                if (changed && SynAdjustEnable)
                 {
                     CurrentGainB = value;
                     CurrentGainC = value;
@@ -399,12 +398,12 @@ namespace Chip_CFD656A_Pro.ExtendUI
             get => _currentGainB;
             set
             {
-                SetProperty(ref _currentGainB, value,
+                bool changed = SetProperty(ref _currentGainB, value,
                     () => RegisterAddressHelper.SaveToRegister(UCPropertyNotify,
                     RegisterMapper.CurrentGainB, RGBType.Red, value));
                 // This mirrors CurrentGainA: with synchronous adjustment on, all three channels
                 // take this value.
-                if (SynAdjustEnable)
+                if (changed && SynAdjustEnable)
                 {
                     CurrentGainA = value;
                     CurrentGainC = value;
@@ -419,12 +418,12 @@ namespace Chip_CFD656A_Pro.ExtendUI
             get => _currentGainC;
             set
             {
-                SetProperty(ref _currentGainC, value,
+                bool changed = SetProperty(ref _currentGainC, value,
                     () => RegisterAddressHelper.SaveToRegister(UCPropertyNotify,
                     RegisterMapper.CurrentGainC, RGBType.Red, value));
                 // This mirrors CurrentGainA: with synchronous adjustment on, all three channels
                 // take this value.
-                if (SynAdjustEnable)
+                if (changed && SynAdjustEnable)
                 {
                     CurrentGainA = value;
                     CurrentGainB = value;

@@ -177,19 +177,23 @@ namespace ImageQualityEngine.MVVM
         }
 
         /// <summary>
-        /// This returns the stored collect info for the model selected in the left panel, matched
-        /// by mode name and refresh rate. It returns null when there is no card or no entry
-        /// matches.
+        /// This returns the collect info the card stores for the model selected in the left panel,
+        /// matched by mode name and refresh rate: null when there is no card or no entry matches,
+        /// and this view model's own collect info when the card keeps no image-quality list.
         /// </summary>
         private ImageEngineCollectInfo GetImageCodecInfoFromCard()
         {
+            ImageEngineCollectInfo imageEngineCollectInfo = null;
+            if (CommonConstValue.Instance.ReceiverCardInstance == null)
+            {
+                return imageEngineCollectInfo;
+            }
             // A card without an image-quality list is the stand-alone program's: its data is this
             // view model's own, as ImageEngineHelper reads a missing list.
-            if (CommonConstValue.Instance.ReceiverCardInstance?.ChipListImageQuality == null)
+            if (CommonConstValue.Instance.ReceiverCardInstance.ChipListImageQuality == null)
             {
                 return this.imageEngineCollectInfo;
             }
-            ImageEngineCollectInfo imageEngineCollectInfo = null;
 
             foreach (var one in CommonConstValue.Instance.ReceiverCardInstance.ChipListImageQuality)
             {
