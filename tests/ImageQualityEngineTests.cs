@@ -33,6 +33,7 @@ namespace Tests
         private const uint Capability = ThirdGenerationAddressMappingScanBoard.ScannerCapabilityParamAddr;
         private readonly SimulatedReceiverCard _card = new SimulatedReceiverCard();
         private readonly SimulatedScreenMeter _meter = (SimulatedScreenMeter)LightGunCommon.Instance.LightGunCommand;
+        private static readonly double[][] _primaries = SimulatedScreenMeter.Primaries.ToArray();
 
         public ImageQualityEngineTests()
         {
@@ -65,7 +66,7 @@ namespace Tests
         public void Dispose()
         {
             _meter.Connected = true;
-            ImageQualityConstConfigValue.Instance.Tempreture_FirstCollectBot = 0;
+            _primaries.CopyTo(SimulatedScreenMeter.Primaries, 0);
             ConstFunctionList.Instance.SelectBitLink = 0;
             SendScanBoardParameters.Instance.Accessor = null;
             SelectedEquipmentManager.Instance.SelectedEquipmentList = new List<AbstractEquipment>();
@@ -150,6 +151,33 @@ namespace Tests
 
             Assert.False(run.Item2);
             Assert.Equal(1, whites);
+        }
+
+        [Fact]
+        public void StopDuringFineGrayLeavesTheColourTemperatureBehindItAlone()
+        {
+            ShippedGrayTables();
+            var command = ImageQualityCommon.Instance.ImageQualityCommand;
+            command.SetGlobalBrightness(3000);
+            command.SetRGBBrightness(Tuple.Create(4095u, 2048u, 3000u));
+            foreach (var table in ImageQualityCommand.Gamma18BitAddr)
+            {
+                Write(table, Enumerable.Range(3, 0x200).Select(i => (byte)i).ToArray());
+            }
+            Func<byte[]> card = () => Read(Capability, 5).Concat(Read(Capability + 483, 4)).Concat(ImageQualityCommand.Gamma18BitAddr.SelectMany(x => Read(x, 0x200))).ToArray();
+            var before = card();
+            byte[] stopped = null;
+            _progress = (dispatch, progress) =>
+            {
+                if (progress.Value is GrayLineDataModel && stopped == null)
+                {
+                    dispatch.SetCollectStatus(CollectStatus.Stop);
+                    stopped = card();
+                }
+            };
+
+            Assert.False(Run(CollectTypeEnum.FineGray, CollectTypeEnum.ColorTemperature).Item2);
+            Assert.Equal(before, stopped);
         }
 
         [Fact]
@@ -305,24 +333,31 @@ namespace Tests
             Assert.Equal(1021, fineGray.LutWhiteLength[0]);
         }
 
-        [Fact]
-        public void FastColorTemperatureAfterFineGrayBringsEachLevelItAdjustsToTheTargetWhite()
+        [Theory]
+        [InlineData(16)]
+        [InlineData(14)]
+        public void FastColorTemperatureAfterFineGrayBringsEveryLevelToTheTargetWhite(int grayDepth)
         {
             var levels = ShippedGrayTables();
-            // The main rounds measure whites at the top, several of them on one level.
-            ImageQualityConstConfigValue.Instance.Tempreture_FirstCollectBot = 1000;
+            var command = ImageQualityCommon.Instance.ImageQualityCommand;
+            if (grayDepth == 14)
+            {
+                // A 14-bit screen with Rec.709-like LEDs, turned down.
+                Write(ImageQualityCommand.GrayDepthAddr, new byte[] { 0x80 | 14 });
+                new[] { new[] { 0.64, 0.33, 200.0 }, new[] { 0.30, 0.60, 600.0 }, new[] { 0.15, 0.06, 70.0 } }.CopyTo(SimulatedScreenMeter.Primaries, 0);
+                command.SetGlobalBrightness(3000);
+                command.SetRGBBrightness(Tuple.Create(4095u, 2048u, 3000u));
+            }
 
             Assert.True(Run(true, CollectTypeEnum.FineGray, CollectTypeEnum.ColorTemperature).Item2);
 
-            // Fine gray gives a level's colours one gain; the colour temperature changes those it adjusts.
-            var red = Read(ThirdGenerationAddressMappingScanBoard.RGrayScaleCoefAddr, levels.Length * 2);
-            var blue = Read(ThirdGenerationAddressMappingScanBoard.RGrayScaleCoefAddr + 0x1000, levels.Length * 2);
-            var adjusted = Enumerable.Range(1, levels.Length - 1).Where(i => BitConverter.ToUInt16(red, i * 2) != BitConverter.ToUInt16(blue, i * 2)).ToList();
-            Assert.NotEmpty(adjusted);
+            // Each level's white at full brightness, as a 16-bit code (the depth the run leaves).
+            command.SetGlobalBrightness(4095);
+            command.SetRGBBrightness(Tuple.Create(4095u, 4095u, 4095u));
             var judge = ImageQualityConstConfigValue.Instance;
-            foreach (int level in adjusted)
+            for (int level = 1; level < levels.Length; level++)
             {
-                ImageQualityCommon.Instance.ImageQualityCommand.ForceToScreen(LEDColorType.White, levels[level]);
+                command.ForceToScreen(LEDColorType.White, levels[level]);
                 Assert.True(_meter.Read(out var white));
                 // X and Z over Y against D65's (0.9505, 1.0891).
                 Assert.InRange(white.Item1 / white.Item2 / 0.9505, 1 - judge.Tempreture_JudgeX, 1 + judge.Tempreture_JudgeX);

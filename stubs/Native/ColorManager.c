@@ -10,9 +10,11 @@
  *  - the RGB luminances that mix to a given temperature's white, and the white of an RGB mix.
  *  - the fast colour-temperature rounds (ColTemCom*, behind the engine's FineGrayDLL_SpeedUp):
  *    white grays to measure, and per measured white the R, G and B gains that move it to the
- *    target white at the same luminance (from the primaries fine gray measured); each
- *    fine-gray level's coefficients take, once, the mean gain of the whites nearest it; grays
- *    within the allowed error leave the list, so an empty list ends the rounds.
+ *    target white at the same luminance (from the primaries fine gray measured); a white falls
+ *    on the fine-gray level nearest it, both as 16-bit codes (the levels scaled from the screen's
+ *    gray depth); each round a level the measured whites fall on takes their mean gain, a level
+ *    between such levels the gain interpolated between its neighbours (past the outermost, that
+ *    one's); grays within the allowed error leave the list, so an empty list ends the rounds.
  * Functions that return a double return 0 on success and -1 when the inputs have no answer.
  * Built by stubs/Native/Native.csproj into ColorManager.dll.so beside the assemblies.
  */
@@ -257,12 +259,20 @@ void ColTemComRepair(LED_parameters *screen, const LED_parameters *fineGray, int
     }
 }
 
+/* A fine-gray level's gray, kept at the screen's gray depth (ngrayLevel bits), as the 16-bit code
+ * the whites are shown in (the meter too takes a shown gray as a 16-bit code). */
+static int level_gray(const LED_parameters *screen, int level)
+{
+    int depth = screen->ngrayLevel;
+    return depth > 0 && depth < 16 ? (int)lround(screen->standerlut[level] * 65535.0 / ((1 << depth) - 1)) : screen->standerlut[level];
+}
+
 /* The fine-gray level whose gray is nearest a white gray. */
 static int nearest_level(const LED_parameters *screen, int gray)
 {
     int best = 0;
     for (int i = 1; i < screen->standerlutsize && i < 1024; i++)
-        if (abs(screen->standerlut[i] - gray) < abs(screen->standerlut[best] - gray)) best = i;
+        if (abs(level_gray(screen, i) - gray) < abs(level_gray(screen, best) - gray)) best = i;
     return best;
 }
 
@@ -287,24 +297,28 @@ static int channel_lums(const LED_parameters *screen, double x, double y, double
     return 0;
 }
 
-/* One round over the measured whites; keep decides which grays stay in the list. Each level's
- * coefficients take the mean gain of the whites nearest it, once. */
+/* One round over the measured whites; keep decides which grays stay in the list. A level the
+ * round's measured whites fall on takes their mean gain; any other level from the lowest to the
+ * highest level the round's whites fall on takes the gain interpolated (by gray) between the
+ * nearest measured levels on either side, or the nearest one's when one side has none. */
 static void round_whites(LED_parameters *screen, const double *whitePoint, int *bind, int *size, const double *measures,
     double judgeX, double judgeY, double judgeZ, int keepAll, int lowGray, int dropLowGray)
 {
     double gains[3][1024] = { { 0 } };
     int counts[1024] = { 0 };
-    int kept = 0;
+    int kept = 0, first = 1024, last = -1;
     for (int j = 0; j < *size; j++)
     {
         const double *m = measures + j * 3;
         double now[3], want[3], mv[3], tv[3];
         int white = bind[j];
+        int level = nearest_level(screen, screen->standerlutwhite[white]);
+        if (level < first) first = level;
+        if (level > last) last = level;
         if (m[1] <= 0 || channel_lums(screen, m[0], m[1], m[2], now) || channel_lums(screen, whitePoint[0], whitePoint[1], m[2], want))
             continue;
         xyY_to_XYZ(m[0], m[1], m[2], mv);
         xyY_to_XYZ(whitePoint[0], whitePoint[1], m[2], tv);
-        int level = nearest_level(screen, screen->standerlutwhite[white]);
         counts[level]++;
         for (int c = 0; c < 3; c++)
         {
@@ -315,11 +329,20 @@ static void round_whites(LED_parameters *screen, const double *whitePoint, int *
         if (keepAll || (inError && !(dropLowGray && white < lowGray)))
             bind[kept++] = white;
     }
-    for (int level = 0; level < 1024; level++)
+    for (int level = first; level <= last; level++)
     {
-        for (int c = 0; c < 3 && counts[level] > 0; c++)
+        int below = level, above = level;
+        while (below >= first && counts[below] == 0) below--;
+        while (above <= last && counts[above] == 0) above++;
+        if (below < first && above > last) break;
+        if (below < first) below = above;
+        if (above > last) above = below;
+        int span = level_gray(screen, above) - level_gray(screen, below);
+        double t = span > 0 ? (double)(level_gray(screen, level) - level_gray(screen, below)) / span : 0;
+        for (int c = 0; c < 3; c++)
         {
-            int coefficient = (int)lround(screen->coef22bit[c][level] * gains[c][level] / counts[level]);
+            double gain = (1 - t) * gains[c][below] / counts[below] + t * gains[c][above] / counts[above];
+            int coefficient = (int)lround(screen->coef22bit[c][level] * gain);
             int cut = coefficient < 0 ? 0 : coefficient > 65535 ? 65535 : coefficient;
             screen->coef22bit[c][level] = coefficient;
             screen->coef[c][2 * level] = cut & 0xFF;

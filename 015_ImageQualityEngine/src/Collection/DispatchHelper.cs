@@ -152,7 +152,8 @@ namespace ImageQualityEngine.Collection
         }
 
         /// <summary>
-        /// Pauses, continues or stops the running collector and the slaves it runs.
+        /// Pauses, continues or stops the running collector and the slaves it runs. A slave its
+        /// master has not started still has the Stop it was made with, and is left alone.
         /// </summary>
         public void SetCollectStatus(CollectStatus status)
         {
@@ -165,7 +166,7 @@ namespace ImageQualityEngine.Collection
             {
                 return;
             }
-            foreach (var collect in _slaves.Prepend(current))
+            foreach (var collect in _slaves.Where(x => x.CollectStatus != CollectStatus.Stop).Prepend(current))
             {
                 switch (status)
                 {
