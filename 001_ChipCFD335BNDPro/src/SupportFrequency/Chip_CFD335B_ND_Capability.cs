@@ -649,9 +649,8 @@ namespace Chip_CFD335B_ND_Pro.SupportFrequency
                 return;
             }
             // Worked example: if the read maximum is 12 and LowGrayOptime is 1, the value is 16 -
-            // 12 - 1 = 3. The arithmetic is unsigned, so a sum above 16 wraps to a large number,
-            // and the clamp below then turns it into 3.
-            uint setValue_0 = (uint)(16 - maxLowGrayValue - LowGrayOptime);  // 计算设置值
+            // 12 - 1 = 3. A sum above 16 gives 0.
+            uint setValue_0 = (uint)Math.Max(0L, 16 - (long)maxLowGrayValue - LowGrayOptime);  // 计算设置值
             const int maxDbVlaue = 3;  // 最大值
             // The value is clamped to 3 because it is written into the two-bit field at bits 1..0
             // of group 1.
