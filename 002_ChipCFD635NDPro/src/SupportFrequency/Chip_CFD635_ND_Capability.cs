@@ -718,12 +718,12 @@ namespace Chip_CFD635_ND_Pro.SupportFrequency
         private void SaveLowGrayOpt()
         {
             if (Registers == null ||
-                _receiverCard == null)
+                _receiverCard == null ||
+                LowGrayOpt == null)
             {
                 return;
             }
-            // LowGrayOpt is dereferenced without a null check. Unlike the other savers, this one
-            // does not check the register count.
+            // Unlike the other savers, this one does not check the register count.
             WriteRegisterHelper.WriteRegister(Registers, RGBType.All, 00, 11, 10, (uint)LowGrayOpt.Key);
             WriteRegisterHelper.WriteReceiverRegister(_receiverCard, RGBType.All, 00, 11, 10, (uint)LowGrayOpt.Key);
         }
