@@ -203,6 +203,7 @@ namespace Chip_CFD656A_Pro.SupportFrequency2_1
                 int M = RegisterAddressHelper.GetReceiveCardValue(_receiverCard, RegisterMapper.M, RGBType.BLUE) + 1;
 
                 int refNum = GetRefNumPerVs(_receiverCard);
+                if (refNum == 0) return 0;
                 float totalTime = 125 * (_fieldPeriod - _blankOptPreSet - _fieldWaitTime) * 1000;// us
                 double dataTime = (114 * (_dclkUnitCycle) + (CSC - 14) * (_dclkUnitCycle) + Math.Ceiling((double)(44 * N) / M) * (_dclkUnitCycle));//us
                 {
