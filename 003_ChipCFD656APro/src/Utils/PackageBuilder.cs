@@ -200,7 +200,7 @@ namespace Chip_CFD656A_Pro.Utils
             // This may return null when the group count or the module RGB code is invalid.
             RegValueGroup[] regGroups = ConvertRegistersByRgbCode(reg);
             //对协议里的regValueGroup转2进制并且返回
-            return RegValueGroupToBytes(regGroups);
+            return regGroups == null ? null : RegValueGroupToBytes(regGroups);
         }
 
         /// <summary>
@@ -209,7 +209,7 @@ namespace Chip_CFD656A_Pro.Utils
         public static byte[] ConvertToBytesByRgbCode(RegValueGroup[] regGroups)
         {
             RegValueGroup[] regValues = ConvertRegistersByRgbCode(regGroups);
-            return RegValueGroupToBytes(regValues);
+            return regValues == null ? null : RegValueGroupToBytes(regValues);
         }
 
         /// <summary>
