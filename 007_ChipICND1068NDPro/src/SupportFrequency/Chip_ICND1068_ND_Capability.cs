@@ -702,8 +702,14 @@ namespace Chip_ICND1068_ND_Pro.SupportFrequency
         /// </summary>
         private void UpdatePMN()
         {
-            if (_receiverCard == null || PMN_ItemSourse == null || PMN == null)
+            if (_receiverCard == null || PMN_ItemSourse == null)
             {
+                return;
+            }
+            if (PMN == null)
+            {
+                InitPMNList();
+                UpdateSelectedPMN();
                 return;
             }
             // The current ratio is captured before the list is rebuilt for the new DCLK. This
