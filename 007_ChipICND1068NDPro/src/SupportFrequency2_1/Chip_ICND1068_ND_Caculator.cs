@@ -198,6 +198,10 @@ namespace Chip_ICND1068_ND_Pro.SupportFrequency2_1
                 float A = (float)((1000.0f * (_fieldPeriod - _blankOptPreSet - _fieldWaitTime)) * 125);
                 float C = 88 * (_gclkUnitCycle);
                 float E = 2 * (_gclkUnitCycle);
+                if (_refNumPerVs == 0)
+                {
+                    throw new DivideByZeroException();
+                }
                 // This inverts the GetRefNumPerVs formula. Given the refresh count, it solves for
                 // the GCLK units per scan that fit, minus the line operation units.
                 return (int)(((A - C) / _refNumPerVs - E) / _scanCount / (_gclkUnitCycle) - _lineOpUnitNumPerScan);
@@ -295,6 +299,10 @@ namespace Chip_ICND1068_ND_Pro.SupportFrequency2_1
             float E = 2 * this._dclkUnitCycle;
             try
             {
+                if (this._refNumPerVs == 0)
+                {
+                    throw new DivideByZeroException();
+                }
                 // T1 is the time left over per scan and refresh, in DCLK units, after the blank,
                 // the fixed 88 + 2 DCLK overhead and all refresh cycles are taken away.
                 float T1 = (A - C - (D * this._scanCount + E) * this._refNumPerVs) / (this._scanCount * this._refNumPerVs * this._dclkUnitCycle);
