@@ -2865,12 +2865,12 @@ namespace Chip_ICND1068_ND_Pro.ViewModel
 
         private byte GetOrSetSlowSpeedOpen(byte val, bool flag)
         {
-            // When flag is true, the lookup matches on Item1 and returns Item2. When flag is
-            // false, it matches on Item2 and returns Item1. No match returns 0.
-            var item = flag ? SlowSpeedTuples.Find(x => x.Item1 == val) : SlowSpeedTuples.Find(x => x.Item2 == val);
+            // When flag is true, the lookup matches on Item2 and returns Item1. When flag is
+            // false, it matches on Item1 and returns Item2. No match returns 0.
+            var item = flag ? SlowSpeedTuples.Find(x => x.Item2 == val) : SlowSpeedTuples.Find(x => x.Item1 == val);
             if (item == null)
                 return 0;
-            return flag ? item.Item2 : item.Item1;
+            return flag ? item.Item1 : item.Item2;
         }
 
         private int GetNearIndex(double value)
@@ -3644,7 +3644,7 @@ namespace Chip_ICND1068_ND_Pro.ViewModel
             //梳行光补偿强度
             WriteRegisterHelper.WriteRegister(registers, RGBType.Shift, 05, 7, 0, (byte)rCouplingOptimizationFirst);
             WriteRegisterHelper.WriteRegister(registers, RGBType.Global, 05, 15, 8, (byte)bCurrentGainBadPoint);
-            WriteRegisterHelper.WriteRegister(registers, RGBType.Global, 05, 0, 0, (byte)synAdjustEnableBadPoint);
+            WriteRegisterHelper.WriteRegister(registers, RGBType.Global, 23, 0, 0, (byte)synAdjustEnableBadPoint);
             WriteRegisterHelper.WriteRegister(registers, RGBType.Global, 25, 1, 1, (byte)failureLEDEliminationEn);
             // Reloads the view from the restored list. This may also send to hardware when
             // real-time sending is on.
