@@ -2213,7 +2213,7 @@ namespace Chip_ICND2167_Pro.ExtendProperties
                 // Also keeps the receiver card's constant register group 5 in step, in bits 15..7
                 // of VRed. Groups 6 and 7 do the same for green and blue.
                 _reciverCard.ConstData.ChipRegisterGroups[5].VRed =
-                    UIntOperation.SetBitsValue(_reciverCard.ConstData.ChipRegisterGroups[5].VRed, 15, 7, value);
+                    UIntOperation.SetBitsValue(_reciverCard.ConstData.ChipRegisterGroups[5].VRed, 15, 7, gainInt);
             }
         }
 
@@ -2247,7 +2247,7 @@ namespace Chip_ICND2167_Pro.ExtendProperties
                 UCPropertyNotify?.Invoke(modelList);
                 RaisePropertyChanged("GCurrentGainErr");
                 _reciverCard.ConstData.ChipRegisterGroups[6].VRed =
-                    UIntOperation.SetBitsValue(_reciverCard.ConstData.ChipRegisterGroups[6].VRed, 15, 7, value);
+                    UIntOperation.SetBitsValue(_reciverCard.ConstData.ChipRegisterGroups[6].VRed, 15, 7, gainInt);
             }
         }
 
@@ -2281,7 +2281,7 @@ namespace Chip_ICND2167_Pro.ExtendProperties
                 UCPropertyNotify?.Invoke(modelList);
                 RaisePropertyChanged("BCurrentGainErr");
                 _reciverCard.ConstData.ChipRegisterGroups[7].VRed =
-                    UIntOperation.SetBitsValue(_reciverCard.ConstData.ChipRegisterGroups[7].VRed, 15, 7, value);
+                    UIntOperation.SetBitsValue(_reciverCard.ConstData.ChipRegisterGroups[7].VRed, 15, 7, gainInt);
             }
         }
 
@@ -2554,9 +2554,9 @@ namespace Chip_ICND2167_Pro.ExtendProperties
                 case 10:
                     // The shadow level is stored inverted: UI level 15 is register value 0, and UI
                     // level 0 is register value 15.
-                    RShadowEliminationLevel = (byte) (15 - UIntOperation.GetBitsValue(register.R, 4, 0));
-                    GShadowEliminationLevel = (byte) (15 - UIntOperation.GetBitsValue(register.G, 4, 0));
-                    BShadowEliminationLevel = (byte) (15 - UIntOperation.GetBitsValue(register.B, 4, 0));
+                    RShadowEliminationLevel = (byte) (15 - UIntOperation.GetBitsValue(register.R, 3, 0));
+                    GShadowEliminationLevel = (byte) (15 - UIntOperation.GetBitsValue(register.G, 3, 0));
+                    BShadowEliminationLevel = (byte) (15 - UIntOperation.GetBitsValue(register.B, 3, 0));
                     // Registers 10, 13 and 17 each carry one bit of the energy mode. The mode is
                     // recomputed whenever any of them is applied.
                     UpDateEnergyMode();
