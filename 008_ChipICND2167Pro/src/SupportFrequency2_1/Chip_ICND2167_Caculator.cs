@@ -322,6 +322,11 @@ namespace Chip_ICND2167_Pro.SupportFrequency2_1
                 float fixStageBytes = (26) * _dclkUnitCycle;
 
                 // Reuses _refNumPerVs, so GetRefNumPerVs must run first in the same update.
+                if (_refNumPerVs == 0)
+                {
+                    throw new DivideByZeroException();
+                }
+
                 float result = ((fieldTime - fixStageBytes) / _refNumPerVs / _scanCount / _dclkUnitCycle) - _lineOpUnitNumPerScan;
 
                 return (int)result;
@@ -521,8 +526,12 @@ namespace Chip_ICND2167_Pro.SupportFrequency2_1
 
             try
             {
-                // Float arithmetic never throws here; a zero divisor yields infinity or NaN
-                // instead of the logged fallback.
+                // Float division never throws, so a zero refresh count is thrown here to reach
+                // the logged fallback.
+                if (_refNumPerVs == 0)
+                {
+                    throw new DivideByZeroException();
+                }
                 float t1 = ((fieldTime - fixStageBytes - (((time * _scanCount) + oneScanOpBytes) * _refNumPerVs))) / (_scanCount * _refNumPerVs * _dclkUnitCycle);
                 return t1;
             }
