@@ -416,9 +416,8 @@ namespace Chip_ICND2169_ND_Pro.ViewModel
         public bool RLowAshColorCompensationEnhance
         {
             get => _rLowAshColorCompensationEnhance;
-            // Note that this setter targets RGBType.RGB, while the G and B variants target a
-            // single channel.
-            set => SetRGBRegisterProperty(ref _rLowAshColorCompensationEnhance, value, 27, RGBType.RGB, 3, 3,
+            // Like the G and B variants, this setter targets a single channel.
+            set => SetRGBRegisterProperty(ref _rLowAshColorCompensationEnhance, value, 27, RGBType.R, 3, 3,
                 (byte)(value ? 1 : 0), nameof(RLowAshColorCompensationEnhance));
         }
 
