@@ -179,10 +179,10 @@ namespace Chip_MBI5756_ND_Pro
             uint dataFactor2 = (receiverCardConstData.ChipRegisterGroups[6].Red);
             // Sets bit 13 of register group 0's red value.
             uint data_R_BadPoint = (receiverCardConstData.ChipRegisterGroups[0].Red | 0x2000);
-            // OR with 0x7FFF forces the low 15 bits on. OR with 0x8000, used below, sets only the
+            // AND with 0x7FFF clears only the top bit of the 16-bit value. OR with 0x8000, used below, sets only the
             // top bit of the 16-bit value.
-            uint data_gclk_leftoddline = (receiverCardConstData.ChipRegisterGroups[2].Red | 0x7fff);
-            uint data_gclk_leftevenline = (receiverCardConstData.ChipRegisterGroups[3].Red | 0x7fff);
+            uint data_gclk_leftoddline = (receiverCardConstData.ChipRegisterGroups[2].Red & 0x7fff);
+            uint data_gclk_leftevenline = (receiverCardConstData.ChipRegisterGroups[3].Red & 0x7fff);
             uint data_gclk_leftoddline_allclose = (receiverCardConstData.ChipRegisterGroups[4].Red);
             uint data_gclk_rightevenline = (receiverCardConstData.ChipRegisterGroups[2].Red | 0x8000);
             uint data_gclk_rightoddline = (receiverCardConstData.ChipRegisterGroups[3].Red | 0x8000);
