@@ -661,7 +661,7 @@ namespace Chip_MBI5756_ND_Pro.SupportFrequency2_1
 
         private void SaveDoubleRefresh()
         {
-            if (_receiverCard == null || Registers == null) return;
+            if (_receiverCard == null || Registers == null || DoubleRefresh == null) return;
             WriteRegisterHelper.SaveRegister(_receiverCard, Registers, RGBType.RGB_G, (ushort)SUPPORT_FUNCTION_2_1.RG_PT_BANK_SEL, 10, 10, (ushort)DoubleRefresh.Key);
         }
 
