@@ -121,7 +121,7 @@ namespace ChipCommon.Helper
             }
             var tempData = new byte[data.Length];
 
-            if (addrOffset >= 0xF5)
+            if (addrOffset >= 0x158)
             {
                 tempData = new byte[6];
             }
