@@ -274,6 +274,8 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Helper
         public static bool LoadNrfFile(string openFileName, out PreciseGrayscaleCoef grayscaleCoef)
         {
             grayscaleCoef = new PreciseGrayscaleCoef();
+            _haveGary = false;
+            _haveColorGamut = false;
             if (Path.GetExtension(openFileName) == ".nrf")
             {
                 string unZipDestination = ApplicationConstants.TEMP_FOLDER;
@@ -349,6 +351,8 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Helper
         public static bool LoadVglcxFile(string openFileName, out PreciseGrayscaleCoef grayscaleCoef, out LEDFineGrayInfo lEDFineGrayInfo)
         {
             grayscaleCoef = new PreciseGrayscaleCoef();
+            _haveGary = false;
+            _haveColorGamut = false;
             lEDFineGrayInfo = new LEDFineGrayInfo();
             if (Path.GetExtension(openFileName) == ".vglcx")
             {
@@ -1751,7 +1755,7 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Helper
                 Common.ImageQuality.CommonData.ON_OFF_State.Instance.IsXbitEN = false;
                 Common.ImageQuality.CommonData.ON_OFF_State.Instance.IsGrayCoefficientEN = false;
 
-                foreach (var item in CommonConstValue.Instance.ReceiverCardInstance.ChipListImageQuality)
+                foreach (var item in CommonConstValue.Instance.ReceiverCardInstance.ChipListImageQuality.ToList())
                 {
                     ImageEngineCollectInfo imageEngineCollectInfo = null;
                     // Map values may be stored as objects or as JSON text, so both forms are
@@ -1769,6 +1773,10 @@ namespace Nova.PDLayer.Plugins.ChipCommon.Helper
                         imageEngineCollectInfo.ImageQualityConfig.IsOGrayscale = false;
                         imageEngineCollectInfo.ImageQualityConfig.IsOMagicGray = false;
                         imageEngineCollectInfo.ImageQualityConfig.IsO22bit = false;
+                        if (!(item.Value is ImageEngineCollectInfo))
+                        {
+                            CommonConstValue.Instance.ReceiverCardInstance.ChipListImageQuality[item.Key] = JsonHelper.ToJson(imageEngineCollectInfo, false);
+                        }
                     }
                 }
             }
