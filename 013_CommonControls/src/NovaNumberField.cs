@@ -239,12 +239,14 @@ namespace Common.Controls
         {
             NovaNumberField curTxt = sender as NovaNumberField;
 
-            Decimal curValue = Convert.ToDecimal(string.IsNullOrEmpty(curTxt.Text) ? "0" : curTxt.Text);
+            Decimal curValue;
+            if (!Decimal.TryParse(string.IsNullOrEmpty(curTxt.Text) ? "0" : curTxt.Text, out curValue))
+                return;
 
             if (!this.IsFocused)
                 return;
 
-            if (e.Delta > 0 && curValue < MaxValue)
+            if (e.Delta > 0 && curValue <= MaxValue - ValueModifyRange)
             {
                 this.Value = curValue + ValueModifyRange;
             }
@@ -871,7 +873,7 @@ namespace Common.Controls
                                 {
                                     if (SelectionLength > 0)
                                     {
-                                        if (this.Text.Count(x => x == '.') - this.SelectedText.Count(x => x == '.') > 1)
+                                        if (this.Text.Count(x => x == '.') - this.SelectedText.Count(x => x == '.') > 0)
                                         {
                                             e.Handled = true;
                                         }
