@@ -69,9 +69,9 @@ namespace Common.ImageQuality.Helper
         /// <returns></returns>
         public static CommonData.ImageEngineCollectInfo GetFirstImageInfoFromCard(CommonData.ImageEngineCollectInfo defaultImageEngineCollectInfo = null)
         {
-            // Returns the first entry that has FineGrayInfo, or null; the lambda would throw on a
-            // null entry in the list.
-            return GetImageEngineCollectInfosFromCard(defaultImageEngineCollectInfo).FirstOrDefault(x => x.FineGrayInfo != null);
+            // Returns the first entry that has FineGrayInfo, or null; null entries in the list are
+            // skipped.
+            return GetImageEngineCollectInfosFromCard(defaultImageEngineCollectInfo).FirstOrDefault(x => x != null && x.FineGrayInfo != null);
         }
 
         /// <summary>
