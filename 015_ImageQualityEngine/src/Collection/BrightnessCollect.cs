@@ -36,7 +36,7 @@ namespace ImageQualityEngine.Collection
         /// <summary>
         /// 备份模组性能参数数据
         /// </summary>
-        private byte[] _backUpData = new byte[512];
+        private byte[] _backUpData = null;
 
         /// <summary>
         /// 标识符
@@ -88,7 +88,7 @@ namespace ImageQualityEngine.Collection
         public bool StopCollect()
         {
             CollectStatus = CollectStatus.Stop;
-            // Stopping restores the card settings right away, even if no backup has been read yet.
+            // Stopping restores the card settings right away, once a backup has been read.
             RestoreData();
             return true;
         }
@@ -121,10 +121,17 @@ namespace ImageQualityEngine.Collection
                     {
                     if (this.PrepareData() == true)
                     {
-                        bool flag = this.CollectData();
+                        bool flag = false;
                         // The card settings are restored whether or not the reading succeeded; the
                         // peak is uploaded only after a successful reading.
-                        this.RestoreData();
+                        try
+                        {
+                            flag = this.CollectData();
+                        }
+                        finally
+                        {
+                            this.RestoreData();
+                        }
                         if (flag)
                         {
                             this.UploadData();
@@ -616,7 +623,7 @@ namespace ImageQualityEngine.Collection
         /// <summary>
         /// 备份模组灰度，数据，数据校正
         /// </summary>
-        byte[] _softwareData = new byte[512];
+        byte[] _softwareData = null;
 
         byte[] _correctionData = new byte[2];
 
