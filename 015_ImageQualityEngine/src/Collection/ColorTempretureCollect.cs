@@ -242,12 +242,19 @@ namespace ImageQualityEngine.Collection
                     // itself when the status is Canceled.
                     if (PrepareData())
                     {
-                        bool isCollected = Collection();
-                        if (isCollected)
+                        bool isCollected = false;
+                        try
                         {
-                            UpLoadData();
+                            isCollected = Collection();
+                            if (isCollected)
+                            {
+                                UpLoadData();
+                            }
                         }
-                        RestoreData();
+                        finally
+                        {
+                            RestoreData();
+                        }
                         UpdateParamAfterUpload();
                         CollectState = isCollected ? CollectStateEnum.Finished : CollectStateEnum.Canceled;
                     }
@@ -325,6 +332,20 @@ namespace ImageQualityEngine.Collection
             // Gives the cards time to apply the switch commands before the gamma table is sent.
             Thread.Sleep(ImageQualityConstConfigValue.Instance.InstructThreadTime);
             #endregion
+            #region 上位机采集过程中仍将GammaTable下发到接收卡中
+            // Reads the gamma tables of the first selected card only. Those tables are what
+            // RestoreData writes back. If the read fails, the run stops before any restore.
+            Tuple<bool, byte[], byte[], byte[], byte[], byte[], byte[]> read18BitGammaTableTuple = ImageQualityCommon.Instance.ImageQualityCommand.Read18BitGammaTable(SelectedEquipmentManager.Instance.SelectedEquipmentList[0]);
+            if (read18BitGammaTableTuple != null && read18BitGammaTableTuple.Item1)
+            {
+                _18BitRedGammaTableLow = read18BitGammaTableTuple.Item2; _18BitGreenGammaTableLow = read18BitGammaTableTuple.Item3; _18BitBlueGammaTableLow = read18BitGammaTableTuple.Item4; _18BitRedGammaTableHigh = read18BitGammaTableTuple.Item5; _18BitGreenGammaTableHigh = read18BitGammaTableTuple.Item6; _18BitBlueGammaTableHigh = read18BitGammaTableTuple.Item7;
+            }
+            else
+            {
+                CollectProgress?.Invoke(new ProcessDataModel { ProcessValue = _totalCollectTime, ProcessMsg = ModeBase.GetLangStrEx(" 获取18BitGamma表失败!", "img_Get18bitGammaFailed") });
+                LogHelper.WriteLog(new MsgInfo { Content = "PrepareData >> 获取18BitGamma表失败!", FileNamePath = PathEnum.WinApp, ErrLevel = ErrLevel.Fatal }); return false;
+            }
+            #endregion
             if (IsSupportExtendBit)
             {
                 int maxGamma = 107;
@@ -368,20 +389,6 @@ namespace ImageQualityEngine.Collection
                 }
 
             }
-            #region 上位机采集过程中仍将GammaTable下发到接收卡中
-            // Reads the gamma tables of the first selected card only. Those tables are what
-            // RestoreData writes back. If the read fails, the run stops before any restore.
-            Tuple<bool, byte[], byte[], byte[], byte[], byte[], byte[]> read18BitGammaTableTuple = ImageQualityCommon.Instance.ImageQualityCommand.Read18BitGammaTable(SelectedEquipmentManager.Instance.SelectedEquipmentList[0]);
-            if (read18BitGammaTableTuple != null && read18BitGammaTableTuple.Item1)
-            {
-                _18BitRedGammaTableLow = read18BitGammaTableTuple.Item2; _18BitGreenGammaTableLow = read18BitGammaTableTuple.Item3; _18BitBlueGammaTableLow = read18BitGammaTableTuple.Item4; _18BitRedGammaTableHigh = read18BitGammaTableTuple.Item5; _18BitGreenGammaTableHigh = read18BitGammaTableTuple.Item6; _18BitBlueGammaTableHigh = read18BitGammaTableTuple.Item7;
-            }
-            else
-            {
-                CollectProgress?.Invoke(new ProcessDataModel { ProcessValue = _totalCollectTime, ProcessMsg = ModeBase.GetLangStrEx(" 获取18BitGamma表失败!", "img_Get18bitGammaFailed") });
-                LogHelper.WriteLog(new MsgInfo { Content = "PrepareData >> 获取18BitGamma表失败!", FileNamePath = PathEnum.WinApp, ErrLevel = ErrLevel.Fatal }); return false;
-            }
-            #endregion
             CollectProgress?.Invoke(new ProcessDataModel { ProcessValue = _grayCollectTime + 2, ProcessMsg = ModeBase.GetLangStrEx("色温采集参数准备完成!", "img_ColorTempPrepComp") });
             return true;
         }
@@ -489,7 +496,7 @@ namespace ImageQualityEngine.Collection
                         CurrentCaliLength = _colorTemptureCompsention.CaliLength;
                     }
                     Thread.Sleep(ImageQualityConstConfigValue.Instance.ColorGamutCollectThreadTime);
-                    ImageQualityCommon.Instance.ImageQualityCommand.ColorTemptureCollectionHitScreen(whiteGrayArray[CurrentCaliLength - 1]);  //发最白屏
+                    ImageQualityCommon.Instance.ImageQualityCommand.ColorTemptureCollectionHitScreen(whiteGrayArray[Math.Min(CurrentCaliLength, whiteGrayArray.Length) - 1]);  //发最白屏
                 }
                 // Waits for the light to settle before the colorimeter reading.
                 Thread.Sleep(ImageQualityConstConfigValue.Instance.LightGunThreadTime);
