@@ -244,10 +244,11 @@ namespace ImageQualityEngine.Collection
             }
             catch (Exception e)
             {
-                // intPtr is freed here only when an exception escapes, and the method still
-                // returns true afterwards.
+                // intPtr is freed here only when an exception escapes, and the method then
+                // returns false.
                 Marshal.FreeHGlobal(intPtr);
                 LogHelper.WriteLog("ColorTempretureCollect_SpeedUp.Collection", e);
+                return false;
             }
 
             return true;
