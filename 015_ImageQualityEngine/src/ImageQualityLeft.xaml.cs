@@ -163,10 +163,14 @@ namespace ImageQualityEngine
 
 
                 Dictionary<object, object> imageQualityRecord = CommonConstValue.Instance.ReceiverCardInstance.ChipListImageQuality;
-                // A missing or empty record returns here, so the list entries are not renamed
-                // either.
+                // A missing or empty record only renames the list entries and regroups them.
                 if (!(imageQualityRecord?.Any() ?? false))
                 {
+                    vm.CollectModels.Where(x => x.ModeName == orignalName)
+                        .ToList().ForEach(x => x.ModeName = newName);
+                    ICollectionView emptyRecordView = CollectionViewSource.GetDefaultView(vm.CollectModels);
+                    emptyRecordView.GroupDescriptions.Clear();
+                    emptyRecordView.GroupDescriptions.Add(new PropertyGroupDescription("ModeName"));
                     return;
                 }
 
@@ -232,7 +236,7 @@ namespace ImageQualityEngine
         {
             if (disposing)
             {
-
+                ConstValue.MutiModeRenameEvent -= UpdateMutiModeName;
             }
 
             vm?.Dispose();
