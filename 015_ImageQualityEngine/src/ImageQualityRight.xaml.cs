@@ -46,9 +46,12 @@ namespace ImageQualityEngine
                     {
                         quenues.Clear();
                     }
-                    meauureModels.Clear();
                     this.Dispatcher.Invoke(new Action(() =>
                     {
+                        lock (meauureModels)
+                        {
+                            meauureModels.Clear();
+                        }
                         line1.Plot(new int[0], new int[0]);
                         line2.Plot(new int[0], new int[0]);
                         line3.Plot(new int[0], new int[0]);
@@ -98,7 +101,10 @@ namespace ImageQualityEngine
 
                         if (grayLineDataModel != null)
                         {
-                            this.meauureModels.Add(grayLineDataModel);
+                            lock (meauureModels)
+                            {
+                                this.meauureModels.Add(grayLineDataModel);
+                            }
                             if (grayLineDataModel.ColorType == LEDColorType.Red)
                             {
                                 var ax = meauureModels.Where(y => y.ColorType == LEDColorType.Red).Select(m => m.RedX);
@@ -133,8 +139,13 @@ namespace ImageQualityEngine
                             {
                                 // ToList copies the points before the RemoveAll below. The plot
                                 // therefore shows the points as they were before the reset.
-                                var ax = meauureModels.Where(y => y.ColorType == LEDColorType.Blue).Select(m => m.BlueX).ToList();
-                                var ay = meauureModels.Where(y => y.ColorType == LEDColorType.Blue).Select(n => n.BlueY).ToList();
+                                List<GrayLineDataModel> blues;
+                                lock (meauureModels)
+                                {
+                                    blues = meauureModels.Where(y => y.ColorType == LEDColorType.Blue).ToList();
+                                }
+                                var ax = blues.Select(m => m.BlueX).ToList();
+                                var ay = blues.Select(n => n.BlueY).ToList();
                                 if (grayLineDataModel.BlueX == 0 && grayLineDataModel.BlueY == 0)
                                 {
                                     this.Dispatcher.Invoke(new Action(() =>
@@ -177,8 +188,13 @@ namespace ImageQualityEngine
 
                             if (grayLineDataModel.ColorType == LEDColorType.White)
                             {
-                                var ax = meauureModels.Where(y => y.ColorType == LEDColorType.White).Select(m => m.WhiteX).ToList();
-                                var ay = meauureModels.Where(y => y.ColorType == LEDColorType.White).Select(m => m.WhiteY).ToList();
+                                List<GrayLineDataModel> whites;
+                                lock (meauureModels)
+                                {
+                                    whites = meauureModels.Where(y => y.ColorType == LEDColorType.White).ToList();
+                                }
+                                var ax = whites.Select(m => m.WhiteX).ToList();
+                                var ay = whites.Select(m => m.WhiteY).ToList();
                                 // Unlike the other colours, a white (0,0) sample only blanks line4
                                 // and does not replot it.
                                 if (grayLineDataModel.WhiteX == 0 && grayLineDataModel.WhiteY == 0)
