@@ -120,9 +120,9 @@ namespace ImageQualityEngine.MVVM
             get { return _lowGraySet; }
             set
             {
-                // The value is rounded to one decimal, normalized, and rounded again. The matching
+                // The value is normalized. The matching
                 // key is then stored in ModelCommonParam, so every assignment changes the model.
-                _lowGraySet = Math.Round(ImageEngineConverter.FixLowGraySetDisplay(Math.Round(value, 1)), 1);
+                _lowGraySet = ImageEngineConverter.FixLowGraySetDisplay(value);
                 var lowgraySetKey = ImageEngineConverter.ConvertLowGraySetDisplayToKey(_lowGraySet);
                 ModelCommonParam.GrayCoefficient = lowgraySetKey;
                 RaisePropertyChanged("LowGraySet");
