@@ -312,6 +312,8 @@ namespace ImageQualityEngine.MVVM
                     // leaves the selection in place.
                     Task.Run(() =>
                     {
+                        try
+                        {
                         // Reads from the first selected device only; this assumes
                         // SelectedEquipmentList holds at least one entry. The result is never used
                         // below.
@@ -320,11 +322,10 @@ namespace ImageQualityEngine.MVVM
                                                                  .ReadColorGamutCoefficient(SelectedEquipmentManager.Instance
                                                                                                                     .SelectedEquipmentList[0]);
 
-                        if (value.Value != null)
+                        if (value.Value != null && LedColorGamutInfo != null)
                         {
-                            // Dereferences LedColorGamutInfo before the null check on the next
-                            // condition, so LedColorGamutInfo must already be assigned before a
-                            // gamut is picked.
+                            // The target is only recorded once LedColorGamutInfo has been
+                            // assigned.
                             LedColorGamutInfo.TargetColorGamnut = (Common.ImageQuality.CommonData.ColorGamut)value.Value;
                         }
 
@@ -402,6 +403,16 @@ namespace ImageQualityEngine.MVVM
                                 ColorUtilizationRate = (coefValue.Item1 * 100).ToString("N2") + " %";//利用率
                                 ColorCoverage = (coefValue.Item2 * 100).ToString("N2") + " %";//覆盖率
                             }
+                        }
+                        }
+                        catch (Exception ex)
+                        {
+                            LogHelper.WriteLog(new MsgInfo()
+                            {
+                                Content = "SelectColourGamut >> " + ex.Message,
+                                FileNamePath = PathEnum.DirectionFileInCurrentProgram,
+                                ErrLevel = ErrLevel.Error,
+                            });
                         }
                     });
                     // Stores the list's own instance for this key, not the object passed in. If
@@ -505,10 +516,20 @@ namespace ImageQualityEngine.MVVM
             {
                 Splasher.Show(typeof(WaitWindow), true, ConstValue.MainView);
                 Splasher.Status = LangStrResource.ModeBase.GetLangStrEx("正在导出文件...", "CabinetStr_Exporting");
-                // Writes every ColorAss row on the UI thread while the wait splash is shown. If
-                // the write throws, Splasher.Close is skipped.
-                NpoiHelper.Test(SaveFileDialog.FileName, ColorAss.ToDataTable());
-                Splasher.Close();
+                // Writes every ColorAss row on the UI thread while the wait splash is shown. The
+                // splash is closed whether or not the write succeeds.
+                try
+                {
+                    NpoiHelper.Test(SaveFileDialog.FileName, ColorAss.ToDataTable());
+                }
+                catch (Exception ex)
+                {
+                    NovaMessageBox.ShowError(LangStrResource.ModeBase.GetLangStrEx("导出异常：", "img_ExportError") + ex.Message);
+                }
+                finally
+                {
+                    Splasher.Close();
+                }
             }
         }
 
