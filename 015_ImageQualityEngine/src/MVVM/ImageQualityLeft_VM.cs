@@ -2182,6 +2182,8 @@ namespace ImageQualityEngine.MVVM
                        if (!ConstValue.Instance.IsCabinetTool)
                        {
                            //查询并赋值当前接收卡实时参数
+                           if (SelectedEquipmentManager.Instance.SelectedEquipmentList == null || SelectedEquipmentManager.Instance.SelectedEquipmentList.Count == 0)
+                               return;
                            var graysIm = ImageQualityCommon.Instance.ImageQualityCommand.ReadScanBoardCapabilityParamData(SelectedEquipmentManager.Instance.SelectedEquipmentList?.ElementAtOrDefault(0), 1280);
                            var analysisIm = ImageQualityCommon.Instance.ImageQualityCommand.ReadScanSoftWareSpace(SelectedEquipmentManager.Instance.SelectedEquipmentList[0]);
                            // When either live read fails, the dialog is not opened.
