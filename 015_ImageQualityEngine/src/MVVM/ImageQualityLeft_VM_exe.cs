@@ -527,6 +527,7 @@ namespace ImageQualityEngine.MVVM
                             else SelectCollectModel.IsComplete = false;
                             return true;//文件读取成功
                         }
+                        imageEngineCollectInfo = new ImageEngineCollectInfo();
                     }
                     catch (Exception ex)
                     {
