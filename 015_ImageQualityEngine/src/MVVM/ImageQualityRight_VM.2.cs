@@ -531,9 +531,9 @@ namespace ImageQualityEngine.MVVM
             PhaseChartValues?.Clear();
             PhaseChartValuesBlue?.Clear();
             PhaseChartValuesGreen?.Clear();
-            // This replaces any stored collect info for this model with an empty one. The receiver
-            // card must be non-null, or this line throws.
-            CommonConstValue.Instance.ReceiverCardInstance.ChipListImageQuality[temp] = new ImageEngineCollectInfo();
+            // This replaces any stored collect info for this model with an empty one. It is
+            // skipped when no receiver card is connected.
+            CommonConstValue.Instance.ReceiverCardInstance?.ChipListImageQuality?[temp] = new ImageEngineCollectInfo();
             ColourGamut_ItemSource = InitGolorGamutItemSource();
             if (extendItemSource != null && ColourGamut_ItemSource.Count < extendItemSource.Count)
             {
