@@ -373,6 +373,11 @@ namespace ImageQualityEngine.MVVM
             // The selection is captured before the dialog opens. Its key decides which entry gets
             // replaced and what is reselected afterwards.
             var tempColor = SelectColourGamut;
+            if (tempColor == null)
+            {
+                NovaMessageBox.ShowError(LangStrResource.ModeBase.GetLangStrEx("请选择目标色域", "img_ChooseColor"));
+                return;
+            }
             (addCustomColourGamut.DataContext as AddCustomColourGamut_VM).ColorDisName = tempColor.DispalyName;
             (addCustomColourGamut.DataContext as AddCustomColourGamut_VM).isEdit = true;
             (addCustomColourGamut.DataContext as AddCustomColourGamut_VM).ColorGamutGridSource = new System.Collections.Generic.List<ColorGamutGrid>()
@@ -420,7 +425,7 @@ namespace ImageQualityEngine.MVVM
                 KeyValue.Key = tempColor.Key;
                 ImageQualityLeft_VM?.DeleteColourGamut_ItemSource(KeyValue);
 
-                Tuple<double, double> temps = ColorManagerCoefConvert.GetICCgamutCoverge(new LEDColorGamutInfo()
+                Tuple<double, double> temps = lEDColorGamutInfo?.LEDColorGamnut == null ? null : ColorManagerCoefConvert.GetICCgamutCoverge(new LEDColorGamutInfo()
                 {
                     LEDColorGamnut = lEDColorGamutInfo.LEDColorGamnut,
                     TargetColorGamnut = KeyValue.Value as ColorGamut
