@@ -466,6 +466,10 @@ namespace ImageQualityEngine.MVVM
                         {
                             value.Value = LedColorGamutInfo.LEDColorGamnut;
                         }
+                        if (value.Value != null && value.Value.GetType() != typeof(ColorGamut))
+                        {
+                            value.Value = JsonHelper.FromJson<ColorGamut>(value.Value.ToString());
+                        }
                         //目标色域数据源
                         if (value.Value != null && LedColorGamutInfo != null)
                         {
@@ -570,16 +574,16 @@ namespace ImageQualityEngine.MVVM
                                     if (tc != null && tc.Item1 >= 0)
                                     {
                                         ColorTemptureValue = (int)tc.Item2;
-                                    }
-                                    // The colour temperature goes into the scan space as a
-                                    // little-endian 16-bit value: the low byte at offset 448 and
-                                    // the high byte at 449. For example, 6500 is 0x1964, so offset
-                                    // 448 gets 0x64 and offset 449 gets 0x19.
-                                    sendData[448] = (byte)tc.Item2;
-                                    sendData[449] = (byte)(((int)tc.Item2) >> 8);
-                                    if (ImageQualityCommon.Instance.ImageQualityCommand.SendDataToScanSoftWareSpace(sendData, null, false) != ResultFlag.SUCCESS)
-                                    {
-                                        LogHelper.WriteLog(new MsgInfo() { Content = "UpLoadClolorGamut >> 上传目标色温失败！", FileNamePath = PathEnum.ApplicationRunLogs, ErrLevel = ErrLevel.BUG });
+                                        // The colour temperature goes into the scan space as a
+                                        // little-endian 16-bit value: the low byte at offset 448 and
+                                        // the high byte at 449. For example, 6500 is 0x1964, so offset
+                                        // 448 gets 0x64 and offset 449 gets 0x19.
+                                        sendData[448] = (byte)tc.Item2;
+                                        sendData[449] = (byte)(((int)tc.Item2) >> 8);
+                                        if (ImageQualityCommon.Instance.ImageQualityCommand.SendDataToScanSoftWareSpace(sendData, null, false) != ResultFlag.SUCCESS)
+                                        {
+                                            LogHelper.WriteLog(new MsgInfo() { Content = "UpLoadClolorGamut >> 上传目标色温失败！", FileNamePath = PathEnum.ApplicationRunLogs, ErrLevel = ErrLevel.BUG });
+                                        }
                                     }
                                 }
                             }
@@ -752,7 +756,7 @@ namespace ImageQualityEngine.MVVM
                         if (msg != "采集" && msg != "手动")
                         {
                             //导入采集数据
-                            if (((ImageEngineCollectInfo)result).ImageQualityConfig.ColourGamut_ItemSource == null)
+                            if (((ImageEngineCollectInfo)result).ImageQualityConfig != null && ((ImageEngineCollectInfo)result).ImageQualityConfig.ColourGamut_ItemSource == null)
                             {
                                 ColourGamut_ItemSource = InitGolorGamutItemSource();
                                 ((ImageEngineCollectInfo)result).ImageQualityConfig.ColourGamut_ItemSource = ColourGamut_ItemSource;
@@ -790,6 +794,10 @@ namespace ImageQualityEngine.MVVM
                             // "Name(95.12%)".
                             if (item.Key > 0)
                             {
+                                if (item.Value != null && item.Value.GetType() != typeof(ColorGamut))
+                                {
+                                    item.Value = JsonHelper.FromJson<ColorGamut>(item.Value.ToString());
+                                }
                                 Console.WriteLine($"item.key {item.Key} item.Value {item.Value} lEDColorGamutInfo.LEDColorGamnut {lEDColorGamutInfo.LEDColorGamnut}");
                                 var gamutCoverge = ColorManagerCoefConvert.GetICCgamutCoverge(new LEDColorGamutInfo() { LEDColorGamnut = lEDColorGamutInfo.LEDColorGamnut, TargetColorGamnut = (ColorGamut)item.Value });
                                 if (gamutCoverge != null)
