@@ -323,14 +323,14 @@ namespace ImageQualityEngine.MVVM
                     PackageRequestV3 packageM_P_OPEN_ENABLE27 = new PackageRequestV3()
                     {
                         ScanboardAddr = 0x2000487,
-                        DataThree = new byte[1] { (byte)(mGPLconfig.IPParams.InCfgForcePWMR & 0xFF) }
+                        DataThree = new byte[1] { (byte)((mGPLconfig.IPParams.InCfgForcePWMR & 0xff00) >> 8) }
                     };
                     ScanBoardAccessor.SendScanBoardParameters.Instance.Accessor.SendData(packageM_P_OPEN_ENABLE27, true, null, true);
                     //强制配光因子R
                     PackageRequestV3 packageM_P_OPEN_ENABLE28 = new PackageRequestV3()
                     {
                         ScanboardAddr = 0x2000488,
-                        DataThree = new byte[1] { (byte)(mGPLconfig.IPParams.InCfgForcePWMR & 0x03) }
+                        DataThree = new byte[1] { (byte)((mGPLconfig.IPParams.InCfgForcePWMR >> 16) & 0x03) }
                     };
                     ScanBoardAccessor.SendScanBoardParameters.Instance.Accessor.SendData(packageM_P_OPEN_ENABLE28, true, null, true);
 
@@ -345,14 +345,14 @@ namespace ImageQualityEngine.MVVM
                     PackageRequestV3 packageM_P_OPEN_ENABLE31 = new PackageRequestV3()
                     {
                         ScanboardAddr = 0x200048A,
-                        DataThree = new byte[1] { (byte)(mGPLconfig.IPParams.InCfgForcePWMG & 0xff) }
+                        DataThree = new byte[1] { (byte)((mGPLconfig.IPParams.InCfgForcePWMG & 0xff00) >> 8) }
                     };
                     ScanBoardAccessor.SendScanBoardParameters.Instance.Accessor.SendData(packageM_P_OPEN_ENABLE31, true, null, true);
                     //强制配光因子G
                     PackageRequestV3 packageM_P_OPEN_ENABLE32 = new PackageRequestV3()
                     {
                         ScanboardAddr = 0x200048B,
-                        DataThree = new byte[1] { (byte)(mGPLconfig.IPParams.InCfgForcePWMG & 0x03) }
+                        DataThree = new byte[1] { (byte)((mGPLconfig.IPParams.InCfgForcePWMG >> 16) & 0x03) }
                     };
                     ScanBoardAccessor.SendScanBoardParameters.Instance.Accessor.SendData(packageM_P_OPEN_ENABLE32, true, null, true);
 
@@ -367,14 +367,14 @@ namespace ImageQualityEngine.MVVM
                     PackageRequestV3 packageM_P_OPEN_ENABLE34 = new PackageRequestV3()
                     {
                         ScanboardAddr = 0x200048D,
-                        DataThree = new byte[1] { (byte)(mGPLconfig.IPParams.InCfgForcePWMB & 0xff) }
+                        DataThree = new byte[1] { (byte)((mGPLconfig.IPParams.InCfgForcePWMB & 0xff00) >> 8) }
                     };
                     ScanBoardAccessor.SendScanBoardParameters.Instance.Accessor.SendData(packageM_P_OPEN_ENABLE34, true, null, true);
                     //强制配光因子B
                     PackageRequestV3 packageM_P_OPEN_ENABLE35 = new PackageRequestV3()
                     {
                         ScanboardAddr = 0x200048E,
-                        DataThree = new byte[1] { (byte)(mGPLconfig.IPParams.InCfgForcePWMB & 0x03) }
+                        DataThree = new byte[1] { (byte)((mGPLconfig.IPParams.InCfgForcePWMB >> 16) & 0x03) }
                     };
                     ScanBoardAccessor.SendScanBoardParameters.Instance.Accessor.SendData(packageM_P_OPEN_ENABLE35, true, null, true);
 
