@@ -256,10 +256,13 @@ namespace ImageQualityEngine.MVVM
                     {
                         // The ABL coefficient is the ratio of Max_Brightness to PeakBrightness
                         // scaled to 0–255.
-                        ImageQualityCommon.Instance.ImageQualityCommand.SetABLCoef(
-                            (int)(Max_Brightness / PeakBrightness * 255),
-                            255
-                            );
+                        if (PeakBrightness != 0)
+                        {
+                            ImageQualityCommon.Instance.ImageQualityCommand.SetABLCoef(
+                                (int)(Max_Brightness / PeakBrightness * 255),
+                                255
+                                );
+                        }
                         ImageQualityCommon.Instance.ImageQualityCommand.SetABLSwitch(true);
                         ImageQualityCommon.Instance.ImageQualityCommand.SetItmoSwitch(true);
                         ImageQualityCommon.Instance.ImageQualityCommand.SetEdeSwitch(true);
