@@ -856,7 +856,7 @@ namespace PDLayer.LibManage
             }
             // A failed load deletes the bad file inside GetConfig, so it is rewritten from the
             // defaults and loaded again.
-            if (!XmlOperation.LoadConfigFile<LibraryInfo>(configpath, ref libInfo))
+            if (!XmlOperation.LoadConfigFile<LibraryInfo>(configpath, ref libInfo) && !File.Exists(configpath))
             {
                 XmlOperation.SaveConfigFile<LibraryInfo>(configpath, libInfo);
                 LibCommon.InitProgaramFilePath();
@@ -873,7 +873,7 @@ namespace PDLayer.LibManage
 
                 XmlOperation.SaveConfigFile<CabinetLibInfos>(libInfo.CabinetByIdXMLConfig, RCFGXCabinetInfos);
             }
-            if (!XmlOperation.LoadConfigFile<CabinetLibInfos>(libInfo.CabinetByIdXMLConfig, ref RCFGXCabinetInfos))
+            if (!XmlOperation.LoadConfigFile<CabinetLibInfos>(libInfo.CabinetByIdXMLConfig, ref RCFGXCabinetInfos) && !File.Exists(libInfo.CabinetByIdXMLConfig))
             {
                 XmlOperation.SaveConfigFile<CabinetLibInfos>(libInfo.CabinetByIdXMLConfig, RCFGXCabinetInfos);
             }
@@ -884,7 +884,7 @@ namespace PDLayer.LibManage
 
                 XmlOperation.SaveConfigFile<CabinetLibInfos>(libInfo.CabinetXMLConfig, NewCabinetInof);
             }
-            if (!XmlOperation.LoadConfigFile<CabinetLibInfos>(libInfo.CabinetXMLConfig, ref NewCabinetInof))
+            if (!XmlOperation.LoadConfigFile<CabinetLibInfos>(libInfo.CabinetXMLConfig, ref NewCabinetInof) && !File.Exists(libInfo.CabinetXMLConfig))
             {
                 XmlOperation.SaveConfigFile<CabinetLibInfos>(libInfo.CabinetXMLConfig, NewCabinetInof);
             }
@@ -896,7 +896,7 @@ namespace PDLayer.LibManage
             {
                 XmlOperation.SaveConfigFile<ModuleLibInfos>(libInfo.ModuleXMLConfig, ModuleInfos);
             }
-            if (!XmlOperation.LoadConfigFile<ModuleLibInfos>(libInfo.ModuleXMLConfig, ref ModuleInfos))
+            if (!XmlOperation.LoadConfigFile<ModuleLibInfos>(libInfo.ModuleXMLConfig, ref ModuleInfos) && !File.Exists(libInfo.ModuleXMLConfig))
             {
                 XmlOperation.SaveConfigFile<ModuleLibInfos>(libInfo.ModuleXMLConfig, ModuleInfos);
             }
@@ -1026,14 +1026,17 @@ namespace PDLayer.LibManage
                 reader?.Close();
                 return true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 sr?.Close();
                 sr?.Dispose();
                 reader?.Close();
-                // Any read or parse error deletes the file, which lets the caller write a fresh
-                // default in its place.
-                System.IO.File.Delete(openFilePath);
+                // A parse error deletes the file, which lets the caller write a fresh default in
+                // its place; a file access error keeps the file.
+                if (!(ex is IOException || ex is UnauthorizedAccessException || ex.InnerException is IOException))
+                {
+                    System.IO.File.Delete(openFilePath);
+                }
                 return false;
             }
         }
