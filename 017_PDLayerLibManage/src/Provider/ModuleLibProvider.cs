@@ -278,7 +278,7 @@ namespace PDLayer.LibManage.Provider
                             }
 
                             libFile = ModuleUtil.ConvertRegularModuleToIrRegularModule(libFile);
-                            if (_mfileInfo.LibList.Find(info => info.ModuleName.ToUpper() == libFile.Name.ToUpper()) != null)
+                            if (_mfileInfo.LibList?.Find(info => info.ModuleName.ToUpper() == libFile.Name.ToUpper()) != null)
                             {
                                 libSameFiles.Add(libFile);
                                 listname.Add(libFile.Name);
@@ -396,7 +396,7 @@ namespace PDLayer.LibManage.Provider
                             }
 
                             libFile = ModuleUtil.ConvertRegularModuleToIrRegularModule(libFile);
-                            if (_mfileInfo.LibList.Find(info => info.ModuleName.ToUpper() == libFile.Name.ToUpper()) != null)
+                            if (_mfileInfo.LibList?.Find(info => info.ModuleName.ToUpper() == libFile.Name.ToUpper()) != null)
                             {
                                 libSameFiles.Add(libFile);
                                 listname.Add(libFile.Name);
@@ -658,7 +658,7 @@ namespace PDLayer.LibManage.Provider
             var isSuccess = GetLEDModuleInfo(fileSrcPath, ref data);
             if (isSuccess)
             {
-                return SaveLib(data);
+                return SaveLib(data, OverWriteOrSaveAs);
             }
             return false;
         }
@@ -733,7 +733,7 @@ namespace PDLayer.LibManage.Provider
                 return true;
             }
            
-            ModuleLibInfo temp = _mfileInfo?.LibList.Find(c => c.ModuleName.ToUpper() == ModuleName.ToUpper());
+            ModuleLibInfo temp = _mfileInfo?.LibList?.Find(c => c.ModuleName.ToUpper() == ModuleName.ToUpper());
             if ((temp != null) && (temp.ModuleName != removeFile))
             {
                 strError = ModeBase.GetLangStrEx("灯板名已存在！", "Module_moduleNameExist_Str");
