@@ -126,16 +126,30 @@ namespace PDLayer.LibManage.Provider
                         File.Delete(strFile);
                         continue;
                     }
-                    // Whitespace-only JSON can come back as null here. A null then goes into the
-                    // list and the sort below fails on it.
+                    // Whitespace-only JSON can come back as null here. A null is skipped so the
+                    // sort below never sees it.
                     var currentNcpNameRuleDetails = JsonConvert.DeserializeObject<NcpNameRuleDetail>(json);
+                    if (currentNcpNameRuleDetails == null)
+                    {
+                        continue;
+                    }
                     customList.Add(currentNcpNameRuleDetails);                    
                 }
                 catch (Exception ex)
                 {
-                    // A file that cannot be read or parsed is deleted for good. It is not kept
+                    // A file that cannot be parsed is deleted for good. It is not kept
                     // around for a later fix.
-                    File.Delete(strFile);
+                    if (ex is JsonException)
+                    {
+                        try
+                        {
+                            File.Delete(strFile);
+                        }
+                        catch (Exception deleteEx)
+                        {
+                            LogHelper.WriteLog("NameRuleProvider.LoadNcpNameRuleItems", deleteEx, ErrLevel.FATAL, PathEnum.Exception);
+                        }
+                    }
                     LogHelper.WriteLog("NameRuleProvider.LoadNcpNameRuleItems", ex, ErrLevel.FATAL, PathEnum.Exception);
                 }
             }
