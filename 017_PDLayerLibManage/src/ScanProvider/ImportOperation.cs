@@ -158,8 +158,8 @@ namespace PDLayer.LibManage.ScanProvider
                     var directoryList = Directory.GetDirectories(decompressFolder);
                     if (innerFileList.Length == 0 && directoryList.Length > 0)
                         innerFileList = Directory.GetFiles(directoryList[0]);
-                    // If no .ini is present, inifile becomes null. ImportZip still builds the
-                    // names ".zip" and ".ini", so the empty string becomes the dictionary key.
+                    // If no .ini is present, inifile becomes null and ImportZip counts the file
+                    // as failed.
                     var inifile = Path.GetFileNameWithoutExtension(innerFileList.AsEnumerable().FirstOrDefault(r => r.EndsWith(".ini")));
                     var isValidImage = false;
 
@@ -231,10 +231,10 @@ namespace PDLayer.LibManage.ScanProvider
         private static bool ImportZip(string[] files, Dictionary<string, string> dicNoRepeat, List<string> listRepeat, List<string> listFailed, int i, string inifile, bool isValidImage)
         {
             // The name pair is built from the .ini name alone, so the name and extension checks
-            // below always pass. Only the duplicate check can reject the file.
+            // below always pass. A missing .ini name or the duplicate check can reject the file.
             var   list = new List<string>() { inifile + ".zip", inifile + ".ini" };
             list = list.FindAll(c => Path.GetExtension(c) == ".ini" || Path.GetExtension(c) == ".zip");
-            if (list.Count == 2 &&
+            if (!string.IsNullOrEmpty(inifile) && list.Count == 2 &&
                 Path.GetFileNameWithoutExtension(list[0]) == Path.GetFileNameWithoutExtension(list[1]))
             {
                 var filenameWithoutEx = Path.GetFileNameWithoutExtension(list[0]);
@@ -288,6 +288,9 @@ namespace PDLayer.LibManage.ScanProvider
                 // folder matches what extracting a .image would give.
                 var decompressFolder = Path.Combine(ApplicationConstants.PROGRAM_IMPORT_FOLDER, Path.GetFileNameWithoutExtension(imageFilePath));//解压文件夹
                 var innerFileList = Directory.GetFiles(decompressFolder);
+                var directoryList = Directory.GetDirectories(decompressFolder);
+                if (innerFileList.Length == 0 && directoryList.Length > 0)
+                    innerFileList = Directory.GetFiles(directoryList[0]);
                 var inifile = innerFileList.FirstOrDefault(r => r.EndsWith(".ini"));
                 File.Copy(inifile, LibCommon.TempFolder + Path.GetFileName(inifile), true);
                 // This copy does not overwrite. A leftover file of the same name would throw, so
@@ -437,10 +440,13 @@ namespace PDLayer.LibManage.ScanProvider
                     }
                 }
             }
-            if (Path.GetExtension(file) == LibCommon.ZipExtension)
+            if (Path.GetExtension(file) == LibCommon.ZipExtension || Path.GetExtension(file) == LibCommon.RarExtension)
             {
                 var decompressFolder = Path.Combine(ApplicationConstants.PROGRAM_IMPORT_FOLDER, Path.GetFileNameWithoutExtension(file));//解压文件夹
                 var innerFileList = Directory.GetFiles(decompressFolder);
+                var directoryList = Directory.GetDirectories(decompressFolder);
+                if (innerFileList.Length == 0 && directoryList.Length > 0)
+                    innerFileList = Directory.GetFiles(directoryList[0]);
                 var inifile = Path.GetFileNameWithoutExtension(innerFileList.AsEnumerable().FirstOrDefault(r => r.EndsWith("ini")));
                 imageRealName = inifile;
             }
