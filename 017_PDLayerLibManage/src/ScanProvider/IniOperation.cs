@@ -38,15 +38,15 @@ namespace PDLayer.LibManage.ScanProvider
                     if (iniInfo.FunctionBytes != null && Enumerable.Any(iniInfo.FunctionBytes) && isOk && MaxByte < iniInfo.FunctionBytes.Length)
                     {
                         // Example: MaxByte 3 and Maxbit 2 on a 6-byte array. Bytes 4 and 5 are set
-                        // to 0, and byte 3 is ANDed with 0b11, which keeps bits 0 and 1.
+                        // to 0, and byte 3 is ANDed with 0b111, which keeps bits 0 to 2.
                         for (int i = MaxByte + 1; i < iniInfo.FunctionBytes.Length; i++)
                         {
                             iniInfo.FunctionBytes[i] = 0;
                         }
 
-                        // The mask keeps bits below Maxbit only, so bit Maxbit itself is cleared.
-                        // A Maxbit of 0 clears the whole byte.
-                        byte mask = (byte)((1 << Maxbit) - 1);
+                        // The mask keeps bits up to and including Maxbit.
+                        // A Maxbit of 0 keeps only bit 0.
+                        byte mask = (byte)((1 << (Maxbit + 1)) - 1);
                         iniInfo.FunctionBytes[MaxByte] = (byte)(iniInfo.FunctionBytes[MaxByte] & mask);
                     }
 
@@ -99,7 +99,7 @@ namespace PDLayer.LibManage.ScanProvider
                     }
                     tmpVersion = tmpVersion.Substring(0, tmpVersion.Length - 1);
                 }
-                return true;
+                return !string.IsNullOrEmpty(tmpVersion);
             }
             catch { return false; }
         }
