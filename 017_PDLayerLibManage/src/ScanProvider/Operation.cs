@@ -91,7 +91,7 @@ namespace PDLayer.LibManage.ScanProvider
                     string[] files = Directory.GetFiles(addtionPath);
                     string[] directories = Directory.GetDirectories(addtionPath);
 
-                    if (directories == null || directories.Length == 0)
+                    if (files.Length == 0 && (directories == null || directories.Length == 0))
                     {
                         LogHelper.WriteLog(new MsgInfo { Content = "导入程序库files为空" });
                         continue;
