@@ -823,6 +823,7 @@ namespace ScanBoardAccessor.Opration
         {
             if (isUTF8)
             {
+                if (string.IsNullOrEmpty(str)) return;
                 byte[] DateToWriteFirstStirng = Encoding.UTF8.GetBytes(str);
                 if (DateToWriteFirstStirng.Length > maxLenth)
                 {
