@@ -61,8 +61,10 @@ namespace ScanBoardAccessor.Opration
             {
                 ReceiverCard.ConstData.CapabilityParam.MaxGamma = 65535;
             }
-            // These script calls run before the try block, so a failure in the call, the JSON
-            // parse or byte.Parse reaches the caller instead of producing a null result.
+            try
+            {
+            // These script calls run inside the try block, so a failure in the call, the JSON
+            // parse or byte.Parse is logged and produces a null result.
             object result = NormalSingleton<ChipManager>.Instance.CallToJs((ModuleChipType)ReceiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].DriverChipType, "getXBitData", null);
             JObject xBitGammaValue = JsonConvert.DeserializeObject(result.ToString()) as JObject;
             // A nonzero xBitHighValidEn means the chip is high-valid, so LowEffect is false. Zero
@@ -72,8 +74,6 @@ namespace ScanBoardAccessor.Opration
             paramet.MaxGammaValue = ReceiverCard.ConstData.CapabilityParam.MaxGamma;
             // Any nonzero card version is sent to the script as the "plus" flag.
             bool isplus = ReceiverCard.Version > 0;
-            try
-            {
                 var gammatable = NormalSingleton<ChipManager>.Instance.CallToJs((ModuleChipType)ReceiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].DriverChipType, "getNewGammaTable", isplus, true, paramet, SendScanBoardParameters.Instance.Brightness);
                 if (gammatable == null)
                 {
@@ -295,7 +295,7 @@ namespace ScanBoardAccessor.Opration
                 };
                 // Bit is always Unlimited here, so the update depends only on an existing red
                 // gamma entry.
-                if (gammaInfo != null && param.Bit == SourceBitDepth.Unlimited && CommonConstValue.Instance.ReceiverCardInstance?.VarData?.DisplayParam?.Gamma?.RGammaInfo != null)
+                if (gammaInfo != null && temp != null && param.Bit == SourceBitDepth.Unlimited && CommonConstValue.Instance.ReceiverCardInstance?.VarData?.DisplayParam?.Gamma?.RGammaInfo != null)
                 {
                     CommonConstValue.Instance.ReceiverCardInstance.VarData.DisplayParam.Gamma.RGammaInfo = gammaInfo;
                     CommonConstValue.Instance.ReceiverCardInstance.VarData.DisplayParam.Gamma.GGammaInfo = gammaInfo;
