@@ -182,7 +182,7 @@ namespace ScanBoardAccessor
             {
                 return;
             }
-            var info = modelCommonParams?.FirstOrDefault(x => x.Item1 == imageTemp.First().Key.ModeName);
+            var info = modelCommonParams?.FirstOrDefault(x => x.Item1 == imageTemp.FirstOrDefault().Key?.ModeName);
             if (info?.Item2 != null)
             {
                 // Each flag is sent as 0x55 when set and 0 when clear.
@@ -409,7 +409,7 @@ namespace ScanBoardAccessor
             ChipBaseProp chipProps = NormalSingleton<ChipManager>.Instance.GetChipBaseProp((ModuleChipType)card.ConstData.CabinetConstructionInfo.ModuleInfos[0].DriverChipType);
             bool ist3Scancbb = chipProps != null && ((chipProps.SupportCbb && ConstFunctionList.Instance.IsSupportScanCbb) || (chipProps.SupportP615 && ConstFunctionList.Instance.IsSupportScanP615));
             // A decode CBB chip is looked up only at the chip's selected index.
-            if ((chip.CodeChipList != null) && (chip.CodeChipList.Count > 0) && (chip.CodeChipList[chip.SelectIndex] is IDecodeCbbInterface))
+            if ((chip.CodeChipList != null) && (chip.CodeChipList.Count > 0) && (chip.SelectIndex >= 0) && (chip.SelectIndex < chip.CodeChipList.Count) && (chip.CodeChipList[chip.SelectIndex] is IDecodeCbbInterface))
             {
                 scanCbbDecode = chip.CodeChipList[chip.SelectIndex] as IDecodeCbbInterface;
             }
