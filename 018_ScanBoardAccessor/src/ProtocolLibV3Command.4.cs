@@ -563,7 +563,7 @@ namespace ScanBoardAccessor
 
             List<Block> packages = new List<Block>();
 
-            if (chip?.CodeChipList?.Count > 0)
+            if (chip?.CodeChipList?.Count > 0 && chip.SelectIndex >= 0 && chip.SelectIndex < chip.CodeChipList.Count)
             {
                 // 尝试从 chip.CodeChipList 中查找 ICommunication2 类型实例并配置初始数据包集合
                 if (chip.CodeChipList[chip.SelectIndex] is ICommunication2 zzzCommunication2)
