@@ -89,7 +89,7 @@ namespace ScanBoardAccessor
                             ON_OFF_State.Instance.IsXbitEN, card.VarData.DisplayParam.GammaLumRatio);
                         // The card keeps the table only if the gamma object exists, but the
                         // package is sent either way.
-                        if (card?.VarData?.DisplayParam?.Gamma != null)
+                        if (gammaInfo != null && card?.VarData?.DisplayParam?.Gamma != null)
                         {
                             card.VarData.DisplayParam.Gamma.RGammaInfo = gammaInfo;
                             card.VarData.DisplayParam.Gamma.GGammaInfo = gammaInfo;
@@ -107,7 +107,7 @@ namespace ScanBoardAccessor
                     List<Tuple<string, ModelCommonParam>> lst = new List<Tuple<string, ModelCommonParam>>();
                     ScanBoardAccessor.Opration.ImageQuiltyHelper.GetModelCommonParams(card, ref lst);
                     var imageEngineCollectInfo = imageTemp.Value;
-                    var modelCommonParam = lst.FirstOrDefault(x => x.Item1 == imageTemp.Key.ModeName);
+                    var modelCommonParam = imageTemp.Key == null ? null : lst.FirstOrDefault(x => x.Item1 == imageTemp.Key.ModeName);
                     isSupport22bit = isSupport22bit && imageEngineCollectInfo?.ImageQualityConfig != null && modelCommonParam != null;
                     // Without 22-bit support, the fallbacks are lowgray_set 2, gamma_comp 0 and an
                     // 18-bit data path.
@@ -120,11 +120,10 @@ namespace ScanBoardAccessor
                     NewGammaParam.is24bitGamma = is24bitLink;
                     if (Common.Params.ConstFunctionList.Instance.IsSupportNew22bit)
                     {
-                        // This reads the previously stored R gamma value, not gammaValue. The
-                        // stored gamma is replaced by the new value only below, after the table is
-                        // built.
+                        // This builds the table from gammaValue. The stored gamma is replaced by
+                        // the new value only below, after the table is built.
                         value = ScanBoardAccessor.Opration.GammaOperate.Get22BitPlusGammaTable(card.ConstData.CapabilityParam.IsHighValid,
-                            card.ConstData.CapabilityParam.MaxGamma, gcm, card.VarData.DisplayParam.Gamma.RGammaInfo.Value,
+                            card.ConstData.CapabilityParam.MaxGamma, gcm, (float)gammaValue,
                             card.ConstData.CabinetConstructionInfo.ModuleInfos[0].DriverChipType, card.VarData.DisplayParam.GammaLumRatio);
                     }
                     else
