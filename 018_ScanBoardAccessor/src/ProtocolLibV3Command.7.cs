@@ -267,12 +267,16 @@ namespace ScanBoardAccessor
                     SendPackage(GetPackage(msData, 0x37000000u + ms_offset_base, 0, 0, 0, 0),
                         isPublicD, listEquip, isBroad, expire: 30 * 1000);
 
-                    // Mode 1 has no error LUTs, so only the offsets it writes are advanced.
+                    // Mode 1 has no error LUTs, but their offsets advance with the rest so the
+                    // next field lands in its own window.
                     bitDepth_offset_base += 0x10000;
                     magnitude_offset_base += 0x10000;
                     eve_offset_base += 0x10000;
                     od_offset_base += 0x10000;
                     ms_offset_base += 0x10000;
+                    err_lutEve_offset_base += 0x10000;
+                    err_lutOd_offset_base += 0x10000;
+                    err_lutMs_offset_base += 0x10000;
                     #endregion
 
                 }
@@ -354,6 +358,9 @@ namespace ScanBoardAccessor
                     FLE_G_coef_offset += 0x10000;
                     FLE_B_coef_offset += 0x10000;
                     DoubleG_addr_offset += 0x10000;
+                    err_lutEve_offset_base += 0x10000;
+                    err_lutOd_offset_base += 0x10000;
+                    err_lutMs_offset_base += 0x10000;
                     #endregion
                 }
             }
@@ -593,8 +600,8 @@ namespace ScanBoardAccessor
                         // The magnitude registers are written even when isOnlySendMagnitude is
                         // set, because that flag suppresses only the tables.
                         SendPackage(GetPackage(magnitude, 0x37000000u + _SendDataAddrOffset + classify_valid_addr_offset, 0, 0, 0, 0), isPublicD, listEquip, isBroad, expire: 30 * 1000);
-                        SendPackage(GetPackage(Magnitude2, 0x37000000u + _SendDataAddrOffset + DoubleG_addr_offset, 0, 0, 0, 0), isPublicD, listEquip, isBroad, expire: 30 * 1000);
                         SendPackage(GetPackage(quantilizeModel, 0x37000000u + _SendDataAddrOffset + FLE_R_coef_offset, 0, 0, 0, 0), isPublicD, listEquip, isBroad, expire: 30 * 1000);
+                        SendPackage(GetPackage(Magnitude2, 0x37000000u + _SendDataAddrOffset + DoubleG_addr_offset, 0, 0, 0, 0), isPublicD, listEquip, isBroad, expire: 30 * 1000);
                     }
                 }
 
