@@ -78,6 +78,16 @@ namespace ScanBoardAccessor
 
                 for (int i = 0; i < coefLists.Count; i++)
                 {
+                    // Each mode's register addresses are derived from its index, so every mode
+                    // writes into its own 0x2000 slot whatever link the earlier modes used.
+                    periodIndex540 = 0x201 + redImageBase * (uint)i;
+                    imageResultIndex540 = 0x215 + redImageBase * (uint)i;
+                    periodX1080 = 0x800 + redImageBase * (uint)i;
+                    periodY1080 = 0x1000 + redImageBase * (uint)i;
+                    blueY1080 = 0x1800 + redImageBase * (uint)i;
+                    blueIndex540 = 0x200 + redImageBase * (uint)i;
+                    frame2Frame3Parameter = 0x214 + redImageBase * (uint)i;
+                    periodX540 = 0x600 * (uint)i;
                     var grayDepth = (int)CommonConstValue.Instance.ReceiverCardInstance.ConstData.CapabilityParam.GrayDepth;
                     var maxGamme = (int)Nova.DMLayer.Object.CommonConstValue.Instance.ReceiverCardInstance.ConstData.CapabilityParam.MaxGamma;
                     if (reglist != null)
@@ -364,10 +374,10 @@ namespace ScanBoardAccessor
         private void SetDecodeParam(IChipCommon chip, IDecodeChipCommunication decodeChip = null, bool isPublicD = true, List<AbstractEquipment> listEquip = null, bool isBroad = false)
         {
 
-            if (chip != null && chip.CodeChipList != null && chip.CodeChipList.Count > 0)
+            if (chip != null && chip.CodeChipList != null && chip.CodeChipList.Count > 0 && chip.SelectIndex >= 0 && chip.SelectIndex < chip.CodeChipList.Count)
             {
-                // The code chip is chosen by the chip's selected index, so that index must be
-                // within CodeChipList.
+                // The code chip is chosen by the chip's selected index, once that index is known
+                // to be within CodeChipList.
                 if (chip.CodeChipList[chip.SelectIndex] is ICommunication2 codeChip)
                 {
                     var datas = codeChip.GetPackages<Block>();
