@@ -28,9 +28,11 @@ namespace BRARARIO.ControllerNetworkLayer
             newRule.Action = action;
 
             newRule.ApplicationName = applicationName;
+            newRule.Name = ruleName;
             newRule.Description = ruleName;
             newRule.Grouping = ruleGroup;
             newRule.RemoteAddresses = "*";
+            newRule.Protocol = (int)(iPProtocol);
             // Ports are joined with commas, so { 80, 443 } becomes "80,443".
             newRule.LocalPorts = string.Join(",", localPorts);
 
@@ -38,7 +40,6 @@ namespace BRARARIO.ControllerNetworkLayer
             newRule.Enabled = true;
             newRule.InterfaceTypes = "All";
             newRule.Profiles = (int)(profileType);
-            newRule.Protocol = (int)(iPProtocol);
             newRule.RemotePorts = "*";
 
             INetFwPolicy2 firewallPolicy = (INetFwPolicy2)Activator.CreateInstance(
@@ -74,7 +75,7 @@ namespace BRARARIO.ControllerNetworkLayer
 
             // Packs every rule setting into one colon-separated string; the path's own drive colon
             // also ends up inside it.
-            newRule.ServiceName = "rule:" + exeName + ":" + exeLocation + ":" + ruleGroup + ":" + ruleName + ":" + remoteAddresses + ":" + localPorts + ":" + remotePorts;
+            newRule.Name = "rule:" + exeName + ":" + exeLocation + ":" + ruleGroup + ":" + ruleName + ":" + remoteAddresses + ":" + localPorts + ":" + remotePorts;
             newRule.ApplicationName = exeLocation;
             newRule.Description = ruleName;
             newRule.Grouping = ruleGroup;
