@@ -297,7 +297,7 @@ namespace BRARARIO.ControllerNetworkLayer.UServer
                     idList.ForEach(id => { ids.Add(id.ToString()); });
                     requestObj["cabinetIDs"] = ids.ToArray();
                     requestObj["binData"] = bin;
-                    requestObj["notRefreshCard"] = 0;
+                    requestObj["notRefreshCard"] = isRefreshCard ? 0 : 1;
                     var data = JsonUtils.ToJson(requestObj);
                     // 1500 * 100 ms gives a 150 s timeout, to allow for transferring the bin data
                     // to every listed cabinet.
