@@ -209,7 +209,7 @@ namespace BRARARIO.ControllerNetworkLayer
         /// <summary>
         /// 控制器自动刷新状态
         /// </summary>
-        public const string MxSuCabineAutoRefreshStateOp = "api/v1/device/auto/enable";
+        public const string MxSuCabineAutoRefreshStateOp = "/api/v1/device/auto/enable";
 
         /// <summary>
         /// 控制器基本信息
