@@ -192,12 +192,14 @@ namespace BRARARIO.ControllerNetworkLayer
                     {
                         DefaultLogger.Instance.Log(Tag, String.Format("MxPutCabinetRvCardBinAsync failed ip={0} ModelId ={1} XxControllerInfo not exist", ip, deviceInfo.ModelId));
                         res = false;
+                        return;
                     }
                     // Check validates idList against the controller known for this IP.
                     if (!NormalSingleton<XxControllerInfoManagerService>.Instance.Check(ip, idList) && deviceInfo != null)
                     {
                         DefaultLogger.Instance.Log(Tag, String.Format("MxPutCabinetRvCardBinAsync failed ModelId ={0} idList={1} not exist", deviceInfo.ModelId, idList.ToString()));
                         res = false;
+                        return;
                     }
                     if (controllerInfo != null)
                     {
@@ -212,6 +214,7 @@ namespace BRARARIO.ControllerNetworkLayer
                                 {
                                     DefaultLogger.Instance.Log(Tag, String.Format("MxPutCabinetRvCardBinAsync failed ip={0} ModelId ={1} locked", ip, deviceInfo.ModelId));
                                     res = false;
+                                    return;
                                 }
                             }
                         }
@@ -1335,7 +1338,7 @@ namespace BRARARIO.ControllerNetworkLayer
                         }
                     }
                 }
-                var baseUrl = RestHelper.GetBaseUrl(deviceInfo.Ip, deviceInfo.ApiPort);
+                var baseUrl = RestHelper.GetBaseUrl(deviceInfo.Ip, deviceInfo.ApiPort, deviceInfo.Https);
                 var client = new RestClient(baseUrl);
                 RestRequest request = new RestRequest("/api/v1/device/cabinet/state", Method.POST);
                 // PutPostBody wraps the two values into one object that AddJsonBody serializes.
