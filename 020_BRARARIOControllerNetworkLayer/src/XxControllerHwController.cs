@@ -5,6 +5,7 @@ using BRARARIO.ControllerMode.Enum;
 using BRARARIO.ControllerMode.XxController;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace BRARARIO.ControllerNetworkLayer
@@ -106,9 +107,9 @@ namespace BRARARIO.ControllerNetworkLayer
                 }
 
                 var versionValue = 1.0;
-                // Substring(1) drops the leading "V"; parsing uses the current culture, so under a
-                // comma-decimal culture "1.2" may not parse as 1.2.
-                if (double.TryParse(vStr.Substring(1), out versionValue))
+                // Substring(1) drops the leading "V"; parsing uses the invariant culture, so "1.2"
+                // parses as 1.2 under any current culture.
+                if (double.TryParse(vStr.Substring(1), NumberStyles.Float, CultureInfo.InvariantCulture, out versionValue))
                 {
                     if (versionValue >= 1.1)
                     {
