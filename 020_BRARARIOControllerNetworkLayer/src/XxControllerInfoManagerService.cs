@@ -483,7 +483,7 @@ namespace BRARARIO.ControllerNetworkLayer
                         strReceMcuCardData = btBootReply[4].ToString("x") + "." + btBootReply[5].ToString("x") + "." + btBootReply[6].ToString("x") + "." + btBootReply[7].ToString("x");
                     }
 
-                    string CodeHexStr = System.Text.Encoding.ASCII.GetString(btBootReply.Skip(8).ToArray()).Trim().Replace("\0", "");
+                    string CodeHexStr = btBootReply == null ? "" : System.Text.Encoding.ASCII.GetString(btBootReply.Skip(8).ToArray()).Trim().Replace("\0", "");
 
                     // The model id is little-endian: bytes 0x34,0x12 give 0x1234.
                     var moduleId = (ushort)(mcuCardData[0] + (mcuCardData[1] << 8));
