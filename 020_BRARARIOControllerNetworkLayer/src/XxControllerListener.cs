@@ -64,11 +64,18 @@ namespace BRARARIO.ControllerNetworkLayer
         /// </summary>
         public void StartListener()
         {
+            _toClose = false;
             Task.Run(StartListenerAsync);
-            // StartListener is also called on every reconnect and error recovery, so each call
-            // starts another event-handler loop. Several loops then share the same queue and
-            // signal.
-            Task.Run(HandlerWebScoketEvent);
+            // StartListener is also called on every reconnect and error recovery, so the
+            // event-handler loop is started only when none is running.
+            lock (_lock)
+            {
+                if (!_isEventHandlerRunning)
+                {
+                    _isEventHandlerRunning = true;
+                    Task.Run(HandlerWebScoketEvent);
+                }
+            }
         }
 
         public async Task StartListenerAsync()
@@ -139,6 +146,7 @@ namespace BRARARIO.ControllerNetworkLayer
             catch (Exception ex)
             {
                 LogHelper.WriteLog(new MsgInfo { Caption = "WebSocket启动监听：", Content = "连接失败: " + ex.Message, ErrLevel = ErrLevel.Error });
+                UpdateConnectionState(XxControllerConnectionState.Disconnected);
                 lock (_lock)
                 {
                     _isReconnecting = false;
@@ -231,6 +239,7 @@ namespace BRARARIO.ControllerNetworkLayer
             {
                 // 延迟5秒后重连
                 await Task.Delay(TimeSpan.FromSeconds(5));
+                if (_toClose) return;
                 StartListener();
             });
         }
@@ -271,6 +280,7 @@ namespace BRARARIO.ControllerNetworkLayer
             LogHelper.WriteLog("XxControllerListener", "强制断开连接", ErrLevel.Info);
             StopEventProcessing();
             CloseWebSocket();
+            _toClose = true;
         }
 
         public void StopEventProcessing()
@@ -342,9 +352,9 @@ namespace BRARARIO.ControllerNetworkLayer
                     }
 
                     // AutoResetEvent coalesces several Set calls into one wake-up, so a wake may
-                    // find more than one message queued. Only one message is parsed per wake-up;
-                    // any left over wait for the next message to arrive.
-                    if (eventQueue != null && eventQueue.Any())
+                    // find more than one message queued. The queue is processed until empty on
+                    // each wake-up.
+                    while (eventQueue != null && eventQueue.Any())
                     {
                         //单任务启动显示当前帧率
                         //未丢弃的当前帧率消息
@@ -354,7 +364,7 @@ namespace BRARARIO.ControllerNetworkLayer
                         // one. The older messages are dropped unprocessed, so under a burst only a
                         // few events are handled and intermediate frame-rate changes are skipped.
                         // Example: with 6 queued, one is taken and three are discarded, leaving 2
-                        // for the next signals.
+                        // to be handled next.
                         while (eventQueue.Count > 2)
                         {
                             // 丢弃消息
