@@ -285,6 +285,10 @@ namespace Chip_CFD335B_ND_Pro.SupportFrequency2_1
                 float tmp1 = 125 * (_fieldPeriod - _blankOptPreSet - _fieldWaitTime) * 1000;
                 float tmp2 = 16 * _dclkUnitCycle + (float)Math.Ceiling(_valueNDivideM * 40f) * _dclkUnitCycle;
                 float tmp3 = 2 * _dclkUnitCycle;
+                if (_refNumPerVs == 0)
+                {
+                    throw new DivideByZeroException();
+                }
 
                 // Inverts GetRefNumPerVs: with the refresh count now fixed, it spreads the same
                 // frame time back into GCLK units per scan.
