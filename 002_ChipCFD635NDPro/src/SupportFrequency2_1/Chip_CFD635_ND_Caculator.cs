@@ -172,6 +172,10 @@ namespace Chip_CFD635_ND_Pro.SupportFrequency2_1
                 int regWaitingTime = this.GetFrameSwitchingWaitingTime(_receiverCard);
 
                 int fref_numMax = this.GetRefNumPerVs(_receiverCard);
+                if (fref_numMax == 0)
+                {
+                    throw new DivideByZeroException();
+                }
                 Single W4_field_AllUnit_Cnt = 125 * ((this._fieldPeriod -this._blankOptPreSet- _fieldWaitTime)*1000);//场所有单元总数
                 Single W4_field_loadCmd_Unit_Cnt = (16 + regWaitingTime + 2) * this._dclkUnitCycle;
                 Single W4_field_Preamble_Unit_Cnt = 2 * this._dclkUnitCycle;
