@@ -142,6 +142,7 @@ namespace Chip_ICND2169_ND_Pro.SupportFrequency2_1
 
         public int GetTotalGclkUnitNumPerScan()
         {
+            if (_refNumPerVs == 0) return 0;
             float fieldTime = 125.0f * (_fieldPeriod - _blankOptPreSet - _fieldWaitTime) * 1000.0f;
             float fixStageBytes = 26 * _dclkUnitCycle;
             return (int)(((fieldTime - fixStageBytes) / _refNumPerVs / _scanCount / _dclkUnitCycle) - _lineOpUnitNumPerScan);
