@@ -109,6 +109,7 @@ namespace Chip_CFD656A_Pro.SupportFrequency
 
                 IReplacecbbAddress(cbbBytes);
                 regBytes = PackageBuilder.ConvertToBytesByRgbCode(_receiverCard.ConstData.ChipRegisterGroups);
+                if (regBytes == null) continue;
                 // Each rate gets an 8192-byte slot, but only the first 2048 bytes (cbb plus
                 // registers) are sent here. For example, rate 2 is written at 0x37000000 + 16384.
                 offset = (uint)(i * 8192);
