@@ -56,7 +56,7 @@ namespace ImageQualityEngine.Collection
         /// These are replaced by arrays read from the card in PrepareData. Later indexes up to 505
         /// assume they are still 512 bytes long.
         /// </summary>
-        private byte[] _backUpData = new byte[512];
+        private byte[] _backUpData = null;
         private byte[] _softwareData = new byte[512];
         /// <summary>
         /// This holds the measured points and target gamut. It is passed to the result callback
@@ -179,9 +179,16 @@ namespace ImageQualityEngine.Collection
                         else
                         {
                             //采集操作
-                            bool isColectOk = Collection();
-                            //恢复数据
-                            RestoreData();
+                            bool isColectOk = false;
+                            try
+                            {
+                                isColectOk = Collection();
+                            }
+                            finally
+                            {
+                                //恢复数据
+                                RestoreData();
+                            }
 
                             if (isColectOk)
                             {
