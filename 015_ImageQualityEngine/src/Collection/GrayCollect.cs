@@ -54,7 +54,7 @@ namespace ImageQualityEngine.Collection
         /// Holds the 512-byte card parameter block. PrepareData replaces it with the block it
         /// reads, and later code indexes it directly at offsets up to 504.
         /// </summary>
-        protected byte[] _backUpData = new byte[512];
+        protected byte[] _backUpData = null;
         protected ICollectable _slaveCollect;
 
         /// <summary>
@@ -187,12 +187,19 @@ namespace ImageQualityEngine.Collection
                     {
                         // A failed measurement forces the status to Stop, so the block after the
                         // branches restores the cards a second time.
-                        var result = Collection();
-                        if (!result)
-                            CollectStatus = CollectStatus.Stop;
-                        // The cards are restored before the upload, whether or not the measurement
-                        // succeeded.
-                        RestoreData();
+                        var result = false;
+                        try
+                        {
+                            result = Collection();
+                        }
+                        finally
+                        {
+                            if (!result)
+                                CollectStatus = CollectStatus.Stop;
+                            // The cards are restored before the upload, whether or not the measurement
+                            // succeeded.
+                            RestoreData();
+                        }
                         if (result)
                         {
                             // An upload the cards refused fails the job.
