@@ -57,6 +57,10 @@ namespace ImageQualityEngine.MVVM
                     }
                     assessment.End();
                 }
+                catch (Exception ex)
+                {
+                    LogHelper.WriteLog("ColorAssess", ex);
+                }
                 finally
                 {
                     DemonstrationEnable = IsChecked;
