@@ -353,7 +353,7 @@ namespace ImageQualityEngine.MVVM
         public virtual bool Init(CollectModel temp, ObservableCollection<KeyAndValue> extendItemSource = null)
         {
             collectModel = temp;
-            if (Nova.DMLayer.Object.CommonConstValue.Instance.ReceiverCardInstance.ChipListImageQuality != null && Nova.DMLayer.Object.CommonConstValue.Instance.ReceiverCardInstance.ChipListImageQuality.Count > 0)
+            if (Nova.DMLayer.Object.CommonConstValue.Instance.ReceiverCardInstance?.ChipListImageQuality != null && Nova.DMLayer.Object.CommonConstValue.Instance.ReceiverCardInstance.ChipListImageQuality.Count > 0)
             {
                 // Saved entries may still carry keys that are not CollectModel objects. When the
                 // first key fails the cast, every entry is rebuilt by turning its key and value
