@@ -164,7 +164,7 @@ namespace ScanBoardAccessor
             var cbbInterface = card.ChipList[card.SelectChipModelIndex] as ICommonCbbInterface;
             var IcommunicationInterface = card.ChipList[card.SelectChipModelIndex] as ICommunication2;
             IDecodeCbbInterface codeInterface = null;
-            if (chip.CodeChipList.Any() && chip.CodeChipList[chip.SelectIndex] is IDecodeCbbInterface)
+            if (chip.CodeChipList.Any() && chip.SelectIndex >= 0 && chip.SelectIndex < chip.CodeChipList.Count && chip.CodeChipList[chip.SelectIndex] is IDecodeCbbInterface)
             {
                 codeInterface = chip.CodeChipList[chip.SelectIndex] as IDecodeCbbInterface;
             }
