@@ -62,7 +62,7 @@ namespace ScanBoardAccessor
             bool isCbbChip = (drivechip != null && ((drivechip.SupportCbb && Common.Params.ConstFunctionList.Instance.IsSupportScanCbb) || (drivechip.SupportP615 && Common.Params.ConstFunctionList.Instance.IsSupportScanP615)));
             // The decode chip is used only when the selected entry implements IDecodeCbbInterface;
             // otherwise selDecodechip stays null and the RAM table decode step below is skipped.
-            if (selChipCommon.CodeChipList != null && selChipCommon.CodeChipList.Count > 0 && selChipCommon.CodeChipList[selChipCommon.SelectIndex] is Nova.SILayer.HardwareWrapper.IDecodeCbbInterface)
+            if (selChipCommon.CodeChipList != null && selChipCommon.CodeChipList.Count > 0 && selChipCommon.SelectIndex >= 0 && selChipCommon.SelectIndex < selChipCommon.CodeChipList.Count && selChipCommon.CodeChipList[selChipCommon.SelectIndex] is Nova.SILayer.HardwareWrapper.IDecodeCbbInterface)
             {
                 selDecodechip = selChipCommon.CodeChipList[selChipCommon.SelectIndex] as Nova.SILayer.HardwareWrapper.IDecodeCbbInterface;
             }
