@@ -105,6 +105,9 @@ namespace Tests
             capability.UpdateReceiverCardToUIParam();
             Assert.Equal(new[] { 3, 17, 8 }, new[] { capability.N, capability.M, capability.PartNumPerRef });
             Assert.True(capability.GrayEnhance);
+            groups[1].VRed = 16;
+            capability.LowGrayOptime = 1;
+            Assert.Equal(0u, groups[1].Red & 3);
         }
 
         [Fact]

@@ -121,6 +121,7 @@ namespace Tests
                 Mode(EquipmentConnectionMode.MultCard);
                 var reg = Registers(1)[0];
                 Assert.Equal(8, ((PackageRequestV3)ChipRegisterHelper.Get02AddressGroupPackage(reg, 0x8d)).DataThree.Length);
+                Assert.Equal(8, ((PackageRequestV3)ChipRegisterHelper.Get02AddressGroupPackage(reg, 0xf5)).DataThree.Length);
                 var late = (PackageRequestV3)ChipRegisterHelper.Get02AddressGroupPackage(reg, 0x158);
                 Assert.Equal(0x02000158u, late.ScanboardAddr);
                 Assert.Equal(6, late.DataThree.Length);

@@ -69,6 +69,8 @@ namespace Tests
             Assert.Equal(new[] { 60f, 120f }, chip.CardParam.Select(cap => cap.GetFrequencyModel().FixedValue));
             // The card's DCLK is selected (unit cycle 10 is 12.50 MHz).
             Assert.Equal("12.50", chip.CardParam[0].DclkClock.Value);
+            Assert.NotEmpty(chip.CardParam[0].PMN_ItemSourse);
+            Assert.Equal(2f, chip.CardParam[0].PMN.Value);
         }
 
         [Fact]

@@ -66,6 +66,7 @@ namespace Tests
         public void Dispose()
         {
             _meter.Connected = true;
+            ImageQualityConstConfigValue.Instance.BrightCollectThreadTime = 0;
             _primaries.CopyTo(SimulatedScreenMeter.Primaries, 0);
             ConstFunctionList.Instance.SelectBitLink = 0;
             SendScanBoardParameters.Instance.Accessor = null;
@@ -213,6 +214,22 @@ namespace Tests
             var software = Read(ThirdGenerationAddressMappingScanBoard.SoftWareSpaceAddr, 512);
             Assert.Equal((int)(white * SimulatedScreenMeter.CorrectionLoss), software[460] | software[461] << 8);
             Assert.Equal(0, Read(ImageQualityCommand.SelfTestModeAddr, 1)[0]);
+        }
+
+        [Fact]
+        public async Task BrightnessStoppedBeforeItReadsTheCardLeavesTheCardAsItWas()
+        {
+            ImageQualityConstConfigValue.Instance.BrightCollectThreadTime = 1000;
+            var before = Read(Capability, 512);
+            var dispatch = new DispatchHelper();
+            dispatch.CreateCollect(CollectTypeEnum.Brightness);
+            dispatch.InitCollect(progress => { }, 60);
+            var run = Task.Run(() => dispatch.StartCollect(null, null, true));
+            await Task.Delay(200);
+            dispatch.SetCollectStatus(CollectStatus.Stop);
+
+            await run.WaitAsync(TimeSpan.FromSeconds(60));
+            Assert.Equal(before, Read(Capability, 512));
         }
     
         [Fact]

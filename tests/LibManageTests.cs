@@ -240,6 +240,13 @@ namespace Tests
             operation.ImportProgram(new[] { zip }, out var normal);
             Assert.True(operation.Improt(normal.Where(n => n != null).ToArray(), out message));
             Assert.Contains(operation.fileOp.ScanFiles, f => f.FileName == "RCV_2");
+            // A zip holding only the program's .ini and .zip, no folder.
+            Program(inner, "RCV_3", "4.7.0.0");
+            zip = Path.Combine(folder, "RCV_3.zip");
+            File.WriteAllBytes(zip, ZipUtils.CompressionData(new Dictionary<string, byte[]> { { "RCV_3.ini", File.ReadAllBytes(Path.Combine(inner, "RCV_3.ini")) }, { "RCV_3.zip", File.ReadAllBytes(Path.Combine(inner, "RCV_3.zip")) } }));
+            operation.ImportProgram(new[] { zip }, out normal);
+            Assert.True(operation.Improt(normal.Where(n => n != null).ToArray(), out message));
+            Assert.Contains(operation.fileOp.ScanFiles, f => f.FileName == "RCV_3");
 
             var export = Path.Combine(folder, "out.image");
             Assert.True(operation.ExportFile(file, export));
