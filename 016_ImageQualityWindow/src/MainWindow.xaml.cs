@@ -141,8 +141,8 @@ namespace ImageQualityWindow
                                 // This polls at most 30 times with a 1-second sleep, waiting about
                                 // 30 seconds for the named port to appear among the proxy's
                                 // equipment. It stops early once the user clicks the device
-                                // button, which clears flag.
-                                for (int i = 0; i < 30 && flag; i++)
+                                // button, which clears awaitingAutoConnect.
+                                for (int i = 0; i < 30 && awaitingAutoConnect; i++)
                                 {                                    
                                     if (LCTMarsServerProxy.Instance.Equipments.Exists(r => r.PortName.Equals(CommonApplication.ConstValue.DeviceName)))
                                     {
@@ -285,7 +285,7 @@ namespace ImageQualityWindow
                 NormalSingleton<SelectedEquipmentManager>.Instance.LastSelectConnectionDevice = CommonApplication.ConstValue.DeviceName;
                 DeviceManagerWindowViewModel.Instance.OnAfterRefreshOrLoad();
                 DeviceManagerWindowViewModel.Instance.ConfirmSelectionsCommand.Execute(null);
-                if (flag)
+                if (awaitingAutoConnect)
                 {
                     ConstValue.Instance.ControlName = CommonApplication.ConstValue.DeviceName ;
                     deviceName.Text = CommonApplication.ConstValue.DeviceName;
@@ -295,10 +295,10 @@ namespace ImageQualityWindow
         }
 
         /// <summary>
-        /// flag stays true until the device button is clicked. It both ends the 30-second wait and
+        /// awaitingAutoConnect stays true until the device button is clicked. It both ends the 30-second wait and
         /// stops the scan-completed handler from overwriting the label.
         /// </summary>
-        private bool flag = true;
+        private bool awaitingAutoConnect = true;
         System.Timers.Timer RunningTimer = new System.Timers.Timer();
         /// <summary>
         /// textblockWidth is compared with the button width minus 10 px. Only when the text is
@@ -1066,7 +1066,7 @@ namespace ImageQualityWindow
         /// </summary>
         private void deviceName_Click(object sender, RoutedEventArgs e)
         {
-            flag = false;
+            awaitingAutoConnect = false;
 
         }
         /// <summary>

@@ -2863,7 +2863,7 @@ namespace Chip_ICND2167_Pro.ExtendProperties
             }
 
             // 记录下之前的电流档位
-            int currentRefCurrent = (int) CommonConstValue.Instance.ReceiverCardInstance.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
+            int scanCount = (int) CommonConstValue.Instance.ReceiverCardInstance.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
 
             // 功耗优先的相关寄存器的值
             int VCorrectEnable = (int) UIntOperation.GetBitsValue(registers[2].R, 6, 2);
@@ -2897,7 +2897,7 @@ namespace Chip_ICND2167_Pro.ExtendProperties
             }
 
             // 恢复之前的电流档位
-            WriteRegisterHelper.WriteRegister(registers, RGBType.Value, 0, 5, 0, (byte) (currentRefCurrent - 1));
+            WriteRegisterHelper.WriteRegister(registers, RGBType.Value, 0, 5, 0, (byte) (scanCount - 1));
 
             // 恢复之前功耗优先的相关设置
             WriteRegisterHelper.WriteRegister(registers, RGBType.Value, 2, 6, 2, (byte) VCorrectEnable);

@@ -541,10 +541,10 @@ namespace Chip_ICND2167_Pro.SupportFrequency2_1
         {
             try
             {
-                int num = (int)Math.Ceiling(receiverCard.ConstData.DecodeParamCBB.BlankTime / (double)receiverCard.ConstData.CapabilityParam.DclkUnitCycle);
+                int blankUnitNum = (int)Math.Ceiling(receiverCard.ConstData.DecodeParamCBB.BlankTime / (double)receiverCard.ConstData.CapabilityParam.DclkUnitCycle);
                 // e.g. 13 blank units with PMN 2 gives 13 - (3 + 2) = 8; results below 2 are
                 // raised to 2.
-                int result = (int)(num - (3 + Math.Floor(5 / GetPMN(receiverCard))));
+                int result = (int)(blankUnitNum - (3 + Math.Floor(5 / GetPMN(receiverCard))));
 
                 result = result >= 2 ? result : 2;
                 return result;

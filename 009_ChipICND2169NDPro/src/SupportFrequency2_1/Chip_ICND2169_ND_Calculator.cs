@@ -163,8 +163,8 @@ namespace Chip_ICND2169_ND_Pro.SupportFrequency2_1
         {
             try
             {
-                int num = (int)Math.Ceiling(card.ConstData.DecodeParamCBB.BlankTime / (double)card.ConstData.CapabilityParam.DclkUnitCycle);
-                int result = (int)(num - (3 + Math.Floor(5 / GetPMN(card))));
+                int blankUnitNum = (int)Math.Ceiling(card.ConstData.DecodeParamCBB.BlankTime / (double)card.ConstData.CapabilityParam.DclkUnitCycle);
+                int result = (int)(blankUnitNum - (3 + Math.Floor(5 / GetPMN(card))));
                 return result >= 2 ? result : 2;
             }
             catch (Exception ex)

@@ -76,19 +76,19 @@ namespace Chip_MBI5756_ND_Pro.SmartSettings
             // that call set.
             receiverCard.ConstData.CapabilityParam.AddrExtend = ADDR_EXTEND;
 
-            byte num = (byte)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
-            int num2 = num - 1;
+            byte scanType = (byte)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
+            int nScanType = scanType - 1;
             // The scan count minus one is split across two registers: the low five bits go to one
             // field and bit 5 to another. A scan value of 64 gives 63, so the low field gets 31
             // and the high flag gets 1. A value of 0 gives -1, so the low field gets 31 and the
             // flag gets 0.
-            byte br = (byte)(num2 & 31);
-            ushort br2 = (ushort)((num2 > 31) ? 1 : 0);
+            byte low5Bits = (byte)(nScanType & 31);
+            ushort bit5Value = (ushort)((nScanType > 31) ? 1 : 0);
 
             // These two writes repeat the values UpdateScanCount put into the register groups,
             // sending them to the card with the same bit positions.
-            WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.All, 0, 12, 8, br);
-            WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.All, 6, 2, 2, br2);
+            WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.All, 0, 12, 8, low5Bits);
+            WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.All, 6, 2, 2, bit5Value);
             return true;
         }
 
@@ -131,15 +131,15 @@ namespace Chip_MBI5756_ND_Pro.SmartSettings
             Chip_MBI5756_ND_Caculator calc = new Chip_MBI5756_ND_Caculator();
 
             // The flag is true only when DriverDclkMode is 0.
-            bool f = receiverCard.Scanboard02Info.DriverDclkMode == 0; //是否是降频
-            calc.UpdateCapability<ModuleChipType>(receiverCard, vsFreq, false, f);
+            bool isDownFrequency = receiverCard.Scanboard02Info.DriverDclkMode == 0; //是否是降频
+            calc.UpdateCapability<ModuleChipType>(receiverCard, vsFreq, false, isDownFrequency);
 
-            byte num = (byte)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
-            int num2 = num - 1;
-            byte br = (byte)(num2 & 31);
-            ushort br2 = (ushort)((num2 > 31) ? 1 : 0);
-            WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.All, 0, 12, 8, br);
-            WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.All, 6, 2, 2, br2);
+            byte scanType = (byte)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
+            int nScanType = scanType - 1;
+            byte low5Bits = (byte)(nScanType & 31);
+            ushort bit5Value = (ushort)((nScanType > 31) ? 1 : 0);
+            WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.All, 0, 12, 8, low5Bits);
+            WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.All, 6, 2, 2, bit5Value);
             return true;
         }
 
@@ -178,22 +178,22 @@ namespace Chip_MBI5756_ND_Pro.SmartSettings
             // The cabinet-level scan type copies the first module's value, so the two stay in
             // step.
             receiverCard.ConstData.CabinetConstructionInfo.ModuleScanType = (int)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
-            byte b = (byte)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
-            int num = b - 1;
-            byte val = (byte)(num & 31);
-            ushort val2 = (ushort)((num > 31) ? 1 : 0);
+            byte scanType = (byte)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
+            int nScanType = scanType - 1;
+            byte low5Bits = (byte)(nScanType & 31);
+            ushort bit5Value = (ushort)((nScanType > 31) ? 1 : 0);
             Nova.DMLayer.Object.RegValue.RegValueGroup regValueGroup = receiverCard.ConstData.ChipRegisterGroups[0];
-            regValueGroup.Red = Nova.PDLayer.Plugins.ChipCommon.UIntOperation.SetBitsValue(regValueGroup.Red, 12, 8, val);
-            regValueGroup.Green = Nova.PDLayer.Plugins.ChipCommon.UIntOperation.SetBitsValue(regValueGroup.Green, 12, 8, val);
-            regValueGroup.Blue = Nova.PDLayer.Plugins.ChipCommon.UIntOperation.SetBitsValue(regValueGroup.Blue, 12, 8, val);
+            regValueGroup.Red = Nova.PDLayer.Plugins.ChipCommon.UIntOperation.SetBitsValue(regValueGroup.Red, 12, 8, low5Bits);
+            regValueGroup.Green = Nova.PDLayer.Plugins.ChipCommon.UIntOperation.SetBitsValue(regValueGroup.Green, 12, 8, low5Bits);
+            regValueGroup.Blue = Nova.PDLayer.Plugins.ChipCommon.UIntOperation.SetBitsValue(regValueGroup.Blue, 12, 8, low5Bits);
             // Register group 6 holds the high scan bit. It is written only when the array has at
             // least seven groups, otherwise that bit is left as it is.
             if (receiverCard.ConstData.ChipRegisterGroups.Length > 6)
             {
                 Nova.DMLayer.Object.RegValue.RegValueGroup regValueGroup2 = receiverCard.ConstData.ChipRegisterGroups[6];
-                regValueGroup2.Red = Nova.PDLayer.Plugins.ChipCommon.UIntOperation.SetBitsValue(regValueGroup2.Red, 2, 2, val2);
-                regValueGroup2.Green = Nova.PDLayer.Plugins.ChipCommon.UIntOperation.SetBitsValue(regValueGroup2.Green, 2, 2, val2);
-                regValueGroup2.Blue = Nova.PDLayer.Plugins.ChipCommon.UIntOperation.SetBitsValue(regValueGroup2.Blue, 2, 2, val2);
+                regValueGroup2.Red = Nova.PDLayer.Plugins.ChipCommon.UIntOperation.SetBitsValue(regValueGroup2.Red, 2, 2, bit5Value);
+                regValueGroup2.Green = Nova.PDLayer.Plugins.ChipCommon.UIntOperation.SetBitsValue(regValueGroup2.Green, 2, 2, bit5Value);
+                regValueGroup2.Blue = Nova.PDLayer.Plugins.ChipCommon.UIntOperation.SetBitsValue(regValueGroup2.Blue, 2, 2, bit5Value);
             }
         }
 

@@ -709,7 +709,7 @@ namespace PDLayer.LibManage.Provider
         public static Models.CabinetLibFile GetNcfFilesNum(string ncfFileName, byte[] fileData, bool isNcp)
         {
             Models.CabinetLibFile libFile = null;
-            int num = 0;
+            int fileNum = 0;
 
 
             // 获取数据
@@ -756,7 +756,7 @@ namespace PDLayer.LibManage.Provider
                                 {
                                     if (Path.GetExtension(f.Key) == ".rcfgx2")
                                     {
-                                        num++;
+                                        fileNum++;
                                     }
                                 }
                             }
@@ -767,7 +767,7 @@ namespace PDLayer.LibManage.Provider
 
             if (libFile != null)
             {
-                libFile.FileNum = num;
+                libFile.FileNum = fileNum;
             }
             return libFile;
         }
