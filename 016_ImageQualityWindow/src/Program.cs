@@ -47,7 +47,7 @@ namespace ImageQualityWindow
             // only when present, so a shorter list leaves the remaining settings untouched.
             if (args != null && args.Count() > 0)
             {
-                string argstr = (string)args[0];
+                string argstr = args[0];
                 // Comparison is case-sensitive; any value other than exactly "LCT" changes
                 // nothing.
                 if (argstr.Equals("LCT"))
@@ -57,7 +57,7 @@ namespace ImageQualityWindow
                 }
                 if (args.Count() > 1)
                 {
-                    string langs = (string)args[1];
+                    string langs = args[1];
                     if (!string.IsNullOrEmpty(langs))
                         ConstValue.ProgramConfig.LastLangExtern = langs.ToString();
                 }

@@ -172,21 +172,21 @@ namespace ScanBoardAccessor
                         // Byte 8 is overwritten after the copy, so the caller's magnitude byte 8
                         // is only used as the result-index value sent below.
                         bytes[8] = (byte)(imageLink == 2 ? 0x7 : 0x17);
-                        SendPackage(GetPackage(bytes, blackRegion + periodIndex540, 0, (uint)0, (uint)0, (uint)0), isPublicD, listEquip, isBroad, 30000);
+                        SendPackage(GetPackage(bytes, blackRegion + periodIndex540, 0, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
 
-                        SendPackage(GetPackage(new byte[] { index }, blackRegion + imageResultIndex540, 0, (uint)0, (uint)0), isPublicD, listEquip, isBroad, 30000);
+                        SendPackage(GetPackage(new byte[] { index }, blackRegion + imageResultIndex540, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
 
                         // When only magnitude is requested, the register addresses still advance,
                         // so later modes keep their offsets.
                         if (!isOnlySendMagnitude)
                         {
-                            SendPackage(GetPackage(rBuffer1, (uint)(blackRegion + (uint)periodX1080), 0, (uint)0, (uint)0, (uint)0), isPublicD, listEquip, isBroad, 30000);
-                            SendPackage(GetPackage(gBuffer1, (uint)(blackRegion + (uint)periodY1080), 0, (uint)0, (uint)0, (uint)0), isPublicD, listEquip, isBroad, 30000);
-                            SendPackage(GetPackage(bBuffer1, (uint)(blackRegion + (uint)blueY1080), 0, (uint)0, (uint)0, (uint)0), isPublicD, listEquip, isBroad, 30000);
+                            SendPackage(GetPackage(rBuffer1, blackRegion + periodX1080, 0, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
+                            SendPackage(GetPackage(gBuffer1, blackRegion + periodY1080, 0, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
+                            SendPackage(GetPackage(bBuffer1, blackRegion + blueY1080, 0, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
 
-                            SendPackage(GetPackage(rBuffer, (uint)(0x37403100 + (uint)periodX540), 0, (uint)0, (uint)0, (uint)0), isPublicD, listEquip, isBroad, 30000);
-                            SendPackage(GetPackage(gBuffer, (uint)(0x37403100 + (uint)periodX540 + 0x200), 0, (uint)0, (uint)0, (uint)0), isPublicD, listEquip, isBroad, 30000);
-                            SendPackage(GetPackage(bBuffer, (uint)(0x37403100 + (uint)periodX540 + 0x400), 0, (uint)0, (uint)0, (uint)0), isPublicD, listEquip, isBroad, 30000);
+                            SendPackage(GetPackage(rBuffer, 0x37403100 + periodX540, 0, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
+                            SendPackage(GetPackage(gBuffer, 0x37403100 + periodX540 + 0x200, 0, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
+                            SendPackage(GetPackage(bBuffer, 0x37403100 + periodX540 + 0x400, 0, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
                         }
                         // Every mode uses a 0x2000 register stride. The 540 tables advance by
                         // 0x600 because each mode holds three 0x200 tables for R, G and B.
@@ -215,12 +215,12 @@ namespace ScanBoardAccessor
                         ups_bytes[0] = (byte)(bitTypeData.XBitHighValidEn > 0 ? (grayDepth + 128) : grayDepth); // 18或者22bit
                         ups_bytes[10] = (byte)((maxGamme) & 0xff);
                         ups_bytes[11] = (byte)(((maxGamme) >> 8) & 0xff);
-                        SendPackage(GetPackage(ups_bytes, (uint)(blackRegion + (uint)blueIndex540), 0, (uint)0, (uint)0, (uint)0), isPublicD, listEquip, isBroad, 30000);
+                        SendPackage(GetPackage(ups_bytes, blackRegion + blueIndex540, 0, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
                         if (!isOnlySendMagnitude)
                         {
-                            SendPackage(GetPackage(rBuffer1, (uint)(blackRegion + (uint)periodX1080), 0, (uint)0, (uint)0, (uint)0), isPublicD, listEquip, isBroad, 30000);
-                            SendPackage(GetPackage(gBuffer1, (uint)(blackRegion + (uint)periodY1080), 0, (uint)0, (uint)0, (uint)0), isPublicD, listEquip, isBroad, 30000);
-                            SendPackage(GetPackage(bBuffer1, (uint)(blackRegion + (uint)blueY1080), 0, (uint)0, (uint)0, (uint)0), isPublicD, listEquip, isBroad, 30000);
+                            SendPackage(GetPackage(rBuffer1, blackRegion + periodX1080, 0, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
+                            SendPackage(GetPackage(gBuffer1, blackRegion + periodY1080, 0, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
+                            SendPackage(GetPackage(bBuffer1, blackRegion + blueY1080, 0, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
                         }
                         periodIndex540 += 0x2000;
                         periodY1080 += 0x2000;
@@ -253,20 +253,20 @@ namespace ScanBoardAccessor
                         Array.Copy(coefLists[i].Pwm_LutB, 0, bBuffer, 0, 192);
                         greenRegion = (coefLists[i]).Quantilize_Model;
 
-                        SendPackage(GetPackage(redRegion, (UInt32)(blackRegion + (UInt32)periodIndex540), 0, (uint)0, (uint)0), isPublicD, listEquip, isBroad, 30000);
+                        SendPackage(GetPackage(redRegion, blackRegion + periodIndex540, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
 
-                        SendPackage(GetPackage(redRegionUps, (UInt32)(blackRegion + (UInt32)imageResultIndex540), 0, (uint)0, (uint)0), isPublicD, listEquip, isBroad, 30000);
+                        SendPackage(GetPackage(redRegionUps, blackRegion + imageResultIndex540, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
 
                         if (!isOnlySendMagnitude)
                         {
-                            SendPackage(GetPackage(rBuffer1, (UInt32)(blackRegion + (UInt32)periodX1080), 0, (uint)0, (uint)0, (uint)0), isPublicD, listEquip, isBroad, 30000);
-                            SendPackage(GetPackage(gBuffer1, (UInt32)(blackRegion + (UInt32)periodY1080), 0, (uint)0, (uint)0, (uint)0), isPublicD, listEquip, isBroad, 30000);
-                            SendPackage(GetPackage(bBuffer1, (UInt32)(blackRegion + (UInt32)blueY1080), 0, (uint)0, (uint)0, (uint)0), isPublicD, listEquip, isBroad, 30000);
+                            SendPackage(GetPackage(rBuffer1, blackRegion + periodX1080, 0, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
+                            SendPackage(GetPackage(gBuffer1, blackRegion + periodY1080, 0, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
+                            SendPackage(GetPackage(bBuffer1, blackRegion + blueY1080, 0, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
 
-                            SendPackage(GetPackage(rBuffer, (UInt32)(0x37403100 + (UInt32)periodX540), 0, (uint)0, (uint)0, (uint)0), isPublicD, listEquip, isBroad, 30000);
-                            SendPackage(GetPackage(gBuffer, (UInt32)(0x37403100 + (UInt32)periodX540 + 0x200), 0, (uint)0, (uint)0, (uint)0), isPublicD, listEquip, isBroad, 30000);
-                            SendPackage(GetPackage(bBuffer, (UInt32)(0x37403100 + (UInt32)periodX540 + 0x400), 0, (uint)0, (uint)0, (uint)0), isPublicD, listEquip, isBroad, 30000);
-                            SendPackage(GetPackage(greenRegion, (uint)(blackRegion + (uint)frame2Frame3Parameter), 0, (uint)0, (uint)0), isPublicD, listEquip, isBroad, 30000);
+                            SendPackage(GetPackage(rBuffer, 0x37403100 + periodX540, 0, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
+                            SendPackage(GetPackage(gBuffer, 0x37403100 + periodX540 + 0x200, 0, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
+                            SendPackage(GetPackage(bBuffer, 0x37403100 + periodX540 + 0x400, 0, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
+                            SendPackage(GetPackage(greenRegion, blackRegion + frame2Frame3Parameter, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
                         }
                         periodIndex540 += 0x2000;
                         imageResultIndex540 += 0x2000;
@@ -283,7 +283,7 @@ namespace ScanBoardAccessor
                     imageOper = (byte)(bitTypeData.XBitHighValidEn > 0 ? (imageOper + 128) : imageOper);
                     if (imageLink != 1)
                     {
-                        SendPackage(GetPackage(new byte[] { imageOper }, (UInt32)(blackRegion + (UInt32)redModuleDecodeEn), 0, (uint)0, (uint)0), isPublicD, listEquip, isBroad, 30000);
+                        SendPackage(GetPackage(new byte[] { imageOper }, blackRegion + redModuleDecodeEn, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
                     }
                     else
                     {
@@ -292,7 +292,7 @@ namespace ScanBoardAccessor
                         // are cleared.
                         var xbit = new byte[4];
                         xbit[2] = imageOper;
-                        SendPackage(GetPackage(xbit, (uint)(blackRegion + ((UInt32)redModuleDecodeEn) - 2), 0, (uint)0, (uint)0), isPublicD, listEquip, isBroad, 30000);
+                        SendPackage(GetPackage(xbit, blackRegion + redModuleDecodeEn - 2, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
                     }
                     // This advances on every mode, including modes where no table branch ran, so
                     // the decode register stays aligned with mode index i.
@@ -320,7 +320,7 @@ namespace ScanBoardAccessor
             // The erase write goes only to chips that support frequency. Other chips get a result
             // of 0 and nothing is sent.
             if (chip != null && chip.ChipPlugin.IsSupportFrequency)
-                return SendPackage(GetPackage(new byte[] { 0x03 }, (UInt32)(0x01000000 + 0xC1), 50, 0, 0), isPublicD, listEquip, isBroad, 30000);
+                return SendPackage(GetPackage(new byte[] { 0x03 }, 0x01000000 + 0xC1, 50, 0, 0), isPublicD, listEquip, isBroad, 30000);
             return 0;
         }
 
@@ -408,8 +408,8 @@ namespace ScanBoardAccessor
                 {
                     // The same register receives 1 and then 0, with an 8000 and a 5000 timeout.
                     // The order matters because the second write ends what the first began.
-                    SendPackage(GetPackage(new byte[] { 0x01 }, (uint)(0x01000000 + 0xC1), 0, 8000, 100), isPublicD, listEquip, isBroad, 30000);
-                    SendPackage(GetPackage(new byte[] { 0x00 }, (uint)(0x01000000 + 0xC1), 0, 5000, 100), isPublicD, listEquip, isBroad, 30000);
+                    SendPackage(GetPackage(new byte[] { 0x01 }, 0x01000000 + 0xC1, 0, 8000, 100), isPublicD, listEquip, isBroad, 30000);
+                    SendPackage(GetPackage(new byte[] { 0x00 }, 0x01000000 + 0xC1, 0, 5000, 100), isPublicD, listEquip, isBroad, 30000);
                 }
             }
         }
@@ -426,11 +426,11 @@ namespace ScanBoardAccessor
             // link writes 0.
             if (imageLink > 1)
             {
-                SendPackage(GetPackage(new byte[] { 88 }, (UInt32)(0x2000000 + 0x19D), 0, (uint)0, (uint)0), isPublicD, listEquip, isBroad, 30000);
+                SendPackage(GetPackage(new byte[] { 88 }, 0x2000000 + 0x19D, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
             }
             else
             {
-                SendPackage(GetPackage(new byte[] { 0x00 }, (UInt32)(0x2000000 + 0x19D), 0, (uint)0, (uint)0), isPublicD, listEquip, isBroad, 30000);
+                SendPackage(GetPackage(new byte[] { 0x00 }, 0x2000000 + 0x19D, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
             }
         }
 
@@ -488,11 +488,11 @@ namespace ScanBoardAccessor
                     // enables 22-bit. Otherwise 0x12 is sent.
                     var grayExtendBit = is24bit  && imageTemp.Value?.ImageQualityConfig?.IsO22bit == true ? (int)card.ConstData.CapabilityParam.GrayDepth +
                                GammaOperate.GetGrayExtendBit(is24bit, 60) : (int)0x12;
-                    SendPackage(GetPackage(new byte[] { (byte)grayExtendBit }, (UInt32)(0x2000025), 0, (uint)0, (uint)0), isPublicD, listEquip, isBroad, 30000);
+                    SendPackage(GetPackage(new byte[] { (byte)grayExtendBit }, 0x2000025, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
                     // When a mode is being applied, this command is not sent.
                     if (!isMode)
                     {
-                        SendPackage(GetPackage(new byte[] { 0x65 }, (UInt32)(0x10000A7), conveyingGammaDataTime, (uint)0, (uint)100), isPublicD, listEquip, isBroad, 30000);
+                        SendPackage(GetPackage(new byte[] { 0x65 }, 0x10000A7, conveyingGammaDataTime, 0, 100), isPublicD, listEquip, isBroad, 30000);
                     }
                 }
                 #endregion
@@ -500,13 +500,13 @@ namespace ScanBoardAccessor
             // The hardware switch flags force these writes even while a mode is being applied.
             if ((!isMode && imageTemp.Value?.ImageQualityConfig?.IsOGrayscale == true) || ON_OFF_State.Instance.IsGrayCoefficientEN)
             {
-                SendPackage(GetPackage(new byte[] { 0x03 }, (uint)(0x2000000 + 0x172), 0, (uint)0, (uint)0), isPublicD, listEquip, isBroad, 30000);
+                SendPackage(GetPackage(new byte[] { 0x03 }, 0x2000000 + 0x172, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
             }
             if ((!isMode && imageTemp.Value?.ImageQualityConfig?.Is18Bit == true) || ON_OFF_State.Instance.Bit18Switch)
             {
                 // This write always uses the public route, no equipment list, no broadcast and a
                 // 2000 timeout, whatever the caller passed in.
-                SendPackage(GetPackage(new byte[] { 0x05 }, (uint)(0x2000000 + 0x19C), 0, (uint)0, (uint)0), true, null, false, 2000);
+                SendPackage(GetPackage(new byte[] { 0x05 }, 0x2000000 + 0x19C, 0, 0, 0), true, null, false, 2000);
             }
         }
 

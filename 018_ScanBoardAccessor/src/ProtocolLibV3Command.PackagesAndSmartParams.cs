@@ -128,7 +128,7 @@ namespace ScanBoardAccessor
 
             // A null payload becomes an empty array, so later code never has to check DataThree
             // for null.
-            var package1 = new PackageRequestV3
+            return new PackageRequestV3
             {
                 DataThree = data == null ? new byte[] { } : data,
 
@@ -138,7 +138,6 @@ namespace ScanBoardAccessor
                 ScanBoardIndex = scanboardindex,
                 AfterTimeout = afterTimeOut
             };
-            return package1;
 
 
         }
@@ -624,8 +623,7 @@ namespace ScanBoardAccessor
                 case EquipmentConnectionMode.Broadcast:
                     break;
                 case EquipmentConnectionMode.NetworkControl:
-                    var res = XxControllerCabinetController.Instance.RequestGet<List<XServerDisplayParams>>(ip, "/api/v1/device/cabinet/displayparams", 10);
-                    return res;
+                    return XxControllerCabinetController.Instance.RequestGet<List<XServerDisplayParams>>(ip, "/api/v1/device/cabinet/displayparams", 10);
             }
             return null;
         }
@@ -650,8 +648,7 @@ namespace ScanBoardAccessor
                 case EquipmentConnectionMode.Broadcast:
                     break;
                 case EquipmentConnectionMode.NetworkControl:
-                    var res = XxControllerCabinetController.Instance.RequestGet<List<XServerScreenInfo>>(ip, "/api/v1/screen/output", 10);
-                    return res;
+                    return XxControllerCabinetController.Instance.RequestGet<List<XServerScreenInfo>>(ip, "/api/v1/screen/output", 10);
             }
             return null;
         }

@@ -1,3 +1,4 @@
+using Nova.SILayer.CommunicationProtocol;
 using ProtocalLibComomon;
 using System;
 using System.Collections.Generic;
@@ -376,7 +377,7 @@ namespace ScanBoardAccessor
                     }
 
                     //分液晶屏模组温度校正
-                    SendPackage(GetPackage(new byte[] { 0xc0 }, 0x45000200, 100), isPublicD, listEquip, isBroad);
+                    SendPackage(GetPackage(new byte[] { 0xc0 }, ThirdGenerationAddressMappingScanBoard.TemperatureCalibrationInfoNewAddr, 100), isPublicD, listEquip, isBroad);
 
                     SendPackage(GetPackage(new byte[] { 0x05 }, 0x0600034E), isPublicD, listEquip, isBroad);
                     SendPackage(GetPackage(new byte[] { 0x00 }, 0x06000353), isPublicD, listEquip, isBroad);

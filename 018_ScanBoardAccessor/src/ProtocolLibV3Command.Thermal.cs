@@ -7,6 +7,7 @@ using Nova.DMLayer.Object;
 using Nova.DMLayer.Object.ScanBoard;
 using Nova.DMLayer.Object.TemperatureCalibration;
 using Nova.SampleFrameWork.Utilities;
+using Nova.SILayer.CommunicationProtocol;
 using Nova.SILayer.HardwareWrapper;
 using PDLayer.Bin;
 using ProtocalLibComomon;
@@ -139,9 +140,9 @@ namespace ScanBoardAccessor
 
                 // The parameter block goes out before the prediction table, and both go out before
                 // the enable and mode registers below.
-                SendPackage(GetPackage(tempInfoData, 0x45000200, 0, 0, 0), isPublicD, listEquip, isBroad);
+                SendPackage(GetPackage(tempInfoData, ThirdGenerationAddressMappingScanBoard.TemperatureCalibrationInfoNewAddr, 0, 0, 0), isPublicD, listEquip, isBroad);
                 //下发温度预测数据
-                SendPackage(GetPackage(tempRData, 0x45000000, 0, 0, 0), isPublicD, listEquip, isBroad);
+                SendPackage(GetPackage(tempRData, ThirdGenerationAddressMappingScanBoard.TemperatureCalibrationInfoNewRamAddr, 0, 0, 0), isPublicD, listEquip, isBroad);
 
                 if (card.TemperatureCalibrationInfoNew.CalcSuccess)
                 {
@@ -160,7 +161,7 @@ namespace ScanBoardAccessor
                     // A previously loaded table file with data keeps the prediction table on, and
                     // 0xC0 tells the card to use its default calibration coefficients.
                     SendPackage(GetPackage(new byte[] { 0x05 }, 0x0600034E, 0, 0, 0), isPublicD, listEquip, isBroad);//开启温度预测表
-                    SendPackage(GetPackage(new byte[] { 0xC0 }, 0x45000200, 0, 0, 0), isPublicD, listEquip, isBroad);//当数据为0xC0时，提示使用默认温度校准系数
+                    SendPackage(GetPackage(new byte[] { 0xC0 }, ThirdGenerationAddressMappingScanBoard.TemperatureCalibrationInfoNewAddr, 0, 0, 0), isPublicD, listEquip, isBroad);//当数据为0xC0时，提示使用默认温度校准系数
                 }
                 else
                 {
@@ -188,7 +189,7 @@ namespace ScanBoardAccessor
             // written low byte first. Bytes not written here, such as 40–42 and 57–61, stay zero.
             ReceiverCard ReceivList = CommonConstValue.Instance.ReceiverCardInstance;
             //校正参数   一位序号+84  84        
-            byte[] tempInfoData = new byte[0x56];
+            byte[] tempInfoData = new byte[ThirdGenerationAddressMappingScanBoard.TemperatureCalibrationInfoNewOccupancy];
 
             // Clearing always uses code 0xC8, which is the same as blend mode 0.
             if (IsClear)
@@ -259,7 +260,7 @@ namespace ScanBoardAccessor
             tempInfoData[18] = (byte)((uint)tempCaliInfo.correctionParm.InTempChangeRate2 >> 8 & 0xFF);
             tempInfoData[19] = (byte)((uint)tempCaliInfo.correctionParm.InTempChangeRate3 & 0xFF); //当调节系数跳变值，状态3的温度变化所对应的乘的值
             tempInfoData[20] = (byte)((uint)tempCaliInfo.correctionParm.InTempChangeRate3 >> 8 & 0xFF);
-            tempInfoData[21] = (byte)(uint)tempCaliInfo.correctionParm.InTempChangeRateBitbase;//变化率基本值呢是n次方比如2的4次方等于16
+            tempInfoData[21] = (byte)tempCaliInfo.correctionParm.InTempChangeRateBitbase;//变化率基本值呢是n次方比如2的4次方等于16
 
             tempInfoData[22] = (byte)((uint)tempCaliInfo.correctionParm.InDeltaTempPara & 0xFF);
             tempInfoData[23] = (byte)((uint)tempCaliInfo.correctionParm.InDeltaTempPara >> 8 & 0xFF);
@@ -420,7 +421,7 @@ namespace ScanBoardAccessor
             tempInfoData[18] = (byte)((uint)tempCaliInfo.InTempChangeRate2 >> 8 & 0xFF);
             tempInfoData[19] = (byte)((uint)tempCaliInfo.InTempChangeRate3 & 0xFF); //当调节系数跳变值，状态3的温度变化所对应的乘的值
             tempInfoData[20] = (byte)((uint)tempCaliInfo.InTempChangeRate3 >> 8 & 0xFF);
-            tempInfoData[21] = (byte)(uint)tempCaliInfo.InTempChangeRateBitbase;//变化率基本值呢是n次方比如2的4次方等于16
+            tempInfoData[21] = (byte)tempCaliInfo.InTempChangeRateBitbase;//变化率基本值呢是n次方比如2的4次方等于16
 
             tempInfoData[22] = (byte)((uint)tempCaliInfo.InDeltaTempPara & 0xFF);
             tempInfoData[23] = (byte)((uint)tempCaliInfo.InDeltaTempPara >> 8 & 0xFF);

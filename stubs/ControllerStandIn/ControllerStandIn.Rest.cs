@@ -329,7 +329,7 @@ namespace StandIns
         }
 
         /// <summary>
-        /// List&lt;XServerDisplayParams&gt; for 018 (ProtocolLibV3Command.PackagesAndSmartParams.cs:622). That type is not
+        /// List&lt;XServerDisplayParams&gt; for 018 (ProtocolLibV3Command.PackagesAndSmartParams.cs:626). That type is not
         /// in the tree; one entry per cabinet with its id, port, index and size.
         /// </summary>
         private JArray DisplayParams()
@@ -350,7 +350,7 @@ namespace StandIns
         }
 
         /// <summary>
-        /// List&lt;XServerScreenInfo&gt; for 018 (ProtocolLibV3Command.PackagesAndSmartParams.cs:648); 018 reads only
+        /// List&lt;XServerScreenInfo&gt; for 018 (ProtocolLibV3Command.PackagesAndSmartParams.cs:651); 018 reads only
         /// [0].CurrentFrameRate (ProtocolLibV3ReadCommand.cs:868-877).
         /// </summary>
         private JArray ScreenOutput()

@@ -51,7 +51,7 @@ namespace Chip_CFD335B_ND_Pro.SmartSettings
 
             // The scan type is narrowed to a byte before subtracting 1, so a scan type of 0 gives
             // 255 here; a scan type of 16 writes 15.
-            byte scantype = (byte)(int)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
+            byte scantype = (byte)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
             // Writes scan type minus one into register 0 of every colour, at the field given by
             // 11 and 6; the other three entry points write the same value so the register follows
             // every scan change.
@@ -64,7 +64,7 @@ namespace Chip_CFD335B_ND_Pro.SmartSettings
         {
             Chip_CFD335B_ND_Caculator caculator = new Chip_CFD335B_ND_Caculator();
             caculator.UpdateCapability<bool>(receiverCard, 60f, false);
-            byte scantype = (byte)(int)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
+            byte scantype = (byte)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
             WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.RGB, 0, 11, 6, (uint)(scantype - 1));
             return true;
         }
@@ -73,7 +73,7 @@ namespace Chip_CFD335B_ND_Pro.SmartSettings
         {
             Chip_CFD335B_ND_Caculator caculator = new Chip_CFD335B_ND_Caculator();
             caculator.UpdateCapability<bool>(receiverCard, 60f, false);
-            byte scantype = (byte)(int)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
+            byte scantype = (byte)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
             WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.RGB, 0, 11, 6, (uint)(scantype - 1));
             // Gray depth is stored as 14 minus the depth, so a depth of 12 writes 2; a depth above
             // 14 wraps to a large unsigned value.
@@ -85,7 +85,7 @@ namespace Chip_CFD335B_ND_Pro.SmartSettings
         {
             Chip_CFD335B_ND_Caculator caculator = new Chip_CFD335B_ND_Caculator();
             caculator.UpdateCapability<bool>(receiverCard, 20f, false);
-            byte scantype = (byte)(int)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
+            byte scantype = (byte)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
             WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.RGB, 0, 11, 6, (uint)(scantype - 1));
         }
 

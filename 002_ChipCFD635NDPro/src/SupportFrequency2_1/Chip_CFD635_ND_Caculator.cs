@@ -100,8 +100,7 @@ namespace Chip_CFD635_ND_Pro.SupportFrequency2_1
                 Single W4_field_Preamble_Unit_Cnt = 2 * this._dclkUnitCycle;
                 int W4_field_ScanUnit_Cnt = fScanUnitCnt + this._blackingTime; //每扫描行所有单元总数 
                 //返回                                                   
-                int ret = (int)((W4_field_AllUnit_Cnt - W4_field_loadCmd_Unit_Cnt) / (W4_field_ScanUnit_Cnt * _scanCount * this._dclkUnitCycle + W4_field_Preamble_Unit_Cnt));
-                return ret;
+                return (int)((W4_field_AllUnit_Cnt - W4_field_loadCmd_Unit_Cnt) / (W4_field_ScanUnit_Cnt * _scanCount * this._dclkUnitCycle + W4_field_Preamble_Unit_Cnt));
             }
             catch (DivideByZeroException ex)
             {

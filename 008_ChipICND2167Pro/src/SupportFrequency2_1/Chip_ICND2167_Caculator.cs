@@ -171,9 +171,7 @@ namespace Chip_ICND2167_Pro.SupportFrequency2_1
             int r = (int)UIntOperation.GetBitsValue(receiverCard.ConstData.ChipRegisterGroups[4].Red, 7, 0);
             int g = (int)UIntOperation.GetBitsValue(receiverCard.ConstData.ChipRegisterGroups[4].Green, 7, 0);
             int b = (int)UIntOperation.GetBitsValue(receiverCard.ConstData.ChipRegisterGroups[4].Blue, 7, 0);
-            int result = Math.Max(Math.Max(r, g), b) * 4;
-
-            return result;
+            return Math.Max(Math.Max(r, g), b) * 4;
         }
 
         /// <summary>

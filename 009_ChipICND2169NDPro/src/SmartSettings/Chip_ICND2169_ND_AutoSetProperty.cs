@@ -41,7 +41,7 @@ namespace Chip_ICND2169_ND_Pro.SmartSettings
             WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.Blue, 1, 6, 0, (uint)calculator.LittleRefNumPerVs);
             // The cast to byte keeps the low eight bits, and subtracting one turns a line count
             // into the zero-based register value, so 64 becomes 63.
-            byte scanCount = (byte)(int)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
+            byte scanCount = (byte)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
             WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.Blue, 0, 5, 0, (uint)(byte)(scanCount - 1));
 
             return true;
@@ -54,7 +54,7 @@ namespace Chip_ICND2169_ND_Pro.SmartSettings
             calculator.UpdateCapability<bool>(receiverCard, 60f);
             WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.Blue, 1, 6, 0, (uint)calculator.LittleRefNumPerVs);
 
-            byte scanCount = (byte)(int)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
+            byte scanCount = (byte)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
             WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.Blue, 0, 5, 0, (uint)(byte)(scanCount - 1));
 
             return true;
@@ -80,7 +80,7 @@ namespace Chip_ICND2169_ND_Pro.SmartSettings
             var calculator = new SupportFrequency2_1.Chip_ICND2169_ND_Calculator();
             calculator.UpdateCapability<bool>(receiverCard, 20f);
             WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.Blue, 1, 6, 0, (uint)calculator.LittleRefNumPerVs);
-            byte scanCount = (byte)(int)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
+            byte scanCount = (byte)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
             WriteRegisterHelper.WriteReceiverRegister(receiverCard, RGBType.Blue, 0, 5, 0, (uint)(byte)(scanCount - 1));
         }
 
@@ -107,7 +107,7 @@ namespace Chip_ICND2169_ND_Pro.SmartSettings
 
             // The cast takes the enum's numeric value as the line count, so 64 scan lines give 63
             // in bits 5..0; six bits hold at most 63, which is why the scan is capped at 64.
-            byte scanCount = (byte)(int)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
+            byte scanCount = (byte)receiverCard.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType;
             ushort value = (ushort)(scanCount - 1);
             // All three colour groups of register group 0 get the same scan value; bits outside
             // 5..0 are passed through SetBitsValue with the rest of the word.

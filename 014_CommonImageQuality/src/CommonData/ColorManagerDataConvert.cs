@@ -72,8 +72,7 @@ namespace Common.ImageQuality.CommonData
         {
             // Inverse of CovertDoubleToBtye: high 12 and low 34 give 1234, which is 0.1234.
             var lineIntervalUint = highData * 100 + lowData;
-            var Product = Math.Round(lineIntervalUint/10000.0, 4);
-            return Product;
+            return Math.Round(lineIntervalUint/10000.0, 4);
         }
 
         /// <summary>
@@ -86,8 +85,7 @@ namespace Common.ImageQuality.CommonData
         {
             // The value is appended as-is with a percent sign, not multiplied by 100, so 0.1234
             // shows as "0.1234%".
-            var lineIntervalUint = CovertToDouble(highData, lowData) + "%";
-            return lineIntervalUint;
+            return CovertToDouble(highData, lowData) + "%";
         }
 
 

@@ -2040,8 +2040,7 @@ namespace ImageQualityEngine.MVVM
 
                 imageQualityRight_VM = SelectCollectModel?.UserControl.DataContext as ImageQualityRight_VM;
             }
-            bool resut = true;
-            return resut;
+            return true;
         }
 
         #region 全局参数同步给其他模式

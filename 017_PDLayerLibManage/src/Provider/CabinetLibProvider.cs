@@ -591,8 +591,7 @@ namespace PDLayer.LibManage.Provider
             // 异形屏的条件
             cards.AddRange(_5Gcards);
 
-            bool result = cards.Any(s => s.Equals(cardName, StringComparison.OrdinalIgnoreCase));
-            return result;
+            return cards.Any(s => s.Equals(cardName, StringComparison.OrdinalIgnoreCase));
         }
         public static bool NeedTempCorr(string cardName)
         {
@@ -600,8 +599,7 @@ namespace PDLayer.LibManage.Provider
 
             cards.AddRange(_5Gcards);
 
-            bool result = cards.Any(s => s.Equals(cardName, StringComparison.OrdinalIgnoreCase));
-            return result;
+            return cards.Any(s => s.Equals(cardName, StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>
@@ -1586,8 +1584,7 @@ namespace PDLayer.LibManage.Provider
                     return null;
                 }
                 string str = Encoding.UTF8.GetString(data);
-                NcfPackageUtils.CfgRoot rg = JsonConvert.DeserializeObject<NcfPackageUtils.CfgRoot>(str);
-                return rg;
+                return JsonConvert.DeserializeObject<NcfPackageUtils.CfgRoot>(str);
             }
             catch (Exception ex)
             {
