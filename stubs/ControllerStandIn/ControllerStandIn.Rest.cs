@@ -237,7 +237,7 @@ namespace StandIns
         /// (106.10.1 and 106.15.0 are the 106 builds served) turn the query part of a resource into
         /// query parameters and fill AddUrlSegment values into the path only, so
         /// "state?op={op}" and "rvupdate?id={id}&amp;moduleID={moduleID}" arrive unfilled
-        /// (XxControllerCabinetController.cs:362-368, 588-592; RestSharp issue 1262).
+        /// (XxControllerCabinetController.cs:362-368, 588-592).
         /// </summary>
         private static bool IsPlaceholder(string value)
         {

@@ -1,7 +1,7 @@
 // Stand-in data for the outside LED controller: one cabinet (receiver card) it drives, and the
 // JSON it gives for it on each API. Field names follow what 020 reads:
-// JsonCabinetInfo / JsonCabinetBasicProp (XxControllerInfoManagerService.cs:177-271, gaps doc
-// section 2.2) on the direct REST API, CardInfoUserver (UServerAPI.cs:201-224) on unico.
+// JsonCabinetInfo / JsonCabinetBasicProp (XxControllerInfoManagerService.cs:177-271) on the
+// direct REST API, CardInfoUserver (UServerAPI.cs:201-224) on unico.
 using Newtonsoft.Json.Linq;
 
 namespace StandIns
@@ -39,7 +39,7 @@ namespace StandIns
         internal JObject ToCabinetInfo()
         {
             var resolution = new JObject();
-            // Width/Height are strings in JsonCabinetInfo.Resolution (gaps doc 2.2).
+            // Width/Height are strings in JsonCabinetInfo.Resolution.
             resolution["width"] = Width.ToString();
             resolution["height"] = Height.ToString();
 
