@@ -115,7 +115,7 @@ namespace Chip_DP6369S_Pro.SupportFrequency3_0
 
             data[400 + 2] = 6;
 
-            // Byte 425 follows bit 0 of register group 10 red: 0x55 when that bit is 1, otherwise
+            // Byte 425 follows bit 1 of register group 10 red: 0x55 when that bit is 1, otherwise
             // 0x54.
             data[400 + 25] = (byte)(UIntOperation.GetBitsValue(_receiverCard.ConstData.ChipRegisterGroups[10].Red, 0X01, 1) == 1 ? 0X55 : 0X54);
 
