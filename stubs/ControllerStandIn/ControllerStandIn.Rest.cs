@@ -237,7 +237,7 @@ namespace StandIns
         /// (106.10.1 and 106.15.0 are the 106 builds served) turn the query part of a resource into
         /// query parameters and fill AddUrlSegment values into the path only, so
         /// "state?op={op}" and "rvupdate?id={id}&amp;moduleID={moduleID}" arrive unfilled
-        /// (XxControllerCabinetController.cs:362-368, 588-592; RestSharp issue 1262).
+        /// (XxControllerCabinetController.cs:362-368, 588-592).
         /// </summary>
         private static bool IsPlaceholder(string value)
         {
@@ -329,7 +329,7 @@ namespace StandIns
         }
 
         /// <summary>
-        /// List&lt;XServerDisplayParams&gt; for 018 (ProtocolLibV3Command.9.cs:622). That type is not
+        /// List&lt;XServerDisplayParams&gt; for 018 (ProtocolLibV3Command.PackagesAndSmartParams.cs:626). That type is not
         /// in the tree; one entry per cabinet with its id, port, index and size.
         /// </summary>
         private JArray DisplayParams()
@@ -350,7 +350,7 @@ namespace StandIns
         }
 
         /// <summary>
-        /// List&lt;XServerScreenInfo&gt; for 018 (ProtocolLibV3Command.9.cs:648); 018 reads only
+        /// List&lt;XServerScreenInfo&gt; for 018 (ProtocolLibV3Command.PackagesAndSmartParams.cs:651); 018 reads only
         /// [0].CurrentFrameRate (ProtocolLibV3ReadCommand.cs:868-877).
         /// </summary>
         private JArray ScreenOutput()

@@ -591,8 +591,7 @@ namespace PDLayer.LibManage.Provider
             // 异形屏的条件
             cards.AddRange(_5Gcards);
 
-            bool result = cards.Any(s => s.Equals(cardName, StringComparison.OrdinalIgnoreCase));
-            return result;
+            return cards.Any(s => s.Equals(cardName, StringComparison.OrdinalIgnoreCase));
         }
         public static bool NeedTempCorr(string cardName)
         {
@@ -600,8 +599,7 @@ namespace PDLayer.LibManage.Provider
 
             cards.AddRange(_5Gcards);
 
-            bool result = cards.Any(s => s.Equals(cardName, StringComparison.OrdinalIgnoreCase));
-            return result;
+            return cards.Any(s => s.Equals(cardName, StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>
@@ -709,7 +707,7 @@ namespace PDLayer.LibManage.Provider
         public static Models.CabinetLibFile GetNcfFilesNum(string ncfFileName, byte[] fileData, bool isNcp)
         {
             Models.CabinetLibFile libFile = null;
-            int num = 0;
+            int fileNum = 0;
 
 
             // 获取数据
@@ -756,7 +754,7 @@ namespace PDLayer.LibManage.Provider
                                 {
                                     if (Path.GetExtension(f.Key) == ".rcfgx2")
                                     {
-                                        num++;
+                                        fileNum++;
                                     }
                                 }
                             }
@@ -767,7 +765,7 @@ namespace PDLayer.LibManage.Provider
 
             if (libFile != null)
             {
-                libFile.FileNum = num;
+                libFile.FileNum = fileNum;
             }
             return libFile;
         }
@@ -1586,8 +1584,7 @@ namespace PDLayer.LibManage.Provider
                     return null;
                 }
                 string str = Encoding.UTF8.GetString(data);
-                NcfPackageUtils.CfgRoot rg = JsonConvert.DeserializeObject<NcfPackageUtils.CfgRoot>(str);
-                return rg;
+                return JsonConvert.DeserializeObject<NcfPackageUtils.CfgRoot>(str);
             }
             catch (Exception ex)
             {
