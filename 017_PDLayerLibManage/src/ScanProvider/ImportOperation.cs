@@ -154,10 +154,7 @@ namespace PDLayer.LibManage.ScanProvider
                     // under PROGRAM_IMPORT_FOLDER into a folder named after the file. If that
                     // folder holds no files, the first subfolder is used instead.
                     var decompressFolder = Path.Combine(ApplicationConstants.PROGRAM_IMPORT_FOLDER, Path.GetFileNameWithoutExtension(files[i]));
-                    var innerFileList = Directory.GetFiles(decompressFolder);
-                    var directoryList = Directory.GetDirectories(decompressFolder);
-                    if (innerFileList.Length == 0 && directoryList.Length > 0)
-                        innerFileList = Directory.GetFiles(directoryList[0]);
+                    var innerFileList = GetExtractedFiles(decompressFolder);
                     // If no .ini is present, inifile becomes null and ImportZip counts the file
                     // as failed.
                     var inifile = Path.GetFileNameWithoutExtension(innerFileList.AsEnumerable().FirstOrDefault(r => r.EndsWith(".ini")));
@@ -216,6 +213,19 @@ namespace PDLayer.LibManage.ScanProvider
             }
 
             return isImportOk;
+        }
+
+        /// <summary>
+        /// The files of an extracted folder, or of its first subfolder when the folder itself holds
+        /// none.
+        /// </summary>
+        private static string[] GetExtractedFiles(string decompressFolder)
+        {
+            var innerFileList = Directory.GetFiles(decompressFolder);
+            var directoryList = Directory.GetDirectories(decompressFolder);
+            if (innerFileList.Length == 0 && directoryList.Length > 0)
+                innerFileList = Directory.GetFiles(directoryList[0]);
+            return innerFileList;
         }
 
         /// <summary>
@@ -287,10 +297,7 @@ namespace PDLayer.LibManage.ScanProvider
                 // named after the extracted .ini. The .ini is copied alongside it, so the temp
                 // folder matches what extracting a .image would give.
                 var decompressFolder = Path.Combine(ApplicationConstants.PROGRAM_IMPORT_FOLDER, Path.GetFileNameWithoutExtension(imageFilePath));//解压文件夹
-                var innerFileList = Directory.GetFiles(decompressFolder);
-                var directoryList = Directory.GetDirectories(decompressFolder);
-                if (innerFileList.Length == 0 && directoryList.Length > 0)
-                    innerFileList = Directory.GetFiles(directoryList[0]);
+                var innerFileList = GetExtractedFiles(decompressFolder);
                 var inifile = innerFileList.FirstOrDefault(r => r.EndsWith(".ini"));
                 File.Copy(inifile, LibCommon.TempFolder + Path.GetFileName(inifile), true);
                 // This copy does not overwrite. A leftover file of the same name would throw, so
@@ -443,10 +450,7 @@ namespace PDLayer.LibManage.ScanProvider
             if (Path.GetExtension(file) == LibCommon.ZipExtension || Path.GetExtension(file) == LibCommon.RarExtension)
             {
                 var decompressFolder = Path.Combine(ApplicationConstants.PROGRAM_IMPORT_FOLDER, Path.GetFileNameWithoutExtension(file));//解压文件夹
-                var innerFileList = Directory.GetFiles(decompressFolder);
-                var directoryList = Directory.GetDirectories(decompressFolder);
-                if (innerFileList.Length == 0 && directoryList.Length > 0)
-                    innerFileList = Directory.GetFiles(directoryList[0]);
+                var innerFileList = GetExtractedFiles(decompressFolder);
                 var inifile = Path.GetFileNameWithoutExtension(innerFileList.AsEnumerable().FirstOrDefault(r => r.EndsWith("ini")));
                 imageRealName = inifile;
             }
