@@ -79,7 +79,8 @@ namespace ScanBoardAccessor
                 for (int i = 0; i < coefLists.Count; i++)
                 {
                     // Each mode's register addresses are derived from its index, so every mode
-                    // writes into its own 0x2000 slot whatever link the earlier modes used.
+                    // writes into its own 0x2000 slot whatever link the earlier modes used. The 540
+                    // tables step by 0x600 because each mode holds three 0x200 tables for R, G and B.
                     periodIndex540 = 0x201 + redImageBase * (uint)i;
                     imageResultIndex540 = 0x215 + redImageBase * (uint)i;
                     periodX1080 = 0x800 + redImageBase * (uint)i;
@@ -186,8 +187,8 @@ namespace ScanBoardAccessor
 
                         SendPackage(GetPackage(new byte[] { index }, blackRegion + imageResultIndex540, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
 
-                        // When only magnitude is requested, the register addresses still advance,
-                        // so later modes keep their offsets.
+                        // When only magnitude is requested, later modes still keep their own
+                        // addresses, which come from their index.
                         if (!isOnlySendMagnitude)
                         {
                             SendPackage(GetPackage(rBuffer1, blackRegion + periodX1080, 0, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
@@ -198,14 +199,6 @@ namespace ScanBoardAccessor
                             SendPackage(GetPackage(gBuffer, 0x37403100 + periodX540 + 0x200, 0, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
                             SendPackage(GetPackage(bBuffer, 0x37403100 + periodX540 + 0x400, 0, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
                         }
-                        // Every mode uses a 0x2000 register stride. The 540 tables advance by
-                        // 0x600 because each mode holds three 0x200 tables for R, G and B.
-                        periodIndex540 += 0x2000;
-                        imageResultIndex540 += 0x2000;
-                        periodY1080 += 0x2000;
-                        periodX1080 += 0x2000;
-                        blueY1080 += 0x2000;
-                        periodX540 += 0x600;
                     }
                     else if (imageLink == 1)//22bit
                     {
@@ -232,13 +225,6 @@ namespace ScanBoardAccessor
                             SendPackage(GetPackage(gBuffer1, blackRegion + periodY1080, 0, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
                             SendPackage(GetPackage(bBuffer1, blackRegion + blueY1080, 0, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
                         }
-                        periodIndex540 += 0x2000;
-                        periodY1080 += 0x2000;
-                        periodX1080 += 0x2000;
-                        blueY1080 += 0x2000;
-                        // The 22-bit path moves blueIndex540 instead of imageResultIndex540 and
-                        // periodX540, because those are the only addresses it writes.
-                        blueIndex540 += 0x2000;
                     }
                     else if (imageLink == 4) //transComp
                     {
@@ -278,13 +264,6 @@ namespace ScanBoardAccessor
                             SendPackage(GetPackage(bBuffer, 0x37403100 + periodX540 + 0x400, 0, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
                             SendPackage(GetPackage(greenRegion, blackRegion + frame2Frame3Parameter, 0, 0, 0), isPublicD, listEquip, isBroad, 30000);
                         }
-                        periodIndex540 += 0x2000;
-                        imageResultIndex540 += 0x2000;
-                        periodY1080 += 0x2000;
-                        periodX1080 += 0x2000;
-                        blueY1080 += 0x2000;
-                        periodX540 += 0x600;
-                        frame2Frame3Parameter += 0x2000;
                     }
 
                     // Links above 1 send the gray depth plus the mode's extend bits. Links 0 and 1
