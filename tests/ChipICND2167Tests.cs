@@ -96,6 +96,8 @@ namespace Tests
             var capability = NewChip().CardParam[0];
 
             capability.PartNumPerRef = capability.PartNumPerRef_ItemSourse.First(item => item.Key == 64);
+            // PMN 1.25 is P 5 over M 4, which is stored as M code 3.
+            capability.PMN = capability.PMN_ItemSourse[1];
             capability.M = 4;
             capability.Q = 4;
             capability.GrayEnhance = true;
@@ -112,6 +114,7 @@ namespace Tests
             Assert.Equal(64, capability.PartNumPerRef.Key);
             // The GCLK count of a part, as the selection set it.
             Assert.Equal(64, capability.GclkNumLines);
+            Assert.Equal(1, capability.PMN.Key);
             Assert.Equal(4, capability.M);
             Assert.Equal(4, capability.Q);
             Assert.True(capability.GrayEnhance);

@@ -424,7 +424,8 @@ namespace Chip_ICND2167_Pro.SupportFrequency
             {
                 var isChangable = false;
                 byte fieldP = (byte)UIntOperation.GetBitsValue(base.Registers[2].R, 6, 2);
-                byte fieldM = (byte)UIntOperation.GetBitsValue(base.Registers[2].R, 1, 0);
+                // M is stored as its code (SaveM), so the code is turned back into M as UpdateMUI does.
+                byte fieldM = (byte)Math.Pow(2, Math.Max((Int32)UIntOperation.GetBitsValue(base.Registers[2].R, 1, 0) - 1, 0));
                 // P and M are read back from register 2 and their ratio is cut to three decimals,
                 // so 5/4 gives 1.25 and 7/4 gives 1.75, matching the R values in the table.
                 float fieldPM = Convert.ToSingle((Int32)(fieldP * 1.0 / (fieldM * 1.0) * 1000) / 1000.0);
