@@ -122,6 +122,17 @@ namespace Tests
         }
 
         [Fact]
+        public void LowGrayMGInfo_CloneHasItsOwnLuts()
+        {
+            var info = new LowGrayMGInfo { PWMLUT = new byte[] { 1, 2 } };
+            var clone = info.Clone();
+
+            clone.PWMLUT[0] = 9;
+            Assert.Equal(new byte[] { 1, 2 }, info.PWMLUT);
+            Assert.Null(clone.PAMLUT);
+        }
+
+        [Fact]
         public void ImageEngineHelper_ReadsTheCardsEngineDataInEveryShape()
         {
             var saved = CommonConstValue.Instance.ReceiverCardInstance;

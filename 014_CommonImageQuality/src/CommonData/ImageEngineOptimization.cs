@@ -99,9 +99,8 @@ namespace Common.ImageQuality.CommonData
         public byte[] PAMLUT { set; get; }
 
         /// <summary>
-        /// Only the array references are copied here, so the source and the target share the same
-        /// LUT byte arrays. Writing into an element of one array changes the other object as well.
-        /// Null arrays are copied as null.
+        /// Each LUT array is copied into a new array, so the source and the target share no
+        /// storage. Null arrays are copied as null.
         /// </summary>
         public bool CopyTo(LowGrayMGInfo obj)
         {
@@ -110,20 +109,19 @@ namespace Common.ImageQuality.CommonData
                 return false;
             }
 
-            obj.EvenPWMLUT = EvenPWMLUT;
-            obj.OddPWMLUT = OddPWMLUT;
-            obj.PWMLUT = PWMLUT;
-            obj.PAMLUT_R = PAMLUT_R;
-            obj.PAMLUT_G = PAMLUT_G;
-            obj.PAMLUT_B = PAMLUT_B;
-            obj.PAMLUT = PAMLUT;
+            obj.EvenPWMLUT = (byte[])EvenPWMLUT?.Clone();
+            obj.OddPWMLUT = (byte[])OddPWMLUT?.Clone();
+            obj.PWMLUT = (byte[])PWMLUT?.Clone();
+            obj.PAMLUT_R = (byte[])PAMLUT_R?.Clone();
+            obj.PAMLUT_G = (byte[])PAMLUT_G?.Clone();
+            obj.PAMLUT_B = (byte[])PAMLUT_B?.Clone();
+            obj.PAMLUT = (byte[])PAMLUT?.Clone();
             return true;
         }
 
 
         /// <summary>
-        /// A clone shares its LUT arrays with the original. Give the clone new arrays if the two
-        /// must be changed independently.
+        /// A clone has its own copies of the LUT arrays.
         /// </summary>
         public LowGrayMGInfo Clone()
         {
