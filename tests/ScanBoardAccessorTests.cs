@@ -136,9 +136,27 @@ namespace Tests
             Assert.Equal(new byte[] { 0x05, 0xE0, 0x01, 0x00 }, Read(0x0200010C, 4));
         }
     
+        /// <summary>
+        /// The simulated card, noting the broadcast choice that each package is sent with.
+        /// </summary>
+        private class BroadcastNotingCard : IDataAccessor
+        {
+            public SimulatedReceiverCard Card;
+            public readonly List<bool> Broadcast = new List<bool>();
+            public PackageResult SendData(IPackage package, bool isPublicDevice = true, List<AbstractEquipment> listEquipment = null, bool isBroadcast = false, int clientTimeout = 30000, bool X6 = false)
+            {
+                Broadcast.Add(isBroadcast);
+                return Card.SendData(package);
+            }
+            public PackageResult SendBinData(IPackage package, bool isPublicDevice = true, List<AbstractEquipment> listEquipment = null, bool isBroadcast = false) => Card.SendBinData(package);
+            public PackageReadResult ReadData(PackageRequestV3 package, bool isPublicDevice, AbstractEquipment equipment = null, int timeout = 30000) => Card.ReadData(package, isPublicDevice);
+        }
+
         [Fact]
         public void FullParameterSendWritesTheCard()
         {
+            // A card without temperature calibration info is sent all the same.
+            CommonConstValue.Instance.ReceiverCardInstance.TempCalibrationInfo = null;
             var command = new ProtocolLibV3Command();
 
             Assert.Equal(PackageResult.Success, command.SendScanBord());
@@ -146,6 +164,17 @@ namespace Tests
             Assert.Equal(new byte[] { 128, 0, 64, 0 }, Read(0x02000017, 4));
             Assert.Equal(new byte[] { 0xFF, 0xF0 }, new[] { Read(0x02000001, 1)[0], Read(0x020001E6, 1)[0] });
             Assert.Equal(new byte[] { 1 }, Read(0x010000C6, 1));
+        }
+
+        [Fact]
+        public void FullParameterBroadcastSendsEveryPackageAsABroadcast()
+        {
+            var target = new BroadcastNotingCard { Card = _card };
+            SendScanBoardParameters.Instance.Accessor = target;
+
+            Assert.Equal(PackageResult.Success, new ProtocolLibV3Command().SendScanBord(false, true, null, true));
+            Assert.NotEmpty(target.Broadcast);
+            Assert.All(target.Broadcast, Assert.True);
         }
 
         [Fact]
@@ -175,10 +204,17 @@ namespace Tests
         public void RefreshRateSendRewritesTheParameterBlock()
         {
             var command = new ProtocolLibV3Command();
+            // Fine-gray data for 60 Hz with nine magnitude bytes (mode 1).
+            var card = CommonConstValue.Instance.ReceiverCardInstance;
+            card.Modes = new List<string> { "Day" };
+            var magnitude = new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9 };
+            card.MutiModeCalibrationInfo.PreciseGrayscaleCoefsList.Add(new OneMutiModePreciseGrayscaleCoef { ModeName = "Day",
+                PreciseGrayscaleCoefsList = { new PreciseGrayscaleCoef { FixedValue = 60, BGrayCoefData = new byte[] { 1 }, Magnitude = magnitude } } });
 
             Assert.Equal(PackageResult.Success, command.SendFrequencyData());
             Assert.Equal(new byte[] { 128, 0, 64, 0 }, Read(0x02000017, 4));
             Assert.Equal(new byte[] { 0 }, Read(0x02000102, 1));
+            Assert.Equal(magnitude, Read(0x020001DA, 9));
         }
 
         [Fact]

@@ -548,7 +548,7 @@ namespace ScanBoardAccessor
                 // afterwards, that packet's result is what the method returns.
                 foreach (PackageRequestV3 item3 in binPackAge)
                 {
-                    resT = dataAccessor.SendData(item3, isPublicDevice: true, (List<AbstractEquipment>)null, isBroadcast: false, 30000, false);
+                    resT = dataAccessor.SendData(item3, isPublicD, listEquip, isBroad, 30000, false);
                     if (resT != PackageResult.Success)
                     {
                         break;

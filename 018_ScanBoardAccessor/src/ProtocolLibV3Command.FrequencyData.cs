@@ -377,7 +377,7 @@ namespace ScanBoardAccessor
                         // that does not return OK.
                         foreach (PackageRequestV3 package in binPackAge)
                         {
-                            result = dataAccessor.SendData(package, true);
+                            result = dataAccessor.SendData(package, isPublicD, listEquip, isBroad);
                             if (result != PackageResult.OK)
                             {
                                 isSaveFile = false;
@@ -608,15 +608,15 @@ namespace ScanBoardAccessor
             // This runs after the block overlay and the XBit switch swap, so the magnitude and
             // switch bytes take priority over the chip's own register data.
             var t = GetXBitMagnitude(chip);
+            listGroupDataItem.Data[482] = t.Item3;
             if (t.Item1 != null)
             {
                 // The magnitude bytes land at offset 474, inside the fourth slice (458..511), so
-                // they go out with it; byte 482 is written after this copy, so the switch value
-                // wins over any ninth magnitude byte.
+                // they go out with it; byte 482 is written before this copy, so a ninth magnitude
+                // byte (modes 1 and 4) wins over the switch value.
                 Array.Copy(t.Item1, 0, listGroupDataItem.Data, 474, t.Item1.Length);
             }
           
-            listGroupDataItem.Data[482] = t.Item3;
             #endregion
             // The group buffer goes out as four slices whose offsets match their addresses: 0..312
             // to 0x02000000, 330..332 to 0x0200014A (330), 335..425 to 0x0200014F (335) and

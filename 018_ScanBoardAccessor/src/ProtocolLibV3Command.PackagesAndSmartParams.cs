@@ -298,7 +298,7 @@ namespace ScanBoardAccessor
                 if (!IsConnected(isPublicD, listEquip, ref result)) return PackageResult.NotOpen;
                 foreach (var package in binPackAge)
                 {
-                    result = dataAccessor.SendData(package);
+                    result = dataAccessor.SendData(package, isPublicD, listEquip, isBroad);
                     if (result != PackageResult.Success)
                     {
                         LogHelper.WriteLog(new MsgInfo { ErrLevel = ErrLevel.Debug, AddTime = string.Format("res当前的值变成了{0},地址为：{1}", result, package.ScanboardAddr), FileNamePath = PathEnum.LogCSharpDebug });

@@ -335,7 +335,7 @@ namespace ScanBoardAccessor
             // Bit 0 follows temperature calibration, giving 0x51 or 0x50; bit 1 follows low-gray
             // correction. For example 0x51 with low-gray on becomes 0x53, and with it off stays
             // 0x51 after the 0xFD mask.
-            int byteGlobalSwitch = card.TempCalibrationInfo.IsThermaCalEn || card.TemperatureCalibrationInfoNew.IsSwitch ? 0x51 : 0x50;
+            int byteGlobalSwitch = card.TempCalibrationInfo?.IsThermaCalEn == true || card.TemperatureCalibrationInfoNew?.IsSwitch == true ? 0x51 : 0x50;
             byte bGSwitch = (byte)byteGlobalSwitch;
             if (card?.ConstData?.CabinetConstructionInfo?.PropertySet?.FourthCorrectParameter?.LowGrayCorrectEn == true)
             {
@@ -513,7 +513,7 @@ namespace ScanBoardAccessor
                         //发送パッケージ
                         foreach (PackageRequestV3 item in binPackAge)
                         {
-                            rsP = dataAccessor.SendData(item, true);
+                            rsP = dataAccessor.SendData(item, isPublicD, listEquip, isBroad);
                             if (rsP != 0)
                             {
                                 break;
