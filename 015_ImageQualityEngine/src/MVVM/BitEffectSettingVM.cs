@@ -305,8 +305,8 @@ namespace ImageQualityEngine.MVVM
                 Tuple<byte[], byte[], byte[]> grayInfo = ConstFunctionList.Instance.GetIsNewGammaImageLink() ? new Tuple<byte[], byte[], byte[]>(fg.RGray24bitCoeffs, fg.GGray24bitCoeffs, fg.BGray24bitCoeffs) : new Tuple<byte[], byte[], byte[]>(fg.RGrayCoeffs, fg.GGrayCoeffs, fg.BGrayCoeffs);
                 // The address is built as hex text with SelectIndex in one digit position. For
                 // example, SelectIndex 2 gives "37020800", which is 0x37020800. The other
-                // addresses below follow this layout, so it holds only while SelectIndex is a
-                // single digit.
+                // addresses below, but for the CBB magnitudes' (0x37000201 + 0x2000 per index),
+                // follow this layout, so it holds only while SelectIndex is a single digit.
                 var ret = ImageQualityCommon.Instance.ImageQualityCommand.UpLoadGrayCoefficient(grayInfo, CollectLink, null, false, (uint)Convert.ToInt32($"370{SelectIndex}0800", 16));
                 // Any non-zero result ends the method at once. Later writes, the chip parameters
                 // and ActionResult are all skipped, with no message.
@@ -322,7 +322,7 @@ namespace ImageQualityEngine.MVVM
                 {
                     //给CBB下发幅值
 
-                    ret = ImageQualityCommon.Instance.ImageQualityCommand.UpLoadGrayMagnitudeCBB(magnitudes, CollectLink, null, false, UInt32.Parse($"3700{SelectIndex * 2000 + 201}", System.Globalization.NumberStyles.AllowHexSpecifier));
+                    ret = ImageQualityCommon.Instance.ImageQualityCommand.UpLoadGrayMagnitudeCBB(magnitudes, CollectLink, null, false, (uint)(0x37000201 + SelectIndex * 0x2000));
                     if (ret != 0)
                     {
                         return;

@@ -402,10 +402,11 @@ namespace ImageQualityEngine.MVVM
                             temp.IsComplete = false;
                     }
                     // Re-keys the saved value under the caller's model, so it carries the
-                    // IsComplete just computed. The old key object is removed afterwards.
-                    Nova.DMLayer.Object.CommonConstValue.Instance.ReceiverCardInstance.ChipListImageQuality[temp] = matched.Value;
-
+                    // IsComplete just computed. The old key object is removed first, so a caller's
+                    // model that already is the key keeps its entry.
                     Nova.DMLayer.Object.CommonConstValue.Instance.ReceiverCardInstance.ChipListImageQuality.Remove(matched.Key);
+
+                    Nova.DMLayer.Object.CommonConstValue.Instance.ReceiverCardInstance.ChipListImageQuality[temp] = matched.Value;
                 }
                 // The second lookup guards against null keys. Unlike the first lookup, it runs on
                 // the re-keyed dictionary.
