@@ -311,9 +311,10 @@ namespace Tests
         {
             public SimulatedReceiverCard Card;
             public uint Refused;
+            public int CapabilityReads = int.MaxValue;
             public PackageResult SendData(IPackage package, bool isPublicDevice = true, List<AbstractEquipment> listEquipment = null, bool isBroadcast = false, int clientTimeout = 30000, bool X6 = false) => ((PackageRequestV3)package).ScanboardAddr == Refused ? PackageResult.Failed : Card.SendData(package);
             public PackageResult SendBinData(IPackage package, bool isPublicDevice = true, List<AbstractEquipment> listEquipment = null, bool isBroadcast = false) => Card.SendBinData(package);
-            public PackageReadResult ReadData(PackageRequestV3 package, bool isPublicDevice, AbstractEquipment equipment = null, int timeout = 30000) => Card.ReadData(package, isPublicDevice);
+            public PackageReadResult ReadData(PackageRequestV3 package, bool isPublicDevice, AbstractEquipment equipment = null, int timeout = 30000) => package.ScanboardAddr == Capability && package.Length == 512 && CapabilityReads-- <= 0 ? new PackageReadResult { State = PackageResult.Failed } : Card.ReadData(package, isPublicDevice);
         }
 
         [Fact]
@@ -394,6 +395,63 @@ namespace Tests
             Assert.All(run.Item1, x => Assert.Equal(CollectStateEnum.Error, x.Item1.CollectState));
             Assert.Equal(new byte[512], Read(ThirdGenerationAddressMappingScanBoard.SoftWareSpaceAddr, 512));
             Assert.Equal(new byte[0x100], Read(ThirdGenerationAddressMappingScanBoard.ColorAdjustDataAddr, 0x100));
+        }
+
+        private byte[] Brightnesses() => Read(Capability, 5).Skip(1).Concat(Read(Capability + 483, 4)).ToArray();
+
+        [Fact]
+        public void ColorGamutFailsWhenTheCardStopsAnsweringItsCapabilityReads()
+        {
+            SendScanBoardParameters.Instance.Accessor = new RefusingCard { Card = _card, CapabilityReads = 1 };
+
+            var run = Run(CollectTypeEnum.ColorGamut);
+
+            Assert.False(run.Item2);
+            Assert.Equal(CollectStateEnum.MeasureError, Assert.Single(run.Item1).Item1.CollectState);
+        }
+
+        [Theory]
+        [InlineData(CollectTypeEnum.FineGray)]
+        [InlineData(CollectTypeEnum.FineGray, CollectTypeEnum.ColorTemperature)]
+        public void FineGrayUploadsTheGammaTheCardHolds(params CollectTypeEnum[] jobs)
+        {
+            ShippedGrayTables();
+            // 2.85: 28 tenths and the half-step bit 0x40.
+            Write(Capability, new byte[] { 0x5C });
+
+            Assert.True(Run(jobs).Item2);
+
+            var table = ImageQualityEngine.Collection.Helper.Instance.Get22BitGammaTable(false, 4096, 18, 2.85f, 0);
+            Assert.Equal(table.SelectMany(x => new[] { (byte)x, (byte)(x >> 8) }), Read(ImageQualityCommand.Gamma18BitAddr[0], table.Length * 2));
+        }
+
+        [Theory]
+        [InlineData(CollectTypeEnum.FineGray)]
+        [InlineData(CollectTypeEnum.FineGray, CollectTypeEnum.ColorTemperature)]
+        [InlineData(CollectTypeEnum.ColorGamut)]
+        public void AJobWhosePreparationFailsRestoresTheBrightness(params CollectTypeEnum[] jobs)
+        {
+            ShippedGrayTables();
+            var command = ImageQualityCommon.Instance.ImageQualityCommand;
+            command.SetGlobalBrightness(3000);
+            command.SetRGBBrightness(Tuple.Create(4095u, 2048u, 3000u));
+            var before = Brightnesses();
+            SendScanBoardParameters.Instance.Accessor = new RefusingCard { Card = _card, Refused = ImageQualityCommand.CorrectionSwitchAddr };
+
+            Assert.False(Run(jobs).Item2);
+            Assert.Equal(before, Brightnesses());
+        }
+
+        [Fact]
+        public void ManualColorGamutFailsWhenTheCardRefusesItsCoefficients()
+        {
+            _pars = new object[] { ImageQualityRightTests.MeasuredGamut() };
+            SendScanBoardParameters.Instance.Accessor = new RefusingCard { Card = _card, Refused = ThirdGenerationAddressMappingScanBoard.ColorAdjustDataAddr };
+
+            var run = Run(CollectTypeEnum.ColorGamut);
+
+            Assert.False(run.Item2);
+            Assert.Equal(CollectStateEnum.MeasureError, Assert.Single(run.Item1).Item1.CollectState);
         }
 
         [Theory]

@@ -138,7 +138,7 @@ namespace ImageQualityEngine.Collection
                 {
 
                     // The manual path skips measuring. It uploads whatever gamut is already in
-                    // _colorGamutInfo, and the upload's result is not checked; the preparation
+                    // _colorGamutInfo, and a failed upload fails the job; the preparation
                     // settings are restored after it, as the auto path restores them.
                     if (isAutoCollect == false)
                     {
@@ -157,9 +157,9 @@ namespace ImageQualityEngine.Collection
                         else
                         {
                             //单调的上传操作
-                            UpLoadClolorGamut();
+                            bool isUploaded = UpLoadClolorGamut();
                             RestoreData();
-                            CollectState = CollectStateEnum.MeasureComplete;
+                            CollectState = isUploaded ? CollectStateEnum.MeasureComplete : CollectStateEnum.MeasureError;
                         }
                     }
                     else
@@ -407,6 +407,7 @@ namespace ImageQualityEngine.Collection
                     FileNamePath = PathEnum.TransferStation,
                     ErrLevel = Common.Log.ErrLevel.Error,
                 });
+                RestoreData();
                 return false;
             }
 
@@ -426,6 +427,7 @@ namespace ImageQualityEngine.Collection
                     FileNamePath = PathEnum.TransferStation,
                     ErrLevel = Common.Log.ErrLevel.Error,
                 });
+                RestoreData();
                 return false;
             }
 
@@ -444,6 +446,7 @@ namespace ImageQualityEngine.Collection
                     FileNamePath = PathEnum.TransferStation,
                     ErrLevel = Common.Log.ErrLevel.Error,
                 });
+                RestoreData();
                 return false;
             }
 
@@ -563,6 +566,7 @@ namespace ImageQualityEngine.Collection
                     FileNamePath = PathEnum.TransferStation,
                     ErrLevel = Common.Log.ErrLevel.Error,
                 });
+                RestoreData();
                 return false;
             }
 
@@ -1033,13 +1037,12 @@ namespace ImageQualityEngine.Collection
                 }
                 idx++;
                 // isOk is never set, so the loop ends only by break or by return. That return
-                // happens after three successful reads that do not match. Failed reads do not
-                // count toward the limit and can repeat without end.
-                if (!isOk && idx >= 3 && rtn2.Item1)
+                // happens after three reads, failed or not matching.
+                if (!isOk && idx >= 3)
                 {
                     LogHelper.WriteLog(new MsgInfo()
                     {
-                        Content = $"超过3次获取{colorType}色域值异常，获取值：{rtn2.Item2[371]},{rtn2.Item2[372]},{rtn2.Item2[373]}",
+                        Content = $"超过3次获取{colorType}色域值异常，获取值：{rtn2.Item2?[371]},{rtn2.Item2?[372]},{rtn2.Item2?[373]}",
                         FileNamePath = PathEnum.TransferStation,
                     });
                     return false;

@@ -944,8 +944,7 @@ namespace ImageQualityEngine.Collection
                     gamma = 2.8f;
                 }
             }
-            // With a full 512-byte backup, gamma is replaced by the plain byte/10 value. The
-            // decoding above only applies to shorter backups.
+            // With a full 512-byte backup, maxGamma comes from bytes 12, 503 and 504.
             if (BackUpData != null && BackUpData.Length >= 512)
             {
                 if (BackUpData[12] < 0xFF)
@@ -956,7 +955,6 @@ namespace ImageQualityEngine.Collection
                 {
                     maxGamma = BackUpData[12] + ((BackUpData[504] << 8) | BackUpData[503]);
                 }
-                gamma = (float)BackUpData[0] / 10;
             }
             
             // Unlike PrepareData, the table here is built from _isLowEffective and _maxGammaValue

@@ -283,8 +283,9 @@ namespace ImageQualityEngine.Collection
                     //重新判断一遍
                     if (CollectStatus == CollectStatus.Stop)
                     {
-                        // Runs when the user stopped collection or the measurement failed. The
-                        // restore can therefore run twice in one pass.
+                        // Runs when the user stopped collection, the measurement failed or the
+                        // preparation failed after changing the cards. The restore can therefore
+                        // run twice in one pass.
                         RestoreData();
                         CollectState = CollectStateEnum.CollectFailure;
                         this.CollectProgress?.Invoke(new ProcessDataModel
@@ -450,6 +451,7 @@ namespace ImageQualityEngine.Collection
                         ProcessMsg = ModeBase.GetLangStrEx("设置全局亮度为最大值失败！", "img_SetMaxBrightFailed") + ""
                     });
                     LogHelper.WriteLog(new MsgInfo { Content = "PrepareData >> 设置全局亮度失败！", FileNamePath = PathEnum.Sys, ErrLevel = ErrLevel.Normal });
+                    CollectStatus = CollectStatus.Stop;
                     return false;
                 }
 
@@ -462,6 +464,7 @@ namespace ImageQualityEngine.Collection
                         ProcessMsg = ModeBase.GetLangStrEx("设置RGB亮度为最大值失败！", "img_SetMaxRGBBrightFailed") + ""
                     });
                     LogHelper.WriteLog(new MsgInfo { Content = "PrepareData >> 设置RGB亮度失败！", FileNamePath = PathEnum.Sys, ErrLevel = ErrLevel.Normal });
+                    CollectStatus = CollectStatus.Stop;
                     return false;
                 }
 
@@ -474,6 +477,7 @@ namespace ImageQualityEngine.Collection
                         ProcessMsg = ModeBase.GetLangStrEx("设置色彩管理开关失败！", "img_SetColorSwitchFailed") + ""
                     });
                     LogHelper.WriteLog(new MsgInfo { Content = "PrepareData >> 设置色彩管理开关失败！", FileNamePath = PathEnum.Sys, ErrLevel = ErrLevel.Normal });
+                    CollectStatus = CollectStatus.Stop;
                     return false;
                 }
 
@@ -486,6 +490,7 @@ namespace ImageQualityEngine.Collection
                         ProcessMsg = ModeBase.GetLangStrEx("设置校正开关失败！", "img_SetCorrSwitchFailed") + ""
                     });
                     LogHelper.WriteLog(new MsgInfo { Content = "PrepareData >> 设置校正开关失败！", FileNamePath = PathEnum.Sys, ErrLevel = ErrLevel.Normal });
+                    CollectStatus = CollectStatus.Stop;
                     return false;
                 }
             }
@@ -507,6 +512,7 @@ namespace ImageQualityEngine.Collection
                     ProcessMsg = ModeBase.GetLangStrEx("获取接收卡16Bit的Gamma表失败！", "img_Get16bitGammaFailed") + ""
                 });
                 LogHelper.WriteLog(new MsgInfo { Content = "PrepareData >> 获取接收卡16Bit的Gamma表失败！", FileNamePath = PathEnum.Sys, ErrLevel = ErrLevel.Normal });
+                CollectStatus = CollectStatus.Stop;
                 return false;
             }
 
@@ -554,6 +560,9 @@ namespace ImageQualityEngine.Collection
             _rLum.Clear();
             _gLum.Clear();
             _bLum.Clear();
+            _rMeasureList.Clear();
+            _gMeasureList.Clear();
+            _bMeasureList.Clear();
 
             // The last table entry is measured first for all three colours. GetDrawLineValue
             // divides by these values, so they must exist before any per-colour pass.
@@ -1473,7 +1482,6 @@ namespace ImageQualityEngine.Collection
                 {
                     maxGreyValue = _backUpData[12] + ((_backUpData[504] << 8) | _backUpData[503]);
                 }
-               gamma24BitValue = _backUpData[0] / 10f;
             }
             #endregion
             NewGammaParam.is24bitGamma = true;
