@@ -96,12 +96,24 @@ namespace Tests
             Assert.Empty(failed);
             Assert.Equal(2, CabinetLibProvider.CFileInfo.LibList.Count(c => c.CabinetName == "Cab-A"));
             Assert.Single(CabinetLibProvider.ImportCabinetFiles(new List<Tuple<string, byte[], byte[]>> { Tuple.Create("bad", Encoding.UTF8.GetBytes("{not json"), (byte[])null) }, false));
+            Assert.Single(CabinetLibProvider.ImportCabinetFiles(new List<Tuple<string, byte[], byte[]>> { Tuple.Create("empty", Encoding.UTF8.GetBytes("{}"), (byte[])null) }, false));
 
             Assert.True(CabinetLibProvider.DeleteLib(new List<string> { id }));
             Assert.False(File.Exists(CabinetLibProvider.GetFullFileNameByCabinetId(id)));
             Assert.DoesNotContain(CabinetLibProvider.CFileInfo.LibList, c => c.FileID == id);
             Assert.False(CabinetLibProvider.DeleteLib(new List<string> { id }));
             Assert.False(CabinetLibProvider.ExportLib(new List<string> { id }, export));
+
+            // Saved again under a new file id, with its report image: the list follows the new id.
+            var moved = Cabinet("Cab-M");
+            File.WriteAllBytes(Path.Combine(LibCommon.DefaultCabinetLibpath, "m.jpg"), new byte[1]);
+            moved.ConstData.CabinetConstructionInfo.FilePropertySet.CabinetReportName = "m.jpg";
+            Assert.True(Save(moved));
+            var oldId = moved.CabinetConfigGuid.ToHexStrFromByte();
+            FileIdHelper.SetCabinetFileId(ref moved, true);
+            Assert.True(CabinetLibProvider.EditLib(moved.CabFileToCabinetLibInfo(), oldId, moved));
+            Assert.Contains(CabinetLibProvider.CFileInfo.LibList, c => c.FileID == moved.CabinetConfigGuid.ToHexStrFromByte());
+            Assert.DoesNotContain(CabinetLibProvider.CFileInfo.LibList, c => c.FileID == oldId);
         }
 
         [Fact]

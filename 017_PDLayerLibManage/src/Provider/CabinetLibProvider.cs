@@ -560,6 +560,7 @@ namespace PDLayer.LibManage.Provider
                 }
                 catch (Exception)
                 {
+                    listfaild.Add(item.Item1);
                 }
             }
             return listfaild;
@@ -1303,7 +1304,8 @@ namespace PDLayer.LibManage.Provider
 
                 if (cabFile != null)
                 {
-                    if (!string.IsNullOrEmpty(cabFile.ConstData.CabinetConstructionInfo.FilePropertySet.CabinetReportName))
+                    if (!string.IsNullOrEmpty(cabFile.ConstData.CabinetConstructionInfo.FilePropertySet.CabinetReportName)
+                        && File.Exists(Path.Combine(LibCommon.DefaultCabinetLibpath, cabFile.ConstData.CabinetConstructionInfo.FilePropertySet.CabinetReportName)))
                     {
                         //修改guid。jpg
                         string previousImageName = cabFile.ConstData.CabinetConstructionInfo.FilePropertySet.CabinetReportName;
@@ -1334,16 +1336,17 @@ namespace PDLayer.LibManage.Provider
                     UpdateReceiveCardType(cabinetLibInfo, cabFile);
 
                     // 检查是否有名称重复的文件，如果有直接删除
+                    _cFileInfo.LibList.RemoveAll(c => !string.IsNullOrEmpty(c.FileID) && c.FileID == fileName);
                     CabinetLibInfo oldInfo = _cFileInfo.LibList.FirstOrDefault(c => (string.IsNullOrEmpty(c.FileID) && (c.CabinetName == cabinetLibInfo.CabinetName || fileName == c.CabinetName)) ||
                                                                                     (!string.IsNullOrEmpty(c.FileID) && c.FileID == fileID));
                     if (oldInfo != null)
                     {
                         _cFileInfo.LibList.Remove(oldInfo);
-                        _cFileInfo.LibList.Add(cabinetLibInfo);
                         DeleteOldFile(oldInfo.CabinetName);
                         UpdateOldXMLFile(oldInfo.CabinetName);
                     }
 
+                    _cFileInfo.LibList.Add(cabinetLibInfo);
                     UpdateXMLFile();
 
                     LogHelper.WriteLog(new MsgInfo() { Caption = "CabinetLibProvider.EditLib end", Content = "EditLib success", ErrLevel = ErrLevel.Info });
