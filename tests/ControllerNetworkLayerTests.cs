@@ -219,7 +219,9 @@ namespace Tests
             var recipient = new object();
             double frame = 0;
             List<Dictionary<string, string>> links = null;
-            Messenger.Default.Register<double>(recipient, MessengerToken.UpdateLopFrame, f => frame = f);
+            // The handler is held on frame rate 1 so that the events behind it queue up.
+            var gate = new ManualResetEventSlim(false);
+            Messenger.Default.Register<double>(recipient, MessengerToken.UpdateLopFrame, f => { frame = f; if (f == 1) gate.Wait(10000); });
             Messenger.Default.Register<List<Dictionary<string, string>>>(recipient, "Notify.Device.LinkState", l => links = l);
             try
             {
@@ -229,7 +231,15 @@ namespace Tests
                 ControllersFixture.Wait(() => frame == 59.94, 10);
                 Assert.Equal(59.94, ConstValue.Instance.CurrentFrame);
 
+                _controllers.Mx.PushFrameRate(1);
+                ControllersFixture.Wait(() => frame == 1, 10);
                 _controllers.Mx.PushPortLink("1", false);
+                _controllers.Mx.PushFrameRate(2);
+                _controllers.Mx.PushFrameRate(3);
+                _controllers.Mx.PushFrameRate(4);
+                Thread.Sleep(500);
+                gate.Set();
+                ControllersFixture.Wait(() => frame == 4, 10);
                 ControllersFixture.Wait(() => links != null, 10);
                 Assert.Equal("1", links.Single()["port"]);
                 Assert.Equal("False", links.Single()["linkState"], ignoreCase: true);
@@ -292,6 +302,7 @@ namespace Tests
                 var solids = _controllers.Cx.Solids.Count;
                 Assert.False(Cabinets.PutSolid("127.0.0.3", new List<ulong>()));
                 Assert.False(NormalSingleton<XxControllerSelfTestToolController>.Instance.WriteV1("127.0.0.3", new SelfTestWriteRequestV1 { Data = new byte[1] }));
+                Assert.False(Cabinets.SetControlURL("127.0.0.3", "{}", UrlsConstants.Gamma));
                 Assert.Equal(solids, _controllers.Cx.Solids.Count);
 
                 NormalSingleton<XxControllerHwController>.Instance.SetHwLock("127.0.0.3", HwlockMode.Reset);

@@ -977,12 +977,12 @@ namespace BRARARIO.ControllerNetworkLayer
             return MxPutURLAsync(ip, jsonStr, url);
         }
         /// <summary>
-        /// The result of the inner task is not read back. This method returns true in every case,
-        /// including when the lambda returned false.
+        /// Blocks the caller until the pool task ends and returns its result: false when the
+        /// device or controller is unknown, the controller is locked, or the PUT fails or throws.
         /// </summary>
         private bool MxPutURLAsync(String ip, String jsonStr, String url)
         {
-            Task.WaitAll(Task.Run(() =>
+            return Task.Run(() =>
             {
                 try
                 {
@@ -1037,8 +1037,7 @@ namespace BRARARIO.ControllerNetworkLayer
                     return false;
 
                 }
-            }));
-            return true;
+            }).Result;
         }
 
         /// <summary>
@@ -1168,11 +1167,12 @@ namespace BRARARIO.ControllerNetworkLayer
         }
         /// <summary>
         /// Unlike the GET/PUT/DELETE helpers, no Data is read back. The type argument only shapes
-        /// deserialization of the response.
+        /// deserialization of the response. False when the device or controller is unknown, the
+        /// controller is locked, or the request throws.
         /// </summary>
         public bool RequestPost<T>(string ip, string url, string content, int timeOut = 10) where T : class
         {
-            Task.WaitAll(Task.Run(() =>
+            return Task.Run(() =>
             {
                 try
                 {
@@ -1216,8 +1216,7 @@ namespace BRARARIO.ControllerNetworkLayer
                     DefaultLogger.Instance.Log(Tag, "RequestPost Exception =" + ex.ToString());
                     return false;
                 }
-            }));
-            return true;
+            }).Result;
         }
 
         /// <summary>

@@ -357,19 +357,8 @@ namespace BRARARIO.ControllerNetworkLayer
                     while (eventQueue != null && eventQueue.Any())
                     {
                         //单任务启动显示当前帧率
-                        //未丢弃的当前帧率消息
                         string modifyJson;
                         eventQueue.TryDequeue(out modifyJson);
-                        // Drain the backlog down to two queued messages after taking the oldest
-                        // one. The older messages are dropped unprocessed, so under a burst only a
-                        // few events are handled and intermediate frame-rate changes are skipped.
-                        // Example: with 6 queued, one is taken and three are discarded, leaving 2
-                        // to be handled next.
-                        while (eventQueue.Count > 2)
-                        {
-                            // 丢弃消息
-                            eventQueue.TryDequeue(out modifyJson);
-                        }
 
                         if (!string.IsNullOrEmpty(modifyJson))
                         {
