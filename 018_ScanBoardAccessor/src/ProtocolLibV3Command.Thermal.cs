@@ -156,7 +156,7 @@ namespace ScanBoardAccessor
                     }
                 }
 
-                else if (null != card.TempCalibrationInfo.Data && card.TempCalibrationInfo.Data.Length > 0 && !string.IsNullOrEmpty(card.TempCalibrationInfo?.FileName))
+                else if (null != card.TempCalibrationInfo?.Data && card.TempCalibrationInfo.Data.Length > 0 && !string.IsNullOrEmpty(card.TempCalibrationInfo?.FileName))
                 {
                     // A previously loaded table file with data keeps the prediction table on, and
                     // 0xC0 tells the card to use its default calibration coefficients.
