@@ -255,19 +255,23 @@ namespace Tests
             Assert.Equal(coefficient, Read(ThirdGenerationAddressMappingScanBoard.ColorAdjustDataAddr, coefficient.Length));
         }
 
+        /// <summary>
+        /// The capability bytes that hold the gamma and the brightnesses a job raises (0-4 and 483-486).
+        /// </summary>
+        private byte[] Brightnesses() => Read(Capability, 5).Concat(Read(Capability + 483, 4)).ToArray();
+
         [Fact]
         public void ManualColorGamutRestoresTheBrightnessItRaised()
         {
             var command = ImageQualityCommon.Instance.ImageQualityCommand;
             command.SetGlobalBrightness(3000);
             command.SetRGBBrightness(Tuple.Create(4095u, 2048u, 3000u));
-            var before = Read(Capability, 512);
+            var before = Brightnesses();
             _pars = new object[] { ImageQualityRightTests.MeasuredGamut() };
 
             Assert.True(Run(CollectTypeEnum.ColorGamut).Item2);
 
-            var after = Read(Capability, 512);
-            Assert.Equal(before.Take(5).Concat(before.Skip(483).Take(4)), after.Take(5).Concat(after.Skip(483).Take(4)));
+            Assert.Equal(before, Brightnesses());
         }
 
         /// <summary>
@@ -396,8 +400,6 @@ namespace Tests
             Assert.Equal(new byte[512], Read(ThirdGenerationAddressMappingScanBoard.SoftWareSpaceAddr, 512));
             Assert.Equal(new byte[0x100], Read(ThirdGenerationAddressMappingScanBoard.ColorAdjustDataAddr, 0x100));
         }
-
-        private byte[] Brightnesses() => Read(Capability, 5).Skip(1).Concat(Read(Capability + 483, 4)).ToArray();
 
         [Fact]
         public void ColorGamutFailsWhenTheCardStopsAnsweringItsCapabilityReads()
