@@ -153,6 +153,21 @@ namespace Tests
             Assert.Equal(0, result.Item1);
             Assert.Equal(1, result.Item3);
 
+            // Of two new cabinets of a loaded chip, the library takes the named one; the unnamed is not counted.
+            ChipCommon.Factory.ChipFactoryHelper.RegisterChip(40, 0);
+            var ids = new List<string>();
+            foreach (var name in new[] { "Cab-P", "" })
+            {
+                var fresh = Cabinet(name);
+                fresh.ConstData.CabinetConstructionInfo.ModuleInfos[0].DriverChipType = 40;
+                ids.Add(fresh.CabinetConfigGuid.ToHexStrFromByte());
+                Assert.True(JsonFileOperation.SaveConfigFile(CabinetLibProvider.GetFullFileNameByCabinetId(ids.Last()), fresh));
+            }
+            Assert.True(CabinetLibProvider.ExportNcf(ids, package));
+            ids.ForEach(i => File.Delete(CabinetLibProvider.GetFullFileNameByCabinetId(i)));
+            Assert.Equal(1, CabinetLibProvider.ImportNcfFiles(package, false, out _, out _).Item1);
+            Assert.True(File.Exists(CabinetLibProvider.GetFullFileNameByCabinetId(ids[0])));
+
             // A damaged package holds nothing.
             var damaged = Path.Combine(Scratch(), "damaged.ncf");
             File.WriteAllText(damaged, "no package");

@@ -940,7 +940,10 @@ namespace PDLayer.LibManage.Provider
 
             if (importParams.DicNoSameName.Count > 0)
             {
-                ImportCabinetFiles(importParams.DicNoSameName, true);
+                List<string> listFailed = ImportCabinetFiles(importParams.DicNoSameName, true);
+                successChildNum -= listFailed.Count;
+                importParams.ListImportSuccess.RemoveAll(listFailed.Contains);
+                importParams.ListImportFiled.AddRange(listFailed);
             }
 
             return successChildNum;
